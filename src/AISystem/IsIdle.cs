@@ -1,0 +1,29 @@
+using UnityEngine;
+using System;
+
+namespace AISystem
+{
+    [System.Serializable]
+    [Category("Character")]
+    public class IsIdle : BaseCondition
+    {
+        [StoreParameter(false, "Owner", new System.Type[] { typeof(GameObjectParameter) })]
+        public string who;
+
+        Character mTarget;
+
+        public bool equals = true;
+
+        public override void OnEnter()
+        {
+            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+        }
+
+        public override bool Validate()
+        {
+            // With equals true, the default, this is true in the idle state; with false, it is
+            // true in any other state.
+            return ((mTarget.StateContext.CurrentState is CharacterStateIdle) == equals);
+        }
+    }
+}

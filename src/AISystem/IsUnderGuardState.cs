@@ -1,0 +1,43 @@
+using UnityEngine;
+using System;
+
+namespace AISystem
+{
+    [System.Serializable]
+    [Category("Character")]
+    public class IsUnderGuardState : BaseCondition
+    {
+        [StoreParameter(false, "Owner", new System.Type[] { typeof(GameObjectParameter) })]
+        public string who;
+
+        Character mTarget;
+
+        public bool equals = true;
+
+        public override void OnEnter()
+        {
+            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+        }
+
+        public override bool Validate()
+        {
+            // equals picks the polarity: true selects the guard state, and false selects every
+            // other state.
+            if (equals)
+            {
+                if(mTarget.StateContext.CurrentState is CharacterStateGuard)
+                {
+                    return true;
+                }
+            }
+            else
+            {
+                if(mTarget.StateContext.CurrentState is CharacterStateGuard == false)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}

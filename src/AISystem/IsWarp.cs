@@ -1,0 +1,29 @@
+using UnityEngine;
+using AISystem;
+using System;
+
+namespace AISystem
+{
+    [System.Serializable]
+    [Category("Character")]
+    public class IsWarp : BaseCondition
+    {
+        [StoreParameter(false, "Owner", new System.Type[] { typeof(GameObjectParameter) })]
+        public string who;
+
+        Character mTarget;
+
+        public bool equals = false;
+
+        public override void OnEnter()
+        {
+            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+        }
+
+        public override bool Validate()
+        {
+            // With the default equals false, this is true whenever the character is not warping.
+            return (mTarget.StateContext.CurrentState is MonsterStateWarp == equals);
+        }
+    }
+}

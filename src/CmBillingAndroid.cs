@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+public class CmBillingAndroid {}

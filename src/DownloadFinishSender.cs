@@ -1,0 +1,5 @@
+public class DownloadFinishSender
+{
+	public int receipt;
+	public int status;
+}

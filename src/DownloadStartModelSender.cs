@@ -1,0 +1,5 @@
+public class DownloadStartModelSender
+{
+	// アセットの種類
+	public string type = "res";
+}

@@ -1,0 +1,5 @@
+public class GrowthFoundationBuySender
+{
+	// 現在のクリスタル
+	public int nowCrystal;
+}

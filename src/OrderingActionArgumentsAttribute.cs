@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// A marker with no members that tags a field for a custom inspector.
+/// </summary>
+public class OrderingActionArgumentsAttribute : PropertyAttribute {
+}

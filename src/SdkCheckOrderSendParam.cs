@@ -1,0 +1,7 @@
+/// <summary>
+/// Request body naming the order to check.
+/// </summary>
+public class SdkCheckOrderSendParam
+{
+    public string orderId = string.Empty;
+}
