@@ -1,0 +1,116 @@
+// Part of the engine stand-in: placeholder prefabs, for the prefabs and scene objects whose files are
+// not here. A placeholder prefab is named after the last part of its path and carries the game's
+// MonoBehaviour of that name, if the game has one. On objects made from a placeholder (and their
+// children) GetComponent<T> adds a missing T, Find of a missing child makes a blank child, and a
+// component added gets, in its null serialized fields, what a loaded prefab would hold: blank child
+// objects for GameObject/Component fields, a few blank elements for arrays and lists of them, empty
+// arrays and lists, empty strings and new instances of [Serializable] classes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.Internal
+{
+	internal static class Placeholder
+	{
+		// How many levels of blank children the fields of blank children get.
+		internal const int MaxFillDepth = 3;
+		// How many blank elements an array or list of objects gets.
+		internal const int ListCount = 3;
+
+		internal static GameObject MakePrefab(string path)
+		{
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			GameObject go = new GameObject(name);
+			Engine.MakeAsset(go);
+			go.m_Placeholder = true;
+			Type script = TypeIndex.Find(name, typeof(MonoBehaviour));
+			if (script != null && !script.IsAbstract) go.AddComponent(script);
+			return go;
+		}
+
+		internal static Transform MakeChildPath(Transform parent, string path)
+		{
+			Transform t = parent;
+			foreach (string part in path.Split('/'))
+			{
+				if (part.Length == 0) continue;
+				Transform next = t.FindExisting(part);
+				t = next != null ? next : MakeChild(t, part).m_Transform;
+			}
+			return t;
+		}
+
+		internal static GameObject MakeChild(Transform parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.m_Placeholder = true;
+			go.m_FillDepth = parent.m_GameObject.m_FillDepth + 1;
+			go.layer = parent.m_GameObject.layer;
+			go.m_Transform.SetParent(parent, false);
+			return go;
+		}
+
+		internal static void Fill(Component c)
+		{
+			GameObject go = c.m_GameObject;
+			if (go.m_FillDepth >= MaxFillDepth || c.GetType().Assembly == typeof(Object).Assembly) return;
+			FillFields(c, c.GetType(), go, 0);
+		}
+
+		static void FillFields(object target, Type type, GameObject owner, int depth)
+		{
+			foreach (FieldInfo f in Cloner.SerializedFields(type))
+			{
+				if (f.GetValue(target) != null) continue;
+				object value = Blank(f.FieldType, f.Name, owner, depth);
+				if (value != null) f.SetValue(target, value);
+			}
+		}
+
+		static bool IsObjectType(Type t)
+		{
+			return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
+		}
+
+		static object Blank(Type t, string name, GameObject owner, int depth)
+		{
+			if (t == typeof(string)) return "";
+			if (t == typeof(GameObject)) return MakeChild(owner.m_Transform, name);
+			if (typeof(Component).IsAssignableFrom(t)) return BlankComponent(t, name, owner);
+			if (typeof(Object).IsAssignableFrom(t)) return Assets.Blank(t, name);
+			if (t.IsArray)
+			{
+				Type e = t.GetElementType();
+				int n = IsObjectType(e) ? ListCount : 0;
+				Array a = Array.CreateInstance(e, n);
+				for (int i = 0; i < n; i++) a.SetValue(Blank(e, name + i, owner, depth), i);
+				return a;
+			}
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				Type e = t.GetGenericArguments()[0];
+				IList list = (IList)Activator.CreateInstance(t);
+				if (IsObjectType(e))
+					for (int i = 0; i < ListCount; i++) list.Add(Blank(e, name + i, owner, depth));
+				return list;
+			}
+			if (t.IsClass && depth < 7)
+			{
+				object instance = Cloner.Create(t);
+				FillFields(instance, t, owner, depth + 1);
+				return instance;
+			}
+			return null;
+		}
+
+		static Component BlankComponent(Type t, string name, GameObject owner)
+		{
+			Transform child = MakeChild(owner.m_Transform, name).m_Transform;
+			if (t.IsAssignableFrom(typeof(Transform))) return child;
+			Type concrete = Assets.Concrete(t);
+			return concrete == null ? null : child.m_GameObject.AddComponent(concrete);
+		}
+	}
+}
