@@ -59,7 +59,6 @@ public partial class iTween : MonoBehaviour
 	bool disposed;
 	bool isLocal;
 	bool ignoreTimeScale;
-	float lastRealTime = -1f;
 	EaseType easeType;
 	LoopType loopType;
 
@@ -504,14 +503,7 @@ public partial class iTween : MonoBehaviour
 
 	float DeltaTime()
 	{
-		if (!ignoreTimeScale)
-		{
-			return Time.deltaTime;
-		}
-		float now = Time.realtimeSinceStartup;
-		float dt = lastRealTime < 0f ? Time.deltaTime : now - lastRealTime;
-		lastRealTime = now;
-		return dt;
+		return ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 	}
 
 	void Begin()
