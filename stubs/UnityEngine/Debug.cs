@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Debug: logs to standard error (and to the log callbacks that Application
 // registers); the drawing calls do nothing.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,7 +16,7 @@ namespace UnityEngine
 
 	public sealed class Debug
 	{
-		internal static event Action<string, string, LogType> s_Logged;
+		internal static readonly List<Application.LogCallback> s_Callbacks = new List<Application.LogCallback>();
 
 		public static bool isDebugBuild
 		{
@@ -26,8 +27,7 @@ namespace UnityEngine
 		{
 			string text = message == null ? "Null" : message.ToString();
 			Console.Error.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
-			Action<string, string, LogType> handlers = s_Logged;
-			if (handlers != null) handlers(text, stackTrace ?? "", type);
+			foreach (Application.LogCallback callback in s_Callbacks.ToArray()) callback(text, stackTrace ?? "", type);
 		}
 
 		public static void Log(object message) { Write(LogType.Log, message, null); }

@@ -297,6 +297,7 @@ namespace UnityEngine.Internal
 			Coroutines.Resume(true);
 			s_InEndOfFrame = false;
 			ProcessDestroyQueue();
+			Scenes.LoadPending();
 		}
 
 		public static void RunFor(float seconds)
@@ -322,7 +323,7 @@ namespace UnityEngine.Internal
 
 		public static bool IsIdle(float horizon)
 		{
-			if (RequestsInFlight() || s_DestroyQueue.Count > 0) return false;
+			if (RequestsInFlight() || s_DestroyQueue.Count > 0 || Scenes.HasPending) return false;
 			foreach (MonoBehaviour mb in s_StartQueue)
 				if (!mb.m_Destroyed && mb.m_Enabled && IsLive(mb.m_GameObject)) return false;
 			return !Coroutines.AnyDue(horizon) && !Invokes.AnyDue(horizon);
@@ -343,6 +344,7 @@ namespace UnityEngine.Internal
 			Time.Reset();
 			Random.Reset();
 			s_FixedTime = 0f;
+			ResetSettings();
 		}
 	}
 }

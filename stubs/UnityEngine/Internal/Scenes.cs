@@ -1,0 +1,124 @@
+// Part of the engine stand-in: levels. Scenes are not files here: the Host registers, for each level
+// name, what the level holds (its managers). Loading a level (at the end of the frame, as Unity does)
+// destroys the objects not kept by DontDestroyOnLoad (unless additive), builds the level's objects and
+// sends OnLevelWasLoaded.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Internal
+{
+	internal static class Scenes
+	{
+		static readonly List<string> s_Names = new List<string>();
+		static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
+		static readonly List<KeyValuePair<string, bool>> s_Pending = new List<KeyValuePair<string, bool>>();
+		static readonly List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
+		internal static string LoadedName = "";
+
+		internal static int Count { get { return s_Names.Count; } }
+		internal static bool Loading { get { return s_Pending.Count > 0; } }
+		internal static bool HasPending { get { return s_Pending.Count > 0; } }
+
+		internal static void Reset()
+		{
+			s_Names.Clear();
+			s_Builders.Clear();
+			s_Pending.Clear();
+			s_PendingOps.Clear();
+			LoadedName = "";
+		}
+
+		internal static void Register(string name, Action build)
+		{
+			if (!s_Builders.ContainsKey(name)) s_Names.Add(name);
+			s_Builders[name] = build;
+		}
+
+		internal static int IndexOf(string name)
+		{
+			return s_Names.IndexOf(name);
+		}
+
+		internal static string NameOf(int index)
+		{
+			return index >= 0 && index < s_Names.Count ? s_Names[index] : null;
+		}
+
+		internal static AsyncOperation Request(string name, bool additive)
+		{
+			AsyncOperation op = new AsyncOperation();
+			if (name == null || !s_Builders.ContainsKey(name))
+			{
+				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				return op;
+			}
+			s_Pending.Add(new KeyValuePair<string, bool>(name, additive));
+			s_PendingOps.Add(op);
+			return op;
+		}
+
+		// Called at the end of each frame.
+		internal static void LoadPending()
+		{
+			while (s_Pending.Count > 0)
+			{
+				AsyncOperation op = s_PendingOps[0];
+				if (!op.allowSceneActivation) return;
+				KeyValuePair<string, bool> p = s_Pending[0];
+				s_Pending.RemoveAt(0);
+				s_PendingOps.RemoveAt(0);
+				Load(p.Key, p.Value);
+				op.Complete();
+			}
+		}
+
+		internal static void Load(string name, bool additive)
+		{
+			if (!additive)
+			{
+				foreach (GameObject go in Engine.RootObjects())
+					if (!go.m_DontDestroy) Engine.DestroyNow(go);
+				LoadedName = name;
+				Time.s_LevelLoadTime = Time.s_Time;
+			}
+			s_Builders[name]();
+			int index = IndexOf(name);
+			foreach (GameObject go in Engine.Objects())
+				go.SendMessage("OnLevelWasLoaded", index, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	public static partial class Engine
+	{
+		// Registers a level: loading it runs `build`, which makes the level's objects.
+		public static void RegisterScene(string name, Action build)
+		{
+			Scenes.Register(name, build);
+		}
+
+		// Registers a level holding one object per script type, named after it, as a scene file would
+		// hold it (a placeholder, see Internal/Placeholder.cs).
+		public static void RegisterScene(string name, params Type[] scripts)
+		{
+			Scenes.Register(name, delegate
+			{
+				foreach (Type t in scripts) CreateSceneObject(t.Name, t);
+			});
+		}
+
+		// A scene object: a placeholder GameObject of that name carrying that script.
+		public static GameObject CreateSceneObject(string name, Type script)
+		{
+			GameObject go = new GameObject(name);
+			go.m_Placeholder = true;
+			if (script != null) go.AddComponent(script);
+			return go;
+		}
+
+		// Loads a level now (as the player loads the first level).
+		public static void LoadScene(string name, bool additive = false)
+		{
+			Scenes.Load(name, additive);
+		}
+	}
+}

@@ -1,0 +1,389 @@
+// Stand-in for Unity's physics: colliders (box, sphere, capsule, character controller), rigidbodies,
+// layers and ray casts. Rays are tested against the enabled colliders of live objects (a capsule as its
+// bounding box); nothing is simulated: bodies don't fall or collide, a CharacterController moves as told.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Internal;
+
+namespace UnityEngine
+{
+	public enum RigidbodyConstraints
+	{
+		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
+		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+	}
+
+	public enum ForceMode
+	{
+		Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2
+	}
+
+	public enum CollisionFlags
+	{
+		None = 0, Sides = 1, Above = 2, Below = 4
+	}
+
+	public enum RigidbodyInterpolation
+	{
+		None = 0, Interpolate = 1, Extrapolate = 2
+	}
+
+	public enum CollisionDetectionMode
+	{
+		Discrete = 0, Continuous = 1, ContinuousDynamic = 2
+	}
+
+	public struct LayerMask
+	{
+		static readonly List<string> s_Names = new List<string>
+		{
+			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", ""
+		};
+
+		int m_Mask;
+
+		public int value
+		{
+			get { return m_Mask; }
+			set { m_Mask = value; }
+		}
+
+		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
+		public static implicit operator LayerMask(int intVal) { LayerMask m = new LayerMask(); m.m_Mask = intVal; return m; }
+
+		// The game's own layer names get the user layers (8 and up) in the order they are first asked for,
+		// as the project's layer settings would hold them.
+		public static int NameToLayer(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName)) return -1;
+			int i = s_Names.IndexOf(layerName);
+			if (i >= 0) return i;
+			if (s_Names.Count >= 32) return -1;
+			s_Names.Add(layerName);
+			return s_Names.Count - 1;
+		}
+
+		public static string LayerToName(int layer)
+		{
+			return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : "";
+		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (string n in layerNames)
+			{
+				int l = NameToLayer(n);
+				if (l >= 0) mask |= 1 << l;
+			}
+			return mask;
+		}
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+		public Vector2 textureCoord { get { return Vector2.zero; } }
+	}
+
+	public class Collision
+	{
+		public Collider collider { get; internal set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+		public Vector3 relativeVelocity { get { return Vector3.zero; } }
+	}
+
+	public class PhysicMaterial : Object
+	{
+		public float bounciness { get; set; }
+		public float dynamicFriction { get; set; }
+		public float staticFriction { get; set; }
+	}
+
+	public class Collider : Component
+	{
+		bool m_Enabled = true;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set { m_Enabled = value; }
+		}
+
+		public bool isTrigger { get; set; }
+		public PhysicMaterial material { get; set; }
+		public PhysicMaterial sharedMaterial { get; set; }
+
+		public Rigidbody attachedRigidbody
+		{
+			get { return GetComponentInParent<Rigidbody>(); }
+		}
+
+		// The box the collider covers, in its own space (center, half size).
+		internal virtual void LocalBox(out Vector3 center, out Vector3 extents)
+		{
+			center = Vector3.zero;
+			extents = Vector3.zero;
+		}
+
+		public Bounds bounds
+		{
+			get
+			{
+				Vector3 c, e;
+				LocalBox(out c, out e);
+				Bounds b = new Bounds(transform.TransformPoint(c), Vector3.zero);
+				for (int i = 0; i < 8; i++)
+					b.Encapsulate(transform.TransformPoint(c + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+				return b;
+			}
+		}
+
+		public Vector3 ClosestPointOnBounds(Vector3 position)
+		{
+			Bounds b = bounds;
+			Vector3 lo = b.min, hi = b.max;
+			return new Vector3(Mathf.Clamp(position.x, lo.x, hi.x), Mathf.Clamp(position.y, lo.y, hi.y), Mathf.Clamp(position.z, lo.z, hi.z));
+		}
+
+		// Ray against the collider's box, in the collider's space.
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			hitInfo = new RaycastHit();
+			Vector3 c, e;
+			LocalBox(out c, out e);
+			Vector3 o = transform.InverseTransformPoint(ray.origin) - c;
+			Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - c - o;
+			float tMin = 0f, tMax = float.MaxValue;
+			int axis = -1;
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1e-9f)
+				{
+					if (o[i] < -e[i] || o[i] > e[i]) return false;
+					continue;
+				}
+				float t1 = (-e[i] - o[i]) / d[i], t2 = (e[i] - o[i]) / d[i];
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				if (t1 > tMin) { tMin = t1; axis = i; }
+				tMax = Math.Min(tMax, t2);
+				if (tMin > tMax) return false;
+			}
+			Vector3 point = ray.origin + ray.direction * tMin;
+			float distance = (point - ray.origin).magnitude;
+			if (distance > maxDistance) return false;
+			Vector3 n = Vector3.zero;
+			if (axis >= 0) n[axis] = d[axis] > 0f ? -1f : 1f;
+			hitInfo.point = point;
+			hitInfo.normal = transform.TransformDirection(n);
+			hitInfo.distance = distance;
+			hitInfo.collider = this;
+			return true;
+		}
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; }
+
+		public BoxCollider()
+		{
+			size = Vector3.one;
+		}
+
+		internal override void LocalBox(out Vector3 c, out Vector3 e)
+		{
+			c = center;
+			e = size * 0.5f;
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; }
+
+		public SphereCollider()
+		{
+			radius = 0.5f;
+		}
+
+		internal override void LocalBox(out Vector3 c, out Vector3 e)
+		{
+			c = center;
+			e = Vector3.one * radius;
+		}
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; }
+		public float height { get; set; }
+		public int direction { get; set; }
+
+		public CapsuleCollider()
+		{
+			radius = 0.5f;
+			height = 2f;
+			direction = 1;
+		}
+
+		internal override void LocalBox(out Vector3 c, out Vector3 e)
+		{
+			c = center;
+			e = Vector3.one * radius;
+			e[direction] = Math.Max(radius, height * 0.5f);
+		}
+	}
+
+	public class MeshCollider : Collider
+	{
+		public Mesh sharedMesh { get; set; }
+		public bool convex { get; set; }
+	}
+
+	public class CharacterController : Collider
+	{
+		public float radius { get; set; }
+		public float height { get; set; }
+		public Vector3 center { get; set; }
+		public float slopeLimit { get; set; }
+		public float stepOffset { get; set; }
+		public bool detectCollisions { get; set; }
+		public Vector3 velocity { get; private set; }
+		public bool isGrounded { get; private set; }
+		public CollisionFlags collisionFlags { get; private set; }
+
+		public CharacterController()
+		{
+			radius = 0.5f;
+			height = 2f;
+			slopeLimit = 45f;
+			stepOffset = 0.3f;
+			detectCollisions = true;
+		}
+
+		internal override void LocalBox(out Vector3 c, out Vector3 e)
+		{
+			c = center;
+			e = new Vector3(radius, Math.Max(radius, height * 0.5f), radius);
+		}
+
+		public CollisionFlags Move(Vector3 motion)
+		{
+			transform.position += motion;
+			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
+			isGrounded = motion.y <= 0f;
+			collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+			return collisionFlags;
+		}
+
+		public bool SimpleMove(Vector3 speed)
+		{
+			Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
+			return true;
+		}
+	}
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+		public float mass { get; set; }
+		public float drag { get; set; }
+		public float angularDrag { get; set; }
+		public bool useGravity { get; set; }
+		public bool isKinematic { get; set; }
+		public bool freezeRotation { get; set; }
+		public bool detectCollisions { get; set; }
+		public RigidbodyConstraints constraints { get; set; }
+		public RigidbodyInterpolation interpolation { get; set; }
+		public CollisionDetectionMode collisionDetectionMode { get; set; }
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+
+		public Rigidbody()
+		{
+			mass = 1f;
+			angularDrag = 0.05f;
+			useGravity = true;
+			detectCollisions = true;
+		}
+
+		public void MovePosition(Vector3 position) { transform.position = position; }
+		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
+		public void AddForce(Vector3 force) { }
+		public void AddForce(Vector3 force, ForceMode mode) { }
+		public void AddTorque(Vector3 torque) { }
+		public void Sleep() { }
+		public void WakeUp() { }
+		public bool IsSleeping() { return false; }
+	}
+
+	public sealed class Physics
+	{
+		public const int DefaultRaycastLayers = -5;
+		public const int IgnoreRaycastLayer = 4;
+		public const int AllLayers = -1;
+
+		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+
+		public static void IgnoreLayerCollision(int layer1, int layer2) { }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
+		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+
+		public static RaycastHit[] RaycastAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		{
+			List<RaycastHit> hits = new List<RaycastHit>();
+			foreach (GameObject go in Engine.Objects())
+			{
+				if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+				foreach (Component c in go.m_Components)
+				{
+					Collider col = c as Collider;
+					RaycastHit hit;
+					if (col != null && !col.m_Destroyed && col.enabled && col.Raycast(ray, out hit, distance)) hits.Add(hit);
+				}
+			}
+			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+			return hits.ToArray();
+		}
+
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		{
+			return RaycastAll(new Ray(origin, direction), distance, layerMask);
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		{
+			RaycastHit[] hits = RaycastAll(ray, distance, layerMask);
+			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
+			return hits.Length > 0;
+		}
+
+		public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		{
+			return RaycastAll(ray, distance, layerMask).Length > 0;
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		{
+			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		{
+			return Raycast(new Ray(origin, direction), distance, layerMask);
+		}
+	}
+}

@@ -1,0 +1,185 @@
+// Stand-in for UnityEngine.Resources and UnityEngine.TextAsset. A data file under the game's resource
+// folder (Assets/Resources/<path>.*) loads as a TextAsset; a GameObject (or an untyped load with no file)
+// is a placeholder prefab (Internal/Placeholder.cs); a component type is that component on the
+// placeholder prefab; missing art (textures, clips, materials...) is a blank object of its type.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine.Internal;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		internal byte[] m_Bytes = new byte[0];
+
+		public TextAsset()
+		{
+		}
+
+		public TextAsset(string text)
+		{
+			m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
+		}
+
+		public string text
+		{
+			get
+			{
+				string s = Encoding.UTF8.GetString(m_Bytes);
+				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+			}
+		}
+
+		public byte[] bytes
+		{
+			get { return m_Bytes; }
+		}
+
+		public override string ToString()
+		{
+			return text;
+		}
+	}
+
+	public sealed class Resources
+	{
+		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+
+		internal static void Reset()
+		{
+			s_Loaded.Clear();
+		}
+
+		static string FindFile(string path)
+		{
+			string full = Path.Combine(Engine.ResourcesFolder, path.Replace('\\', '/'));
+			string dir = Path.GetDirectoryName(full);
+			string name = Path.GetFileName(full);
+			if (!Directory.Exists(dir) || name.Length == 0) return null;
+			string[] files = Directory.GetFiles(dir, name + ".*");
+			Array.Sort(files, StringComparer.Ordinal);
+			foreach (string f in files)
+				if (Path.GetFileNameWithoutExtension(f) == name && !f.EndsWith(".meta")) return f;
+			return null;
+		}
+
+		static TextAsset ReadText(string file)
+		{
+			TextAsset t = new TextAsset();
+			t.m_Name = Path.GetFileNameWithoutExtension(file);
+			t.m_Bytes = File.ReadAllBytes(file);
+			return t;
+		}
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (path == null) return null;
+			bool untyped = systemTypeInstance == typeof(Object);
+			string key = path + "|" + (untyped ? "GameObject" : systemTypeInstance.FullName);
+			string askedKey = key;
+			Object found;
+			if (s_Loaded.TryGetValue(key, out found) && found) return found;
+			string file = (untyped || systemTypeInstance == typeof(TextAsset)) ? FindFile(path) : null;
+			string name = path.Substring(path.LastIndexOf('/') + 1);
+			if (file != null)
+			{
+				found = ReadText(file);
+				key = path + "|" + typeof(TextAsset).FullName;
+			}
+			else if (untyped || systemTypeInstance == typeof(GameObject))
+			{
+				key = path + "|GameObject";
+				if (!s_Loaded.TryGetValue(key, out found) || !found) found = Placeholder.MakePrefab(path);
+			}
+			else if (systemTypeInstance == typeof(TextAsset))
+			{
+				return null;
+			}
+			else if (typeof(Component).IsAssignableFrom(systemTypeInstance))
+			{
+				GameObject prefab = (GameObject)Load(path, typeof(GameObject));
+				return prefab.GetComponent(systemTypeInstance);
+			}
+			else
+			{
+				found = Assets.Blank(systemTypeInstance, name);
+				if (found == null) return null;
+			}
+			s_Loaded[key] = found;
+			s_Loaded[askedKey] = found;
+			return found;
+		}
+
+		public static Object[] LoadAll(string path)
+		{
+			return LoadAll(path, typeof(Object));
+		}
+
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			List<T> result = new List<T>();
+			foreach (Object o in LoadAll(path, typeof(T))) result.Add((T)o);
+			return result.ToArray();
+		}
+
+		// The data files of the folder (and below) as TextAssets.
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			List<Object> result = new List<Object>();
+			string dir = Path.Combine(Engine.ResourcesFolder, path);
+			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return result.ToArray();
+			string[] files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
+			Array.Sort(files, StringComparer.Ordinal);
+			foreach (string f in files)
+			{
+				if (f.EndsWith(".meta")) continue;
+				string rel = Path.GetRelativePath(Engine.ResourcesFolder, f).Replace('\\', '/');
+				result.Add(Load(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length), typeof(TextAsset)));
+			}
+			return result.ToArray();
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation op = new AsyncOperation();
+			op.Complete();
+			return op;
+		}
+
+		// Every object of that type: the loaded assets, and the components of the world's objects, inactive ones too.
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			List<Object> result = new List<Object>();
+			foreach (Object o in s_Loaded.Values)
+			{
+				if (!o) continue;
+				GameObject prefab = o as GameObject;
+				if (prefab != null) result.AddRange(prefab.GetComponentsInChildren(type, true));
+				else if (type.IsInstanceOfType(o)) result.Add(o);
+			}
+			foreach (GameObject go in Engine.Objects())
+			{
+				if (type.IsInstanceOfType(go)) result.Add(go);
+				foreach (Component c in go.m_Components)
+					if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
+			}
+			return result.ToArray();
+		}
+	}
+}

@@ -1,0 +1,28 @@
+// Stand-in for the Unity 4 shortcut properties of GameObject and Component (renderer, collider,
+// animation, camera, rigidbody, audio, light, particleSystem): the first component of that kind.
+namespace UnityEngine
+{
+	public sealed partial class GameObject
+	{
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public Light light { get { return GetComponent<Light>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+	}
+
+	public partial class Component
+	{
+		public Renderer renderer { get { return m_GameObject.renderer; } }
+		public Collider collider { get { return m_GameObject.collider; } }
+		public Animation animation { get { return m_GameObject.animation; } }
+		public Camera camera { get { return m_GameObject.camera; } }
+		public Rigidbody rigidbody { get { return m_GameObject.rigidbody; } }
+		public AudioSource audio { get { return m_GameObject.audio; } }
+		public Light light { get { return m_GameObject.light; } }
+		public ParticleSystem particleSystem { get { return m_GameObject.particleSystem; } }
+	}
+}
