@@ -416,6 +416,12 @@ public partial class iTween : MonoBehaviour
 
 	void Start()
 	{
+		if (args == null)
+		{
+			// Added by other means than a tween call: there is nothing to run.
+			Dispose();
+			return;
+		}
 		if (!disposed && !begun && delay <= 0f)
 		{
 			Begin();
@@ -464,7 +470,7 @@ public partial class iTween : MonoBehaviour
 
 	void Update()
 	{
-		if (disposed)
+		if (disposed || args == null)
 		{
 			return;
 		}
