@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Transform: the hierarchy (parent, children, Find) and the local and world
 // position, rotation and scale. On objects made from a placeholder prefab, Find of a missing child makes
-// a blank child, as the prefab would have held it.
+// a blank child, as the prefab would have held it (not a "(Clone)": that is an instance made at run time).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -103,7 +103,7 @@ namespace UnityEngine
 		public Transform Find(string name)
 		{
 			Transform found = FindExisting(name);
-			if (found == null && m_GameObject.m_Placeholder) found = Placeholder.MakeChildPath(this, name);
+			if (found == null && m_GameObject.m_Placeholder && !name.Contains("(Clone)")) found = Placeholder.MakeChildPath(this, name);
 			return found;
 		}
 

@@ -96,23 +96,28 @@ namespace UnityEngine.Internal
 			Scenes.Register(name, build);
 		}
 
-		// Registers a level holding one object per script type, named after it, as a scene file would
-		// hold it (a placeholder, see Internal/Placeholder.cs).
+		// Registers a level holding one object per script type (see BuildScene).
 		public static void RegisterScene(string name, params Type[] scripts)
 		{
-			Scenes.Register(name, delegate
-			{
-				foreach (Type t in scripts) CreateSceneObject(t.Name, t);
-			});
+			Scenes.Register(name, delegate { BuildScene(name, scripts); });
 		}
 
-		// A scene object: a placeholder GameObject of that name carrying that script.
-		public static GameObject CreateSceneObject(string name, Type script)
+		// Builds a level's objects as a scene file would hold them: a root named after the level with one
+		// child per script, named after it; all exist before the first Awake. They are placeholders
+		// (see Internal/Placeholder.cs): what the scene file would have set up is made when asked for.
+		public static GameObject BuildScene(string rootName, params Type[] scripts)
 		{
-			GameObject go = new GameObject(name);
-			go.m_Placeholder = true;
-			if (script != null) go.AddComponent(script);
-			return go;
+			GameObject root = new GameObject(rootName);
+			root.m_Placeholder = true;
+			root.m_ActiveSelf = false;
+			foreach (Type t in scripts)
+			{
+				GameObject child = Placeholder.MakeChild(root.m_Transform, t.Name);
+				child.m_FillDepth = 0;
+				child.AddComponent(t);
+			}
+			root.SetActive(true);
+			return root;
 		}
 
 		// Loads a level now (as the player loads the first level).
