@@ -118,9 +118,8 @@ namespace UnityEngine
 		{
 			foreach (Component c in m_Components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
-			if (m_Placeholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type))
-				return AddComponent(type);
-			return null;
+			Type concrete = m_Placeholder && typeof(Component).IsAssignableFrom(type) ? Assets.Concrete(type) : null;
+			return concrete != null ? AddComponent(concrete) : null;
 		}
 
 		public T GetComponent<T>()

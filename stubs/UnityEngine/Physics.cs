@@ -107,7 +107,7 @@ namespace UnityEngine
 		public float staticFriction { get; set; }
 	}
 
-	public class Collider : Component
+	public abstract class Collider : Component
 	{
 		bool m_Enabled = true;
 

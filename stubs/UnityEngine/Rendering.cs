@@ -326,7 +326,7 @@ namespace UnityEngine
 		public void MarkDynamic() { }
 	}
 
-	public class Renderer : Component
+	public abstract class Renderer : Component
 	{
 		Material[] m_Materials = new Material[] { new Material(Shader.Find("Diffuse")) };
 

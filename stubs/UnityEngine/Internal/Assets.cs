@@ -1,5 +1,5 @@
 // Part of the engine stand-in: blank assets for missing art (textures, materials, clips, fonts...),
-// and the concrete component for an abstract one (a Collider field gets a BoxCollider).
+// and the concrete component for an abstract one (a Collider gets a BoxCollider, a Renderer a MeshRenderer).
 using System;
 
 namespace UnityEngine.Internal
@@ -17,6 +17,8 @@ namespace UnityEngine.Internal
 		internal static Type Concrete(Type t)
 		{
 			if (!t.IsAbstract) return t;
+			if (t == typeof(Collider)) return typeof(BoxCollider);
+			if (t == typeof(Renderer)) return typeof(MeshRenderer);
 			return null;
 		}
 	}

@@ -68,10 +68,11 @@ namespace UnityEngine.Internal
 			}
 		}
 
-		// SendMessage: every script on the object that has the method gets it. True if one had it.
+		// SendMessage: every script of a live object that has the method gets it. True if one had it.
 		internal static bool Send(GameObject go, string name, object value)
 		{
 			bool received = false;
+			if (!go.activeInHierarchy) return false;
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
