@@ -302,7 +302,6 @@ namespace UnityEngine.Internal
 
 		public static void RunFor(float seconds)
 		{
-			float end = Time.s_Time + seconds;
 			int frames = Math.Max(1, (int)Math.Ceiling(seconds / FrameStep - 1e-4));
 			for (int i = 0; i < frames; i++) Step();
 		}

@@ -9,13 +9,13 @@ namespace UnityEngine.Internal
 {
 	internal static class Messages
 	{
-		static readonly Dictionary<string, MethodInfo> s_Cache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> s_Cache = new Dictionary<(Type, string, int), MethodInfo>();
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		// The instance method of that name with that many parameters (0 or 1), looked up the class chain.
 		internal static MethodInfo FindMethod(Type type, string name, int parameterCount)
 		{
-			string key = type.AssemblyQualifiedName + ":" + name + ":" + parameterCount;
+			(Type, string, int) key = (type, name, parameterCount);
 			MethodInfo found;
 			if (s_Cache.TryGetValue(key, out found)) return found;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
@@ -32,13 +32,6 @@ namespace UnityEngine.Internal
 			}
 			s_Cache[key] = found;
 			return found;
-		}
-
-		internal static Action MakeCall(MonoBehaviour target, string name)
-		{
-			MethodInfo m = FindMethod(target.GetType(), name, 0);
-			if (m == null) return null;
-			return delegate { Call(target, m, null); };
 		}
 
 		// Calls the parameterless message method if the script has one; an IEnumerator result runs as a coroutine.
