@@ -213,7 +213,7 @@ public class Challenge_List : FeatureBase
 	{
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
 		Action<PVPModel> onSucceeded = (cm) => {
-			if(cm.Error == Network.Error.None)
+			if(cm.Error == App.Network.Error.None)
 			{
 				selfPVPInfo = cm;
 				refreshPvpInfoTime = cm.result.pvp_mst.userinfo_update_interval;
@@ -313,7 +313,7 @@ public class Challenge_List : FeatureBase
 	{
 		Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
 		Action<PVPModel> onSucceeded = (res) => {
-			if (res.Error == Network.Error.None) {
+			if (res.Error == App.Network.Error.None) {
 				
 				challengeListModel = res;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Timers;
 using JsonFx.Json;
 using UnityEngine;
-using Network = App.Network;
 
 public partial class UI_Area : UIController
 {
@@ -453,10 +452,10 @@ public partial class UI_Area : UIController
 			{
 				switch (error)
 				{
-					case Network.Error.None:
+					case App.Network.Error.None:
 						this.RefreshRoomInfo();
 						break;
-					case Network.Error.ERR_COOP_CANCEL_ALREADY:
+					case App.Network.Error.ERR_COOP_CANCEL_ALREADY:
 						// The flag stops repeated refresh errors from stacking dialogs; it is
 						// cleared only after the player dismisses the dialog and the leave flow
 						// has run.
@@ -477,7 +476,7 @@ public partial class UI_Area : UIController
 							}, false);
 						}
 						break;
-					case Network.Error.ERR_COOP_CHECK_NOT_APPLIED:
+					case App.Network.Error.ERR_COOP_CHECK_NOT_APPLIED:
 						if (!this.bShowRefreshRoomCallbackDialog)
 						{
 							this.bShowRefreshRoomCallbackDialog = true;
@@ -490,7 +489,7 @@ public partial class UI_Area : UIController
 							}, false);
 						}
 						break;
-					case Network.Error.ERR_COOP_SEARCH_NOT_FOUND_LOBBY:
+					case App.Network.Error.ERR_COOP_SEARCH_NOT_FOUND_LOBBY:
 						if (!this.bShowRefreshRoomCallbackDialog)
 						{
 							this.bShowRefreshRoomCallbackDialog = true;

@@ -7,7 +7,6 @@ using TownModel.Parts;
 using TownModel.Shared;
 using App;
 using Message;
-using Network=App.Network;
 
 public class UI_CoinFountain : FeatureBase
 {
@@ -138,7 +137,7 @@ public class UI_CoinFountain : FeatureBase
 
       switch (response.Error)
       {
-      case Network.Error.None:         
+      case App.Network.Error.None:         
          // The whole player status is replaced by the server's copy, then presentNum is written
          // onto that new object; swapping these two lines would lose presentNum.
          Singleton<GlobalDataManager>.I.m_Player.status = response.result.userStatus;
@@ -166,8 +165,8 @@ public class UI_CoinFountain : FeatureBase
 
          PopRewardDialog();
       break;
-		case Network.Error.ERR_CRYSTAL_NOT_ENOUGH:
-      case Network.Error.ERR_USER_CRYSTAL_EMPTY:
+		case App.Network.Error.ERR_CRYSTAL_NOT_ENOUGH:
+      case App.Network.Error.ERR_USER_CRYSTAL_EMPTY:
          Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, 
                                                     Singleton<MessageManager>.I.GetMessage(Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), 
                                                     (Dialog.Result result) =>

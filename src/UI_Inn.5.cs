@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using Network = App.Network;
 
 public partial class UI_Inn : UIController {
 	public partial class State_InnTop : State_Base {
@@ -311,7 +310,7 @@ public partial class UI_Inn : UIController {
 
 			Singleton<NetworkManager>.I.Request<PvpDeckUpdateSender,PVPModel>(PvpDeckUpdateModel.URL, param, (PVPModel ret) => {
 				switch(ret.Error) {
-				case Network.Error.None:
+				case App.Network.Error.None:
 
 					UI_Inn.userPvpStatus = ret;
 
@@ -337,7 +336,7 @@ public partial class UI_Inn : UIController {
 						onComplete(true);
 					}
 					break;
-				case Network.Error.ERR_DECK_NO_SET_EQUIPMENT:
+				case App.Network.Error.ERR_DECK_NO_SET_EQUIPMENT:
 					// A missing-equipment error is shown as a plain message and reports false,
 					// which keeps the editor open instead of leaving.
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK,
@@ -372,7 +371,7 @@ public partial class UI_Inn : UIController {
 			
 			Singleton<NetworkManager>.I.Request<DeckUpdateDeckSendParam, DeckUpdateDeck>(DeckUpdateDeck.URL, param, (DeckUpdateDeck ret) => {
 				switch(ret.Error) {
-				case Network.Error.None:
+				case App.Network.Error.None:
 					Singleton<GlobalDataManager>.I.m_Player.stockCards = ret.result.cards;
 					Singleton<GlobalDataManager>.I.m_Player.decks = ret.result.decks;
 					Singleton<GlobalDataManager>.I.m_Player.RefreshDecks();
@@ -380,7 +379,7 @@ public partial class UI_Inn : UIController {
 						onComplete(true);
 					}
 					break;
-				case Network.Error.ERR_DECK_NO_SET_EQUIPMENT:
+				case App.Network.Error.ERR_DECK_NO_SET_EQUIPMENT:
 					Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK,
 					                                   	   ret.Error,
 					                                   	   (Dialog.Result s) => {
