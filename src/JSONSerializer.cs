@@ -12,6 +12,8 @@ public static class JSONSerializer
 	public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
 	{
 		ContractResolver = new App.JsonSerializer.FieldContractResolver(),
+		// The text's objects and lists take the place of the ones the model starts with.
+		ObjectCreationHandling = ObjectCreationHandling.Replace,
 	};
 
 	public static string Serialize<T>(T obj)
