@@ -71,13 +71,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		return (host ?? string.Empty) + path;
 	}
 
-	/// <summary>The version of an asset from the version lists; 0 when none names it.</summary>
-	public static int GetAssetVersion(string path)
-	{
-		int version;
-		return Singleton<GlobalDataManager>.I.m_AssetVersions.TryGetValue(path, out version) ? version : 0;
-	}
-
 	/// <summary>No bundle is ever downloaded, so no version of one is cached.</summary>
 	public static bool IsVersionCached(string url, int version, bool isLocal)
 	{
@@ -247,12 +240,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 	public void RequestAssets(List<string> paths, List<string> directoryNames, Action<AssetsModel> onComplete, bool isPreload, bool isDownloadOnly, bool isLoadingView)
 	{
 		StartCoroutine(LoadAssets(paths, onComplete, isPreload, isLoadingView));
-	}
-
-	/// <summary>The assets in the resources are all at hand.</summary>
-	public bool IsCached(string path)
-	{
-		return !UseAssetBundle || IsVersionCached(GetRequestURL(path, false), GetAssetVersion(path), false);
 	}
 
 	/// <summary>No bundle is ever in the cache: the asset comes back empty and false.</summary>
