@@ -32,13 +32,19 @@ public static class NetworkNative
 
 	public static string getNativeVersionName()
 	{
-		System.Version v = typeof(NetworkNative).Assembly.GetName().Version;
-		return v.Major + "." + v.Minor + "." + v.Build;
+		return Application.version;
 	}
 
+	/// <summary>The build number: the parts of the version name as one number (1.2.3 gives 10203).</summary>
 	public static int getNativeVersionCode()
 	{
-		return typeof(NetworkNative).Assembly.GetName().Version.Revision;
+		int code = 0;
+		foreach (string part in Application.version.Split('.'))
+		{
+			int n;
+			code = code * 100 + (int.TryParse(part, out n) ? n : 0);
+		}
+		return code;
 	}
 
 	public static string getDefaultUserAgent()
