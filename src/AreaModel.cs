@@ -39,6 +39,7 @@ public class AreaModel : BaseModel
 			Normal = 0,
 			Hard,
 			Nightmare,
+			Local = Normal,
 		}
 
 		[Serializable]

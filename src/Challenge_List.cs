@@ -197,7 +197,7 @@ public class Challenge_List : FeatureBase
 		{
 			challengeTime.text = "00:00:00";
 			CancelInvoke("countdownTimeCalc");
-			Singleton<UIManager>.I.CommonUI.CloseDialog();
+			Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.No);
 			countTimeIsOk = true;
 		}
 		else
@@ -379,7 +379,7 @@ public class Challenge_List : FeatureBase
 		// check lands at least once inside that window.
 		if(time.Hour == 23 && time.Minute >= 58)
 		{
-			Singleton<UIManager>.I.CommonUI.CloseDialog();
+			Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.No);
 		}
 	}
 	void ShowAniAction()

@@ -62,12 +62,12 @@ public partial class UI_Area : UIController
 
             // Status precedence: any New quest makes the icon New; otherwise, when every quest is
             // cleared and none is incomplete, it is ClearedHalfway if any quest has that status
-            // and Cleared if not; anything else is Open. A Count is never negative, so the first
+            // and ClearedComplete if not; anything else is Normal. A Count is never negative, so the first
             // branch never selects 0.
             QuestModel.Param.Status status = _child_quests.Count < 0 ? 0
                 : (_quest_new.Count > 0 ? QuestModel.Param.Status.New
-                : _quest_completed.Count >= _child_quests.Count && _quest_incomplate.Count <= 0 ? (_quest_completed_but_show.Count > 0 ? QuestModel.Param.Status.ClearedHalfway : QuestModel.Param.Status.Cleared)
-                : QuestModel.Param.Status.Open);
+                : _quest_completed.Count >= _child_quests.Count && _quest_incomplate.Count <= 0 ? (_quest_completed_but_show.Count > 0 ? QuestModel.Param.Status.ClearedHalfway : QuestModel.Param.Status.ClearedComplete)
+                : QuestModel.Param.Status.Normal);
 
             // This is true when every child quest has its sub-missions complete, and also true
             // when the location has no quests at all (0 == 0).

@@ -763,7 +763,7 @@ public partial class UI_Area : UIController
 		}
 
 		// ローカル以外は1章扱い無効.
-		if( Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty != QuestModel.Param.Difficulty.Local )
+		if( Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty != AreaModel.Param.Difficulty.Local )
 		{
 			return false;
 		}

@@ -543,7 +543,7 @@ public partial class UI_Area : UIController
 		private bool IsQuestRestrict()
 		{
 			QuestModel.Param quest = Singleton<GlobalDataManager>.I.m_CurrentQuest;
-			if (quest.restrict != null && quest.restrict.MainType > QuestModel.Param.Restrict.Type.NONE)
+			if (quest.restrict != null && quest.restrict.MainType > QuestRestrict.RestrictMainType.NONE)
 			{
 				return true;
 			}

@@ -203,10 +203,10 @@ public partial class UI_Area : UIController
 
 	void CreateTopMenu()
 	{
-	    // No top menu exists before tutorial step TS227; it is built later when this method is
+	    // No top menu exists before tutorial step EXTRA_MENU; it is built later when this method is
 	    // called again, and the null check keeps it from being built twice.
 	    if (Singleton<GlobalDataManager>.I.m_Tutorial != null && Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() &&
-	        Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep < TutorialStep.TSID.TS227)
+	        Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep < Tutorual.Step.EXTRA_MENU)
 	    {
 	        return;
 	    }

@@ -109,7 +109,7 @@ public class UI_Point_SingleRankItem : MonoBehaviour
 			param,
 			(ret) => {
 				UIManager.I.CommonUI.FrontalCollider = false;
-				if (ret.IsError == false)
+				if (ret.Error == App.Network.Error.None)
 				{
 					ret.result.SetupPointRankItems(m_RankType);
 					ResortForSameRankScore(ret.result.userPointList);

@@ -459,6 +459,22 @@ public partial class UI_Result_Point : FeatureBase
     }
 
     //------------------------------
+    // 獲得したアイテムを集計
+    void SumupItemDrop()
+    {
+        // The same item dropped several times makes one entry with its count.
+        foreach (IGrouping<int, int> item in m_Result.retRewards.drops.getItems.GroupBy(id => id))
+        {
+            UI_ResultDropItem.DropItemInfo i = new UI_ResultDropItem.DropItemInfo();
+            i.texturePath = ItemModel.GetImagePath(item.Key);
+            i.num = item.Count();
+            i.type = UI_ResultDropItem.DropItemInfo.Type.Item;
+            i.iId = item.Key;
+            m_DropItemInfos.Add(i);
+        }
+    }
+
+    //------------------------------
     // 獲得したカードを集計
     void SumupCardDrop()
     {

@@ -499,10 +499,10 @@ public class UI_World : UIController
 		// The view centers on the current area's icon. If the current area is not drawn on this
 		// page, both positions stay at zero.
 		IEnumerable<UI_WorldArea>	worldAreas	= m_WorldAreas.Where(a => a.m_Area.areaId == Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
-		UI_WorldArea			worldArea	= worldAreas.FirstOrDefault();
-		if (worldArea != null)
+		UI_WorldArea			currentArea	= worldAreas.FirstOrDefault();
+		if (currentArea != null)
 		{
-			posArea = posAreaList = worldArea.transform.localPosition;
+			posArea = posAreaList = currentArea.transform.localPosition;
 			// The focus point is clamped to the scrollable range. For example, an icon at x = 900
 			// gives 674.
 			posAreaList.x = Mathf.Clamp(posAreaList.x, -674f, 674f);

@@ -66,7 +66,7 @@ namespace AISystem.Actions
 				{
 					UIManager.I.CommonUI.FrontalCollider = false;
 
-					if (ret.Error == NetworkManager.ERROR_TYPE.NONE)
+					if (ret.Error == Error.None)
 					{
 						GlobalDataManager.I.m_CurrentGeneratedQuest = ret.result.questinfo;
 		
