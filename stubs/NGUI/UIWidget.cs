@@ -6,11 +6,11 @@ public class UIWidget : UIRect
 {
 	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
 
-	[SerializeField] protected Color mColor = Color.white;
-	[SerializeField] protected Pivot mPivot = Pivot.Center;
-	[SerializeField] protected int mWidth = 100;
-	[SerializeField] protected int mHeight = 100;
-	[SerializeField] protected int mDepth = 0;
+	[SerializeField] Color mColor = Color.white;
+	[SerializeField] Pivot mPivot = Pivot.Center;
+	[SerializeField] int mWidth = 100;
+	[SerializeField] int mHeight = 100;
+	[SerializeField] int mDepth = 0;
 
 	UIDrawCall mDrawCall;
 
@@ -56,7 +56,7 @@ public class UIWidget : UIRect
 	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
 
 	/// <summary>The rectangle in local coordinates: left, bottom, right, top.</summary>
-	public virtual Vector4 drawingDimensions
+	public Vector4 drawingDimensions
 	{
 		get
 		{
