@@ -51,7 +51,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 	// Requests in flight that show no loading view (isLoadingView off, or a preload).
 	private int m_QuietCount;
 	private bool m_IsPreload;
-	private bool m_IsLoadingAssets;
 
 	#region URL
 	/// <summary>
@@ -101,11 +100,11 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		m_IsPreload = isPreload;
 	}
 
-	/// <summary>The share of the current asset request that is done, or -1 when none runs.</summary>
+	/// <summary>The share of the running download, or -1 when none runs: assets come from the
+	/// resources here, nothing is downloaded.</summary>
 	public float GetDownloadProgress()
 	{
-		if (!m_IsLoadingAssets || DL_requestMaxNum <= 0) return -1f;
-		return (float)DL_requestCompleteNum / DL_requestMaxNum;
+		return -1f;
 	}
 
 	/// <summary>Leaves the server session: the next request goes without the session cookie.</summary>
@@ -268,7 +267,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		m_ConnectingCount++;
 		if (isQuiet) m_QuietCount++;
 		if (isPreload) m_IsPreload = true;
-		m_IsLoadingAssets = true;
 		DL_requestMaxNum = paths.Count;
 		DL_requestCompleteNum = 0;
 
@@ -290,7 +288,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 			DL_requestCompleteNum++;
 		}
 
-		m_IsLoadingAssets = false;
 		m_ConnectingCount--;
 		if (isQuiet) m_QuietCount--;
 
