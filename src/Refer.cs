@@ -92,7 +92,7 @@ public class Refer
 
 	public enum TownMissionPossession { None = 0, Possess }
 
-	public enum RankListType { PERSONAL_POINT = 0, GUILD_POINT }
+	public enum RankListType { PERSONAL_POINT = 0, GUILD_POINT, NORMAL_RUSH, TIME_COST }
 
 	public enum GUILD_QUEST { GUILD_QUEST_OFF = 0, GUILD_QUEST_ON }
 
