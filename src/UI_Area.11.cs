@@ -19,6 +19,7 @@ public partial class UI_Area : UIController
         SearchNum,
         PVP_Challenge_List,
         DeckEdit,
+        Holizon,
     };
 
     private sealed class TalkEventState
@@ -48,6 +49,8 @@ public partial class UI_Area : UIController
 
     private sealed partial class MessageDialogContext
     {
+        internal string message;
+
         internal void OpenMessageDialog(UI_QuestListItem item)
         {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, null, false);

@@ -461,6 +461,64 @@ public partial class UI_Area : UIController
 		GAME_GLOBAL.I.CachedDebrisData.InitDebrisMasterData();
 	}
 
+	/// <summary>
+	/// Opening: the world and its areas are asked first when none is known yet (the first entry
+	/// after the title), then the daily bonus; the locations of the current area are laid on the
+	/// map and the screen starts on the map, where the daily bonus shows.
+	/// </summary>
+	public virtual IEnumerator Open_Impl(System.Action<bool> onComplete)
+	{
+		if (Singleton<GlobalDataManager>.I.m_CurrentWorld.areas == null || Singleton<GlobalDataManager>.I.m_CurrentWorld.areas.Count <= 0)
+		{
+			bool isLoading = true;
+			RequestWorldList(() => RequestAreaList(() => isLoading = false));
+			while (isLoading)
+				yield return null;
+		}
+		yield return StartCoroutine(RequestDailyBonus(bonus => m_DailyBonus = bonus));
+
+		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
+		AreaLocationEventUpdate();
+		ChangePlace(Place.Map);
+		if (onComplete != null)
+			onComplete(true);
+		ShowDailyBobus(null);
+	}
+
+	/// <summary>
+	/// Lays out the quest list of the current location: one item a quest that is not locked, one
+	/// under the other; tapping a quest makes it the current quest and goes on to the helpers.
+	/// </summary>
+	protected virtual void UpdateQuestList()
+	{
+		foreach (UI_QuestListItem item in m_LocationInfo.m_QuestListItems)
+			Destroy(item.gameObject);
+		m_LocationInfo.m_QuestListItems.Clear();
+
+		LocationModel.Param location = Singleton<GlobalDataManager>.I.m_CurrentLocation;
+		var quests = m_LocationInfo.m_Quests.Where(q => q.QuestStatus != QuestModel.Param.Status.Lock && (location == null || q.locationId == location.locationId));
+		float y = 0f;
+		foreach (var data in quests.Select((q, i) => new { q, i }))
+		{
+			var itemObj = Instantiate(Resources.Load("UI/Prefabs/UI_QuestListItem")) as GameObject;
+			itemObj.transform.parent = m_LocationInfo.m_QuestList.transform;
+			itemObj.transform.localScale = Vector3.one;
+			itemObj.transform.localPosition = Vector3.down * y;
+			var item = itemObj.GetComponent<UI_QuestListItem>();
+			item.Open(data.q, (data.i + 1).ToString(), OnQuestListItem);
+			if (data.q.QuestStatus == QuestModel.Param.Status.New)
+				item.NewAnimation();
+			y += item.GetHeight();
+			m_LocationInfo.m_QuestListItems.Add(item);
+		}
+	}
+
+	private void OnQuestListItem(UI_QuestListItem item)
+	{
+		Singleton<GlobalDataManager>.I.m_CurrentQuest = item.m_Quest;
+		ChangePlace(Place.Friend);
+	}
+
 	bool IsLocationCompleted(int locationId)
 	{
 		var qs = m_LocationInfo.m_Quests.Where(q => q.locationId == locationId);

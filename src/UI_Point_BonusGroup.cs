@@ -1,4 +1,4 @@
-using Refer;
+using static Refer;
 using UnityEngine;
 
 public class UI_Point_BonusGroup : MonoBehaviour
