@@ -12,7 +12,7 @@ public partial class Character : StageObject
 	/// <summary>
 	/// ヘイトクラス
 	/// </summary>
-	public class HateWrapper
+	public class HateWrapper : IEquatable<HateWrapper>
 	{
 		/// <summary>
 		/// Pairs a stage object with its Hate; both fields stay writable after construction.
@@ -24,6 +24,19 @@ public partial class Character : StageObject
 		{
 			Key = key;
 			Value = value;
+		}
+
+		/// <summary>
+		/// Only Key is compared, so List&lt;HateWrapper&gt; lookups treat two entries for the same
+		/// object as equal whatever their Value.
+		/// </summary>
+		public bool Equals(HateWrapper other)
+		{
+			if (null != other)
+			{
+				return Key == other.Key;
+			}
+			return false;
 		}
 	};
 
@@ -108,7 +121,11 @@ public partial class Character : StageObject
 		Resurrection,
 		FookShootMove,
 		InHotSprings,
-		Max
+		Max,
+
+		// No state of this game reports these; they lie past the ids Player.StateID continues with.
+		Battle = 0x40,
+		Isaribi,
 	}
 
 	/// <summary>

@@ -409,7 +409,7 @@ public partial class Character : StageObject
 			return 0;
 		}
 		int value = 0;
-		CharacterStatusAtkUpTimes characterStatusAtkUpTimes = GetStatus(Status.AtkUpTimes) as CharacterStatusAtkUpTimes;
+		CharacterStatusAtkUpTimes characterStatusAtkUpTimes = GetStatus(Refer.Status.AtkUpTimes) as CharacterStatusAtkUpTimes;
 		if (characterStatusAtkUpTimes != null)
 		{
 			int category = characterStatusAtkUpTimes.GetCategoty();
@@ -420,7 +420,7 @@ public partial class Character : StageObject
 			// baseAttackValue, not AttackValue.
 			if (category < 0 || !isActionSkill || isDuringActionSkillCategory)
 			{
-				value = GetStatusUpValue((int)baseAttackValue, Status.AtkUpTimes);
+				value = GetStatusUpValue((int)baseAttackValue, Refer.Status.AtkUpTimes);
 				characterStatusAtkUpTimes.OnAttack();
 			}
 		}
@@ -438,10 +438,10 @@ public partial class Character : StageObject
 			return 0;
 		}
 		int value = 0;
-		CharacterStatusSkillAtkUpTimes characterStatusSkillAtkUpTimes = GetStatus(Status.SkillAtkUpTimes) as CharacterStatusSkillAtkUpTimes;
+		CharacterStatusSkillAtkUpTimes characterStatusSkillAtkUpTimes = GetStatus(Refer.Status.SkillAtkUpTimes) as CharacterStatusSkillAtkUpTimes;
 		if (characterStatusSkillAtkUpTimes != null && IsDuringActionSkill())
 		{
-			value = GetStatusUpValue((int)baseAttackValue, Status.SkillAtkUpTimes);
+			value = GetStatusUpValue((int)baseAttackValue, Refer.Status.SkillAtkUpTimes);
 			characterStatusSkillAtkUpTimes.isActivate = true;
 		}
 		return value;
@@ -463,7 +463,7 @@ public partial class Character : StageObject
 			return 0f;
 		}
 		float value = 0f;
-		CharacterStatusSkillAtkUpTimes characterStatusSkillAtkUpTimes = GetStatus(Status.SkillAtkUpTimes) as CharacterStatusSkillAtkUpTimes;
+		CharacterStatusSkillAtkUpTimes characterStatusSkillAtkUpTimes = GetStatus(Refer.Status.SkillAtkUpTimes) as CharacterStatusSkillAtkUpTimes;
 		if (characterStatusSkillAtkUpTimes != null && IsDuringActionSkill())
 		{
 			value = characterStatusSkillAtkUpTimes.GetRate() + BuffBoostRate;

@@ -6,58 +6,6 @@ using UnityEngine;
 
 public partial class Character : StageObject
 {
-	public enum ActingActionMode
-	{
-		None,
-		FixedAngleMove,
-		StraightMove,
-		Both,
-		GoToTargetMode3D,
-		PivotRotate,
-		SpPushMove,
-		HoldMove
-	}
-
-	public enum MoveStateType
-	{
-		Null,
-		Stop,
-		Walk,
-		Run,
-		Fast,
-	}
-
-	public sealed class HateWrapper : IEquatable<HateWrapper>
-	{
-		public StageObject Key { get; set; }
-
-		public float Value { get; set; }
-
-		/// <summary>
-		/// Only Key is compared, so List&lt;HateWrapper&gt; lookups treat two entries for the same
-		/// object as equal whatever their Value.
-		/// </summary>
-		public bool Equals(HateWrapper other)
-		{
-			if (null != other)
-			{
-				return Key == other.Key;
-			}
-			return false;
-		}
-	}
-
-	private struct AttenuatorData
-	{
-		public int skillType;
-
-		public float value;
-
-		public float sqrDistance;
-
-		public int[] attackIndex;
-	}
-
 	protected const float LabelHeight = 1f;
 
 	protected static UnityEngine.Color attackFlashColor = new UnityEngine.Color(0.75f, 0f, 0f, 0f);

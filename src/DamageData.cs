@@ -1024,7 +1024,7 @@ public class DamageData {
     /// <summary>
     /// 当たったエフェクトを再生
     /// </summary>
-    public DamageFont PlayHitEffect(int value, int elementDamageValue, Vector3 fontStartPosition, Vector3 attackerPosition, StageObject parent, bool isDispFont) {
+    public DamageFont PlayHitEffect(int value, int elementDamageValue, Vector3 fontStartPosition, Vector3 attackerPosition, StageObject parent, bool isDispFont = true) {
         // The hit effect is only spawned in Quality graphics mode; the shield-break effect and
         // sound are not gated by it.
         if (Singleton<GlobalDataManager>.I.m_Config.graphicsMode == ConfigModel.Param.GraphicsModeType.Quality) {

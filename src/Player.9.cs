@@ -1102,8 +1102,8 @@ public class ShadowCloneChase : ShadowCloneRound
             return null;
         }
         // No shot is fired while the owner is in Attack or AttackEnd.
-        if (owner.StateContext.CurrentState.GetID() == (int)Character.StateID.Attack ||
-            owner.StateContext.CurrentState.GetID() == (int)Character.StateID.AttackEnd)
+        if (owner.StateContext.CurrentState.GetID() == (int)Player.StateID.Attack ||
+            owner.StateContext.CurrentState.GetID() == (int)Player.StateID.AttackEnd)
         {
             return null;
         }

@@ -1,8 +1,6 @@
-/// <summary>
-/// The game's shared reference values: the kinds of weapons, elements, status effects, attack targets,
-/// items, buildings and so on that the master data and the server name by number.
-/// </summary>
-public class Refer
+// The game's shared reference values: the kinds of weapons, elements, status effects, attack targets,
+// items, buildings and so on that the master data and the server name by number.
+namespace Refer
 {
 	public enum WeaponType { None = 0, Sword = 1, Glove = 2, Axe = 3, Spear = 4, Bow = 5, Rod = 6, DoubleSword = 7, RiderLance = 8 }
 

@@ -9,6 +9,20 @@ using System.Xml.Serialization;
 /// </summary>
 [ExecuteInEditMode]
 public class StageObject : MonoBehaviour {
+	/// <summary>
+	/// The state ids the state contexts sync by: a character's states report Character.StateID
+	/// (DAMAGE, ATTACK), the carried and kicked objects their own.
+	/// </summary>
+	public enum State
+	{
+		DAMAGE = (int)Character.StateID.Damage,
+		ATTACK = (int)Character.StateID.Action,
+		LIFTING = 0x100,
+		KICK,
+		CALL_ARROW_IN,
+		CALL_ARROW_OUT,
+	}
+
 	#region フィールド
 	#region シリアライズフィールド
 	[SerializeField]

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BulletCannonShellController : BulletController
+{
+}
+
+public class BulletParabolaController : BulletController
+{
+}
+
+public class HoveringBulletController : BulletController
+{
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class GlobalDefine
+{
+	public enum GuildEventType
+	{
+	}
+
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class StageManager : Singleton<StageManager>
+{
+	public enum State
+	{
+	}
+
+}

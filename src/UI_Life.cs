@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UI_Life : MonoBehaviour
+{
+	public enum IconType
+	{
+	}
+
+}
