@@ -1,4 +1,4 @@
-using static Refer;
+using Refer;
 using UnityEngine;
 
 public class UI_Point_BonusGroup : MonoBehaviour

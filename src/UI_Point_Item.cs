@@ -1,4 +1,4 @@
-using static Refer;
+using Refer;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

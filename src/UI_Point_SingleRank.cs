@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using static Refer;
+using Refer;
 using UnityEngine;
 
 public class UI_Point_SingleRank : MonoBehaviour

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using static Refer;
+using Refer;
 using UnityEngine;
 
 public class UI_PointQuestTimes : FeatureBase
