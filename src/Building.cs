@@ -1346,7 +1346,7 @@ public class Building : StageObject
 			return;
 		}
 		
-		if (TownManager.I.NowPlayingMode != PlayMode.None)
+		if (TownManager.I.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			this.productionValueIcon.Show(false);
 		}
@@ -2031,7 +2031,7 @@ public class Building : StageObject
 		{
 			return;
 		}
-		if (TownManager.I.NowPlayingMode != PlayMode.None)
+		if (TownManager.I.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			this.townMissionBalloon.Show(false);
 			return;

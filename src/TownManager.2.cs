@@ -145,7 +145,7 @@ public partial class TownManager : Singleton<TownManager>
         MainCamera.SetupEditMode(Vector3.zero);
 
         // 編集モードにセットアップ
-        if (NowPlayingMode == PlayingMode.EDIT)
+        if (NowPlayingMode == PlayingMode.MyHome)
         {
             odekakeMenu.Close();
 
@@ -354,7 +354,7 @@ public partial class TownManager : Singleton<TownManager>
             UnitModel.Param unit = null;
             // In edit mode a walker appears only if its card is in some deck. Otherwise it is
             // skipped.
-            if (NowPlayingMode == PlayingMode.EDIT)
+            if (NowPlayingMode == PlayingMode.MyHome)
             {
                 foreach (DeckModel.Param deck in Singleton<GlobalDataManager>.I.m_Player.decks)
                 {

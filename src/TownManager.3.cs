@@ -163,7 +163,7 @@ public partial class TownManager : Singleton<TownManager>
 	void		OnTouchDown		(Vector2 screen_pos)
 	{
 		if ( IsRegulateUI ) return ;
-		if ( PlayingMode.ONLINE != this.NowPlayingMode ) return;
+		if ( PlayingMode.MyHome != this.NowPlayingMode ) return;
 		// UIの上でクリックされたらなにもしない
 		if(UICamera.hoveredObject != null) return;
 		if(UICamera.lastHit.collider != null) return;
@@ -291,7 +291,7 @@ public partial class TownManager : Singleton<TownManager>
 		}
 
 		//建物の選択.
-		if ( PlayingMode.ONLINE != NowPlayingMode ) return;
+		if ( PlayingMode.MyHome != NowPlayingMode ) return;
 
 		// The building from touch-down is saved before it is cleared. A building is selected only
 		// if the same one is hit on both down and up, so a drag between buildings selects nothing.

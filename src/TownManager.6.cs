@@ -157,9 +157,9 @@ public partial class TownManager : Singleton<TownManager> {
 			bGreetRequest = true;
 			InRegulateUI();
 			bool bRequest = true;
-			RequestCharaGreet(chara, delegate {
+			StartCoroutine(RequestCharaGreet(chara, delegate {
 				bRequest = false;
-			});
+			}));
 			// Marks the greet locally before the server answers. The success callback sets the
 			// same flag again.
 			TownModel.WalkCardInfo walkCard = Data.walkCardArr.Find(o => o.UcId == chara.Card.UcId);
@@ -184,62 +184,6 @@ public partial class TownManager : Singleton<TownManager> {
 			bGreetRequest = false;
 		}
 	}
-	private void RequestCharaGreet(TownCharacter chara, Action onComplete) {
-		StartCoroutine(CoroutineRequestCharaGreet(chara, onComplete));
-	}
-	private IEnumerator CoroutineRequestCharaGreet(TownCharacter chara, Action onComplete) {
-		yield return StartCoroutine(WaitForRequest());
-		SetWaitRequest(true);
-		
-		RequestParam.GetCharaGreetCommand requestData = new RequestParam.GetCharaGreetCommand();
-		requestData.ucId = chara.Card.UcId;
-		Singleton<NetworkManager>.I.Request<RequestParam.GetCharaGreetCommand, TownCharaGreetModel>(
-			TownCharaGreetModel.path, requestData, delegate(TownCharaGreetModel ret) {
-							
-			switch(ret.Error) {
-			case App.Network.Error.None :
-				TownModel.WalkCardInfo info = Data.walkCardArr.Find(o => o.UcId == chara.Card.UcId);
-				if(info != null) {
-					info.greetFlag = 1;
-				}				
-				if(onComplete != null) {
-					onComplete();
-				}
-				SetWaitRequest(false);
-				break;
-			default :
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (Dialog.Result sel) => {
-					SetWaitRequest(false);
-					if(sel == Dialog.Result.Yes) {
-						RequestCharaGreet(chara, onComplete);
-					}else {
-						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
-					}
-				});
-				break;
-			}
-		}, "", 0);
-	}
-	
-	public void RequestTalkEnd(TownCharacter chara) {
-		StartCoroutine(CoroutineRequestTalkEnd(chara));
-	}
-	private IEnumerator CoroutineRequestTalkEnd(TownCharacter chara) {
-		yield return StartCoroutine(WaitForRequest());
-		SetWaitRequest(true);
-
-		RequestParam.GetCharaTalkEndCommand requestData = new RequestParam.GetCharaTalkEndCommand();
-		requestData.ucId = chara.Card.UcId;
-		Singleton<NetworkManager>.I.Request<RequestParam.GetCharaTalkEndCommand, TownTalkEndModel>(
-			TownTalkEndModel.path, requestData, delegate(TownTalkEndModel ret) {
-			// The lock is released whatever the error is. A failed talk-end is neither retried nor
-			// shown to the player.
-			SetWaitRequest(false);
-		}, "", 0);
-
-		yield return null;
-	}	
-	
 	public void AwakeEvent(TownCharacter chara) {
 		TownCitizenController controller = chara.GetComponent<TownCitizenController>();
 		controller.SetStopThinking(true);
@@ -287,59 +231,19 @@ public partial class TownManager : Singleton<TownManager> {
 				int rarity = chara.Card.rarity;
 				if(walkInfo.evolveFlag2) {
 					var cardBefore = chara.Card;
-					RequestAwake(chara, delegate {
+					StartCoroutine(RequestAwake(chara, delegate {
 						StartCharaSecondEvolu(cardBefore);
 						controller.SetStopThinking(false);
-					});
+					}));
 				}else {
-					RequestAwake(chara, delegate {
+					StartCoroutine(RequestAwake(chara, delegate {
 						StartCharaEvolu(chara.Card.cId, rarity);
 						controller.SetStopThinking(false);
-					});
+					}));
 				}
 			},
 			type
 		);
-	}
-	
-	private void RequestAwake(TownCharacter chara, Action onComplete) {
-		StartCoroutine(CoroutineRequestAwake(chara, onComplete));
-	}
-	private IEnumerator CoroutineRequestAwake(TownCharacter chara, Action onComplete) {
-	
-		yield return StartCoroutine(WaitForRequest());
-		SetWaitRequest(true);
-		
-		RequestParam.StartCharaEvoluCommand requestData = new RequestParam.StartCharaEvoluCommand();
-		requestData.ucId = chara.Card.UcId;
-		
-		Singleton<NetworkManager>.I.Request<RequestParam.StartCharaEvoluCommand, TownAwakeModel>(
-			TownAwakeModel.path, requestData, delegate(TownAwakeModel ret) {
-			
-			switch(ret.Error) {
-			case App.Network.Error.None :
-				GlobalDataManager.I.m_Player.stockItems = ret.result.itemList;
-				GlobalDataManager.I.TouchItemList();
-				// The whole walk-card list is replaced with the server's copy, so WalkCardInfo
-				// references held earlier go stale.
-				TownManager.I.Data.walkCardArr = ret.result.walkCardInfo;
-				if(onComplete != null) {
-					onComplete();
-				}
-				SetWaitRequest(false);
-				break;
-			default :
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (Dialog.Result sel) => {
-					SetWaitRequest(false);
-					if(sel == Dialog.Result.Yes) {
-						RequestAwake(chara, onComplete);
-					}else {
-						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
-					}
-				});
-				break;
-			}
-		}, "", 0);
 	}
 	
 	public void RequestShopList(Action<TownShopModel.Param> onComplete) {

@@ -3,8 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TownModel.Parts;
-using TownModel.Shared;
 using App;
 using Message;
 
@@ -41,7 +39,7 @@ public class UI_CoinFountain : FeatureBase
    GameObject 							m_ModelObject;
    Vector2								m_WaterColOffset = Vector2.zero;
    Vector2								m_WaterPoolOffset = Vector2.zero;
-   TownModel.Parts.Building				m_Target;
+   Building				m_Target;
 
    // material
    Material								m_WaterColMaterial;
@@ -384,12 +382,12 @@ public class UI_CoinFountain : FeatureBase
                                                                            m_Target.Info.CoinFountainCrystal, m_Target.Info.CoinFountainGoldBase);
    }
 
-   public void Open(GameObject obj, TownModel.Parts.Building building)
+   public void Open(GameObject obj, Building building)
    {
       StartCoroutine(Open_Imp(obj, building));
    }
    
-   public System.Collections.IEnumerator Open_Imp(GameObject obj, TownModel.Parts.Building building)
+   public System.Collections.IEnumerator Open_Imp(GameObject obj, Building building)
    {
       // The town menus are hidden instantly, with time 0; both Close paths slide them back only
       // when they are still hidden.
