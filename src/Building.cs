@@ -18,6 +18,16 @@ public class Building : StageObject
 
 		Max,
 	}
+	/// <summary>
+	/// The status of a placed building's record (TownModel.BuiltBuildingInfo.status).
+	/// </summary>
+	public enum Status
+	{
+		COMPLETE = 0,		// 完成
+		CONSTRUCTING = 1,	// 建設中 (レベルアップ中)
+		DECONSTRUCT = 2,	// 解体中
+		SELF_ERECTTING = 3,	// 自身出現加工中
+	}
 	public enum MoveMode
 	{
 		None,

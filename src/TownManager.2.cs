@@ -107,7 +107,7 @@ public partial class TownManager : Singleton<TownManager>
         {
             //一括生成
             //自身出現加工中以外は生成
-            List<TownModel.BuiltBuildingInfo> buildingList = Data.userCityBuildingArr.FindAll(o => (o.status != TownBuildingStatus.SELF_ERECTTING));
+            List<TownModel.BuiltBuildingInfo> buildingList = Data.userCityBuildingArr.FindAll(o => (o.status != (int)Building.Status.SELF_ERECTTING));
 
             int buildingCount = Singleton<GlobalDataManager>.I.m_Player.town.buildNum;
 
@@ -129,7 +129,7 @@ public partial class TownManager : Singleton<TownManager>
             foreach (TownModel.BuiltBuildingInfo building in Data.userCityBuildingArr)
             {
                 //自身出現加工中は除外
-                if(building.status == TownBuildingStatus.SELF_ERECTTING){ continue; }
+                if(building.status == (int)Building.Status.SELF_ERECTTING){ continue; }
 
                 yield return StartCoroutine(Build(building));
             }
@@ -281,7 +281,7 @@ public partial class TownManager : Singleton<TownManager>
                 }
 
                 RegionPosList.Add(regionPos);
-                if (regionPos.status == TownBuildingStatus.ROAD)
+                if (regionPos.status == (int)TownMasterModel.RegionPos.Status.Road)
                 {
                     RoadPosList.Add(regionPos);
                 }
@@ -791,7 +791,7 @@ public partial class TownManager : Singleton<TownManager>
                 }
 
                 // 描画色の設定
-                if (regionPos.status == TownBuildingStatus.NOT_CONSTRUCTED)
+                if (regionPos.status == (int)TownMasterModel.RegionPos.Status.Valid)
                 {
                     Gizmos.color = Color.blue;
                 }

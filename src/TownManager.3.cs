@@ -208,7 +208,7 @@ public partial class TownManager : Singleton<TownManager>
 				if (null == target) {
 					tapTargetBoard = true;
 				} else {
-					if(Building.PossessionData.NO == target.MoveStateMode) tapTargetBoard = true;
+					if(Building.MoveMode.None == target.MoveStateMode) tapTargetBoard = true;
 				}
 				// The board opens only when nothing is selected or the selection is not being
 				// moved. Otherwise the target is kept and touch-up may select the board instead.
@@ -225,7 +225,7 @@ public partial class TownManager : Singleton<TownManager>
 				if (null == target) {
 					tapTargetBoard = true;
 				} else {
-					if(Building.PossessionData.NO == target.MoveStateMode) tapTargetBoard = true;
+					if(Building.MoveMode.None == target.MoveStateMode) tapTargetBoard = true;
 				}
 
 				if( tapTargetBoard ) {
@@ -250,7 +250,7 @@ public partial class TownManager : Singleton<TownManager>
 			// An empty tap deselects, unless the selected building is being moved.
 			Building target = GetTargetBuilding();
 			if( target ) {
-				if( Building.PossessionData.NO != target.MoveStateMode ) return;
+				if( Building.MoveMode.None != target.MoveStateMode ) return;
 				SelectBuilding(null);
 				target.OnUnselect();
 			}
@@ -282,10 +282,10 @@ public partial class TownManager : Singleton<TownManager>
 		// playing mode.
 		if ( CameraManager.I.GetHitInfoAtRayCastfromScreen( screen_pos, out touch_pos_hit, (1<< LayerMask.NameToLayer("Friend") ) ) == true )
 		{
-			TownCharacter target = walkCharas.Find((o) => o == touch_pos_hit.collider.gameObject.GetComponent<TownCharacter>());
-			if ( null != target )
+			TownCharacter chara = walkCharas.Find((o) => o == touch_pos_hit.collider.gameObject.GetComponent<TownCharacter>());
+			if ( null != chara )
 			{
-				target.OnSelectPlayer();
+				chara.OnSelectPlayer();
 				return;
 			}
 		}
@@ -323,7 +323,7 @@ public partial class TownManager : Singleton<TownManager>
 		Building target = GetTargetBuilding();
 		if( target ) {
 			// A building in move mode keeps the selection, so taps cannot interrupt a move.
-			if( Building.PossessionData.NO != target.MoveStateMode ) return;
+			if( Building.MoveMode.None != target.MoveStateMode ) return;
 		}
 		SelectBuilding(target_building);
 		
@@ -537,14 +537,14 @@ public partial class TownManager : Singleton<TownManager>
 	#region CreateBuildings
 	private IEnumerator CreateBuildings(Dictionary<TownModel.BuiltBuildingInfo, BuildingModel.Param> buildParams, Action<Dictionary<int, Building>> onComplete = null)
 	{
-		// Keyed by info.id. A duplicate id makes Add throw.
+		// Keyed by info.ubId. A duplicate id makes Add throw.
 		Dictionary<int, Building> buildings = new Dictionary<int, Building>();
 		foreach(var buildInfo in buildParams)
 		{
 			TownModel.BuiltBuildingInfo info = buildInfo.Key;
 			BuildingModel.Param param = buildInfo.Value;
 			Building building = InstantiateBuilding(info, param);
-			buildings.Add(info.id, building);
+			buildings.Add(info.ubId, building);
 			
 			// bId 0 is the city base. It sets CityBases, the road half sizes and the arrows, and
 			// is handed to Constructing.

@@ -93,7 +93,7 @@ public partial class TownManager : Singleton<TownManager>
 					return false;
 				if (region_pos.regionId > Data.regionId)
 					return false;
-				if (region_pos.status != (int)CityConstants.CellAttribute.Permenent)
+				if (region_pos.status != (int)TownMasterModel.RegionPos.Status.Valid)
 					return false;
 			}
 		}
@@ -139,7 +139,7 @@ public partial class TownManager : Singleton<TownManager>
 	/// </summary>
 	public TownMasterModel.Buildable GetLowerBuildableInfo(int id)
 	{
-		List<TownMasterModel.Buildable> findList = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll( o=> o.originalId == id);
+		List<TownMasterModel.Buildable> findList = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll( o=> o.bId == id);
 		if(0 == findList.Count)
 			return null;
 		findList.Sort( (lhs, rhs) => lhs.level - rhs.level);
@@ -149,7 +149,7 @@ public partial class TownManager : Singleton<TownManager>
 	{
 		// The filter already drops levels above the player's level, so this returns the highest
 		// level the player has reached, or null if the player is below every level.
-		List<TownMasterModel.Buildable> findList = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll( o=> o.originalId == id && Singleton<GlobalDataManager>.I.m_Player.status.level >= o.level);
+		List<TownMasterModel.Buildable> findList = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll( o=> o.bId == id && Singleton<GlobalDataManager>.I.m_Player.status.level >= o.level);
 		findList.Sort( (lhs, rhs) => lhs.level - rhs.level);
 		
 		TownMasterModel.Buildable buildbale = null;
@@ -170,7 +170,7 @@ public partial class TownManager : Singleton<TownManager>
 	/// </summary>
 	public TownMasterModel.Buildable GetNextBuildableInfo(int id)
 	{
-		List<TownMasterModel.Buildable> findList = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll( o=> o.originalId == id);
+		List<TownMasterModel.Buildable> findList = Singleton<GlobalDataManager>.I.townMaster.cityBuildableMasterArr.FindAll( o=> o.bId == id);
 		findList.Sort( (lhs, rhs) => lhs.level - rhs.level);
 		TownMasterModel.Buildable buildbale = null;
 		foreach(TownMasterModel.Buildable find in findList)
@@ -376,7 +376,7 @@ public partial class TownManager : Singleton<TownManager>
 					Singleton<TownManager>.I.SetRegulateCamera(true);
 					Singleton<TownManager>.I.InRegulateUI();
 					
-					Singleton<UIManager>.I.CommonUI.OpenTalk(	result.result.assetName, gameObject, delegate {
+					Singleton<UIManager>.I.CommonUI.OpenTalk(	result.result.assetName, gameObject, delegate() {
 						//Map操作再開
 						Singleton<TownManager>.I.OutRegulateUI();
 						Singleton<TownManager>.I.SetRegulateCamera(false);
@@ -597,7 +597,7 @@ public partial class TownManager : Singleton<TownManager>
 	{
 		// Looks up the evolved card by the id saved in StartCharaEvolu.
 		CardModel.Param evolu_card = Singleton<GlobalDataManager>.I.m_Player.stockCards.Find(o=>o.cId == EvoluCardId);
-		Singleton<UIManager>.I.CommonUI.OpenTalk(evolu_card.talkEventName5, gameObject, delegate {
+		Singleton<UIManager>.I.CommonUI.OpenTalk(evolu_card.talkEventName5, gameObject, delegate() {
 
 			string message = System.String.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TOWN_EVOLU_GET), evolu_card.name);
 			
@@ -611,7 +611,7 @@ public partial class TownManager : Singleton<TownManager>
 	public void StartCharaSecondEvoluEnd()
 	{
 		CardModel.Param evolu_card = EvolutionCardAfter;
-		Singleton<UIManager>.I.CommonUI.OpenTalk(evolu_card.talkEventName7, gameObject, delegate
+		Singleton<UIManager>.I.CommonUI.OpenTalk(evolu_card.talkEventName7, gameObject, delegate()
 		{	
 			string message = System.String.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TOWN_EVO2_GET), evolu_card.name);
 			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, delegate(Dialog.Result result) {

@@ -64,7 +64,7 @@ public partial class TownManager : Singleton<TownManager>
 	/// Flow for closing a talk event: the UI is locked, the card is updated from the server result,
 	/// and the event icon and awakening are re-evaluated.
 	/// </summary>
-	private IEnumerator RequestTalkEnd(TownCharacter chara) 
+	public IEnumerator RequestTalkEnd(TownCharacter chara) 
 	{
 		InRegulateUI();
 		// Waits for any request still in flight before flagging this one, so two town requests

@@ -314,7 +314,7 @@ public partial class TownManager : Singleton<TownManager>
                     assets = a;
 
                 }
-                , bUnload: true, bCollect: true));
+                ));
 
         // 街エフェクトを読み込む
         if (GAME_GLOBAL.OpenEffectPackage())
@@ -400,7 +400,7 @@ public partial class TownManager : Singleton<TownManager>
                 SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 				return;
 			}
-		}, bUnload: true, bCollect: true);
+		});
 	}
 
 
@@ -452,7 +452,7 @@ public partial class TownManager : Singleton<TownManager>
 			}
 		}
 		
-		yield return StartCoroutine( ResourceManager.I.LoadAsync( paths, this, bUnload:true, bCollect:true ) );
+		yield return StartCoroutine( ResourceManager.I.LoadAsync( paths, this ) );
 	}
 	
 	/// <summary>

@@ -73,6 +73,15 @@ public class TownMasterModel : BaseModel
 		}
 	}
 
+	/// <summary>
+	/// Values of a building's resourceType that the town tells apart; CLEAR is an obstacle that is
+	/// cleared away rather than producing.
+	/// </summary>
+	public enum ResourceType
+	{
+		CLEAR = 99,
+	}
+
 	public class Buildable
 	{
 		public int level;		///< タウンレベル

@@ -180,7 +180,7 @@ public class TownMissionBalloon : MonoBehaviour
 		}
 		else
 		{
-			if(currentTargetBuilding.MoveStateMode == Building.MOVE_STATE.DEFAULT)
+			if(currentTargetBuilding.MoveStateMode == Building.MoveMode.None)
 				moveFlag = true;
 		}
 

@@ -1200,7 +1200,7 @@ public class UI_CoffeeBar : UIController
 			{
 				onComplete(false);
 			}
-		}, dispLoading: true, showPopup: false, errorRetry: true );
+		});
 	}
 
 	/// <summary>

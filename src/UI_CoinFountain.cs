@@ -125,7 +125,7 @@ public class UI_CoinFountain : FeatureBase
       request.ubId       = m_Target.Info.ubId;
       request.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
       CoinFountainModel response = null;
-      yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine(CoinFountainModel.path, request, (ret) => { response = ret; })); 
+      yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine<CoinFountainModel.RequestParam, CoinFountainModel>(CoinFountainModel.path, request, (ret) => { response = ret; })); 
       // On a null response the coroutine ends with the wish and back buttons still disabled, so
       // the screen stays locked.
       if (response == null )

@@ -296,8 +296,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 						m_TextureIcon.gameObject.SetActive(true);
 						m_TextureIcon.mainTexture = asset.asset as Texture2D;
 					}
-				},
-				updateRequired:true);
+				});
 			}
 			break;
 		case IconInfo.Type.Item:
@@ -310,8 +309,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 						m_TextureItemIcon.gameObject.SetActive(true);
 						m_TextureItemIcon.mainTexture = asset.asset as Texture2D;
 					}
-				},
-				updateRequired:true,deformation:true);
+				});
 				
 				// Items show the amount only when it is above zero; currencies always show it,
 				// even when zero.
@@ -332,8 +330,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 						m_TextureWeaponIcon.gameObject.SetActive(true);
 						m_TextureWeaponIcon.mainTexture = asset.asset as Texture2D;
 					}
-				}, 
-				updateRequired:true,deformation:true);
+				});
 				
 				if(info.weaponModel != null){
 					m_SpriteWeaponElmIcon.gameObject.SetActive(true);
@@ -369,8 +366,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 						m_TextureIcon.gameObject.SetActive(true);
 						m_TextureIcon.mainTexture = asset.asset as Texture2D;
 					}
-				}, 
-				updateRequired:true,deformation:true);
+				});
 			}
 			break;
 		case IconInfo.Type.Crystal:
@@ -398,8 +394,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 						m_TextureAccessoryIcon.gameObject.SetActive(true);
 						m_TextureAccessoryIcon.mainTexture = asset.asset as Texture2D;
 					}
-				}, 
-				updateRequired:true,deformation:true);
+				});
 			}
 			break;
 		}
