@@ -19,6 +19,9 @@ public partial class UI_Gacha : UIController
 		CharacterGacha,
 		WeaponGacha,
 		FragmentGacha,
+		CrystalGacha,
+		GodGacha,
+		CharacterGachaStart,
 	}
 
 	/// <summary>

@@ -25,9 +25,9 @@ public partial class UI_Gacha : UIController {
 				switch(ret.Error) {
 				case Error.ERR_CRYSTAL_NOT_ENOUGH:
 					Singleton<UIManager>.I.CommonUI.OpenDialog(
-						type	: Dialog.Type.YesNo,
-						message	: Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY),
-						onClose	: delegate(Dialog.Result s) {
+						Dialog.Type.YesNo,
+						Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY),
+						delegate(Dialog.Result s) {
 							if(s == Dialog.Result.Yes) {
 								GameObject purchaseUI = Instantiate(Resources.Load("UI/Prefabs/UI_Purchase")) as GameObject;
 								purchaseUI.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;
@@ -48,7 +48,7 @@ public partial class UI_Gacha : UIController {
 								onComplete(false);
 							}
 						},
-						isCloseSelectYes:false
+						false
 					);
 					break;
 				// An out-of-date gacha reloads the whole gacha scene instead of calling
@@ -385,7 +385,7 @@ public partial class UI_Gacha : UIController {
 	{
 		// The alternate top UI is built only when the god gacha is enabled, and only once, while
 		// m_GachaTop is null.
-		if(GodGachaStatus.Disable == Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable) {
+		if(UserStatusModel.VIP_SHOW_TYPE.NOT_SHOW == Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable) {
 			return;
 		}
 		topButtonRoot.transform.FindChild("Button Items").gameObject.SetActive(false);
@@ -493,9 +493,7 @@ public partial class UI_Gacha : UIController {
 			// Each key is unloaded with this object as reference target, matching the
 			// referenceTarget used when loading.
 			foreach(string key in this.m_AssetsGachaCharaImg.results.Keys) {
-				Singleton<ResourceManager>.I.Unload(key,
-					referenceTarget	: this
-				);
+				Singleton<ResourceManager>.I.Unload(key, this);
 			}
 			this.m_AssetsGachaCharaImg.results.Clear();
 			this.m_AssetsGachaCharaImg = null;
@@ -521,9 +519,7 @@ public partial class UI_Gacha : UIController {
 
 		Singleton<ResourceManager>.I.LoadAsyncRequest(
 			assetPathList,
-			referenceTarget		: this,
-			isEssential			: true,
-			isDontDestroy		: false,
+			this,
 			onComplete			: (AssetsModel assetsModel) => {
 				this.m_AssetsGachaCharaImg = assetsModel;
 

@@ -24,7 +24,7 @@ public partial class UI_Gacha : UIController
         m_ObjGachaWeaponBG.SetActive(false);  // 武器ガチャから戻ってきた場合に、CommonBGを上書きしてしまうため.
 
         // When the god draw is not enabled, the weapon button label is shifted to x = 30.
-        if (GachaInfoModel.GOD_GACHA_ENABLE.ENABLE != Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable)
+        if (UserStatusModel.VIP_SHOW_TYPE.SHOW != Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable)
         {
             Vector3 vVectGachaWeaponText = m_ButtonGachaWeapon.gameObject.transform.FindChild("Label").localPosition;
             vVectGachaWeaponText.x = 30.0f;
@@ -136,7 +136,7 @@ public partial class UI_Gacha : UIController
         }
 
         //ガチャボタンを表示する処理.
-        GachaMaster god_item = m_GachaInfo.gachaMasterList.FindLast(o => o.Id != GachaMaster.GACHA_INDEX.JUWEL_GOD);
+        GachaMaster god_item = m_GachaInfo.gachaMasterList.FindLast(o => o.Id == GachaMaster.GACHA_INDEX.JUWEL_GOD);
         float _y2 = 0.0f;
         bool isPlayVoice = true;
         int count = m_GachaInfo.gachaMasterList.Count;
@@ -263,7 +263,7 @@ public partial class UI_Gacha : UIController
 
         foreach (var uiGacha in uiCharaGachaList)
         {
-            uiGacha.SetupGodGachaButton();
+            uiGacha.SetupGodGachaButton(null != god_item, god_item, (gm) => RequestCharaGacha(gm));
         }
 
         // When no banner or button was made, only the "not found" label is shown, and the terms

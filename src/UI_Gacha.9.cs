@@ -9,7 +9,7 @@ public partial class UI_Gacha : UIController {
 	/// tint each court model by rarity, play two skippable cameras and the descent scene, then open
 	/// the results page.
 	/// </summary>
-	private IEnumerator OpenGachaMultiPage()
+	private IEnumerator OpenGachaMultiEffectPage_Impl()
 	{
 		// State for this run is reset up front because the same fields persist between pulls.
 		m_IndexRarityList = 0;

@@ -46,7 +46,7 @@ public class UI_GachaFragmentButton : UI_GachaBaseButtons
             m_GodBtn.GetComponent<UIPlaySound>().enabled = false;
             m_GodBtn.GetComponent<UIButton>().enabled = false;
         }
-        else if (Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable == UserStatusModel.VIP_SHOW_TYPE.HIDE)
+        else if (Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable == UserStatusModel.VIP_SHOW_TYPE.NOT_SHOW)
         {
             HideGodGacha();
         }

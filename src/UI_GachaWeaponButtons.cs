@@ -58,7 +58,7 @@ public class UI_GachaWeaponButtons : UI_GachaBaseButtons
             m_OpenHint.gameObject.SetActive(true);
             m_OpenHint.text = String.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.VIP_LV_OPEN), Singleton<GlobalDataManager>.I.m_Player.status.vipLevel + 1);
         }
-        else if (gacha.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.JUWEL_GOD && Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable == UserStatusModel.VIP_SHOW_TYPE.HIDE)
+        else if (gacha.Id == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.JUWEL_GOD && Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable == UserStatusModel.VIP_SHOW_TYPE.NOT_SHOW)
         {
             HideGodGacha();
         }

@@ -234,8 +234,8 @@ public class UI_GachaWeaponResultMulti : MonoBehaviour
         // The legend button style applies only to the JUWEL_GOD lottery; every other lottery uses
         // OTHER.
         UI_GachaBaseButtons.ButtonType buttonType = Owner.LastWeaponGachaId == GachaWeaponInfoModel.Param.Info.GACHA_INDEX.JUWEL_GOD
-        ? UI_GachaBaseButtons.ButtonType.LEGEND
-        : UI_GachaBaseButtons.ButtonType.OTHER;
+        ? UI_GachaBaseButtons.ButtonType.God
+        : UI_GachaBaseButtons.ButtonType.Normal;
 
         m_GachaAgainButton.Setup(buttonType, 0, Owner.LastWeaponGachaInfo.crystalNum, OnButtonGachaDelegate);
 
