@@ -55,6 +55,8 @@ public class GachaMaster
 		public int maxDef;
 		public int maxHit;
 		public int maxAgi;
+		public string lsName = string.Empty;
+		public string asName1 = string.Empty;
 
 		/// <summary>The weapon type is the sixth digit from the right of the card id.</summary>
 		public Refer.WeaponType WeaponType()

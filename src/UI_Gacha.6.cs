@@ -155,7 +155,7 @@ public partial class UI_Gacha : UIController
 		foreach( var gacha in m_GachaWeaponInfo.gachaMasterList )
 		{
 			if( string.IsNullOrEmpty( gacha.bannerImg ) ||
-				gacha.AdPlacementType != GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.TopPageHeader )
+				gacha.AdPlacementType != GachaWeaponInfoModel.Param.Info.AD_PLACEMENT_TYPE.Top )
 			{
 				continue;
 			}

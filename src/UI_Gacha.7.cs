@@ -596,7 +596,7 @@ public partial class UI_Gacha : UIController
 	/// </summary>
 	/// <param name="gachaMaster">Gacha master.</param>
 	/// <param name="onComplete">On complete.</param>
-	void RequestFragmentGacha(GodGachaMaster gachaMaster,Action<bool> onComplete = null)
+	public void RequestFragmentGacha(GodGachaMaster gachaMaster,Action<bool> onComplete = null)
 	{
 		// The draw only goes ahead when the cost does not exceed the current balance. Equality is
 		// allowed.
