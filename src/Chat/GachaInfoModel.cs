@@ -214,6 +214,19 @@ public class GodGachaInfoModel : BaseModel
 
 public class GodGachaMaster
 {
+	/// <summary>What a pool holds: the characters shown in turn, the featured character ids.</summary>
+	public static class GodGachaMasterItemType
+	{
+		public const int CHARACTER = 1;
+		public const int CHARACTER_ID = 2;
+	}
+
+	/// <summary>The pool of the week's pickup.</summary>
+	public static class PickupType
+	{
+		public const int WEEK = 3;
+	}
+
 	public class GachaPool
 	{
 		public class GachaCard
@@ -291,6 +304,7 @@ public class GodGachaExeModel : BaseModel
 			public CardModel.Param		userCard = new CardModel.Param();
 		}
 
+		public int type;
 		public int crystal;
 		public int money;
 		public int soul;
