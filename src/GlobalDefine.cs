@@ -1,10 +1,9 @@
-using System.Collections.Generic;
-using UnityEngine;
-
+/// <summary>Kinds shared across the game's screens.</summary>
 public class GlobalDefine
 {
-	public enum GuildEventType
+	/// <summary>The event kinds of a quest (QuestModel.eventCode).</summary>
+	public static class GuildEventType
 	{
+		public const int ESCORT = 1;
 	}
-
 }
