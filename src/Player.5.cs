@@ -390,14 +390,14 @@ public partial class Player : Character
 			{
 				// Immobile falls through to the normal checks. The states listed after it cannot
 				// be hit.
-				case StateID.Immobile:
+				case Character.StateID.Immobile:
 					break;
-				case StateID.DamageBlast:
-				case StateID.DamageUpper:
-				case StateID.Rolling:
-				case StateID.StandbyCannonWarp:
-				case StateID.CannonWarp:
-				case StateID.InCapsule:
+				case Character.StateID.DamageBlast:
+				case Character.StateID.DamageUpper:
+				case Character.StateID.Rolling:
+				case Character.StateID.StandbyCannonWarp:
+				case Character.StateID.CannonWarp:
+				case Character.StateID.InCapsule:
 					return false;
 			}
 		}

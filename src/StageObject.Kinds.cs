@@ -59,18 +59,10 @@ public class PuzzleSwitchBase : StageObject
 
 public class RecoverCapsule : StageObject
 {
-	public enum State
-	{
-	}
-
 }
 
 public class StageMoveObject : StageObject
 {
-	public enum State
-	{
-	}
-
 }
 
 public class TreasureBox : StageObject
