@@ -1,10 +1,499 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
+/// The stage being played: it runs the stage's states (first setting, setting, stage in, playing,
+/// continue, change, clear, fail, result), builds the current stage's field and objects, keeps the
+/// stage objects by id and hands the stage events on.
+/// </summary>
 public class StageManager : Singleton<StageManager>
 {
 	public enum State
 	{
+		FIRST_SETTING = 0,
+		SETTING = 1,
+		STAGE_IN = 2,
+		PLAYING = 3,
+		CONTINUE = 4,
+		TRANSITIONING = 5,
+		STAGE_FAIL = 6,
+		StageFail = STAGE_FAIL,
+		StageClear = 7,
+		RESULT = 9,
 	}
 
+	public enum StateID
+	{
+		Playing = State.PLAYING,
+	}
+
+	public enum StageManagerStateID
+	{
+		Playing = State.PLAYING,
+	}
+
+	public enum STAGE_MODE
+	{
+		PLAY = State.PLAYING,
+	}
+
+	public StageManagerStateContext StateContext = new StageManagerStateContext();
+	public List<StageObject> stageObjects = new List<StageObject>();
+	public List<DropItem> dropItems = new List<DropItem>();
+	public GameObject fieldRoot;
+	public FieldModel FieldModel;
+	public FieldCamera mainCamera;
+	public StageEventListener StageEventListener;
+	public int StartEventId = -1;
+	public bool IsWhileStageChange;
+	public bool IsDuringWarp;
+	public bool IsFailed;
+
+	int nextStageObjectId;
+	Dictionary<StageObject, int> stageObjectIds = new Dictionary<StageObject, int>();
+	float keepTime;
+	bool isKeepTime;
+	List<int> keepChips = new List<int>();
+
+	/// <summary>The stage of InGameManager's current stage id.</summary>
+	public InGameManager.Stage CurrentStage
+	{
+		get
+		{
+			InGameManager.Stage stage = null;
+			if (Singleton<InGameManager>.IsValid())
+			{
+				Singleton<InGameManager>.I.stages.TryGetValue(Singleton<InGameManager>.I.currentStageId, out stage);
+			}
+			return stage;
+		}
+	}
+
+	protected override void Awake()
+	{
+		base.Awake();
+		fieldRoot = new GameObject("FieldRoot");
+		fieldRoot.transform.parent = transform;
+		GameObject listener = new GameObject("StageEventListener");
+		listener.transform.parent = transform;
+		listener.SetActive(false);
+		StageEventListener = listener.AddComponent<StageEventListener>();
+		StageEventListener.aiRuntimeController = listener.AddComponent<AISystem.AIRuntimeController>();
+	}
+
+	void Start()
+	{
+		StateContext.SetState(new StageManagerStateFirstSetting(this), false);
+	}
+
+	void Update()
+	{
+		StateContext.Update();
+		if (isKeepTime)
+		{
+			keepTime += Time.deltaTime;
+		}
+	}
+
+	public StateID GetStageStateId()
+	{
+		return StateContext.CurrentState != null ? (StateID)StateContext.CurrentState.GetID() : (StateID)(-1);
+	}
+
+	/// <summary>Input reaches the characters only in a state that lets it (Playing).</summary>
+	public bool IsUserControlable()
+	{
+		StageManagerStateBase state = StateContext.CurrentState as StageManagerStateBase;
+		return state != null && state.IsInputEnable();
+	}
+
+	public float GetNowTime()
+	{
+		return Singleton<InGameManager>.IsValid() ? Singleton<InGameManager>.I.playingTimer : 0.0f;
+	}
+
+	public void KeepTime()
+	{
+		isKeepTime = true;
+	}
+
+	public void ClearKeepTime()
+	{
+		isKeepTime = false;
+		keepTime = 0.0f;
+	}
+
+	/// <summary>The stage data of every stage of the quest, loaded before the first setting ends.</summary>
+	public void LoadAsyncStageDataRequest(Action onComplete)
+	{
+		foreach (InGameManager.Stage stage in Singleton<InGameManager>.I.stages.Values)
+		{
+			if (stage.map == null && stage.data != null)
+			{
+				stage.map = LoadStageData(stage.data.mapId);
+			}
+		}
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+
+	static StageData LoadStageData(int mapId)
+	{
+		UnityEngine.Object asset = Singleton<ResourceManager>.I.Load(AssetModel.StageData.GetAssetPath(mapId));
+		StageData map = asset as StageData;
+		if (map == null)
+		{
+			TextAsset text = asset as TextAsset;
+			map = (StageData)ScriptableObject.CreateInstance(typeof(StageData));
+			if (text != null)
+			{
+				Newtonsoft.Json.JsonConvert.PopulateObject(text.text, map);
+			}
+		}
+		return map;
+	}
+
+	/// <summary>Builds the stage: its field, its placed objects and its enemies' places.</summary>
+	public void CreateAsyncStageRequest(InGameManager.Stage stage, Action onComplete)
+	{
+		Cleanup(false);
+		if (stage.map == null && stage.data != null)
+		{
+			stage.map = LoadStageData(stage.data.mapId);
+		}
+		if (stage.map != null)
+		{
+			CreateFieldModelRequest(stage.map.MapChipID, null);
+			foreach (PlacementObject.SaveData placed in stage.map.Objects)
+			{
+				PopPlacementObject(placed.PrefabId, placed.position, placed.rotation, placed.scale, placed.eventID);
+			}
+			ApplyEnvironment(stage.map);
+		}
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+
+	public void CreateFieldModelRequest(int mapChipId, Action onComplete)
+	{
+		if (FieldModel == null)
+		{
+			GameObject field = new GameObject("Field");
+			field.transform.parent = fieldRoot.transform;
+			FieldModel = field.AddComponent<FieldModel>();
+		}
+		TextAsset table = Singleton<ResourceManager>.I.Load(AssetModel.FieldTable.GetAssetPath(mapChipId)) as TextAsset;
+		int xSize = 0;
+		int zSize = 0;
+		List<int> chips = table != null ? FieldModel.ParseMapChipData(table, out xSize, out zSize) : null;
+		FieldModel.mapChipXSize = xSize;
+		FieldModel.mapChipZSize = zSize;
+		FieldModel.Setup(chips ?? keepChips);
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+
+	/// <summary>The map chips of a field.</summary>
+	public static List<int> LoadStageMap(int mapChipId)
+	{
+		TextAsset text = Singleton<ResourceManager>.I.Load(AssetModel.FieldTable.GetAssetPath(mapChipId)) as TextAsset;
+		int xSize;
+		int zSize;
+		return text != null ? FieldModel.ParseMapChipData(text, out xSize, out zSize) : new List<int>();
+	}
+
+	public void KeepChips(List<int> chips)
+	{
+		keepChips = chips;
+	}
+
+	/// <summary>The paths of the placed objects of the stages.</summary>
+	public static List<string> GetStageDataAssetsList(List<StageData> stageDatas)
+	{
+		List<string> paths = new List<string>();
+		foreach (StageData map in stageDatas)
+		{
+			foreach (PlacementObject.SaveData placed in map.Objects)
+			{
+				string path = AssetModel.PlacementObject.GetPrefabAssetPath(placed.PrefabId);
+				if (!paths.Contains(path))
+				{
+					paths.Add(path);
+				}
+			}
+		}
+		return paths;
+	}
+
+	public static GlobalDataManager.StageEnvironment GetEnvironment(StageData map)
+	{
+		return Singleton<GlobalDataManager>.I.GetStageEnvironment(map.Category, map.TimeZone, map.Weather)
+			?? new GlobalDataManager.StageEnvironment();
+	}
+
+	/// <summary>The surroundings of the map: its colours on the field.</summary>
+	public void ApplyEnvironment(StageData map)
+	{
+		GlobalDataManager.StageEnvironment environment = GetEnvironment(map);
+		RenderSettings.fog = environment.isFog;
+		if (mainCamera != null && mainCamera.camera != null)
+		{
+			mainCamera.camera.backgroundColor = environment.backColor;
+		}
+	}
+
+	/// <summary>A placed object of the stage made from its prefab, registered with an id.</summary>
+	public StageObject PopPlacementObject(int prefabId, Vector3 position, Quaternion rotation, Vector3 localScale, int eventId)
+	{
+		UnityEngine.Object prefab = Singleton<ResourceManager>.I.Load(AssetModel.PlacementObject.GetPrefabAssetPath(prefabId));
+		if (prefab == null)
+		{
+			return null;
+		}
+		GameObject obj = (GameObject)Instantiate(prefab, position, rotation);
+		obj.transform.parent = fieldRoot.transform;
+		obj.transform.localScale = localScale;
+		StageObject so = obj.GetComponent<StageObject>();
+		if (so != null)
+		{
+			StageEvent ev = so as StageEvent;
+			if (ev != null)
+			{
+				ev.EventID = eventId;
+			}
+			AddStageObject(so);
+		}
+		return so;
+	}
+
+	public void AddStageObject(StageObject so)
+	{
+		if (!stageObjectIds.ContainsKey(so))
+		{
+			stageObjectIds[so] = nextStageObjectId++;
+			stageObjects.Add(so);
+		}
+	}
+
+	/// <summary>Ids go on from at least this, so every side names the same objects alike.</summary>
+	public void ForceFixStageObjectIds(int maxStageObjectsId)
+	{
+		nextStageObjectId = Mathf.Max(nextStageObjectId, maxStageObjectsId);
+	}
+
+	public int GetStageObjectId(StageObject so)
+	{
+		int id;
+		if (so != null && stageObjectIds.TryGetValue(so, out id))
+		{
+			return id;
+		}
+		return -1;
+	}
+
+	public StageObject GetStageObject(int id)
+	{
+		foreach (KeyValuePair<StageObject, int> pair in stageObjectIds)
+		{
+			if (pair.Value == id && pair.Key != null)
+			{
+				return pair.Key;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>The objects of an event.</summary>
+	public List<StageObject> GetObjects(int eventId)
+	{
+		return stageObjects.FindAll(so => so != null && so is StageEvent && ((StageEvent)so).EventID == eventId);
+	}
+
+	public EnemySpawnPoint GetEnemySpawnPoint(int spawnPointId)
+	{
+		return stageObjects.Find(so => so is EnemySpawnPoint && ((EnemySpawnPoint)so).EventID == spawnPointId) as EnemySpawnPoint;
+	}
+
+	public CarryableObjectBase GetCarryableObject(int objectId)
+	{
+		return GetStageObject(objectId) as CarryableObjectBase;
+	}
+
+	public List<FookShotTarget> GetFookShotTargetObject()
+	{
+		return stageObjects.FindAll(so => so is FookShotTarget).ConvertAll(so => (FookShotTarget)so);
+	}
+
+	public List<FlagSwitch> GetInvalidFlagSwitchObject()
+	{
+		return stageObjects.FindAll(so => so is FlagSwitch && !((FlagSwitch)so).IsValid).ConvertAll(so => (FlagSwitch)so);
+	}
+
+	/// <summary>The living objects to be broken for the clear.</summary>
+	public List<StageObject> GetAliveBreakTargetObject()
+	{
+		return stageObjects.FindAll(so => so != null && so is BreakableObjectBase && !so.IsDead());
+	}
+
+	/// <summary>The living objects to be defended.</summary>
+	public List<StageObject> GetAliveDefenceTargetObject()
+	{
+		return stageObjects.FindAll(so => so != null && so is PlacementObject && ((PlacementObject)so).IsDefenceTarget && !so.IsDead());
+	}
+
+	/// <summary>Where the party starts: the start event of the stage (in the future, when it has not come yet).</summary>
+	public Transform GetStartTransform(out bool isFuture)
+	{
+		isFuture = false;
+		foreach (StageObject so in stageObjects)
+		{
+			StageEvent ev = so as StageEvent;
+			if (ev != null && ev.EventID == StartEventId)
+			{
+				return ev.transform;
+			}
+		}
+		isFuture = StartEventId >= 0;
+		return fieldRoot.transform;
+	}
+
+	public QuestGenerateModel.Stage.Warp GetWarpDataFromGenerate(TouchWarpBox box)
+	{
+		InGameManager.Stage stage = CurrentStage;
+		if (stage == null || stage.data == null)
+		{
+			return null;
+		}
+		return stage.data.warps.Find(w => w.eventId == box.EventID);
+	}
+
+	/// <summary>The stage changes to another of the quest, entering at its event.</summary>
+	public void ChangeStage(int stageId, int eventId, Vector3 direction)
+	{
+		StageManagerStateStageChange change = new StageManagerStateStageChange(this);
+		change.StageId = stageId;
+		change.EventId = eventId;
+		change.Direction = direction;
+		StateContext.SetState(change);
+	}
+
+	public void OnTouchWarpBox(TouchWarpBox box)
+	{
+		QuestGenerateModel.Stage.Warp warp = GetWarpDataFromGenerate(box);
+		if (warp != null)
+		{
+			ChangeStage(warp.stageId, warp.destEventId, box.transform.forward);
+		}
+	}
+
+	/// <summary>A co-op partner warped: the object moves where the other one stands.</summary>
+	public void OnChangePosition(TouchWarpBox box, int anotherObjectId)
+	{
+		StageObject another = GetStageObject(anotherObjectId);
+		if (another != null)
+		{
+			another.transform.position = box.transform.position;
+		}
+	}
+
+	public void StopWarp()
+	{
+		IsDuringWarp = false;
+	}
+
+	public void OnStartEvent(StageEvent ev)
+	{
+	}
+
+	public void OnAttackEvent(StageEvent ev)
+	{
+	}
+
+	public void OnTouchEvent(StageEvent ev)
+	{
+	}
+
+	public void OnTouchHintBox(TouchHintBox box)
+	{
+	}
+
+	/// <summary>The stage's event script: the AI asset of that name with its arguments.</summary>
+	public void ChangeEventListener(string eventName, string eventArgs)
+	{
+		StageEventListener.Setup(eventName, eventArgs);
+	}
+
+	/// <summary>The events' triggers are looked at again: the script runs while the stage plays.</summary>
+	public void UpdateEventTrigger()
+	{
+		if (StageEventListener != null && !StageEventListener.gameObject.activeSelf)
+		{
+			StageEventListener.gameObject.SetActive(true);
+		}
+	}
+
+	public void CompleteMission()
+	{
+		StateContext.SetState(new StageManagerStateStageClear(this));
+	}
+
+	public void CompleteMissionSimple()
+	{
+		StateContext.SetState(new StageManagerStateStageClear(this));
+	}
+
+	public void FailMission()
+	{
+		IsFailed = true;
+		StateContext.SetState(new StageManagerStateStageFail(this));
+	}
+
+	public void Continue()
+	{
+		StateContext.SetState(new StageManagerStateContinue(this));
+	}
+
+	/// <summary>The quest starts over from its first stage.</summary>
+	public void RetryMission()
+	{
+		IsFailed = false;
+		StateContext.SetState(new StageManagerStateFirstSetting(this));
+	}
+
+	/// <summary>The stage's objects go (and with them its field, when asked).</summary>
+	public void Cleanup(bool isDestroyField)
+	{
+		foreach (StageObject so in stageObjects)
+		{
+			if (so != null && !(so is Character))
+			{
+				Destroy(so.gameObject);
+			}
+		}
+		stageObjects.RemoveAll(so => so == null || !(so is Character));
+		foreach (StageObject so in new List<StageObject>(stageObjectIds.Keys))
+		{
+			if (so == null || !(so is Character))
+			{
+				stageObjectIds.Remove(so);
+			}
+		}
+		if (isDestroyField && FieldModel != null)
+		{
+			Destroy(FieldModel.gameObject);
+			FieldModel = null;
+		}
+	}
+
+	public void Cleanup()
+	{
+		Cleanup(true);
+	}
 }

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A stage map as it is stored: the map chips of its field, the objects and doors placed on it, its
+/// music and surroundings.
+/// </summary>
+public class StageData : ScriptableObject
+{
+	public int MapChipID;
+	public string DefaultBgmID = string.Empty;
+	public string DefaultBgmID2 = string.Empty;
+	public bool IsBoss;
+	public Refer.StageCategory Category;
+	public Refer.TimeZone TimeZone;
+	public Refer.Weather Weather;
+	public List<PlacementObject.SaveData> Objects = new List<PlacementObject.SaveData>();
+	public List<PlacementObject.SaveData> Doors = new List<PlacementObject.SaveData>();
+	public List<StageEvent.SaveData> Events = new List<StageEvent.SaveData>();
+	public Vector3 StartPosition;
+}
