@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using App.Network;
-using Dialog = UI_Dialog.Dialog;
 using UnityEngine;
 using Message;
 public class UI_Common : UIController
@@ -1359,7 +1358,7 @@ public class UI_Common : UIController
 
     public void OpenWaitForContinueDialog()
     {
-        UI_LineDialog.LineDialogOpenInfo info = new UI_LineDialog.LineDialogOpenInfo();
+        LineDialogOpenInfo info = new LineDialogOpenInfo();
         // Hold time is set to float.MaxValue so the banner stays until it is closed from code.
         info.m_ShowTimeSec = float.MaxValue;
         info.m_BeginPosition = Vector3.up * 1300.0f;
@@ -1372,7 +1371,7 @@ public class UI_Common : UIController
 
     public void OpenNoContinueDialog()
     {
-        UI_LineDialog.LineDialogOpenInfo info = new UI_LineDialog.LineDialogOpenInfo();
+        LineDialogOpenInfo info = new LineDialogOpenInfo();
         info.m_ShowTimeSec = float.MaxValue;
         info.m_BeginPosition = Vector3.up * 1300.0f;
         info.m_TargetPosition = Vector3.down * 250.0f;
