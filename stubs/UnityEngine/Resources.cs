@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources and UnityEngine.TextAsset. A data file under the game's resource
 // folder (Assets/Resources/<path>.*) loads as a TextAsset; a GameObject (or an untyped load with no file)
-// is a placeholder prefab (Internal/Placeholder.cs); a component type is that component on the
-// placeholder prefab; missing art (textures, clips, materials...) is a blank object of its type.
+// is the prefab of its view (Internal/Views.cs), else a placeholder prefab (Internal/Placeholder.cs); a
+// component type is that component on the prefab; missing art (textures, clips, materials...) is a blank
+// object of its type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -101,7 +102,7 @@ namespace UnityEngine
 			else if (untyped || systemTypeInstance == typeof(GameObject))
 			{
 				key = path + "|GameObject";
-				if (!s_Loaded.TryGetValue(key, out found) || !found) found = Placeholder.MakePrefab(path);
+				if (!s_Loaded.TryGetValue(key, out found) || !found) found = Views.Load(path) ?? Placeholder.MakePrefab(path);
 			}
 			else if (systemTypeInstance == typeof(TextAsset))
 			{
