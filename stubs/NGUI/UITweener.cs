@@ -1,7 +1,9 @@
 // Stand-in for NGUI's UITweener: the base of the tweens. While enabled it moves its factor from 0
 // to 1 (or back) over duration seconds of game time, after delay, eased by method, once, looping or
 // ping-ponging; each step sets the tweened value through OnUpdate. A tween played once stops at
-// its end and runs its onFinished delegates.
+// its end and runs its onFinished delegates. While a tween played once runs, a coroutine waits it out,
+// so that the frame loop counts it as work still due (as the iTween stand-in does).
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +27,20 @@ public abstract class UITweener : MonoBehaviour
 	float amountPerDelta
 	{
 		get { float a = duration > 0f ? 1f / duration : 1000f; return mForward ? a : -a; }
+	}
+
+	void OnEnable()
+	{
+		if (style == Style.Once) StartCoroutine(HoldUntilDone());
+	}
+
+	IEnumerator HoldUntilDone()
+	{
+		while (enabled && style == Style.Once)
+		{
+			float left = mStarted ? Mathf.Max(mStartTime - Time.time, 0f) + (mForward ? 1f - mFactor : mFactor) * duration : delay + duration;
+			yield return new WaitForSeconds(Mathf.Max(left, 0.01f));
+		}
 	}
 
 	void Update()
