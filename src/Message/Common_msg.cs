@@ -3011,6 +3011,33 @@ namespace Message
         /// SYS_NOT_OPEN_APP = 0xB38 lies one past MAX_NUM. A range check of the form id &lt;
         /// MAX_NUM leaves it out, and a table sized by MAX_NUM has no slot for it.
         /// </summary>
-        SYS_NOT_OPEN_APP = 0xB38
+        SYS_NOT_OPEN_APP = 0xB38,
+        CONFIRM_CHANGE_LOWMEMORY_TRUE = 0xB39,
+        CONFIRM_CHANGE_LOWMEMORY_FALSE = 0xB3A,
+        WARNING_CHANGE_LOWMEMORY_TRUE = 0xB3B,
+        WARNING_CHANGE_LOWMEMORY_FALSE = 0xB3C,
+        POINT_DATETIME_30 = 0xB3D,
+        POINT_DATETIME_31 = 0xB3E,
+        POINT_RANK_DETAIL_2 = 0xB3F,
+        POINT_RANK_DETAIL_3 = 0xB40,
+        POINT_RANK_DETAIL_4 = 0xB41,
+        POINT_RANK_DETAIL_5 = 0xB42,
+        TASK_COMPLETE = 0xB43,
+        TASK_CURRENT = 0xB44,
+        TASK_PROGRESS_COUNT = 0xB45,
+        TASK_CLEARED_PARAM_TEXT1 = 0xB46,
+        TASK_ISLAND_PASSED_PARAM_DONE1_PROGRESS = 0xB47,
+        TASK_ISLAND_PASSED_PARAM_DONE2_PROGRESS = 0xB48,
+        TASK_REWARD_FULL = 0xB49,
+        TASK_REWARD_SUCCESS = 0xB4A,
+        /// <summary>
+        /// The weapon rarities 1 to 6, looked up as WEAPON_RARELITY_0 + (rarity - 1).
+        /// </summary>
+        WEAPON_RARELITY_0 = 0xB4B,
+        WEAPON_RARELITY_1 = 0xB4C,
+        WEAPON_RARELITY_2 = 0xB4D,
+        WEAPON_RARELITY_3 = 0xB4E,
+        WEAPON_RARELITY_4 = 0xB4F,
+        WEAPON_RARELITY_5 = 0xB50
     }
 }
