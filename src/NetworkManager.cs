@@ -51,7 +51,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 	// Requests in flight that show no loading view (isLoadingView off, or a preload).
 	private int m_QuietCount;
 	private bool m_IsPreload;
-	private bool m_IsLoadingAssets;
 
 	#region URL
 	/// <summary>
@@ -69,13 +68,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 			return url.AbsoluteUri;
 		}
 		return (host ?? string.Empty) + path;
-	}
-
-	/// <summary>The version of an asset from the version lists; 0 when none names it.</summary>
-	public static int GetAssetVersion(string path)
-	{
-		int version;
-		return Singleton<GlobalDataManager>.I.m_AssetVersions.TryGetValue(path, out version) ? version : 0;
 	}
 
 	/// <summary>No bundle is ever downloaded, so no version of one is cached.</summary>
@@ -108,11 +100,11 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		m_IsPreload = isPreload;
 	}
 
-	/// <summary>The share of the current asset request that is done, or -1 when none runs.</summary>
+	/// <summary>The share of the running download, or -1 when none runs: assets come from the
+	/// resources here, nothing is downloaded.</summary>
 	public float GetDownloadProgress()
 	{
-		if (!m_IsLoadingAssets || DL_requestMaxNum <= 0) return -1f;
-		return (float)DL_requestCompleteNum / DL_requestMaxNum;
+		return -1f;
 	}
 
 	/// <summary>Leaves the server session: the next request goes without the session cookie.</summary>
@@ -249,12 +241,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		StartCoroutine(LoadAssets(paths, onComplete, isPreload, isLoadingView));
 	}
 
-	/// <summary>The assets in the resources are all at hand.</summary>
-	public bool IsCached(string path)
-	{
-		return !UseAssetBundle || IsVersionCached(GetRequestURL(path, false), GetAssetVersion(path), false);
-	}
-
 	/// <summary>No bundle is ever in the cache: the asset comes back empty and false.</summary>
 	public bool LoadBundleFromCache(string path, out AssetModel asset)
 	{
@@ -281,7 +267,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		m_ConnectingCount++;
 		if (isQuiet) m_QuietCount++;
 		if (isPreload) m_IsPreload = true;
-		m_IsLoadingAssets = true;
 		DL_requestMaxNum = paths.Count;
 		DL_requestCompleteNum = 0;
 
@@ -303,7 +288,6 @@ public partial class NetworkManager : Singleton<NetworkManager>
 			DL_requestCompleteNum++;
 		}
 
-		m_IsLoadingAssets = false;
 		m_ConnectingCount--;
 		if (isQuiet) m_QuietCount--;
 
