@@ -2,20 +2,31 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A stage map as it is stored: the map chips of its field, the objects and doors placed on it, its
-/// music and surroundings.
+/// The data of a stage map (AssetModel.StageData): its map chips, the objects and doors placed on
+/// it, its environment, its camera and its music.
 /// </summary>
-public class StageData : ScriptableObject
+public class StageData : DataClassBase
 {
 	public int MapChipID;
+	public List<PlacementObject.SaveData> Objects = new List<PlacementObject.SaveData>();
+	public List<Door.SaveData> Doors = new List<Door.SaveData>();
+
+	public Refer.StageCategory StageCategory1;
+	public Refer.TimeZone TimeZone1;
+	public Refer.Weather Weather1;
+
+	public float CameraDegH;
+	public float CameraDegV;
+	public float CameraDistanceMin;
+	public float CameraDistanceMax;
+	public Vector3 CameraOffset;
+	public float OutLineSizeMin;
+	public float OutLineSizeMax;
+	public float Obliqueness;
+
 	public string DefaultBgmID = string.Empty;
 	public string DefaultBgmID2 = string.Empty;
 	public bool IsBoss;
-	public Refer.StageCategory Category;
-	public Refer.TimeZone TimeZone;
-	public Refer.Weather Weather;
-	public List<PlacementObject.SaveData> Objects = new List<PlacementObject.SaveData>();
-	public List<PlacementObject.SaveData> Doors = new List<PlacementObject.SaveData>();
 	public List<StageEvent.SaveData> Events = new List<StageEvent.SaveData>();
 	public Vector3 StartPosition;
 }

@@ -234,7 +234,7 @@ public class StageManager : Singleton<StageManager>
 
 	public static GlobalDataManager.StageEnvironment GetEnvironment(StageData map)
 	{
-		return Singleton<GlobalDataManager>.I.GetStageEnvironment(map.Category, map.TimeZone, map.Weather)
+		return Singleton<GlobalDataManager>.I.GetStageEnvironment(map.StageCategory1, map.TimeZone1, map.Weather1)
 			?? new GlobalDataManager.StageEnvironment();
 	}
 
