@@ -78,6 +78,7 @@ public class CharacterStateAction : CharacterState
 	public bool IsRolling;
 	public float moveSpeed;
 	public Quaternion moveRotation = Quaternion.identity;
+	public System.Action onCompleteAction;
 
 	protected Character.ActingActionMode actingMode = Character.ActingActionMode.Normal;
 	protected int objectIndex;
@@ -240,8 +241,21 @@ public class CharacterStateAction : CharacterState
 		return isFinished ? Finish() : this;
 	}
 
+	/// <summary>The first step's motion shows at once, before the state's first update.</summary>
+	public void ApplyFirstMotion()
+	{
+		if (actions.Count > 0 && actions[0].aot.actionObjects.Count > 0)
+		{
+			owner.PlayAnime(actions[0].aot.actionObjects[0].animeName);
+		}
+	}
+
 	IState Finish()
 	{
+		if (onCompleteAction != null)
+		{
+			onCompleteAction();
+		}
 		ActionSkillTable.Data skill;
 		ActionSkillTable.Datas.TryGetValue(SkillId, out skill);
 		owner.OnActionEnd(skill);
