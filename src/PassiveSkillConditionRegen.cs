@@ -1,6 +1,0 @@
-using System.Collections.Generic;
-using UnityEngine;
-
-public class PassiveSkillConditionRegen : MonoBehaviour
-{
-}
