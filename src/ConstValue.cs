@@ -18,6 +18,9 @@ public class ConstValue
 		EFFECT_SP_DRAIN_F = Refer.Status.DrainSpFriend,
 		EFFECT_INVINCIBLE = Refer.Status.Invincible,
 		EFFECT_SKILL_POISON = Refer.Status.SpPoison,
+		EFFECT_HEAL = Refer.Status.SimpleRegen,
 		EFFECT_SKILL_GAUGE = 250,
+		EFFECT_SKILL_DAMAGE = 251,
+		EFFECT_ANTI_OBSTRUCTION = 252,
 	}
 }

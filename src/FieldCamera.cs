@@ -53,6 +53,8 @@ public class FieldCamera : MonoBehaviour
 	public Vector2 obliqueness;
 	public bool isIgnoreShake;
 	public bool IsSlideValid = true;
+	public float minDistance = 5.0f;
+	public float maxDistance = 15.0f;
 
 	Polar currentPolar = new Polar(10.0f, 45.0f, 180.0f);
 	Polar forcedPolar;
@@ -60,6 +62,32 @@ public class FieldCamera : MonoBehaviour
 	float forcedElapsed;
 
 	public bool IsForced { get; private set; }
+
+	Vector3 shakeAmount;
+	float shakeTime;
+
+	/// <summary>The camera starts on the target: at the angles and distance given, within its bounds.</summary>
+	public void Init(StageObject target, float degH, float degV, float distance, float minDistance, float maxDistance, Vector3 offset)
+	{
+		TargetCharacter = target;
+		this.minDistance = minDistance;
+		this.maxDistance = maxDistance;
+		endPolar = new Polar(distance, degV, degH);
+		currentPolar = endPolar;
+		IsForced = false;
+		shakeTime = 0.0f;
+	}
+
+	/// <summary>The camera shakes by the amount for the time (not while shakes are ignored, unless forced).</summary>
+	public void Shake(Vector3 amount, float time, bool isForced = false)
+	{
+		if (isIgnoreShake && !isForced)
+		{
+			return;
+		}
+		shakeAmount = amount;
+		shakeTime = time;
+	}
 
 	/// <summary>The polar from high above, for looking over the whole field.</summary>
 	public Polar GetHighPolar()
@@ -98,7 +126,13 @@ public class FieldCamera : MonoBehaviour
 		float t = forcedTime > 0.0f ? Mathf.Clamp01(forcedElapsed / forcedTime) : 1.0f;
 		currentPolar = Polar.Lerp(currentPolar, goal, t);
 		Vector3 center = TargetCharacter.transform.position;
+		currentPolar.distance = Mathf.Clamp(currentPolar.distance, minDistance, maxDistance);
 		transform.position = center + currentPolar.ToVector();
+		if (shakeTime > 0.0f)
+		{
+			shakeTime -= Time.deltaTime;
+			transform.position += Vector3.Scale(shakeAmount, new Vector3(Random.Range(-1.0f, 1.0f), Random.Range(-1.0f, 1.0f), Random.Range(-1.0f, 1.0f)));
+		}
 		Vector3 lookAt = (lookMode == LookMode.LookTarget && ForcedLookTarget != null) ? ForcedLookTarget.transform.position : center;
 		transform.LookAt(lookAt);
 	}

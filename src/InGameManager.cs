@@ -70,6 +70,9 @@ public class InGameManager : Singleton<InGameManager>
 		public int TotalDeadNum;
 		public int TotalHelperDeadNum;
 		public int TotalPlayDamageNum;
+		public int TotalPlayOverDamageNum;
+		public int MaxHitDamageNum;
+		public XorInt PlayingTime;
 	}
 
 	/// <summary>How a player appears: untouchable for a while.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The names of the characters' motions and their playing. A motion of a type is named after the
 /// character's motion type, weapon and motion id ("type_2_1_003"); a common one after the weapon and
-/// id alone ("common_1_003"); a player's actions ("action_1_031"). CrossFade plays one and keeps its
+/// id alone ("common_1_003"); a player's actions after weapon, motion type and id ("act_01000032"). CrossFade plays one and keeps its
 /// name as the current one.
 /// </summary>
 public class Motion
@@ -137,12 +137,12 @@ public class Motion
 
 	public static string GetActionNameByType(int id, int motionType, int weaponType, CardModel.Param.JobStyleScene scene)
 	{
-		return string.Format("action_{0}_{1:D3}", weaponType, id);
+		return string.Format("act_{0:D2}{1:D2}{2:D4}", weaponType, motionType, id);
 	}
 
 	public static string GetActionNameByCommon(int id, int motionType, int weaponType, CardModel.Param.JobStyleScene scene)
 	{
-		return string.Format("action_common_{0}_{1:D3}", weaponType, id);
+		return string.Format("act_00{0:D2}{1:D4}", motionType, id);
 	}
 
 	public static string GetActionNameByCommon(Refer.MotionParts part, int motionType, int weaponType, CardModel.Param.JobStyleScene scene)
@@ -164,12 +164,12 @@ public class Motion
 	/// <summary>A normal attack's motion is an action numbered below 100.</summary>
 	public static bool IsNormalAttackMotion(string name)
 	{
-		if (string.IsNullOrEmpty(name) || !name.StartsWith("action_"))
+		if (string.IsNullOrEmpty(name) || !name.StartsWith("act_") || name.Length < 12)
 		{
 			return false;
 		}
 		int id;
-		return int.TryParse(name.Substring(name.LastIndexOf('_') + 1), out id) && id < NormalAttackIdMax;
+		return int.TryParse(name.Substring(name.Length - 4), out id) && id < NormalAttackIdMax;
 	}
 
 	public static void CrossFade(Animation animation, string name, float fadeLength)
