@@ -829,7 +829,7 @@ public class PvpManager : Singleton<PvpManager>
 				Singleton<StageManager>.I.PopObjects(data);
 				Singleton<PathFindingManager>.I.SetupGridGraph(1, Singleton<StageManager>.I.FieldModel.mapChipXSize * 2 - 1, Singleton<StageManager>.I.FieldModel.mapChipZSize * 2 - 1, true, Singleton<StageManager>.I.FieldModel.AttributeTexture);
 				Singleton<PathFindingManager>.I.Scan();
-				Singleton<UIManager>.I.CommonUI.ShowHintWindow();
+				Singleton<UIManager>.I.CommonUI.ShowHintWindow(true);
 				TransitionManager.TransitionInfo info = new TransitionManager.TransitionInfo
 				{
 					time = 1f
@@ -1123,9 +1123,9 @@ public class PvpManager : Singleton<PvpManager>
 		Singleton<GlobalDataManager>.I.placementObjectDatas = null;
 		Singleton<GlobalDataManager>.I.projectileWeapons.Clear();
 		Singleton<GlobalDataManager>.I.stageEnvironments.Clear();
-		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadPlacementObjectData());
-		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadProjectileWeaponData());
-		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadStageEnvironmentData());
+		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadPlacementObjectData(null));
+		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadProjectileWeaponData(null));
+		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadStageEnvironmentData(null));
 		yield return StartCoroutine(Singleton<GlobalDataManager>.I.LoadRaceKillerMaster());
 	}
 
@@ -1358,7 +1358,7 @@ public class PvpManager : Singleton<PvpManager>
 			ActionObjectTable aot = (ActionObjectTable)Singleton<CharacterManager>.I.LoadAction(pair.Value.actionId);
 			if (aot != null)
 			{
-				foreach (ActionObject actionObject in aot.ActionObjects)
+				foreach (ActionObject actionObject in aot.actionObjects)
 				{
 					foreach (ActionObject.Event actionEvent in actionObject.events)
 					{
