@@ -240,7 +240,9 @@ public class ConfigModel : BaseModel
 			S,
 			M,
 			L,
-			Max
+			Max,
+			// Turning the shake on again stores this, the setting's first value (1 reads as L).
+			Default = S
 		}
 		public CameraShakeType CameraShake
 		{

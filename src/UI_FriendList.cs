@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Model;
 
 /// <summary>
 /// A scrolling friend list built one page at a time. m_ItemList has one slot per loaded entry;

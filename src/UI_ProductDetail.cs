@@ -506,7 +506,7 @@ public class UI_ProductDetail : UnityEngine.MonoBehaviour {
 
 				switch( networkError ) {
 
-				case App.Network.Error.Code.OK :
+				case App.Network.Error.OK :
 					m_DebrisModel	=	new DebrisModel ();
 					m_DebrisModel.result = ret.result;
 					m_EnableCloseFunction = true;

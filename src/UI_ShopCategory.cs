@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Network;
-using SaveData;
+using static SaveData;
 
 /// <summary>
 /// Category menu of the shop. Open() sets the NEW marks and the batch-scout count, then slides the

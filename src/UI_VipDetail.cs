@@ -130,7 +130,7 @@ public partial class UI_VipDetail : FeatureBase
 		}
 		else
 		{
-			System.Object obj = Resources.Load( "UI/Prefabs/UI_Purchase" );
+			UnityEngine.Object obj = Resources.Load( "UI/Prefabs/UI_Purchase" );
 			GameObject UI_Purchase_Area = Instantiate( obj ) as GameObject;
 			
 			UI_Purchase_Area.transform.parent = Singleton<UIManager>.I.SystemGUICamera.transform;

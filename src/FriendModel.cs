@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// One page of the friend list, and the follow, unfollow and follower deletion answers that
+/// change one entry of it.
+/// </summary>
+public class FriendModel : BaseModel
+{
+	public Param result = new Param();
+
+	[Serializable]
+	public class Param
+	{
+		public int pageNumMax;
+		public List<FriendInfo> friendInfoList = new List<FriendInfo>();
+	}
+}
+
+public class FriendFollowSendParam
+{
+	public int friendUserId;
+}
+
+public class FriendUnfollowSendParam
+{
+	public int friendUserId;
+}
+
+public class FriendFollowModel : BaseModel
+{
+	public static string URL = "ajax/friend/follow";
+}
+
+public class FriendUnfollowModel : BaseModel
+{
+	public static string URL = "ajax/friend/unfollow";
+}
+
+public class FriendDeleteFollowModel : BaseModel
+{
+	public static string URL = "ajax/friend/deletefollower";
+}

@@ -1,0 +1,4 @@
+// Namespaces that the menu's files import and take nothing from.
+namespace TutorialFlow { }
+namespace CallbackDefs { }
+namespace App.Msg { }
