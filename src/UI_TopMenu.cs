@@ -152,9 +152,9 @@ public class UI_TopMenu : MonoBehaviour
     private void RequestChangeBoostType()
     {
         var category = (null != Singleton<GlobalDataManager>.I)
-            ? Singleton<GlobalDataManager>.I.m_Player.status.boostType
+            ? (Refer.BoostCategory)Singleton<GlobalDataManager>.I.m_Player.status.boostType
             : Refer.BoostCategory.None;
-        switch(Singleton<GlobalDataManager>.I.m_Player.status.boostType) {
+        switch((Refer.BoostCategory)Singleton<GlobalDataManager>.I.m_Player.status.boostType) {
         case Refer.BoostCategory.BC_04_01:
         case Refer.BoostCategory.BC_04_02:
         case Refer.BoostCategory.BC_05_01:
