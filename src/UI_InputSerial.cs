@@ -99,7 +99,8 @@ public class UI_InputSerial : MonoBehaviour
 		listItems.Add(item);
 
 		// 結果が0件のときのメッセージの表示
-		bool isHasSerial = listItems.Count > 0;
+		// The gift row is always there, so the label tells whether any transfer code came.
+		bool isHasSerial = serialList.serials.Count > 0;
 		m_LabelNotFound.gameObject.SetActive(!isHasSerial);
 
 		yield break;
