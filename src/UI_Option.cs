@@ -468,7 +468,7 @@ public class UI_Option : MonoBehaviour {
 				// The lock dialog is parented to the modal layer and reset to unit scale at the
 				// origin, so it sits above this screen.
 				GameObject parentALON = Instantiate(Resources.Load("UI/Prefabs/UI_ParentalLock")) as GameObject;
-				parentALON.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI.CommonLayer.Modal].transform;
+				parentALON.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityHigh].transform;
 				parentALON.transform.localScale = Vector3.one;
 				parentALON.transform.localPosition = Vector3.zero;
 				UI_ParentalLock On_contrl = parentALON.GetComponent<UI_ParentalLock>();
@@ -485,7 +485,7 @@ public class UI_Option : MonoBehaviour {
 			
 			case "Button Parent OFF":
 				GameObject parentALOFF = Instantiate(Resources.Load("UI/Prefabs/UI_ParentalLock")) as GameObject;
-				parentALOFF.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI.CommonLayer.Modal].transform;
+				parentALOFF.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityHigh].transform;
 				parentALOFF.transform.localScale = Vector3.one;
 				parentALOFF.transform.localPosition = Vector3.zero;
 				UI_ParentalLock OFF_contrl = parentALOFF.GetComponent<UI_ParentalLock>();

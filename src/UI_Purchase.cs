@@ -396,7 +396,7 @@ public class UI_Purchase : MonoBehaviour
 		if(GlobalDataManager.I.m_Player.info.IsParentPassSet == true)
 		{
 			GameObject obj = (GameObject)Instantiate(Resources.Load("UI/Prefabs/UI_ParentalLock"));
-			obj.transform.parent = UIManager.I.CommonUI.m_ObjectLayer[(int)CommonUI.ObjectLayer.Dialog].transform;
+			obj.transform.parent = UIManager.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityHigh].transform;
 			obj.transform.localScale = Vector3.one;
 			obj.transform.localPosition = Vector3.zero;
 			UI_ParentalLock screen = obj.GetComponent<UI_ParentalLock>();
