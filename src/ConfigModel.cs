@@ -9,23 +9,32 @@ public class ConfigModel : BaseModel
 		public enum SortOrder
 		{
 			Asc,
-			Desc
+			Desc,
+			// The other names the callers give the two orders.
+			ASC = Asc,
+			Ascend = Asc,
+			Up = Asc,
+			Descending = Desc
 		}
 		
 		public enum SortOrderAccessory
 		{
 			Asc,
-			Desc
+			Desc,
+			Descending = Desc
 		}
 		
 		public enum SortTypeCharacter
 		{
-			Date, Rare, Cost, Level, HP, SP, ATK, DEF, HIT, Total, Exceed, Love, Style, Tribe, Num, Max
+			Date, Rare, Cost, Level, HP, SP, ATK, DEF, HIT, Total, Exceed, Love, Style, Tribe, Num, Max,
+			// The edit lists' first order: favourites first.
+			Favorite
 		}
 		
 		public enum SortTypeWeapon
 		{
-			Date, Rare, Level, Evol, ATK, DEF, HIT, AGI, Total, Sell, Style, Max
+			Date, Rare, Level, Evol, ATK, DEF, HIT, AGI, Total, Sell, Style, Max,
+			Favorite
 		}
 		
 		public enum SortTypeAccessory
