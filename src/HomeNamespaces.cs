@@ -1,4 +1,3 @@
 // Namespaces that the menu's files import and take nothing from.
 namespace TutorialFlow { }
 namespace CallbackDefs { }
-namespace App.Msg { }
