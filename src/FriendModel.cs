@@ -9,6 +9,14 @@ public class FriendModel : BaseModel
 {
 	public Param result = new Param();
 
+	/// <summary>A page of the players the player follows (FollowURL) or is followed by (FollowerURL).</summary>
+	public class RequestFriendList
+	{
+		public static string FollowURL = "ajax/friend/followlist";
+		public static string FollowerURL = "ajax/friend/followerlist";
+		public int page;
+	}
+
 	[Serializable]
 	public class Param
 	{
