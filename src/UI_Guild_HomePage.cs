@@ -462,9 +462,9 @@ public class UI_Guild_HomePage : FeatureBase
 		marketObj.Open(CNMarketModel.MarketType.Score);
 		// The menu is hidden while the market is open and shown again on close, whatever the close
 		// result.
-		marketObj.setIsHideMenu(true);
+		marketObj.setIsHideMenu(true, true);
 		marketObj.OnClose = (closeSuccess) => {
-			marketObj.setIsHideMenu(false);
+			marketObj.setIsHideMenu(false, false);
 		};
 	}
 }

@@ -76,7 +76,7 @@ public class UI_Guild_MemberItem : UI_FriendListItem
 	{
 		if (m_DispType == UI_FriendListItem.DispType.GUILD_MEMBER)
 		{
-			if (m_InfoType == UI_FriendListItem.InfoType.NORMAL)
+			if (m_InfoType == UI_FriendListItem.InfoType.DEFAULT)
 			{
 				// Only the chairman gets the rank sprite, and only in the normal info view.
 				m_RankingSprite.gameObject.SetActive(m_MemberInfo.guildInfo.GuildPosition == GuildModel.Info.GUILD_POSITION.CHAIRMAN);
