@@ -21,7 +21,7 @@ public class GameHost
 		{ "Common", new[] { "GlobalDataManager", "ResourceManager", "NetworkManager", "MessageManager", "SoundManager",
 			"GraphicsManager", "TimeManager", "TransitionManager", "NotificationManager", "CachedObjectManager",
 			"EffectManager", "CharacterManager", "CameraManager", "PathFindingManager", "CutSceneManager",
-			"CharaIconManager", "UIManager", "SceneManager" } },
+			"CharaIconManager", "ShopReceiver", "NativeReceiver", "UIManager", "SceneManager" } },
 		{ "OutGame", new[] { "OutGameManager" } },
 		{ "InGame", new[] { "InGameManager", "StageManager", "CoopManager" } },
 		{ "Town", new[] { "TownManager" } },
