@@ -328,9 +328,13 @@ namespace UnityEngine.Internal
 			return !Coroutines.AnyDue(horizon) && !Invokes.AnyDue(horizon);
 		}
 	
+		// Called by Reset: outside services kept in process (the chat service) start afresh with the world.
+		public static event Action Resetting;
+
 		// Drops the whole world (every object gets OnDisable/OnDestroy), coroutines, Invokes and time.
 		public static void Reset()
 		{
+			if (Resetting != null) Resetting();
 			foreach (GameObject go in s_Roots.ToArray()) DestroyNow(go);
 			s_Roots.Clear();
 			s_Behaviours.Clear();
