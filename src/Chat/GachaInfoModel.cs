@@ -863,7 +863,7 @@ public class PlayerModel : BaseModel
 		public DeckModel.Param opp_pvp_deck = new DeckModel.Param();
 		public PvpDeckUpdateModel.LeaderCard pvp_extra_info = new PvpDeckUpdateModel.LeaderCard();
 		public TownModel.Param town = new TownModel.Param();
-		public ExploreModel.Param currentExplore = new ExploreModel.Param();
+		public UserExploreModel.Param currentExplore = new UserExploreModel.Param();
 		public GuildModel guildData = new GuildModel();
 		public MyPointInfos userPointInfos = new MyPointInfos();
 		
