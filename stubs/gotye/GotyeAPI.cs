@@ -290,7 +290,7 @@ namespace gotye
 		public GotyeStatusCode StopTalk()
 		{
 			if (m_TalkTarget == null) return GotyeStatusCode.CODE_VOICE_BUSY;
-			int duration = (int)((Time.realtimeSinceStartup - m_TalkStart) * 1000f);
+			int duration = (int)Math.Round((Time.realtimeSinceStartup - m_TalkStart) * 1000f);
 			if (m_TalkLimit > 0) duration = Math.Min(duration, m_TalkLimit);
 			GotyeChatTarget target = m_TalkTarget;
 			m_TalkTarget = null;
