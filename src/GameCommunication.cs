@@ -626,18 +626,23 @@ public class GameCommunication : Singleton<GameCommunication> {
             if (m_RoomListener == null) {
                 m_RoomListener = GenerateRoomListener();
             }
+            if (m_GroupListener == null) {
+                m_GroupListener = GenerateGroupListener();
+            }
             if (add) {
                 DebugGotyeLog("Add All Listeners");
                 m_GotyeAPI.AddListener(m_LoginListener);
                 m_GotyeAPI.AddListener(m_ChatListener);
                 m_GotyeAPI.AddListener(m_RoomListener);
                 m_GotyeAPI.AddListener(m_PlayListener);
+                m_GotyeAPI.AddListener(m_GroupListener);
             } else {
                 DebugGotyeLog("Remove All Listeners");
                 m_GotyeAPI.RemoveListener(m_LoginListener);
                 m_GotyeAPI.RemoveListener(m_ChatListener);
                 m_GotyeAPI.RemoveListener(m_RoomListener);
                 m_GotyeAPI.RemoveListener(m_PlayListener);
+                m_GotyeAPI.RemoveListener(m_GroupListener);
             }
         }
     }
