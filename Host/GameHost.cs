@@ -26,6 +26,7 @@ public class GameHost
 		{ "InGame", new[] { "InGameManager", "StageManager", "CoopManager" } },
 		{ "Town", new[] { "TownManager" } },
 		{ "Pvpai", new[] { "PvpManager" } },
+		{ "EmptyScene", new[] { "EmptyScene" } },
 	};
 
 	// Simulated seconds a command may run before it returns while the game is still busy.

@@ -56,6 +56,7 @@ public class OutGameManager : Singleton<OutGameManager>
         Point,  //ポイントイベント
         PointEvent,
         Result, //結果発表
+        Quest,
     }
 
 	public abstract class State_Base : StateBase<OutGameManager>
@@ -210,7 +211,7 @@ public class OutGameManager : Singleton<OutGameManager>
 
 			}//Issue:5C559
 			else if (Singleton<GlobalDataManager>.I.m_Tutorial != null && Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial()
-				&& Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep < TutorialFlowManager.Step.GAME_GAME_01)
+				&& Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep < Tutorual.Step.EXTRA_MENU)
 			{
 				if (ExtraMenu.gameObject.activeSelf)
 				{

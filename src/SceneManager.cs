@@ -11,6 +11,9 @@ public class SceneManager : Singleton<SceneManager>
     /// <summary>シーン</summary>
     public enum Scene
     {
+        /// <summary>No scene yet (the scene before the first change).</summary>
+        None,
+
         /// <summary>共通</summary>
         Common,
 
