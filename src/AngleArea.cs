@@ -14,10 +14,10 @@ public class AngleArea : MonoBehaviour
 	public float radius;
 	public float endValue;
 
-	/// <summary>Everyone but the owner.</summary>
-	public System.Predicate<Character> FilterOwner
+	/// <summary>Everyone but the owner itself.</summary>
+	public System.Func<Character, Character, bool> FilterOwner
 	{
-		get { return c => c != owner; }
+		get { return (areaOwner, chara) => areaOwner != chara; }
 	}
 
 	bool IsInside(Vector3 position, float extraRadius)
@@ -42,7 +42,7 @@ public class AngleArea : MonoBehaviour
 		return ext.transform != null && IsInside(ext.transform.position, ext.radius);
 	}
 
-	public void GetCharactersInside(ref List<Character> result, System.Predicate<Character> filter)
+	public void GetCharactersInside(ref List<Character> result, System.Func<Character, Character, bool> filter)
 	{
 		if (!Singleton<CharacterManager>.IsValid())
 		{
@@ -50,7 +50,7 @@ public class AngleArea : MonoBehaviour
 		}
 		foreach (Character chara in Singleton<CharacterManager>.I.characters)
 		{
-			if (chara == null || chara.IsDead() || (filter != null && !filter(chara)))
+			if (chara == null || chara.IsDead() || (filter != null && !filter(owner, chara)))
 			{
 				continue;
 			}
@@ -61,14 +61,14 @@ public class AngleArea : MonoBehaviour
 		}
 	}
 
-	public List<Character> GetCharactersInside(System.Predicate<Character> filter)
+	public List<Character> GetCharactersInside(System.Func<Character, Character, bool> filter)
 	{
 		List<Character> result = new List<Character>();
 		GetCharactersInside(ref result, filter);
 		return result;
 	}
 
-	public void GetPlacementObjectsInside(ref List<PlacementObject> result, System.Predicate<PlacementObject> filter)
+	public void GetPlacementObjectsInside(ref List<PlacementObject> result, System.Func<Character, PlacementObject, bool> filter)
 	{
 		if (!Singleton<StageManager>.IsValid())
 		{
@@ -77,7 +77,7 @@ public class AngleArea : MonoBehaviour
 		foreach (StageObject so in Singleton<StageManager>.I.stageObjects)
 		{
 			PlacementObject po = so as PlacementObject;
-			if (po == null || po.IsDead() || (filter != null && !filter(po)))
+			if (po == null || po.IsDead() || (filter != null && !filter(owner, po)))
 			{
 				continue;
 			}

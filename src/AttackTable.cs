@@ -26,6 +26,7 @@ public class AttackTable
 		public int num1;
 		public int num2;
 		public float adjust = 1.0f;
+		public int knockBackSpeed;
 		public bool isLongRange;
 
 		public int Num0

@@ -51,7 +51,7 @@ public partial class Character : StageObject
 	{
 	}
 
-	public override Transform GetWeakPointTransform(StageObject attacker)
+	public override Transform GetWeakPointTransform(StageObject attacker = null)
 	{
 		return rootTransform;
 	}
@@ -963,7 +963,7 @@ public partial class Character : StageObject
 		return action;
 	}
 
-	public CharacterStateAction PlayActionPath(string skillPath, ActingActionMode actingActiong, bool isNoDamage)
+	public CharacterStateAction PlayActionPath(string skillPath, ActingActionMode actingActiong, bool isNoDamage = false)
 	{
 		CharacterStateAction state = new CharacterStateAction(this);
 		state.SetupSkillPath(skillPath, actingActiong);

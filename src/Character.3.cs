@@ -701,7 +701,7 @@ public partial class Character : StageObject
 				{
 					return false;
 				}
-				return ( lActionSkillData.category == category );
+				return ( (int)lActionSkillData.category == category );
 			}
 		}
 

@@ -180,7 +180,7 @@ public partial class Character : StageObject
 			Character character3 = attacker as Character;
 			if (character3 != null)
 			{
-				AttackTable.HitData healData2 = character3.CreateHealData(hitData, upRate, true);
+				HealData healData2 = character3.CreateHealData(hitData, upRate, true);
 				return SetupRegen(healData2, hitData);
 			}
 			break;
@@ -190,7 +190,7 @@ public partial class Character : StageObject
 			Character character2 = attacker as Character;
 			if (character2 != null)
 			{
-				AttackTable.HitData healData = character2.CreateHealData(hitData, upRate, true);
+				HealData healData = character2.CreateHealData(hitData, upRate, true);
 				return SetupPartyRegen(healData, hitData, true);
 			}
 			break;
@@ -229,7 +229,7 @@ public partial class Character : StageObject
 			Character character4 = attacker as Character;
 			if (character4 != null)
 			{
-				AttackTable.HitData spHealData = character4.CreateSpHealData(hitData, upRate, true, attacker);
+				SpHealData spHealData = character4.CreateSpHealData(hitData, upRate, true, attacker);
 				return SetupPartySpRegen(spHealData, hitData, true);
 			}
 			break;
@@ -259,7 +259,7 @@ public partial class Character : StageObject
 			Character character6 = attacker as Character;
 			if (character6 != null)
 			{
-				AttackTable.HitData healData4 = character6.CreateHealData(hitData, upRate, true);
+				HealData healData4 = character6.CreateHealData(hitData, upRate, true);
 				return SetupSimpleRegen(healData4, hitData);
 			}
 			break;
@@ -269,7 +269,7 @@ public partial class Character : StageObject
 			Character character5 = attacker as Character;
 			if (character5 != null)
 			{
-				AttackTable.HitData healData3 = character5.CreateSpHealData(hitData, upRate, true, attacker);
+				SpHealData healData3 = character5.CreateSpHealData(hitData, upRate, true, attacker);
 				return SetupSimpleSpRegen(healData3, hitData);
 			}
 			break;

@@ -273,9 +273,21 @@ public class EnemyAIController : AIControllerBase
 {
 }
 
-/// <summary>The AI of a player in PvP.</summary>
+/// <summary>The AI of a player in PvP: it also answers the timing of the hits it takes.</summary>
 public class PvpAIController : AIControllerBase
 {
+	public DamageData lastTimingDamage;
+
+	/// <summary>A hit about to land: the AI may guard against it when it stands idle.</summary>
+	public void OnTiming(DamageData damage)
+	{
+		lastTimingDamage = damage;
+		if (owner != null && owner.StateContext.CurrentState is CharacterStateIdle)
+		{
+			owner.Guard();
+		}
+	}
+
 	public void SetupAIController(Refer.WeaponType type, int level)
 	{
 		SetupAIController("AISystem/Pvp/" + (int)type);

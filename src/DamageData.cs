@@ -571,7 +571,7 @@ public class DamageData {
     /// 表示フォント色種別.
     /// </param>
     public void Setup(AttackCollision.Attack attack, StageObject attacker, int skillId, StageObject.Defence defence, AttackTable.HitData hitData,
-        bool isBackAttack, bool isSlipDamage, bool isForcedCutSpAdd,
+        bool isBackAttack = false, bool isSlipDamage = false, bool isForcedCutSpAdd = false,
         DamageFont.ColorType fontColorType = DamageFont.ColorType.ToEnemy, bool isDistanceAttenator = true) {
 
         // Fills this instance from one hit. The order matters: critical and the PvP matchup must

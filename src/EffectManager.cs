@@ -649,7 +649,7 @@ public partial class EffectManager : Singleton<EffectManager>
             if (effectAssetsModel == null) {
                 return null;
             }
-            AssetModel assetModel = effectAssetsModel.assetBundle;
+            var assetModel = effectAssetsModel.assetBundle;
             original = assetModel.Load(AssetModel.Effect.GetAssetPath(id));
         }
 

@@ -36,6 +36,11 @@ public class InGameManager : Singleton<InGameManager>
 		{
 			get { return data.spawnId; }
 		}
+
+		public bool IsAlive
+		{
+			get { return questData.hp > 0; }
+		}
 	}
 
 	public class TreasureBox : Data

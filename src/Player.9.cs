@@ -875,7 +875,7 @@ public class ShadowClone : MonoBehaviour
         shootTransform = transform.FindChild("ShootPos");
     }
 
-    private void Update()
+    protected virtual void Update()
     {
         // 生成保証時間を更新
         UpdateGuaranteeTime();
@@ -888,7 +888,7 @@ public class ShadowClone : MonoBehaviour
     }
 
     // Trigger
-    private void OnTriggerEnter(Collider collider)
+    protected virtual void OnTriggerEnter(Collider collider)
     {
         // The clone cannot be destroyed by contact until its guarantee time has run out after
         // spawning.

@@ -46,7 +46,9 @@ namespace Refer
 		Carrying, RuleNoChange, RuleNoSkill, RuleNoRolling, RuleNoRun,
 		// effects of a hit that are no lasting status
 		KnockBack, StatusRecovery, Destruct, Drain, DrainL, DrainI, DrainLI, DrainMyself, DrainFriend, DrainSpMyself, DrainSpFriend,
-		Num
+		// the slot of "any ailment" in the tables of bad-status killers
+		BadStatus = 104,
+		Num = 105
 	}
 
 	public enum StatusAilment { None = 0, Burning, Slowdown, Shock, Poison, Darkness, Freeze, DevilFreeze, DarkPoison, Sleep }

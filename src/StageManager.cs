@@ -316,6 +316,14 @@ public class StageManager : Singleton<StageManager>
 		return stageObjects.FindAll(so => so != null && so is StageEvent && ((StageEvent)so).EventID == eventId);
 	}
 
+	/// <summary>A stage object goes from the stage.</summary>
+	public void DestroyObject(StageObject so)
+	{
+		stageObjects.Remove(so);
+		stageObjectIds.Remove(so);
+		Destroy(so.gameObject);
+	}
+
 	public EnemySpawnPoint GetEnemySpawnPoint(int spawnPointId)
 	{
 		return stageObjects.Find(so => so is EnemySpawnPoint && ((EnemySpawnPoint)so).EventID == spawnPointId) as EnemySpawnPoint;

@@ -510,12 +510,18 @@ public class StageObject : MonoBehaviour {
 	}
 	private List<WeakPoint> weakpoint_cache = new List<WeakPoint>();
 
+	/// <summary>The slots of the bad-status killer tables that stand for kinds of ailments.</summary>
+	public enum BadStatusKiller {
+		BadStatus = Refer.Status.BadStatus,	// any ailment
+	}
+
 	public enum CoopModeType{
 		ORIGINAL,	// ダメージ判定、ドロップアイテムを持つなどの親としてふるまっているか
 		MIRROR,		// 通信対戦では、ダメージ判定、ドロップアイテムなどの親でない
 		PUPPET,		// ほかプレイヤに操作を委譲する
 
 		STANDALONE,	// 通信なしでフィールドを動き回る
+		OFFLINE,	// 通信のないクエスト
 	}
 	#endregion // 構造体
 
@@ -806,7 +812,7 @@ public class StageObject : MonoBehaviour {
 		attackData.DamageUpRate = 0f;
 
 		var data = new DamageData();	// ダメージ計算のためのデータ
-		data.Setup( attackData, this, -1, defence, hitData, IsBack:true, IsUp:false, IsCritical:false, damageColorTypeOnHitEffect:DamageFont.ColorType.ToEnemy, isJustTry:true );
+		data.Setup( attackData, this, -1, defence, hitData, true, false, false, DamageFont.ColorType.ToEnemy, true );
 		return CalculateDamage( data );		// ダメージ計算処理の実行
 	}
 
@@ -1069,7 +1075,7 @@ public class StageObject : MonoBehaviour {
 	/// </summary>
 	/// <returns>ウィークポイント情報</returns>
 	/// <param name="attacker">攻撃を仕掛けてくるObject</param>
-	virtual public Transform GetWeakPointTransform(StageObject attacker) {
+	virtual public Transform GetWeakPointTransform(StageObject attacker = null) {
 		return myTransform;
 	}
 	
