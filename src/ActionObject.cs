@@ -13,12 +13,20 @@ public class ActionObject
 	/// A call at a time of the step. Each argument is written with its kind: "f:1.5", "i:3",
 	/// "s:2,5", "b:true", "v:0,1,0"; one argument is passed alone, several as an object[].
 	/// </summary>
+	/// <summary>The effect a call shows (0: none).</summary>
+	[System.Serializable]
+	public class EffectInfo
+	{
+		public int id;
+	}
+
 	[System.Serializable]
 	public class Event
 	{
 		public float time;
 		public string function;
 		public List<string> args = new List<string>();
+		public EffectInfo effect = new EffectInfo();
 
 		public object GetArgument()
 		{

@@ -14,6 +14,11 @@ public class ActionObjectTable : ScriptableObject
 	[System.NonSerialized]
 	public ActionObject currentActionObj;
 
+	public List<ActionObject> ActionObjects
+	{
+		get { return actionObjects; }
+	}
+
 	/// <summary>An action from its JSON text.</summary>
 	public static ActionObjectTable FromText(string json)
 	{

@@ -9,6 +9,20 @@ public class CachedObjectManager : Singleton<CachedObjectManager>
 {
 	Dictionary<GameObject, List<CachedObject>> pools = new Dictionary<GameObject, List<CachedObject>>();
 
+	/// <summary>Makes count copies of the prefab ahead of their use.</summary>
+	public void PreCacheObject(GameObject prefab, int count)
+	{
+		List<CachedObject> made = new List<CachedObject>();
+		for (int i = 0; i < count; ++i)
+		{
+			made.Add(BorrowObject(prefab));
+		}
+		foreach (CachedObject cached in made)
+		{
+			cached.gameObject.SetActive(false);
+		}
+	}
+
 	public CachedObject BorrowObject(GameObject prefab)
 	{
 		List<CachedObject> pool;

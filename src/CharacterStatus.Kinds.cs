@@ -448,7 +448,17 @@ public class CharacterStatusPartyRegen : CharacterStatus
 
 	protected override void OnTick(float deltaTime)
 	{
-		tickTime += deltaTime;
+		// In PvP the manager ticks the party regens itself.
+		if (!Singleton<PvpManager>.IsValid())
+		{
+			UpdatePartyRegen();
+		}
+	}
+
+	/// <summary>Heals each second of the regen.</summary>
+	public void UpdatePartyRegen()
+	{
+		tickTime += DeltaTime;
 		if (tickTime >= 1.0f)
 		{
 			tickTime -= 1.0f;
@@ -483,7 +493,17 @@ public class CharacterStatusSpPartyRegen : CharacterStatus
 
 	protected override void OnTick(float deltaTime)
 	{
-		tickTime += deltaTime;
+		// In PvP the manager ticks the party regens itself.
+		if (!Singleton<PvpManager>.IsValid())
+		{
+			UpdatePartyRegen();
+		}
+	}
+
+	/// <summary>Heals each second of the regen.</summary>
+	public void UpdatePartyRegen()
+	{
+		tickTime += DeltaTime;
 		if (tickTime >= 1.0f)
 		{
 			tickTime -= 1.0f;

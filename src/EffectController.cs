@@ -25,6 +25,12 @@ public class EffectController : MonoBehaviour
 	float lifeTime = -1.0f;
 	float elapsed;
 
+	public Vector3 Position
+	{
+		get { return transform.position; }
+		set { transform.position = value; }
+	}
+
 	public Transform myTransform
 	{
 		get { return transform; }

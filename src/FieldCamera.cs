@@ -1,31 +1,37 @@
 using UnityEngine;
 
-/// <summary>A point around a centre: distance, elevation above the ground plane and azimuth, in degrees.</summary>
+/// <summary>A point around a centre: distance d, pitch v above the ground plane and yaw h, in degrees.</summary>
 [System.Serializable]
 public struct Polar
 {
-	public float distance;
-	public float elevation;
-	public float azimuth;
+	public float d;
+	public float v;
+	public float h;
 
-	public Polar(float distance, float elevation, float azimuth)
+	public Polar(float d, float v, float h)
 	{
-		this.distance = distance;
-		this.elevation = elevation;
-		this.azimuth = azimuth;
+		this.d = d;
+		this.v = v;
+		this.h = h;
 	}
 
-	/// <summary>The offset from the centre to the point.</summary>
+	/// <summary>The polar of an offset from the centre.</summary>
+	public Polar(Vector3 offset)
+	{
+		d = offset.magnitude;
+		v = d > 0.0f ? Mathf.Asin(offset.y / d) * Mathf.Rad2Deg : 0.0f;
+		h = Mathf.Atan2(-offset.x, -offset.z) * Mathf.Rad2Deg;
+	}
+
+	/// <summary>The offset from the centre to the point: back from it by d, turned by v and h.</summary>
 	public Vector3 ToVector()
 	{
-		float e = elevation * Mathf.Deg2Rad;
-		float a = azimuth * Mathf.Deg2Rad;
-		return new Vector3(Mathf.Cos(e) * Mathf.Sin(a), Mathf.Sin(e), Mathf.Cos(e) * Mathf.Cos(a)) * distance;
+		return Quaternion.Euler(v, h, 0.0f) * (Vector3.back * d);
 	}
 
 	public static Polar Lerp(Polar from, Polar to, float t)
 	{
-		return new Polar(Mathf.Lerp(from.distance, to.distance, t), Mathf.Lerp(from.elevation, to.elevation, t), Mathf.LerpAngle(from.azimuth, to.azimuth, t));
+		return new Polar(Mathf.Lerp(from.d, to.d, t), Mathf.Lerp(from.v, to.v, t), Mathf.LerpAngle(from.h, to.h, t));
 	}
 }
 
@@ -92,7 +98,7 @@ public class FieldCamera : MonoBehaviour
 	/// <summary>The polar from high above, for looking over the whole field.</summary>
 	public Polar GetHighPolar()
 	{
-		return new Polar(endPolar.distance, 70.0f, endPolar.azimuth);
+		return new Polar(endPolar.d, 70.0f, endPolar.h);
 	}
 
 	public void ForcedPolar(Polar polar, float time)
@@ -126,7 +132,7 @@ public class FieldCamera : MonoBehaviour
 		float t = forcedTime > 0.0f ? Mathf.Clamp01(forcedElapsed / forcedTime) : 1.0f;
 		currentPolar = Polar.Lerp(currentPolar, goal, t);
 		Vector3 center = TargetCharacter.transform.position;
-		currentPolar.distance = Mathf.Clamp(currentPolar.distance, minDistance, maxDistance);
+		currentPolar.d = Mathf.Clamp(currentPolar.d, minDistance, maxDistance);
 		transform.position = center + currentPolar.ToVector();
 		if (shakeTime > 0.0f)
 		{

@@ -11,9 +11,17 @@ public class GachaInfoModel : BaseModel
 		ENABLE = 1,
 	}
 
+	/// <summary>Whether the user is in a gacha event (1) or not (0).</summary>
+	public class UserGachaInfo
+	{
+		public int isInEvent;
+	}
+
 	public class Param
 	{
 		public List<GachaMaster> gachaMasterList = new List<GachaMaster>();
+		public string termsRune = string.Empty;
+		public UserGachaInfo userGachaInfo = new UserGachaInfo();
 	}
 
 	public Param result;

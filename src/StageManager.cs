@@ -44,6 +44,7 @@ public class StageManager : Singleton<StageManager>
 	public GameObject fieldRoot;
 	public FieldModel FieldModel;
 	public FieldCamera mainCamera;
+	public Vector2 baseObliqueness;
 	public StageEventListener StageEventListener;
 	public int StartEventId = -1;
 	public bool IsWhileStageChange;
@@ -167,10 +168,7 @@ public class StageManager : Singleton<StageManager>
 		if (stage.map != null)
 		{
 			CreateFieldModelRequest(stage.map.MapChipID, null);
-			foreach (PlacementObject.SaveData placed in stage.map.Objects)
-			{
-				PopPlacementObject(placed.PrefabId, placed.position, placed.rotation, placed.scale, placed.eventID);
-			}
+			PopObjects(stage.map);
 			ApplyEnvironment(stage.map);
 		}
 		if (onComplete != null)
@@ -234,7 +232,7 @@ public class StageManager : Singleton<StageManager>
 
 	public static GlobalDataManager.StageEnvironment GetEnvironment(StageData map)
 	{
-		return Singleton<GlobalDataManager>.I.GetStageEnvironment(map.Category, map.TimeZone, map.Weather)
+		return Singleton<GlobalDataManager>.I.GetStageEnvironment(map.StageCategory1, map.TimeZone1, map.Weather1)
 			?? new GlobalDataManager.StageEnvironment();
 	}
 
@@ -246,6 +244,15 @@ public class StageManager : Singleton<StageManager>
 		if (mainCamera != null && mainCamera.camera != null)
 		{
 			mainCamera.camera.backgroundColor = environment.backColor;
+		}
+	}
+
+	/// <summary>The objects placed on the map.</summary>
+	public void PopObjects(StageData map)
+	{
+		foreach (PlacementObject.SaveData placed in map.Objects)
+		{
+			PopPlacementObject(placed.PrefabId, placed.position, placed.rotation, placed.scale, placed.eventID);
 		}
 	}
 
