@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The data of a stage map (AssetModel.StageData): its map chips, the objects and doors placed on
-/// it, its environment, its camera and its music.
+/// it, its environment and its camera.
 /// </summary>
 public class StageData : DataClassBase
 {
@@ -23,10 +23,4 @@ public class StageData : DataClassBase
 	public float OutLineSizeMin;
 	public float OutLineSizeMax;
 	public float Obliqueness;
-
-	public string DefaultBgmID = string.Empty;
-	public string DefaultBgmID2 = string.Empty;
-	public bool IsBoss;
-	public List<StageEvent.SaveData> Events = new List<StageEvent.SaveData>();
-	public Vector3 StartPosition;
 }

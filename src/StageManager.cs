@@ -44,6 +44,7 @@ public class StageManager : Singleton<StageManager>
 	public GameObject fieldRoot;
 	public FieldModel FieldModel;
 	public FieldCamera mainCamera;
+	public Vector2 baseObliqueness;
 	public StageEventListener StageEventListener;
 	public int StartEventId = -1;
 	public bool IsWhileStageChange;
@@ -167,10 +168,7 @@ public class StageManager : Singleton<StageManager>
 		if (stage.map != null)
 		{
 			CreateFieldModelRequest(stage.map.MapChipID, null);
-			foreach (PlacementObject.SaveData placed in stage.map.Objects)
-			{
-				PopPlacementObject(placed.PrefabId, placed.position, placed.rotation, placed.scale, placed.eventID);
-			}
+			PopObjects(stage.map);
 			ApplyEnvironment(stage.map);
 		}
 		if (onComplete != null)
@@ -249,6 +247,15 @@ public class StageManager : Singleton<StageManager>
 		}
 	}
 
+	/// <summary>The objects placed on the map.</summary>
+	public void PopObjects(StageData map)
+	{
+		foreach (PlacementObject.SaveData placed in map.Objects)
+		{
+			PopPlacementObject(placed.PrefabId, placed.position, placed.rotation, placed.scale, placed.eventID);
+		}
+	}
+
 	/// <summary>A placed object of the stage made from its prefab, registered with an id.</summary>
 	public StageObject PopPlacementObject(int prefabId, Vector3 position, Quaternion rotation, Vector3 localScale, int eventId)
 	{
@@ -314,6 +321,14 @@ public class StageManager : Singleton<StageManager>
 	public List<StageObject> GetObjects(int eventId)
 	{
 		return stageObjects.FindAll(so => so != null && so is StageEvent && ((StageEvent)so).EventID == eventId);
+	}
+
+	/// <summary>A stage object goes from the stage.</summary>
+	public void DestroyObject(StageObject so)
+	{
+		stageObjects.Remove(so);
+		stageObjectIds.Remove(so);
+		Destroy(so.gameObject);
 	}
 
 	public EnemySpawnPoint GetEnemySpawnPoint(int spawnPointId)
