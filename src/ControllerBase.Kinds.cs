@@ -288,7 +288,7 @@ public class PvpAIController : AIControllerBase
 		}
 	}
 
-	public void SetupAIController(Refer.WeaponType type, int level)
+	public void SetupAIController(Refer.WeaponType type)
 	{
 		SetupAIController("AISystem/Pvp/" + (int)type);
 	}
