@@ -22,5 +22,5 @@ public class StageData : DataClassBase
 	public Vector3 CameraOffset;
 	public float OutLineSizeMin;
 	public float OutLineSizeMax;
-	public float Obliqueness;
+	public Vector2 Obliqueness;
 }
