@@ -21,9 +21,9 @@ public class GameHost
 		{ "Common", new[] { "GlobalDataManager", "ResourceManager", "NetworkManager", "MessageManager", "SoundManager",
 			"GraphicsManager", "TimeManager", "TransitionManager", "NotificationManager", "CachedObjectManager",
 			"EffectManager", "CharacterManager", "CameraManager", "PathFindingManager", "CutSceneManager",
-			"CharaIconManager", "UIManager", "SceneManager" } },
+			"CharaIconManager", "CoopManager", "UIManager", "SceneManager" } },
 		{ "OutGame", new[] { "OutGameManager" } },
-		{ "InGame", new[] { "InGameManager", "StageManager", "CoopManager" } },
+		{ "InGame", new[] { "InGameManager", "StageManager" } },
 		{ "Town", new[] { "TownManager" } },
 		{ "Pvpai", new[] { "PvpManager" } },
 	};

@@ -1,0 +1,20 @@
+/// <summary>
+/// The room's own packets (lobby and match), sent through CoopManager beside the in-game ones.
+/// </summary>
+public class Coop_Model_ClientStatus : Coop_Model_Base
+{
+	// CoopManager.ClientStatus of the sender.
+	public int status;
+}
+
+public class Coop_Model_ClientAction : Coop_Model_Base
+{
+	// Refer.EmotionType shown by the sender's lobby character.
+	public int actionId;
+}
+
+public class Coop_Model_RoomLeave : Coop_Model_Base
+{
+	// Access id (slot) of the client that left.
+	public int accessId;
+}
