@@ -1,7 +1,5 @@
 using System;
 
-using CoopManager = CoopLogic.CoopHelper.Manager.CoopManager; // there's a "Manager" class in a different namespace
-
 /// <summary>
 /// 传送门消息
 /// </summary>
