@@ -21,7 +21,7 @@ public class GameHost
 		{ "Common", new[] { "GlobalDataManager", "ResourceManager", "NetworkManager", "MessageManager", "SoundManager",
 			"GraphicsManager", "TimeManager", "TransitionManager", "NotificationManager", "CachedObjectManager",
 			"EffectManager", "CharacterManager", "CameraManager", "PathFindingManager", "CutSceneManager",
-			"CharaIconManager", "CoopManager", "UIManager", "SceneManager" } },
+			"CharaIconManager", "CoopManager", "ShopReceiver", "NativeReceiver", "UIManager", "SceneManager" } },
 		{ "OutGame", new[] { "OutGameManager" } },
 		{ "InGame", new[] { "InGameManager", "StageManager" } },
 		{ "Town", new[] { "TownManager" } },
