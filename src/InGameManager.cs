@@ -177,10 +177,10 @@ public class InGameManager : Singleton<InGameManager>
 				treasure.data = box;
 				stage.treasureBoxs.Add(treasure);
 			}
-			stages[stageData.id] = stage;
+			stages[stageData.stageId] = stage;
 			if (stages.Count == 1)
 			{
-				currentStageId = stageData.id;
+				currentStageId = stageData.stageId;
 			}
 		}
 	}
@@ -293,7 +293,7 @@ public class InGameManager : Singleton<InGameManager>
 
 	public void ClearMessageDialog()
 	{
-		Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.OK);
+		Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.None);
 	}
 
 	/// <summary>The mission's description; a continue offer when it may be continued.</summary>

@@ -204,7 +204,7 @@ public partial class Player : Character
 		{
 			// The timer only counts while stage input is enabled. Otherwise it resets, so
 			// cutscenes and menus never add to it.
-			if (Singleton<StageManager>.I.StateContext.CurrentState.IsInputEnable())
+			if (Singleton<StageManager>.I.IsUserControlable())
 			{
 				NonTargetingTimer += Singleton<TimeManager>.I.DeltaTime3D;
 			}

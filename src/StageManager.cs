@@ -404,7 +404,7 @@ public class StageManager : Singleton<StageManager>
 		QuestGenerateModel.Stage.Warp warp = GetWarpDataFromGenerate(box);
 		if (warp != null)
 		{
-			ChangeStage(warp.stageId, warp.destEventId, box.transform.forward);
+			ChangeStage(warp.warpStageId, warp.moveId, box.transform.forward);
 		}
 	}
 
