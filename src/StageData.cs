@@ -2,12 +2,16 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The data of a stage map (AssetModel.StageData): its map chips, the objects and doors placed on
-/// it, its environment and its camera.
+/// The data of a stage map (AssetModel.StageData): its map chips, its music, the objects and doors
+/// placed on it, its environment and its camera.
 /// </summary>
 public class StageData : DataClassBase
 {
 	public int MapChipID;
+	/// <summary>The music of the stage, and of its second half.</summary>
+	public string DefaultBgmID = string.Empty;
+	public string DefaultBgmID2 = string.Empty;
+	public bool IsBoss;
 	public List<PlacementObject.SaveData> Objects = new List<PlacementObject.SaveData>();
 	public List<Door.SaveData> Doors = new List<Door.SaveData>();
 
