@@ -15,6 +15,8 @@ public class GAME_GLOBAL
 	public ServerPartitionsModel partitionList;
 	public ItemShopListModel CachedShopList = new ItemShopListModel ();
 	public int m_TargetUBid;
+	/// <summary>The deck of the cafe that opens with the love screen.</summary>
+	public int m_OpenLoveCoffeeBarIndex;
 	public bool m_UserNeedActive;
 
 	public const string TESTIN_APPKEY = "YOUR_TESTIN_APPKEY";

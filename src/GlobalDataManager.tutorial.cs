@@ -33,6 +33,7 @@ public class Tutorual
 		LocationSelect				= 30,
 		
 		QuestSelect					= LocationSelect,
+		OpenQuestPage				= QuestSelect,
 		HelperSelect				= LocationSelect,
 		Quest2nd					= LocationSelect,	// ＆チームメイントーク
 

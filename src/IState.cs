@@ -19,9 +19,16 @@ public interface IState
 /// <summary>A state machine whatever its owner's type (StageObject.StateContext).</summary>
 public interface IStateContext
 {
-	IState CurrentState { get; }
+	/// <summary>Setting it changes the state at once, without leaving or entering any.</summary>
+	IState CurrentState { get; set; }
 
 	void SetState(IState state, bool isRequiredSync = true);
 
 	void Update();
+
+	/// <summary>The owner is destroyed: the machine stops.</summary>
+	void OnDestroy();
+
+	/// <summary>Draws the state in the editor's scene view.</summary>
+	void OnDrawGizmos();
 }

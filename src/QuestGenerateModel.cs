@@ -95,6 +95,13 @@ public class QuestGenerateModel : BaseModel
 	{
 		public int stageId;
 		public int mapId;
+		/// <summary>The attack the field itself deals (poison ground).</summary>
+		public int atkId;
+		/// <summary>The enemies of the stage, the values of its monsters (by smonId), its treasure boxes and warps.</summary>
+		public List<Enemy> enemies = new List<Enemy>();
+		public List<EnemyParam> smons = new List<EnemyParam>();
+		public List<TreasureBox> treasures = new List<TreasureBox>();
+		public List<Warp> warps = new List<Warp>();
 
 		/// <summary>An enemy of the stage: where it spawns and what it drops.</summary>
 		[Serializable]
@@ -114,6 +121,13 @@ public class QuestGenerateModel : BaseModel
 			public int ornamentId;
 			public int itemId;
 			public int dropExtra;
+			/// <summary>How the enemy stands in the stage (ConstValue.STAGE_PARAM: translucent, dead body, ...).</summary>
+			public int stageParam;
+
+			public bool IsBoss()
+			{
+				return boss != 0;
+			}
 		}
 
 		/// <summary>The values of a stage monster.</summary>
@@ -133,12 +147,27 @@ public class QuestGenerateModel : BaseModel
 			public XorInt exp;
 			public float scale;
 			public float range;
+			/// <summary>The monster's AI (-1 for none).</summary>
+			public int ai;
+			/// <summary>In a time attack: scoreKey1 1 makes the kill add scoreVal1/1000 and a miss take scoreVal1_2/1000.</summary>
+			public int scoreKey1;
+			public int scoreVal1;
+			public int scoreVal1_2;
 		}
 
-		/// <summary>Where a warp of the stage leads.</summary>
+		/// <summary>A treasure box of the stage: its rarity (0 to 2).</summary>
+		[Serializable]
+		public class TreasureBox
+		{
+			public int spawnId;
+			public int rarity;
+		}
+
+		/// <summary>Where a warp (the stage event eventId) leads.</summary>
 		[Serializable]
 		public class Warp
 		{
+			public int eventId;
 			public int warpStageId;
 			public int moveId;
 		}
@@ -181,6 +210,7 @@ public class QuestGenerateModel : BaseModel
 		public ContinueCost continueCostList = new ContinueCost();
 		/// <summary>Messages shown once when play starts.</summary>
 		public List<string> startingDialogs = new List<string>();
+		public bool IsHardMode;
 
 		/// <summary>An adventure quest lends the player an adventure skill (adType, 0 for none), its id on foot and riding.</summary>
 		public int adType;

@@ -9,6 +9,7 @@ public class StateContext<T> : IStateContext
 	public IState CurrentState
 	{
 		get { return m_CurrentState; }
+		set { m_CurrentState = value; }
 	}
 
 	/// <summary>
@@ -47,6 +48,16 @@ public class StateContext<T> : IStateContext
 		{
 			SetState(next);
 		}
+	}
+
+	public void OnDestroy()
+	{
+		m_CurrentState = null;
+	}
+
+	/// <summary>This engine has no scene view to draw in.</summary>
+	public void OnDrawGizmos()
+	{
 	}
 
 	/// <summary>Whether a change to the state is shared with the other players in co-op play.</summary>
