@@ -5,7 +5,6 @@ using UnityEngine;
 using WcatSdk;
 using App;
 using Setting = SettingLocal.Setting;
-using PVPModel;
 
 public class UI_Title : UIController
 {
