@@ -293,7 +293,7 @@ public class UI_Menu : UIController
 					m_BottomBadgePortal.SetBadgeVisible(
 							( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2 || 
 									!Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() || 
-									Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= GlobalDataManager.TUTORIAL_STEP.WORLD_END ) &&
+									Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= Tutorual.Step.World ) &&
 							Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.getLatestCoopQuestId < Singleton<GlobalDataManager>.I.m_Player.status.eventRemind.coopEvent && 
 							Singleton<GlobalDataManager>.I.m_Player.status.eventRemind.coopEvent > 0 );
 				}
@@ -539,7 +539,7 @@ public class UI_Menu : UIController
 
 		// The full download buttons appear once the tutorial reaches WORLD_END or the current area
 		// id is 2 or more. Null tutorial or area data counts as not reached.
-		if( (Singleton<GlobalDataManager>.I.m_Tutorial != null && Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= GlobalDataManager.TUTORIAL_STEP.WORLD_END) || 
+		if( (Singleton<GlobalDataManager>.I.m_Tutorial != null && Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= Tutorual.Step.World) || 
 				(Singleton<GlobalDataManager>.I.m_CurrentArea != null && Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2) )
 		{
 			IsDLComplete = true;
@@ -839,7 +839,7 @@ public class UI_Menu : UIController
 			m_SpriteBottomQuest.spriteName = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableQuest() ? "btn_bottom_quest" : "btn_bottom_quest_off";
 			m_SpriteBottomTown.spriteName = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableTown() ? "btn_bottom_town" : "btn_bottom_town_off";
 			m_SpriteBottomInn.spriteName = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableInn() ? "btn_bottom_deck" : "btn_bottom_deck_off";
-			m_SpriteBottomPortal.spriteName = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnablePortal() && ( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2 || !Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() || Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= GlobalDataManager.TUTORIAL_STEP.WORLD_END ) ? "btn_bottom_portal" : "btn_bottom_portal_off";
+			m_SpriteBottomPortal.spriteName = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnablePortal() && ( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2 || !Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() || Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= Tutorual.Step.World ) ? "btn_bottom_portal" : "btn_bottom_portal_off";
 			m_SpriteBottomGacha.spriteName = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableGacha() ? "btn_bottom_gacha" : "btn_bottom_gacha_off";
 			// The Shop tab always uses its off sprite, and its button is never enabled here.
 			m_SpriteBottomShop.spriteName = "btn_bottom_shop_off";
@@ -852,13 +852,13 @@ public class UI_Menu : UIController
 		m_ButtonBottomInn.isEnabled = m_ButtonBottomInn.collider.enabled = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableInn();
 		// The portal gate matches the sprite and badge rules: area 2 or later, no tutorial, or
 		// WORLD_END, plus the portal being enabled.
-		m_ButtonBottomPortal.isEnabled = m_ButtonBottomPortal.collider.enabled = (Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2 || !Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() || Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= GlobalDataManager.TUTORIAL_STEP.WORLD_END ) && Singleton<GlobalDataManager>.I.m_Tutorial.IsEnablePortal();
+		m_ButtonBottomPortal.isEnabled = m_ButtonBottomPortal.collider.enabled = (Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2 || !Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() || Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= Tutorual.Step.World ) && Singleton<GlobalDataManager>.I.m_Tutorial.IsEnablePortal();
 		m_ButtonBottomGacha.isEnabled = m_ButtonBottomGacha.collider.enabled = Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableGacha();
 
 		m_SpriteBottomQuestLabel.gameObject.SetActive( Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableQuest() );
 		m_SpriteBottomTownLabel.gameObject.SetActive( Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableTown() );
 		m_SpriteBottomInnLabel.gameObject.SetActive( Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableInn() );
-		m_SpriteBottomPortalLabel.gameObject.SetActive( ( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2 || !Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() || Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= GlobalDataManager.TUTORIAL_STEP.WORLD_END ) && Singleton<GlobalDataManager>.I.m_Tutorial.IsEnablePortal() );
+		m_SpriteBottomPortalLabel.gameObject.SetActive( ( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId >= 2 || !Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial() || Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep >= Tutorual.Step.World ) && Singleton<GlobalDataManager>.I.m_Tutorial.IsEnablePortal() );
 		m_SpriteBottomGachaLabel.gameObject.SetActive( Singleton<GlobalDataManager>.I.m_Tutorial.IsEnableGacha() );
 
 		if( m_TutorialFinger != null )
