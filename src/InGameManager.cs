@@ -155,11 +155,11 @@ public class InGameManager : Singleton<InGameManager>
 	void SetupStages()
 	{
 		stages.Clear();
-		if (generate == null || generate.stages == null)
+		if (generate == null || generate.stageDatas == null)
 		{
 			return;
 		}
-		foreach (QuestGenerateModel.Stage stageData in generate.stages)
+		foreach (QuestGenerateModel.Stage stageData in generate.stageDatas)
 		{
 			Stage stage = new Stage();
 			stage.data = stageData;
