@@ -5,8 +5,10 @@
 // enum by name), an object {"x":..} for a struct, the path of an object in the prefab ("" the root,
 // "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them),
 // or {"target": path, "method": name} for a delegate such as EventDelegate (a list of them for a list).
-// The prefab is then a placeholder (Internal/Placeholder.cs): whatever the view leaves out is made when
-// asked for.
+// A [Serializable] class field takes an object of its own fields' values. The prefab is then a
+// placeholder (Internal/Placeholder.cs): whatever the view leaves out is made when asked for; with
+// "exact": true at its top, the objects the view describes hold what it says and no more (a missing
+// component or child is not made when asked for), as a prefab file's objects do.
 //
 //   { "active": true, "components": [ { "type": "UI_Dialog", "m_AnchorObject": "Anchor" } ],
 //     "children": [ { "name": "Anchor", "components": [ { "type": "TweenScale" } ] } ] }
@@ -36,8 +38,9 @@ namespace UnityEngine.Internal
 			foreach (KeyValuePair<Component, JObject> c in components)
 				foreach (JProperty p in c.Value.Properties())
 					if (p.Name != "type") SetField(c.Key, p.Name, p.Value, root);
+			bool exact = view["exact"] != null && (bool)view["exact"];
 			foreach (Transform t in root.m_Transform.SelfAndDescendants())
-				t.m_GameObject.m_Placeholder = true;
+				t.m_GameObject.m_Placeholder = !exact;
 			foreach (KeyValuePair<Component, JObject> c in components)
 				Placeholder.Fill(c.Key);
 			return root;
@@ -115,6 +118,17 @@ namespace UnityEngine.Internal
 					if (c is MonoBehaviour && c.GetType().GetMethod(method, Fields) != null) { handler = (MonoBehaviour)c; break; }
 				if (handler == null) throw new InvalidDataException("view: no " + method + " on " + target.name);
 				return Activator.CreateInstance(type, handler, method);
+			}
+			if (value.Type == JTokenType.Object && type.IsClass && type != typeof(string))
+			{
+				object instance = Cloner.Create(type);
+				foreach (JProperty p in ((JObject)value).Properties())
+				{
+					FieldInfo f = type.GetField(p.Name, Fields);
+					if (f == null) throw new InvalidDataException("view: no field " + type.Name + "." + p.Name);
+					f.SetValue(instance, Value(f.FieldType, p.Value, root));
+				}
+				return instance;
 			}
 			return value.ToObject(type);
 		}
