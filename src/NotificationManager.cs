@@ -10,9 +10,9 @@ public class NotificationManager : Singleton<NotificationManager>
 {
 	private bool m_IsOpen;
 
-	/// <summary>onClose gets the text the page handed back (none here). isOpenBrowser: the page is
-	/// meant for the device's browser rather than the game's view; both are the host's browser here.</summary>
-	public void Open(string url, System.Action<string> onClose = null, bool isOpenBrowser = false)
+	/// <summary>onClose gets the text the page handed back (none here). isTemporaryCache: the view may
+	/// keep the page in its temporary cache (the host's browser keeps its own).</summary>
+	public void Open(string url, System.Action<string> onClose = null, bool isTemporaryCache = false)
 	{
 		m_IsOpen = true;
 		Application.OpenURL(ReplaceUrl(url));

@@ -120,7 +120,7 @@ public class QuestGenerateModel : BaseModel
 			public int weaponId;
 			public int ornamentId;
 			public int itemId;
-			public int dropExtra;
+			public string dropExtra = string.Empty;
 			/// <summary>How the enemy stands in the stage (ConstValue.STAGE_PARAM: translucent, dead body, ...).</summary>
 			public int stageParam;
 

@@ -43,7 +43,12 @@ public static class Util
 	/// <summary>Puts the object and all below it on the named layer.</summary>
 	public static void SetLayerInChildren(Transform root, string layerName)
 	{
-		int layer = LayerMask.NameToLayer(layerName);
+		SetLayerInChildren(root, LayerMask.NameToLayer(layerName));
+	}
+
+	/// <summary>Puts the object and all below it on the layer of the number given.</summary>
+	public static void SetLayerInChildren(Transform root, int layer)
+	{
 		foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
 		{
 			t.gameObject.layer = layer;
