@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Screen transitions over the common UI's fade texture: FadeOut/ColorOut cover the screen (alpha
-/// 0 to 1), FadeIn/ColorIn uncover it, each over a time in seconds of game time, then call back.
+/// 0 to 1), FadeIn/ColorIn uncover it, each over a time in seconds of game time (at least a frame),
+/// then call back.
 /// Touches are blocked by the fade collider while a fade runs and while the screen is covered. A new
 /// fade replaces the one running, from the alpha reached.
 /// </summary>
@@ -106,13 +107,17 @@ public class TransitionManager : Singleton<TransitionManager>
 			CommonUI.ShowHintWindow(false);
 		}
 
+		// Even a fade of no time ends on a later frame, so a caller may go on setting up after asking.
 		float from = Alpha;
-		for (float t = 0f; t < time; t += Time.deltaTime)
+		float t = 0f;
+		do
 		{
-			Alpha = Mathf.Lerp(from, to, t / time);
+			Alpha = time > 0f ? Mathf.Lerp(from, to, t / time) : to;
 			yield return null;
 			if (id != m_FadeId) yield break;
+			t += Time.deltaTime;
 		}
+		while (t < time);
 		Alpha = to;
 		BlockTouch(to > 0f);
 		if (isShowHint && CommonUI != null)
