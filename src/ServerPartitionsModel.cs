@@ -19,6 +19,27 @@ public class ServerPartitionInfo
 }
 
 /// <summary>
+/// A zone's status as the zone list gives it (the title reads 2 as full and 3 as maintenance).
+/// </summary>
+public enum ServerStatus
+{
+    Normal = 1,
+    Full = 2,
+    Maintain = 3,
+}
+
+/// <summary>
+/// The same status as the zone row shows it: the crowded, full, maintenance and recommended marks.
+/// </summary>
+public static class PartitionStatus
+{
+    public const int FULLED = (int)ServerStatus.Full;
+    public const int MAINTAIN = (int)ServerStatus.Maintain;
+    public const int CROWDED = 4;
+    public const int RECOMMEND = 5;
+}
+
+/// <summary>
 /// Response listing game zones. result starts non-null with an empty list.
 /// </summary>
 public class ServerPartitionsModel : BaseModel

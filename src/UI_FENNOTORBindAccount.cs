@@ -74,7 +74,7 @@ public class UI_FENNOTORBindAccount : MonoBehaviour
                     string message = "[443005]您选择的[-][dc2d00]" + GAME_GLOBAL.I.currPartition.name + "[-]\n" +
                                      "[443005]正在维护中！[-]\n" +
                                      "[443005]亲爱的冒险家，建议您选择[-][1c8400]\n<推荐>[-][443005]服务器进行游戏哦~[-]";
-                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, Color.white, 30);
+                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, Color.white, 30, 0, 0);
                     return;
                 }
 

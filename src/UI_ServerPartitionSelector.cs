@@ -244,12 +244,12 @@ public class UI_ServerPartitionSelector : FeatureBase
         if (partitionInfo.status == (int)ServerStatus.Full && !partitionInfo.hasCharacter)
         {
             string msg = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SERVER_FULLED_HINT), partitionInfo.name);
-            Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, msg, Color.white);
+            Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Color.white, msg);
         }
         else if (partitionInfo.status == (int)ServerStatus.Maintain)
         {
             string message = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SERVER_MAINTAIN_HINT), partitionInfo.name);
-            Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, Color.white);
+            Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Color.white, message);
         }
         else
         {

@@ -5,7 +5,7 @@ using UnityEngine;
 using WcatSdk;
 using App;
 using Setting = SettingLocal.Setting;
-using PVPModel;
+using static PVPModel;
 
 public class UI_Title : UIController
 {

@@ -259,7 +259,7 @@ public class WcatSdkObject : Singleton<WcatSdkObject>
 		}
 		else
 		{	
-			GlobalDataManager.SaveData save = Singleton<GlobalDataManager>.I.m_CommonSaveData.read;
+			GlobalDataManager.CommonSaveData.Read save = Singleton<GlobalDataManager>.I.m_CommonSaveData.read;
 			save.titleSkipVersionName = string.Empty;
 			
 			Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.Reset, true);
