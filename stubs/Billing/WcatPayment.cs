@@ -25,6 +25,8 @@ namespace WcatSdk
 
 		static object Answer(string methodName, object[] args)
 		{
+			// The sign-in part of the same Java class (stubs/WcatSdk) gets the calls too.
+			WcatSignIn.Answer(methodName, args);
 			switch (methodName)
 			{
 			case "init":
