@@ -7,7 +7,8 @@ public class AssetBundleTest : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
-		string bundle_path1 = "http://192.168.5.116/source/assets/450/i/Effect.unity3d";
+		// The bundle is read from the asset host of the game server that the setting names.
+		string bundle_path1 = NetworkManager.GetRequestURL("source/assets/450/i/Effect.unity3d", false);
 		string bundle_path2 = "file:///Users/ixviren/Desktop/_Version_i_Area_txt.unity3d";
 		StartCoroutine(LoadMainGameObject(bundle_path1));
 	}
