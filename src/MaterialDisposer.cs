@@ -1,21 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// Frees the materials that the renderers under its object made for themselves when the object
-/// goes (the title background adds it to itself), so they don't outlive the screen.
+/// Added to a loaded model or scenery: when it is destroyed, the materials its renderers made for
+/// themselves go with it.
 /// </summary>
 public class MaterialDisposer : MonoBehaviour
 {
-	private void OnDestroy()
+	void OnDestroy()
 	{
 		foreach (Renderer renderer in GetComponentsInChildren<Renderer>(true))
 		{
-			foreach (Material material in renderer.sharedMaterials)
+			foreach (Material material in renderer.materials)
 			{
-				if (material != null)
-				{
-					Destroy(material);
-				}
+				Destroy(material);
 			}
 		}
 	}
