@@ -4,7 +4,11 @@
 // children) GetComponent<T> adds a missing T, Find of a missing child makes a blank child, and a
 // component added gets, in its null serialized fields, what a loaded prefab would hold: blank child
 // objects for GameObject/Component fields, a few blank elements for arrays and lists of them, empty
-// arrays and lists, empty strings and new instances of [Serializable] classes.
+// arrays and lists, empty strings and new instances of [Serializable] classes, whose own null fields
+// are filled alike (also in instances the code made itself). A stand-in's script (NGUI's) gets only
+// its missing art, since its empty object fields mean its own object or one found when used (and a
+// field of its own type, as an atlas's replacement, is a link, not art); the engine's own components
+// get nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,15 +59,19 @@ namespace UnityEngine.Internal
 		internal static void Fill(Component c)
 		{
 			GameObject go = c.m_GameObject;
-			if (go.m_FillDepth >= MaxFillDepth || c.GetType().Assembly == typeof(Object).Assembly) return;
-			FillFields(c, c.GetType(), go, 0);
+			bool standIn = c.GetType().Assembly == typeof(Object).Assembly;
+			if (go.m_FillDepth >= MaxFillDepth || standIn && !(c is MonoBehaviour)) return;
+			FillFields(c, c.GetType(), go, 0, standIn);
 		}
 
-		static void FillFields(object target, Type type, GameObject owner, int depth)
+		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly)
 		{
 			foreach (FieldInfo f in Cloner.SerializedFields(type))
 			{
-				if (f.GetValue(target) != null) continue;
+				object current = f.GetValue(target);
+				if (current != null && !artOnly && depth < 7 && current.GetType().IsClass && !(current is Object || current is string || current is IList))
+					FillFields(current, current.GetType(), owner, depth + 1, false);
+				if (current != null || artOnly && (!Assets.IsArt(f.FieldType) || f.FieldType == type)) continue;
 				object value = Blank(f.FieldType, f.Name, owner, depth);
 				if (value != null) f.SetValue(target, value);
 			}
@@ -78,8 +86,8 @@ namespace UnityEngine.Internal
 		{
 			if (t == typeof(string)) return "";
 			if (t == typeof(GameObject)) return MakeChild(owner.m_Transform, name);
+			if (Assets.IsArt(t)) return Assets.Blank(t, name);
 			if (typeof(Component).IsAssignableFrom(t)) return BlankComponent(t, name, owner);
-			if (typeof(Object).IsAssignableFrom(t)) return Assets.Blank(t, name);
 			if (t.IsArray)
 			{
 				Type e = t.GetElementType();
@@ -99,7 +107,7 @@ namespace UnityEngine.Internal
 			if (t.IsClass && depth < 7)
 			{
 				object instance = Cloner.Create(t);
-				FillFields(instance, t, owner, depth + 1);
+				FillFields(instance, t, owner, depth + 1, false);
 				return instance;
 			}
 			return null;
