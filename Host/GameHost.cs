@@ -294,11 +294,14 @@ public class GameHost
 		return sb.ToString();
 	}
 
-	// A touch on the object: NGUI's OnClick to its scripts.
+	// A touch on the object: NGUI's OnClick to its scripts. NGUI finds what is touched by its collider,
+	// so an object whose collider is off gets no click (nor does an inactive one, which is not found).
 	void Tap(List<string> args, StringBuilder output)
 	{
 		List<string> rest;
 		GameObject go = TakeObject(args, 0, out rest);
+		Collider[] colliders = go.GetComponents<Collider>();
+		if (colliders.Length > 0 && !colliders.Any(c => c.enabled)) throw new HostError("no click: the collider of " + PathOf(go.transform) + " is off");
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
