@@ -182,6 +182,16 @@ namespace UnityEngine
 			return Pixels[y * m_Width + x];
 		}
 
+		// Samples between the four nearest pixels at texture coordinates (0..1), edges clamped.
+		public Color GetPixelBilinear(float u, float v)
+		{
+			float x = u * m_Width - 0.5f, y = v * m_Height - 0.5f;
+			int x0 = Mathf.FloorToInt(x), y0 = Mathf.FloorToInt(y);
+			Color bottom = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), x - x0);
+			Color top = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), x - x0);
+			return Color.Lerp(bottom, top, y - y0);
+		}
+
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color;
@@ -383,6 +393,7 @@ namespace UnityEngine
 		public Transform[] bones { get; set; }
 		public Transform rootBone { get; set; }
 		public bool updateWhenOffscreen { get; set; }
+		public Bounds localBounds { get; set; }
 	}
 
 	public class LineRenderer : Renderer
