@@ -1,12 +1,8 @@
-// The namespaces that the title's files import and use nothing of, and the setting type UI_Title
-// names in an alias it does not use.
-namespace GAME { internal static class NamespaceMarker { } }
-namespace TownCommon { internal static class NamespaceMarker { } }
-namespace ModuleMaterial { internal static class NamespaceMarker { } }
-
-namespace SettingLocal
-{
-	public class Setting
-	{
-	}
-}
+// Namespaces that the title screen's files import (UI_Title: GAME, SettingLocal.Setting as
+// "Setting"; UI_AccountLoginCN: ResourceLoad; UI_TitleBack: ModuleMaterial; UI_ServerPartitionItem:
+// TownCommon) with no type of theirs in use.
+namespace GAME { }
+namespace SettingLocal.Setting { }
+namespace ResourceLoad { }
+namespace ModuleMaterial { }
+namespace TownCommon { }

@@ -5,6 +5,7 @@ using UnityEngine;
 using WcatSdk;
 using App;
 using Setting = SettingLocal.Setting;
+using static PVPModel;
 
 public class UI_Title : UIController
 {
