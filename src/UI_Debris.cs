@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ConfigModel;
+using static ConfigModel;
 
 /// <summary>
 /// 欠片画面のベースクラス

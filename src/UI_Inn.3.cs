@@ -40,21 +40,21 @@ public partial class UI_Inn : UIController
                         SetupState( state );
 
                         //インに戻ってきたら蔵を開ける
-                        if( state == State.InnTop
+                        if( state == UI_Inn.State.InnTop
                             && Singleton<GlobalDataManager>.I.m_Environment.autoOpenCardEditInn )
                         {
                             // Each auto-open flag is cleared before the nested ChangeState so that
                             // re-entering InnTop from the editor does not open it again in a loop.
                             Singleton<GlobalDataManager>.I.m_Environment.autoOpenCardEditInn = false;
-                            ChangeState( State.InnCardEdit );
+                            ChangeState( UI_Inn.State.InnCardEdit );
                         }
 
                         //インに戻ってきたら武器を開ける
-                        if( state == State.InnTop
+                        if( state == UI_Inn.State.InnTop
                             && Singleton<GlobalDataManager>.I.m_Environment.autoOpenWeapon )
                         {
                             Singleton<GlobalDataManager>.I.m_Environment.autoOpenWeapon = false;
-                            ChangeState( State.InnWeaponEdit );
+                            ChangeState( UI_Inn.State.InnWeaponEdit );
                         }
 
                         //  ソウルボードを開ける

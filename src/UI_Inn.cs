@@ -14,47 +14,6 @@ public partial class UI_Inn : UIController
     private const string WEAPON_NORMAL_COLOR = "[78523A]";
     private const string WEAPON_RARE_COLOR   = "[ff0000]";
 
-	// インの状態
-	public enum State
-	{
-		None,
-
-		InnEnter,
-
-		InnMenu,
-		
-		PvpEnter,
-
-		PvpDeckEdit,
-		
-		FailSafe,
-		
-		WeaponEnter,
-		WeaponMenu,
-		WeaponMaterialEdit,
-		WeaponEdit,
-		WeaponEnhanceEdit,
-		WeaponEvolutionEdit,
-		WeaponSell,
-		WeaponTrade,
-		ContiueBattle,
-		WeaponSpecialEnhanceEdit,
-
-        InnCardEdit,
-        InnCardFollowerEdit,
-        CardTradeChange,
-        CardTradeExec,
-        WeaponCreateExec,
-        
-        WeaponEquipExec,
-        AccessoryEquipExec
-	}
-	
-	// 進む準備
-	public class StateContext : StateMachine<UI_Inn, State>
-	{
-	}
-	
 	/// <summary>
 	/// 状態
 	/// </summary>

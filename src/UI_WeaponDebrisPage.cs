@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ConfigModel;
+using static ConfigModel;
 using App.Network;
 using Assets.Scripts.OutGame;
 using Refer;
