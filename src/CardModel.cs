@@ -2129,7 +2129,8 @@ public class CardModel : BaseModel
             Helena,
             Baron,
             Catra,
-            Raretta
+            Raretta,
+            Shefia
         }
         public bool IsValidDetail()
         {

@@ -24,7 +24,7 @@ public abstract class DebrisTableLoader <T1, T2> where T2 : new()
         // Runs when the requested asset arrives; parsed rows go into the caller's dictionary.
         Action<AssetModel> action = delegate(AssetModel res)
         {
-            if (res.Error == ErrorCode.NONE)
+            if (res.Error == App.Network.Error.NONE)
             {
                 var tb = (res.asset as TextAsset);
                 Load(result, tb);

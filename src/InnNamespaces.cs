@@ -4,6 +4,8 @@ namespace ModelNs { }
 namespace GameDataStore { }
 namespace TodoListDataStore { }
 namespace ExtensionMethod { }
+namespace GameInput { }
+namespace CommonSetting { }
 namespace Assets.Scripts.OutGame { }
 namespace Assets.Scripts.Common.util { }
 namespace Assets.Scripts.Common.vo.launcher { }

@@ -43,6 +43,10 @@ public class SkillTreeListModel : BaseModel
 			Lock = 0,
 			Learnable = 1,
 			Learned = 2,
+			/// <summary>
+			/// Not to be learned until the character's limit is broken.
+			/// </summary>
+			NotLearnTradeSeal = 3,
 		}
 
 		public LearnStatusIndex LearnStatus

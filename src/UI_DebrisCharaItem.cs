@@ -21,7 +21,7 @@ public class UI_DebrisCharaItem : MonoBehaviour
     #endregion
     
     // カードの欠片の情報.
-    public DebrisCardModel m_CardDebris = new DebrisCardModel(null);
+    public DebrisCardModel m_CardDebris = new DebrisCardModel();
     
     // クリック通知.
     public Action<UI_DebrisCharaItem> m_OnClick = null;
@@ -89,7 +89,7 @@ public class UI_DebrisCharaItem : MonoBehaviour
         {
             // On a load error the user can retry, which reloads from scratch, or go to the fatal
             // scene.
-            if (asset.Error != AssetModel.ErrorType.NONE)  
+            if (asset.Error != App.Network.Error.NONE)  
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, asset.Error, (Dialog.Result sel) =>
                 {

@@ -52,7 +52,7 @@ public class UI_DebrisWeaponItem : MonoBehaviour
         // unbounded while the player keeps choosing Yes.
         Singleton<ResourceManager>.I.LoadAsyncRequest(m_WeaponDebris.GetImagePath(), this, (asset) =>
         {
-            if (asset.Error != AssetModel.ErrorType.SUCCESS)
+            if (asset.Error != App.Network.Error.SUCCESS)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, asset.Error, delegate(Dialog.Result sel)
                 {

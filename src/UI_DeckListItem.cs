@@ -116,11 +116,11 @@ public class UI_DeckListItem : MonoBehaviour
 		// After clearing, every index is at or past Count, so each unit gets a new icon; the reuse
 		// branch below is never reached in this method.
 		this.m_HandUnitListItems.Clear();
-		using (IEnumerator<abb<UnitModel.Param, int>> enumerator2 = HandUnits.Select((v, i) => new abb<UnitModel.Param, int>(v, i)).GetEnumerator())
+		using (var enumerator2 = HandUnits.Select((v, i) => new { v, i }).GetEnumerator())
 		{
 			while (enumerator2.MoveNext())
 			{
-				abb<UnitModel.Param, int> current2 = enumerator2.Current;
+				var current2 = enumerator2.Current;
 				UI_UnitListItem uI_UnitListItem = null;
 				if (current2.i >= this.m_HandUnitListItems.Count)
 				{
@@ -151,7 +151,7 @@ public class UI_DeckListItem : MonoBehaviour
 				QuestModel.Param currentQuest = Singleton<GlobalDataManager>.I.m_CurrentQuest;
 				bool flag = false;
 				// A quest with no restriction or MainType None marks no unit as restricted.
-				if (currentQuest.restrict != null && currentQuest.restrict.MainType > QuestModel.Param.Restrict.Type.None && currentQuest.restrict.IsUnitRestricted(current2.v, deck))
+				if (currentQuest.restrict != null && currentQuest.restrict.MainType > QuestRestrict.RestrictMainType.NONE && currentQuest.restrict.IsUnitRestricted(current2.v, deck))
 				{
 					flag = true;
 				}

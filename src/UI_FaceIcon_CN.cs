@@ -40,7 +40,7 @@ public class UI_FaceIcon_CN : UI_FaceIcon
 
         Singleton<NetworkManager>.I.RequestAssets(paths, (assets) =>
         {
-            if (assets.Error == AssetsModel.ErrorType.NORMAL)
+            if (assets.Error == App.Network.Error.None)
             {
                 // Both textures are looked up by the same path strings that were requested, so
                 // fileName and maskPath must not be changed between request and callback.

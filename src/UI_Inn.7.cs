@@ -77,5 +77,6 @@ public partial class UI_Inn : UIController {
     WeaponExit,           // 鍛冶屋退場
     WeaponTrade,          // 鍛冶屋トレード
     WeaponTradeExec,      // 鍛冶屋トレード演出
+    TownCanvas,           // 街(カード編集から直接移る先; 状態クラスなし)
   }
 }

@@ -37,10 +37,10 @@ public partial class UI_Inn : UIController
     /// <summary>
     /// These properties forward to MenuInnTop and are only valid after CreateMenuUI has run.
     /// </summary>
-    [SerializeField] private GameObject m_PlaceInnPvpBtnsParent { get { return MenuInnTop.m_PlaceInnPvpBtnsParent; } }
+    private GameObject m_PlaceInnPvpBtnsParent { get { return MenuInnTop.m_PlaceInnPvpBtnsParent; } }
 	[SerializeField] private GameObject m_PlaceInnTopBlacksmithButton;
-	[SerializeField] private GameObject m_PlaceInnTopPvpbackButton { get { return MenuInnTop.m_PlaceInnTopPvpbackButton; } }
-	[SerializeField] private GameObject m_PlaceInnPvpCardEditButton { get { return MenuInnTop.m_PlaceInnPvpCardEditButton; } }
+	private GameObject m_PlaceInnTopPvpbackButton { get { return MenuInnTop.m_PlaceInnTopPvpbackButton; } }
+	private GameObject m_PlaceInnPvpCardEditButton { get { return MenuInnTop.m_PlaceInnPvpCardEditButton; } }
 	[SerializeField] public GameObject m_PowerNum;//フレンドのパワー表示
 
     private GameObject m_PlaceInnRetinueBtnsParent { get { return MenuInnTop.m_PlaceInnRetinueBtnsParent; } }

@@ -63,7 +63,7 @@ public class UI_MainCharaRankUp : MonoBehaviour
         System.Collections.Generic.List<CardModel.Param> cards = new System.Collections.Generic.List<CardModel.Param>();
         cards.Add(mainChara.Card);
         // The card model must be loaded before PopJoinCharacter can spawn the character below.
-        yield return StartCoroutine(Singleton<CharacterManager>.I.LoadJoinCardModels(cards));
+        yield return StartCoroutine(Singleton<CharacterManager>.I.LoadJoinCardModels(cards, null));
 
         // 建立圖示
         logoObject = Instantiate(Resources.Load("Resources_CN/Logo/Prefabs/logo_main_chara_rank_up")) as GameObject;

@@ -313,7 +313,7 @@ public class UI_RuneTab : MonoBehaviour
 		// never built from partial results.
 		Singleton<ResourceManager>.I.LoadAsyncRequest(paths, this, delegate(AssetsModel assets)
 		{
-			if (assets.Error != ResultCode.SUCCESS)
+			if (assets.Error != App.Network.Error.None)
 			{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, assets.Error, delegate(Dialog.Result sel)
 				{

@@ -731,12 +731,46 @@ public class UI_UnitFollowerEditList : UI_UnitSelectList
 			m_BaseUnitDesc.gameObject.SetActive( false );
 			this.m_BaseUnitListItem.gameObject.SetActive( true );
 
-			m_BaseUnitListItem.Open( m_BaseUnit, this.SelectItemShowType, sendMst: false);
+			m_BaseUnitListItem.Open( m_BaseUnit, this.SelectItemShowType, isShowMark: false);
 			m_BaseUnitListItem.m_OnRelease		= OnRelease;
 			m_BaseUnitListItem.m_OnDragOut		= this.OnDragOut;
 			m_BaseUnitListItem.m_OnPress		= this.OnPress;
 
 			this.m_TipsLabel.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.FOLLOWER_TIPS2);
+		}
+	}
+
+	/// <summary>
+	/// The base unit's follower slots: hidden with no base; else each slot shows its follower, or
+	/// an empty item when the slot is open and a locked one when not, and its upgrade button while
+	/// the slot can be upgraded.
+	/// </summary>
+	protected virtual void		UpdateFollowerItems()
+	{
+		this.m_FollowerSlotsObject.SetActive( m_BaseUnit != null );
+		if (m_BaseUnit == null)
+		{
+			return;
+		}
+
+		for (int i = 0; i < m_FollowerSelectUnits.Length; ++i)
+		{
+			RetinueModel.Param retinue = m_BaseUnit.FollowersInfo.retinues.ElementAtOrDefault( i );
+			bool isOpen = retinue != null && retinue.IsOpen();
+			UnitModel.Param unit = m_FollowerSelectUnits[i];
+			UI_UnitListItemMF item = m_FollowerSelectUnitListItems[i];
+
+			item.gameObject.SetActive( unit != null );
+			if (unit != null)
+			{
+				item.Open( unit, this.SelectItemShowType, false, retinue );
+				item.m_OnRelease	= OnRelease;
+				item.m_OnDragOut	= this.OnDragOut;
+				item.m_OnPress		= this.OnPress;
+			}
+			m_FollowerSelectEmptyItems[i].SetActive( unit == null && isOpen );
+			m_FollowerSelectDisableItems[i].SetActive( !isOpen );
+			m_FollowerSoltUpgradeButton[i].gameObject.SetActive( retinue != null && retinue.CanUpgrade() );
 		}
 	}
 

@@ -4,6 +4,16 @@ using System.Collections.Generic;
 
 public class UI_UnitListItem_Valet : UI_UnitListItem
 {
+	/// <summary>
+	/// A follower slot as Open's valetSlotFlag takes it: the unit shown, an empty slot, a locked slot.
+	/// </summary>
+	public enum FOLLOWER_TYPE
+	{
+		FOLLOWED = 0,
+		NOT = 1,
+		DEAD = 2,
+	}
+
 	[SerializeField] private GameObject m_IsRetinueFlag;
 	[SerializeField] private GameObject[] m_RetinueIcons;
 	[SerializeField] private GameObject m_EmptySlotRoot;

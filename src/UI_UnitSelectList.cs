@@ -692,7 +692,7 @@ public class UI_UnitSelectList : MonoBehaviour
 	/// of list items, then refresh labels, arrows and the OK button. bChange plays the slide-in
 	/// animation; delay is added to every item's start time.
 	/// </summary>
-	protected virtual void UpdateStockItems(bool bChange, float delay = 0.0f)
+	protected virtual void UpdateStockItems(bool bChange = false, float delay = 0.0f)
 	{
 		Func<ConfigModel.Param.SortTypeCharacter, Func<UnitModel.Param, int>> getFunc = s =>
 		{
@@ -735,7 +735,7 @@ public class UI_UnitSelectList : MonoBehaviour
 
 		Func<UnitModel.Param, int> sortFunc = f(SortType);
 
-		var sortedUnits = SortOrder == ConfigModel.Param.SortOrder.Up ? 
+		var sortedUnits = SortOrder == ConfigModel.Param.SortOrder.Asc ? 
 		  m_StockUnits.Where(u => FilterUnit(u)).OrderBy(u => sortFunc(u)) :
 		  m_StockUnits.Where(u => FilterUnit(u)).OrderByDescending(u => sortFunc(u));
 
