@@ -88,7 +88,7 @@ public class UI_MainCharaRankUp : MonoBehaviour
 
         Player chara = Singleton<CharacterManager>.I.PopJoinCharacter(mainChara, Vector3.zero, Quaternion.identity, positionChara.gameObject.layer);
         // IdleStateを入れないと、Charaの上にRoadがいると死ぬ
-        chara.StateContext.SetState();
+        chara.StateContext.SetState(new CharacterStateIdle(chara));
         chara.transform.parent = positionChara;
         chara.transform.localPosition = new Vector3(0f, 0f, 0);
 
