@@ -18,6 +18,16 @@ public class Building : StageObject
 
 		Max,
 	}
+	/// <summary>
+	/// The status of a placed building's record (TownModel.BuiltBuildingInfo.status).
+	/// </summary>
+	public enum Status
+	{
+		COMPLETE = 0,		// 完成
+		CONSTRUCTING = 1,	// 建設中 (レベルアップ中)
+		DECONSTRUCT = 2,	// 解体中
+		SELF_ERECTTING = 3,	// 自身出現加工中
+	}
 	public enum MoveMode
 	{
 		None,
@@ -1346,7 +1356,7 @@ public class Building : StageObject
 			return;
 		}
 		
-		if (TownManager.I.NowPlayingMode != PlayMode.None)
+		if (TownManager.I.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			this.productionValueIcon.Show(false);
 		}
@@ -2031,7 +2041,7 @@ public class Building : StageObject
 		{
 			return;
 		}
-		if (TownManager.I.NowPlayingMode != PlayMode.None)
+		if (TownManager.I.NowPlayingMode != TownManager.PlayingMode.MyHome)
 		{
 			this.townMissionBalloon.Show(false);
 			return;

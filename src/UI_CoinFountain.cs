@@ -3,8 +3,6 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TownModel.Parts;
-using TownModel.Shared;
 using App;
 using Message;
 
@@ -41,7 +39,7 @@ public class UI_CoinFountain : FeatureBase
    GameObject 							m_ModelObject;
    Vector2								m_WaterColOffset = Vector2.zero;
    Vector2								m_WaterPoolOffset = Vector2.zero;
-   TownModel.Parts.Building				m_Target;
+   Building				m_Target;
 
    // material
    Material								m_WaterColMaterial;
@@ -127,7 +125,7 @@ public class UI_CoinFountain : FeatureBase
       request.ubId       = m_Target.Info.ubId;
       request.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
       CoinFountainModel response = null;
-      yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine(CoinFountainModel.path, request, (ret) => { response = ret; })); 
+      yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine<CoinFountainModel.RequestParam, CoinFountainModel>(CoinFountainModel.path, request, (ret) => { response = ret; })); 
       // On a null response the coroutine ends with the wish and back buttons still disabled, so
       // the screen stays locked.
       if (response == null )
@@ -384,12 +382,12 @@ public class UI_CoinFountain : FeatureBase
                                                                            m_Target.Info.CoinFountainCrystal, m_Target.Info.CoinFountainGoldBase);
    }
 
-   public void Open(GameObject obj, TownModel.Parts.Building building)
+   public void Open(GameObject obj, Building building)
    {
       StartCoroutine(Open_Imp(obj, building));
    }
    
-   public System.Collections.IEnumerator Open_Imp(GameObject obj, TownModel.Parts.Building building)
+   public System.Collections.IEnumerator Open_Imp(GameObject obj, Building building)
    {
       // The town menus are hidden instantly, with time 0; both Close paths slide them back only
       // when they are still hidden.
