@@ -1,9 +1,8 @@
+// Stands in for the touch-gesture library's swipe event data: what Gesture.onSwipe… hands to its
+// listeners (where the swipe started and ended in screen pixels, its direction, and its angle in
+// degrees counter-clockwise from the right, 0 to 360).
 using UnityEngine;
 
-/// <summary>
-/// スワイプ情報: where a swipe started and ended on the screen, its direction and its angle in
-/// degrees from the right (0) counter-clockwise, 0 to 360.
-/// </summary>
 public class SwipeInfo
 {
 	public Vector2 startPoint;
