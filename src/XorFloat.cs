@@ -17,16 +17,25 @@ public struct XorFloat : IEquatable<XorFloat>, IComparable<XorFloat>
 
 	public XorFloat(float value)
 	{
-		lock (s_Random)
-		{
-			m_Key = s_Random.Next(int.MinValue, int.MaxValue);
-		}
-		m_Hidden = BitConverter.SingleToInt32Bits(value) ^ m_Key;
+		m_Key = 0;
+		m_Hidden = 0;
+		this.value = value;
 	}
 
-	public float Value
+	/// <summary>
+	/// The plain value; each write hides it under a new key.
+	/// </summary>
+	public float value
 	{
 		get { return BitConverter.Int32BitsToSingle(m_Hidden ^ m_Key); }
+		set
+		{
+			lock (s_Random)
+			{
+				m_Key = s_Random.Next(int.MinValue, int.MaxValue);
+			}
+			m_Hidden = BitConverter.SingleToInt32Bits(value) ^ m_Key;
+		}
 	}
 
 	public static implicit operator XorFloat(float value)
@@ -36,22 +45,22 @@ public struct XorFloat : IEquatable<XorFloat>, IComparable<XorFloat>
 
 	public static implicit operator float(XorFloat value)
 	{
-		return value.Value;
+		return value.value;
 	}
 
 	public static bool operator ==(XorFloat a, XorFloat b)
 	{
-		return a.Value == b.Value;
+		return a.value == b.value;
 	}
 
 	public static bool operator !=(XorFloat a, XorFloat b)
 	{
-		return a.Value != b.Value;
+		return a.value != b.value;
 	}
 
 	public bool Equals(XorFloat other)
 	{
-		return Value.Equals(other.Value);
+		return value.Equals(other.value);
 	}
 
 	public override bool Equals(object obj)
@@ -62,24 +71,24 @@ public struct XorFloat : IEquatable<XorFloat>, IComparable<XorFloat>
 		}
 		if (obj is float)
 		{
-			return Value.Equals((float)obj);
+			return value.Equals((float)obj);
 		}
 		return false;
 	}
 
 	public override int GetHashCode()
 	{
-		return Value.GetHashCode();
+		return value.GetHashCode();
 	}
 
 	public int CompareTo(XorFloat other)
 	{
-		return Value.CompareTo(other.Value);
+		return value.CompareTo(other.value);
 	}
 
 	public override string ToString()
 	{
-		return Value.ToString();
+		return value.ToString();
 	}
 
 	/// <summary>
@@ -98,7 +107,7 @@ public struct XorFloat : IEquatable<XorFloat>, IComparable<XorFloat>
 
 		public override void WriteJson(JsonWriter writer, XorFloat value, JsonSerializer serializer)
 		{
-			writer.WriteValue(value.Value);
+			writer.WriteValue(value.value);
 		}
 	}
 }

@@ -16,16 +16,25 @@ public struct XorInt : IEquatable<XorInt>, IComparable<XorInt>
 
 	public XorInt(int value)
 	{
-		lock (s_Random)
-		{
-			m_Key = s_Random.Next(int.MinValue, int.MaxValue);
-		}
-		m_Hidden = value ^ m_Key;
+		m_Key = 0;
+		m_Hidden = 0;
+		this.value = value;
 	}
 
-	public int Value
+	/// <summary>
+	/// The plain value; each write hides it under a new key.
+	/// </summary>
+	public int value
 	{
 		get { return m_Hidden ^ m_Key; }
+		set
+		{
+			lock (s_Random)
+			{
+				m_Key = s_Random.Next(int.MinValue, int.MaxValue);
+			}
+			m_Hidden = value ^ m_Key;
+		}
 	}
 
 	public static implicit operator XorInt(int value)
@@ -35,32 +44,32 @@ public struct XorInt : IEquatable<XorInt>, IComparable<XorInt>
 
 	public static implicit operator int(XorInt value)
 	{
-		return value.Value;
+		return value.value;
 	}
 
 	public static XorInt operator ++(XorInt value)
 	{
-		return new XorInt(value.Value + 1);
+		return new XorInt(value.value + 1);
 	}
 
 	public static XorInt operator --(XorInt value)
 	{
-		return new XorInt(value.Value - 1);
+		return new XorInt(value.value - 1);
 	}
 
 	public static bool operator ==(XorInt a, XorInt b)
 	{
-		return a.Value == b.Value;
+		return a.value == b.value;
 	}
 
 	public static bool operator !=(XorInt a, XorInt b)
 	{
-		return a.Value != b.Value;
+		return a.value != b.value;
 	}
 
 	public bool Equals(XorInt other)
 	{
-		return Value == other.Value;
+		return value == other.value;
 	}
 
 	public override bool Equals(object obj)
@@ -71,29 +80,29 @@ public struct XorInt : IEquatable<XorInt>, IComparable<XorInt>
 		}
 		if (obj is int)
 		{
-			return Value == (int)obj;
+			return value == (int)obj;
 		}
 		return false;
 	}
 
 	public override int GetHashCode()
 	{
-		return Value.GetHashCode();
+		return value.GetHashCode();
 	}
 
 	public int CompareTo(XorInt other)
 	{
-		return Value.CompareTo(other.Value);
+		return value.CompareTo(other.value);
 	}
 
 	public override string ToString()
 	{
-		return Value.ToString();
+		return value.ToString();
 	}
 
 	public string ToString(string format)
 	{
-		return Value.ToString(format);
+		return value.ToString(format);
 	}
 
 	/// <summary>
@@ -112,7 +121,7 @@ public struct XorInt : IEquatable<XorInt>, IComparable<XorInt>
 
 		public override void WriteJson(JsonWriter writer, XorInt value, JsonSerializer serializer)
 		{
-			writer.WriteValue(value.Value);
+			writer.WriteValue(value.value);
 		}
 	}
 }
