@@ -847,6 +847,14 @@ public class CardModel : BaseModel
             Full,
             Evol,
             Bust_XiaoXin_LoveListItem,
+            // The kinds below are looked up in the icon folder (the default of GetImagePath).
+            Bust3,
+            EvolvedFull,
+            CrystalSprite_kan1,
+            CrystalSprite_male1,
+            AVATOR_FACE,
+            GACHA_LIST,
+            Real,
         }
         #endregion
         public enum TalkEventStatus
@@ -2123,6 +2131,12 @@ public class CardModel : BaseModel
         #endregion
 
         #region その他
+
+        /// <summary>
+        /// The two cards that stand in a deck beside the characters: the familiar and the tarot.
+        /// </summary>
+        public const int CHARACTER_ID_FAMILIAR = 10400020;
+        public const int CHARACTER_ID_TAROT = 10400030;
 
         public enum NPCIndex
         {

@@ -165,7 +165,7 @@ public class UI_UnitListItem : MonoBehaviour
 		}
 	}
 
-	public void Open(CardModel.Param card, ParamShowType paramShowType, bool isShowMark)
+	public void Open(CardModel.Param card, ParamShowType paramShowType, bool isShowMark = false)
 	{
 		UnitModel.Param unit = new UnitModel.Param();
 		unit.Card = card;
@@ -173,7 +173,7 @@ public class UI_UnitListItem : MonoBehaviour
 		Open(unit, paramShowType, isShowMark );
 	}
 
-	public void Open(UnitModel.Param unit, ParamShowType paramShowType, bool isShowMark, bool isShowLimitBreakBar = false)
+	public void Open(UnitModel.Param unit, ParamShowType paramShowType, bool isShowMark = false, bool isShowLimitBreakBar = false)
 	{
 		this.Open(unit, paramShowType, isShowMark, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits, isShowLimitBreakBar);
 	}

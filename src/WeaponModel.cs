@@ -10,6 +10,14 @@ public class WeaponModel : BaseModel
 {
     public Param result;
 
+    public enum WEAPON_ID
+    {
+        /// <summary>
+        /// No weapon set (an enemy of this id takes the default weapon of its model's type).
+        /// </summary>
+        NONE = 0,
+    }
+
     /// <summary>
     /// Weapon id is zero padded to 8 digits: id 1234 gives "Weapon/Prefabs/wep_00001234.prefab",
     /// and the sub model adds "_sub" before the extension.
