@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// カード交換の交換先一覧: the characters to be had by trade, one row each, with the number of
-/// materials a trade takes and the trade's description. A tap on a row picks its character;
+/// カード交換の交換先一覧: the characters to be had by trade, one unit item each, with the number
+/// of materials a trade takes and the trade's description. A tap on an item picks its character;
 /// back picks none.
 /// </summary>
 public class UI_CardTradePrizeList : MonoBehaviour
@@ -17,7 +17,7 @@ public class UI_CardTradePrizeList : MonoBehaviour
 	[SerializeField] private GameObject m_ButtonBack;
 	[SerializeField] private GameObject m_ButtonDescription;
 
-	private List<GameObject> m_Rows = new List<GameObject>();
+	private List<UI_UnitListItem> m_Items = new List<UI_UnitListItem>();
 
 	public int TradeMaterialCount
 	{
@@ -34,14 +34,14 @@ public class UI_CardTradePrizeList : MonoBehaviour
 		Clear();
 		for (int i = 0; i < units.Count; i++)
 		{
-			var unit = units[i];
-			var row = new GameObject("Prize " + i);
-			row.transform.parent = m_Grid.transform;
-			row.transform.localScale = Vector3.one;
-			row.AddComponent<UILabel>().text = unit.Card.name;
-			row.AddComponent<BoxCollider>();
-			UIEventListener.Get(row).onClick = (go) => onClick(unit);
-			m_Rows.Add(row);
+			var go = Instantiate(Resources.Load(UI_UnitListItem.UI_PATH_RAW)) as GameObject;
+			go.name = "Prize " + i;
+			go.transform.parent = m_Grid.transform;
+			go.transform.localScale = Vector3.one;
+			var item = go.GetComponent<UI_UnitListItem>();
+			item.Open(units[i], UI_UnitListItem.ParamShowType.Name);
+			item.m_OnClick = (it) => onClick(it.m_Unit);
+			m_Items.Add(item);
 		}
 		m_Grid.Reposition();
 		UIEventListener.Get(m_ButtonBack).onClick = (go) => onClick(null);
@@ -56,10 +56,10 @@ public class UI_CardTradePrizeList : MonoBehaviour
 
 	public void Clear()
 	{
-		foreach (var row in m_Rows)
+		foreach (var item in m_Items)
 		{
-			Destroy(row);
+			Destroy(item.gameObject);
 		}
-		m_Rows.Clear();
+		m_Items.Clear();
 	}
 }

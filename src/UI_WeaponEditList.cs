@@ -4,10 +4,10 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// 武器一覧: the weapons to equip, enhance, evolve, sell or trade, one row each. A tap on a row
-/// picks its weapon: equip, enhance, evolve and trade-prize lists close on it at once (equip only
-/// marks it until decided); sell and trade-material lists collect several weapons (never one that
-/// a deck unit holds) until decide. Back closes with no weapon.
+/// 武器一覧: the weapons to equip, enhance, evolve, sell or trade, one item each. A tap on an item
+/// picks its weapon: enhance, evolve and trade-prize lists close on it at once, the equip list
+/// marks it until decided; sell and trade-material lists collect several weapons (never one that a
+/// deck unit holds) until decide. Back closes with no weapon (the equip list: with the one it holds).
 /// </summary>
 public class UI_WeaponEditList : MonoBehaviour
 {
@@ -51,6 +51,7 @@ public class UI_WeaponEditList : MonoBehaviour
 	[SerializeField] private UILabel m_LabelMoney;
 	[SerializeField] private UILabel m_LabelGold;
 	[SerializeField] private UILabel m_LabelSelectCount;
+	[SerializeField] private UILabel m_LabelSelected;
 	[SerializeField] private GameObject m_ButtonDecide;
 	[SerializeField] private GameObject m_ButtonBack;
 	[SerializeField] private GameObject m_ButtonAccessory;
@@ -60,7 +61,7 @@ public class UI_WeaponEditList : MonoBehaviour
 	private List<UnitModel.Param> m_Equipments = new List<UnitModel.Param>();
 	private UnitModel.Param m_EditUnit;
 	private WeaponModel.Param m_CurrentWeapon;
-	private List<GameObject> m_Rows = new List<GameObject>();
+	private List<UI_WeaponEditListItem> m_Items = new List<UI_WeaponEditListItem>();
 	private GameObject m_TutorialFinger;
 
 	public Player Player { get; private set; }
@@ -88,32 +89,28 @@ public class UI_WeaponEditList : MonoBehaviour
 		for (int i = 0; i < m_Weapons.Count; i++)
 		{
 			var weapon = m_Weapons[i];
-			var row = new GameObject("Weapon " + i);
-			row.transform.parent = m_Grid.transform;
-			row.transform.localScale = Vector3.one;
-			row.AddComponent<UILabel>();
-			var level = new GameObject("Level");
-			level.transform.parent = row.transform;
-			level.AddComponent<UILabel>().text = "Lv." + weapon.level;
-			var equip = new GameObject("Equip");
-			equip.transform.parent = row.transform;
-			equip.AddComponent<UILabel>().text = GetEquipName(weapon);
-			equip.SetActive(GetEquipUnit(weapon) != null);
-			row.AddComponent<BoxCollider>();
-			UIEventListener.Get(row).onClick = (go) => OnSelect(weapon);
-			m_Rows.Add(row);
+			var go = Instantiate(Resources.Load("UI/Prefabs/UI_WeaponEditListItem")) as GameObject;
+			go.name = "Weapon " + i;
+			go.transform.parent = m_Grid.transform;
+			go.transform.localScale = Vector3.one;
+			var item = go.GetComponent<UI_WeaponEditListItem>();
+			item.Open(weapon, false);
+			item.SetEquiped(GetEquipUnit(weapon) != null);
+			item.LoadWeaponObject();
+			item.m_OnClick = (it) => OnSelect(it.Weapon);
+			m_Items.Add(item);
 		}
 		m_Grid.Reposition();
-		RefreshRows();
+		RefreshSelected();
 	}
 
 	public void ClearList()
 	{
-		foreach (var row in m_Rows)
+		foreach (var item in m_Items)
 		{
-			Destroy(row);
+			Destroy(item.gameObject);
 		}
-		m_Rows.Clear();
+		m_Items.Clear();
 		if (m_TutorialFinger != null)
 		{
 			Destroy(m_TutorialFinger);
@@ -185,7 +182,7 @@ public class UI_WeaponEditList : MonoBehaviour
 	public void Resume()
 	{
 		m_Root.SetActive(true);
-		RefreshRows();
+		RefreshSelected();
 	}
 
 	/// <summary>
@@ -207,12 +204,12 @@ public class UI_WeaponEditList : MonoBehaviour
 			Destroy(m_TutorialFinger);
 			m_TutorialFinger = null;
 		}
-		if (!Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEnhanceTutorial() || m_Rows.Count == 0)
+		if (!Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEnhanceTutorial() || m_Items.Count == 0)
 		{
 			return;
 		}
 		m_TutorialFinger = Instantiate(Resources.Load("UI/Prefabs/UI_Finger")) as GameObject;
-		m_TutorialFinger.transform.parent = m_Rows[0].transform;
+		m_TutorialFinger.transform.parent = m_Items[0].transform;
 		m_TutorialFinger.transform.localScale = Vector3.one;
 		m_TutorialFinger.transform.localPosition = Vector3.zero;
 	}
@@ -235,7 +232,7 @@ public class UI_WeaponEditList : MonoBehaviour
 		{
 			case MODE.EQUIPMENT:
 				m_CurrentWeapon = weapon;
-				RefreshRows();
+				RefreshSelected();
 				break;
 			case MODE.SELL:
 			case MODE.TRADE_MATERIAL:
@@ -248,7 +245,7 @@ public class UI_WeaponEditList : MonoBehaviour
 				{
 					m_SelectWeapons.Add(weapon);
 				}
-				RefreshRows();
+				RefreshSelected();
 				break;
 			default:
 				if (m_OnClose != null)
@@ -291,31 +288,17 @@ public class UI_WeaponEditList : MonoBehaviour
 		return m_Equipments.FirstOrDefault(u => u.uwId == weapon.uwId);
 	}
 
-	private string GetEquipName(WeaponModel.Param weapon)
-	{
-		var unit = GetEquipUnit(weapon);
-		return (unit != null && unit.Card != null) ? unit.Card.name : string.Empty;
-	}
-
 	/// <summary>
-	/// Each row shows the weapon's name, a "*" in front when it is picked.
+	/// The picked weapons (the equip list: the weapon it holds now), what they sell for and how many
+	/// are picked.
 	/// </summary>
-	private void RefreshRows()
+	private void RefreshSelected()
 	{
-		int sellMoney = 0;
-		for (int i = 0; i < m_Rows.Count && i < m_Weapons.Count; i++)
-		{
-			var weapon = m_Weapons[i];
-			bool isSelected = m_SelectWeapons.Contains(weapon) || (mMode == MODE.EQUIPMENT && m_CurrentWeapon != null && weapon.uwId == m_CurrentWeapon.uwId);
-			m_Rows[i].GetComponent<UILabel>().text = (isSelected ? "* " : string.Empty) + weapon.name;
-			if (m_SelectWeapons.Contains(weapon))
-			{
-				sellMoney += weapon.sMoney;
-			}
-		}
+		var picked = (mMode == MODE.EQUIPMENT) ? new List<WeaponModel.Param>() { m_CurrentWeapon } : m_SelectWeapons;
+		m_LabelSelected.text = string.Join("\n", picked.Where(w => w != null).Select(w => w.name).ToArray());
 		if (mMode == MODE.SELL)
 		{
-			m_LabelMoney.text = sellMoney.ToString();
+			m_LabelMoney.text = m_SelectWeapons.Sum(w => w.sMoney).ToString();
 		}
 		m_LabelSelectCount.text = m_SelectWeapons.Count.ToString();
 	}
