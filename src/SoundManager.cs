@@ -1379,6 +1379,8 @@ public class SoundManager : Singleton<SoundManager>
 		Heal1,	//回復1
 		Heal2,	//回復2
 		DedicatedSkill,	//専用スキル
+		DaildyRandom6,	//日替わりランダム6
+		DaildyRandom7,	//日替わりランダム7
 		Max,
 	}
 

@@ -41,7 +41,7 @@ public static class Util
 	}
 
 	/// <summary>Puts the object and all below it on the named layer.</summary>
-	public static void SetLayerInChildren(Transform root, string layerName)
+	public static void SetLayerInChildren(this Transform root, string layerName)
 	{
 		int layer = LayerMask.NameToLayer(layerName);
 		foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
