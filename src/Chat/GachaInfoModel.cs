@@ -389,7 +389,10 @@ public class ItemModel : BaseModel
 			Debris_Character= 97,
 			// 98:武器の欠片
 			Debris_Weapon   = 98,
-			SweepTicket		= 99
+			SweepTicket		= 99,
+			// 100:ゴールド(表示用) 101:ソウル(表示用): the costs of a fragment synthesis recipe
+			InfoGold		= 100,
+			InfoSoul		= 101
 		}
 		
 		public enum ItemDisplayEffect
