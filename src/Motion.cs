@@ -201,6 +201,16 @@ public class Motion
 		}
 	}
 
+	/// <summary>Starts the named animation over (the inn's characters once the enhance tree has moved them).</summary>
+	public static void ResetAnimation(Animation animation, string name)
+	{
+		ResetAnimation(animation);
+		if (animation != null && !string.IsNullOrEmpty(name))
+		{
+			animation.Play(name);
+		}
+	}
+
 	static void PlayCommon(int id, Animation animation, int motionType, Refer.WeaponType weaponType, CardModel.Param.JobStyleScene scene, ref string currentAnimationName)
 	{
 		currentAnimationName = GetAnimationNameByCommon(id, motionType, (int)weaponType, scene);
