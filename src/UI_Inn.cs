@@ -14,47 +14,6 @@ public partial class UI_Inn : UIController
     private const string WEAPON_NORMAL_COLOR = "[78523A]";
     private const string WEAPON_RARE_COLOR   = "[ff0000]";
 
-	// インの状態
-	public enum State
-	{
-		None,
-
-		InnEnter,
-
-		InnMenu,
-		
-		PvpEnter,
-
-		PvpDeckEdit,
-		
-		FailSafe,
-		
-		WeaponEnter,
-		WeaponMenu,
-		WeaponMaterialEdit,
-		WeaponEdit,
-		WeaponEnhanceEdit,
-		WeaponEvolutionEdit,
-		WeaponSell,
-		WeaponTrade,
-		ContiueBattle,
-		WeaponSpecialEnhanceEdit,
-
-        InnCardEdit,
-        InnCardFollowerEdit,
-        CardTradeChange,
-        CardTradeExec,
-        WeaponCreateExec,
-        
-        WeaponEquipExec,
-        AccessoryEquipExec
-	}
-	
-	// 進む準備
-	public class StateContext : StateMachine<UI_Inn, State>
-	{
-	}
-	
 	/// <summary>
 	/// 状態
 	/// </summary>
@@ -78,10 +37,10 @@ public partial class UI_Inn : UIController
     /// <summary>
     /// These properties forward to MenuInnTop and are only valid after CreateMenuUI has run.
     /// </summary>
-    [SerializeField] private GameObject m_PlaceInnPvpBtnsParent { get { return MenuInnTop.m_PlaceInnPvpBtnsParent; } }
+    private GameObject m_PlaceInnPvpBtnsParent { get { return MenuInnTop.m_PlaceInnPvpBtnsParent; } }
 	[SerializeField] private GameObject m_PlaceInnTopBlacksmithButton;
-	[SerializeField] private GameObject m_PlaceInnTopPvpbackButton { get { return MenuInnTop.m_PlaceInnTopPvpbackButton; } }
-	[SerializeField] private GameObject m_PlaceInnPvpCardEditButton { get { return MenuInnTop.m_PlaceInnPvpCardEditButton; } }
+	private GameObject m_PlaceInnTopPvpbackButton { get { return MenuInnTop.m_PlaceInnTopPvpbackButton; } }
+	private GameObject m_PlaceInnPvpCardEditButton { get { return MenuInnTop.m_PlaceInnPvpCardEditButton; } }
 	[SerializeField] public GameObject m_PowerNum;//フレンドのパワー表示
 
     private GameObject m_PlaceInnRetinueBtnsParent { get { return MenuInnTop.m_PlaceInnRetinueBtnsParent; } }

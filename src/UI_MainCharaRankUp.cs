@@ -63,7 +63,7 @@ public class UI_MainCharaRankUp : MonoBehaviour
         System.Collections.Generic.List<CardModel.Param> cards = new System.Collections.Generic.List<CardModel.Param>();
         cards.Add(mainChara.Card);
         // The card model must be loaded before PopJoinCharacter can spawn the character below.
-        yield return StartCoroutine(Singleton<CharacterManager>.I.LoadJoinCardModels(cards));
+        yield return StartCoroutine(Singleton<CharacterManager>.I.LoadJoinCardModels(cards, null));
 
         // 建立圖示
         logoObject = Instantiate(Resources.Load("Resources_CN/Logo/Prefabs/logo_main_chara_rank_up")) as GameObject;
@@ -88,7 +88,7 @@ public class UI_MainCharaRankUp : MonoBehaviour
 
         Player chara = Singleton<CharacterManager>.I.PopJoinCharacter(mainChara, Vector3.zero, Quaternion.identity, positionChara.gameObject.layer);
         // IdleStateを入れないと、Charaの上にRoadがいると死ぬ
-        chara.StateContext.SetState();
+        chara.StateContext.SetState(new CharacterStateIdle(chara));
         chara.transform.parent = positionChara;
         chara.transform.localPosition = new Vector3(0f, 0f, 0);
 

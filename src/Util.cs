@@ -41,7 +41,7 @@ public static class Util
 	}
 
 	/// <summary>Puts the object and all below it on the named layer.</summary>
-	public static void SetLayerInChildren(Transform root, string layerName)
+	public static void SetLayerInChildren(this Transform root, string layerName)
 	{
 		SetLayerInChildren(root, LayerMask.NameToLayer(layerName));
 	}
