@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
 using Master;
-using Model;
 
 public class Building : StageObject
 {

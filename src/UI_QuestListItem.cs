@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Quest = QuestModel.Param;
+using QuestParam = QuestModel.Param;
 using SubMission = QuestModel.Param.SubMission;
 
 /// <summary>
@@ -102,7 +102,7 @@ public class UI_QuestListItem : MonoBehaviour
 
 	public bool m_hasOpen;
 
-	public Quest m_Quest;
+	public QuestParam m_Quest;
 	public CoopQuestModel.Quest m_CoopQuest;
 
 	/// <summary>
@@ -183,7 +183,7 @@ public class UI_QuestListItem : MonoBehaviour
 	#region 主要メソッド
 
 
-	public void Open(Quest quest, string questCode, Action<UI_QuestListItem> onButton = null)
+	public void Open(QuestParam quest, string questCode, Action<UI_QuestListItem> onButton = null)
 	{
 		m_Quest         = quest;
 		m_QuestCode     = questCode;
