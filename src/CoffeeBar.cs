@@ -28,6 +28,13 @@ public class CoffeeBarInfoModel : BaseModel
 		public List<SeatInfo> openSeatInfo = new List<SeatInfo>();
 		/// <summary> 愛情情報 </summary>
 		public List<LoveInfo> loveInfos = new List<LoveInfo>();
+		/// <summary> The café's decks: the units seated for each love coffee bar (GAME_GLOBAL.m_OpenLoveCoffeeBarIndex). </summary>
+		public CafeInfo cafeInfo = new CafeInfo();
+
+		public class CafeInfo
+		{
+			public List<DeckModel.Param> decks = new List<DeckModel.Param>();
+		}
 
 		public class CoffeeStatus
 		{

@@ -28,6 +28,9 @@ public enum PACKET_TYPE
 	SHADOW_CLONE_ROUND_CRUSH,
 	SHADOW_CLONE_STAND_CRUSH,
 	FAIL_QUEST,
+	CLIENT_STATUS,
+	CLIENT_ACTION,
+	ROOM_LEAVE,
 }
 
 /// <summary>The socket of the co-op game's lobby; connected only while a co-op room is open.</summary>

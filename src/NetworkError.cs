@@ -152,3 +152,9 @@ namespace App.Network
 		EffectBundleDownloadError = 100017,
 	}
 }
+
+/// <summary>The network result codes under their older names (the stage's retire request compares with NWERR_OK).</summary>
+public static class Nwerr
+{
+	public const Error NWERR_OK = Error.None;
+}

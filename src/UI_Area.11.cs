@@ -20,6 +20,9 @@ public partial class UI_Area : UIController
         PVP_Challenge_List,
         DeckEdit,
         Holizon,
+        // The names the task and VIP screens use: the quest list of a location, and the main map.
+        QuestSelect = Location,
+        Main = Map,
     };
 
     private sealed class TalkEventState

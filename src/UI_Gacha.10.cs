@@ -11,6 +11,8 @@ public partial class UI_Gacha : UIController
 		Chara = 0,
 		Weapon,
 		Fragment,
+		// The task screen's name for the character page.
+		Character = Chara,
 	}
 
 	public enum State : int

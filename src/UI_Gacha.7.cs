@@ -703,7 +703,7 @@ public partial class UI_Gacha : UIController
 				}
 
 				// 取得したデータをグローバルに渡す
-				Singleton<CharacterManager>.I.SetGodGachaResult(ret.result);
+				m_GodGachaResult = ret.result;
 
 				Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 
