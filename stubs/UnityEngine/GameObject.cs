@@ -95,12 +95,12 @@ namespace UnityEngine
 
 		public T AddComponent<T>() where T : Component
 		{
-			return (T)Engine.AddComponent(this, typeof(T));
+			return (T)Engine.AddComponentByCode(this, typeof(T));
 		}
 
 		public Component AddComponent(Type componentType)
 		{
-			return Engine.AddComponent(this, componentType);
+			return Engine.AddComponentByCode(this, componentType);
 		}
 
 		public Component AddComponent(string className)
@@ -119,7 +119,7 @@ namespace UnityEngine
 			foreach (Component c in m_Components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			Type concrete = m_Placeholder && typeof(Component).IsAssignableFrom(type) ? Assets.Concrete(type) : null;
-			return concrete != null ? AddComponent(concrete) : null;
+			return concrete != null ? Engine.AddComponent(this, concrete) : null;
 		}
 
 		public T GetComponent<T>()

@@ -215,7 +215,16 @@ namespace UnityEngine
 				}
 				if (firstOnly && result.Count > 0) break;
 			}
-			return result.ToArray();
+			return TypedArray(result, type);
+		}
+
+		// The found objects in an array of the asked type, as Unity hands them (so `as T[]` works).
+		internal static Object[] TypedArray(List<Object> found, Type type)
+		{
+			if (!typeof(Object).IsAssignableFrom(type)) return found.ToArray();
+			Object[] array = (Object[])Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++) array[i] = found[i];
+			return array;
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources and UnityEngine.TextAsset. A data file under the game's resource
-// folder (Assets/Resources/<path>.*) loads as a TextAsset; a GameObject (or an untyped load with no file)
+// folder (Assets/Resources/<path>.*) loads as a TextAsset, a .asset file written as JSON as the
+// ScriptableObject it names (Internal/AssetFiles.cs); a GameObject (or an untyped load with no file)
 // is the prefab of its view (Internal/Views.cs), else a placeholder prefab (Internal/Placeholder.cs); a
 // component type is that component on the prefab; missing art (textures, clips, materials...) is a blank
 // object of its type.
@@ -92,9 +93,19 @@ namespace UnityEngine
 			string askedKey = key;
 			Object found;
 			if (s_Loaded.TryGetValue(key, out found) && found) return found;
-			string file = (untyped || systemTypeInstance == typeof(TextAsset)) ? FindFile(path) : null;
+			bool scriptable = typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance);
+			string file = (untyped || scriptable || systemTypeInstance == typeof(TextAsset)) ? FindFile(path) : null;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			if (file != null)
+			Object asset = file != null && !(systemTypeInstance == typeof(TextAsset)) && file.EndsWith(".asset") ? AssetFiles.Load(file, systemTypeInstance) : null;
+			if (asset != null)
+			{
+				found = asset;
+			}
+			else if (scriptable && file != null)
+			{
+				return null;
+			}
+			else if (file != null)
 			{
 				found = ReadText(file);
 				key = path + "|" + typeof(TextAsset).FullName;
@@ -180,7 +191,7 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
 			}
-			return result.ToArray();
+			return Object.TypedArray(result, type);
 		}
 	}
 }

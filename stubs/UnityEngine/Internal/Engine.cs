@@ -79,7 +79,19 @@ namespace UnityEngine.Internal
 			return go.m_InWorld && go.activeInHierarchy;
 		}
 
+		// The game's own AddComponent: on a live object the new script's links to other objects stay
+		// null, as Unity's AddComponent leaves them; on a prefab (an asset) it is filled as the prefab's.
+		internal static Component AddComponentByCode(GameObject go, Type type)
+		{
+			return AddComponent(go, type, go.m_InWorld);
+		}
+
 		internal static Component AddComponent(GameObject go, Type type)
+		{
+			return AddComponent(go, type, false);
+		}
+
+		static Component AddComponent(GameObject go, Type type, bool noLinks)
 		{
 			if (type == typeof(Transform)) return go.m_Transform;
 			if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type))
@@ -94,7 +106,7 @@ namespace UnityEngine.Internal
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(go, c);
-			if (go.m_Placeholder) Placeholder.Fill(c);
+			if (go.m_Placeholder) Placeholder.Fill(c, noLinks);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null && IsLive(go)) Activate(mb);
 			return c;

@@ -71,7 +71,7 @@ namespace UnityEngine.Internal
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null || mb.m_Destroyed) continue;
 				Type type = mb.GetType();
-				MethodInfo one = FindMethod(type, name, 1);
+				MethodInfo one = FindAccepting(type, name, value);
 				MethodInfo none = FindMethod(type, name, 0);
 				if (one != null && (value != null || none == null) && Accepts(one, value))
 				{
@@ -85,6 +85,17 @@ namespace UnityEngine.Internal
 				}
 			}
 			return received;
+		}
+
+		// Of the one-parameter methods of that name, the first that takes the value (else the first).
+		static MethodInfo FindAccepting(Type type, string name, object value)
+		{
+			MethodInfo first = FindMethod(type, name, 1);
+			if (first == null || Accepts(first, value)) return first;
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(Flags))
+					if (m.Name == name && m.GetParameters().Length == 1 && !m.IsGenericMethodDefinition && Accepts(m, value)) return m;
+			return first;
 		}
 
 		static bool Accepts(MethodInfo m, object value)

@@ -2,7 +2,8 @@
 // not here. A placeholder prefab is named after the last part of its path and carries the game's
 // MonoBehaviour of that name, if the game has one. On objects made from a placeholder (and their
 // children) GetComponent<T> adds a missing T, Find of a missing child makes a blank child, and a
-// component added gets, in its null serialized fields, what a loaded prefab would hold: blank child
+// component added (but by the game's code to a live object: see Fill) gets, in its null serialized
+// fields, what a loaded prefab would hold: blank child
 // objects for GameObject/Component fields, a few blank elements for arrays and lists of them, empty
 // arrays and lists, empty strings and new instances of [Serializable] classes, whose own null fields
 // are filled alike (also in instances the code made itself). A stand-in's script (NGUI's) gets only
@@ -30,7 +31,7 @@ namespace UnityEngine.Internal
 			Engine.MakeAsset(go);
 			go.m_Placeholder = true;
 			Type script = TypeIndex.Find(name, typeof(MonoBehaviour));
-			if (script != null && !script.IsAbstract) go.AddComponent(script);
+			if (script != null && !script.IsAbstract) Engine.AddComponent(go, script);
 			return go;
 		}
 
@@ -58,21 +59,36 @@ namespace UnityEngine.Internal
 
 		internal static void Fill(Component c)
 		{
+			Fill(c, false);
+		}
+
+		// noLinks: a script the game's code adds to a live object, whose links to other objects stay
+		// null as Unity's AddComponent leaves them (its other fields are filled).
+		internal static void Fill(Component c, bool noLinks)
+		{
 			GameObject go = c.m_GameObject;
 			bool standIn = c.GetType().Assembly == typeof(Object).Assembly;
 			if (go.m_FillDepth >= MaxFillDepth || standIn && !(c is MonoBehaviour)) return;
-			FillFields(c, c.GetType(), go, 0, standIn);
+			FillFields(c, c.GetType(), go, 0, standIn, noLinks);
 		}
 
-		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly)
+		static bool IsLink(Type t)
+		{
+			if (t.IsArray) return IsObjectType(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsObjectType(t.GetGenericArguments()[0]);
+			return IsObjectType(t);
+		}
+
+		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly, bool noLinks = false)
 		{
 			foreach (FieldInfo f in Cloner.SerializedFields(type))
 			{
 				object current = f.GetValue(target);
 				if (current != null && !artOnly && depth < 7 && current.GetType().IsClass && !(current is Object || current is string || current is IList))
-					FillFields(current, current.GetType(), owner, depth + 1, false);
+					FillFields(current, current.GetType(), owner, depth + 1, false, noLinks);
 				if (current != null || artOnly && (!Assets.IsArt(f.FieldType) || f.FieldType == type)) continue;
-				object value = Blank(f.FieldType, f.Name, owner, depth);
+				if (noLinks && IsLink(f.FieldType)) continue;
+				object value = Blank(f.FieldType, f.Name, owner, depth, noLinks);
 				if (value != null) f.SetValue(target, value);
 			}
 		}
@@ -82,7 +98,7 @@ namespace UnityEngine.Internal
 			return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t);
 		}
 
-		static object Blank(Type t, string name, GameObject owner, int depth)
+		static object Blank(Type t, string name, GameObject owner, int depth, bool noLinks = false)
 		{
 			if (t == typeof(string)) return "";
 			if (t == typeof(GameObject)) return MakeChild(owner.m_Transform, name);
@@ -107,7 +123,7 @@ namespace UnityEngine.Internal
 			if (t.IsClass && depth < 7)
 			{
 				object instance = Cloner.Create(t);
-				FillFields(instance, t, owner, depth + 1, false);
+				FillFields(instance, t, owner, depth + 1, false, noLinks);
 				return instance;
 			}
 			return null;
@@ -118,7 +134,7 @@ namespace UnityEngine.Internal
 			Transform child = MakeChild(owner.m_Transform, name).m_Transform;
 			if (t.IsAssignableFrom(typeof(Transform))) return child;
 			Type concrete = Assets.Concrete(t);
-			return concrete == null ? null : child.m_GameObject.AddComponent(concrete);
+			return concrete == null ? null : Engine.AddComponent(child.m_GameObject, concrete);
 		}
 	}
 }

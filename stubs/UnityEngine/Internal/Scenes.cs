@@ -114,7 +114,7 @@ namespace UnityEngine.Internal
 			{
 				GameObject child = Placeholder.MakeChild(root.m_Transform, t.Name);
 				child.m_FillDepth = 0;
-				child.AddComponent(t);
+				AddComponent(child, t);
 			}
 			root.SetActive(true);
 			return root;
