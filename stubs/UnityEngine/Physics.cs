@@ -1,6 +1,10 @@
 // Stand-in for Unity's physics: colliders (box, sphere, capsule, character controller), rigidbodies,
 // layers and ray casts. Rays are tested against the enabled colliders of live objects (a capsule as its
-// bounding box); nothing is simulated: bodies don't fall or collide, a CharacterController moves as told.
+// bounding box). Bodies don't fall; a CharacterController moves as told and is then pushed out of the
+// static world (solid colliders of objects with no controller or body of their own), standing on what
+// it lands on. Triggers: each frame, a trigger and a collider of a body (a Rigidbody or a
+// CharacterController) whose boxes meet get OnTriggerEnter, then OnTriggerStay, and OnTriggerExit when
+// they part (both sides, each told the other's collider). Layers set to ignore each other do neither.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Internal;
@@ -110,6 +114,25 @@ namespace UnityEngine
 	public abstract class Collider : Component
 	{
 		bool m_Enabled = true;
+
+		// Every collider made, for the moves and the triggers (destroyed ones are dropped when met).
+		internal static readonly List<Collider> s_All = new List<Collider>();
+
+		protected Collider()
+		{
+			s_All.Add(this);
+		}
+
+		internal bool IsLive
+		{
+			get { return !m_Destroyed && m_Enabled && m_GameObject != null && m_GameObject.m_InWorld && m_GameObject.activeInHierarchy; }
+		}
+
+		// A body: a CharacterController, or a collider with a Rigidbody on it or above it.
+		internal bool IsBody
+		{
+			get { return this is CharacterController || attachedRigidbody != null; }
+		}
 
 		public bool enabled
 		{
@@ -282,8 +305,8 @@ namespace UnityEngine
 		{
 			transform.position += motion;
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-			isGrounded = motion.y <= 0f;
-			collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+			collisionFlags = Physics.PushOut(this);
+			isGrounded = (collisionFlags & CollisionFlags.Below) != 0;
 			return collisionFlags;
 		}
 
@@ -337,10 +360,143 @@ namespace UnityEngine
 
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
-		public static void IgnoreLayerCollision(int layer1, int layer2) { }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
-		public static void IgnoreCollision(Collider collider1, Collider collider2) { }
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+		static readonly HashSet<int> s_IgnoredLayers = new HashSet<int>();
+		static readonly HashSet<(Collider, Collider)> s_IgnoredPairs = new HashSet<(Collider, Collider)>();
+		static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+		{
+			int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
+			if (ignore) s_IgnoredLayers.Add(key);
+			else s_IgnoredLayers.Remove(key);
+		}
+
+		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+		{
+			return s_IgnoredLayers.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
+		}
+
+		public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+		{
+			if (collider1 == null || collider2 == null) return;
+			if (ignore) { s_IgnoredPairs.Add((collider1, collider2)); s_IgnoredPairs.Add((collider2, collider1)); }
+			else { s_IgnoredPairs.Remove((collider1, collider2)); s_IgnoredPairs.Remove((collider2, collider1)); }
+		}
+
+		internal static void Reset()
+		{
+			s_IgnoredLayers.Clear();
+			s_IgnoredPairs.Clear();
+			s_Touching.Clear();
+			Collider.s_All.Clear();
+			s_Frame.Clear();
+			s_FrameCount = -1;
+		}
+
+		static bool Ignores(Collider a, Collider b)
+		{
+			return GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || s_IgnoredPairs.Contains((a, b));
+		}
+
+		static bool SameBody(Collider a, Collider b)
+		{
+			Transform ta = a.transform, tb = b.transform;
+			return ta == tb || ta.IsChildOf(tb) || tb.IsChildOf(ta);
+		}
+
+		// The live colliders of this frame with their boxes (made once a frame, by the triggers' pass).
+		sealed class Entry
+		{
+			internal Collider collider;
+			internal Bounds bounds;
+			internal bool isBody;
+		}
+
+		static List<Entry> s_Frame = new List<Entry>();
+		static int s_FrameCount = -1;
+
+		static List<Entry> Frame()
+		{
+			if (s_FrameCount == Time.frameCount) return s_Frame;
+			s_FrameCount = Time.frameCount;
+			Collider.s_All.RemoveAll(c => c.m_Destroyed);
+			s_Frame = new List<Entry>();
+			foreach (Collider c in Collider.s_All)
+				if (c.IsLive) s_Frame.Add(new Entry { collider = c, bounds = c.bounds, isBody = c.IsBody });
+			s_Frame.Sort((x, y) => x.bounds.min.x.CompareTo(y.bounds.min.x));
+			return s_Frame;
+		}
+
+		// Pushes the controller out of the static world along the shortest way out of each box it
+		// went into; what it is pushed up from is below it.
+		internal static CollisionFlags PushOut(CharacterController controller)
+		{
+			CollisionFlags flags = CollisionFlags.None;
+			if (!controller.IsLive) return flags;
+			foreach (Entry e in Frame())
+			{
+				Collider other = e.collider;
+				if (other.isTrigger || e.isBody || other.m_Destroyed || !other.IsLive || other.GetComponents<CharacterController>().Length > 0
+					|| SameBody(controller, other) || Ignores(controller, other)) continue;
+				Bounds mine = controller.bounds, theirs = other.bounds;
+				if (!mine.Intersects(theirs)) continue;
+				Vector3 push = Vector3.zero;
+				float best = float.MaxValue;
+				for (int axis = 0; axis < 3; axis++)
+				{
+					float up = theirs.max[axis] - mine.min[axis], down = mine.max[axis] - theirs.min[axis];
+					if (up < best) { best = up; push = Vector3.zero; push[axis] = up; }
+					if (down < best) { best = down; push = Vector3.zero; push[axis] = -down; }
+				}
+				controller.transform.position += push;
+				if (push.y > 0f) flags |= CollisionFlags.Below;
+				else if (push.y < 0f) flags |= CollisionFlags.Above;
+				else flags |= CollisionFlags.Sides;
+			}
+			return flags;
+		}
+
+		// The triggers of this frame: enter, stay and exit between a trigger and a body's collider
+		// (boxes swept along x).
+		internal static void Simulate()
+		{
+			s_FrameCount = -1;
+			List<Entry> live = Frame();
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < live.Count; i++)
+			{
+				Entry a = live[i];
+				float end = a.bounds.max.x;
+				for (int j = i + 1; j < live.Count && live[j].bounds.min.x <= end; j++)
+				{
+					Entry b = live[j];
+					if (!a.collider.isTrigger && !b.collider.isTrigger) continue;
+					if (!a.isBody && !b.isBody) continue;
+					if (!a.bounds.Intersects(b.bounds) || SameBody(a.collider, b.collider) || Ignores(a.collider, b.collider)) continue;
+					now.Add(a.collider.isTrigger ? (a.collider, b.collider) : (b.collider, a.collider));
+				}
+			}
+			foreach ((Collider, Collider) pair in now)
+			{
+				string message = s_Touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter";
+				Tell(pair.Item1, pair.Item2, message);
+			}
+			foreach ((Collider, Collider) pair in s_Touching)
+				if (!now.Contains(pair) && !pair.Item1.m_Destroyed && !pair.Item2.m_Destroyed) Tell(pair.Item1, pair.Item2, "OnTriggerExit");
+			s_Touching.Clear();
+			s_Touching.UnionWith(now);
+		}
+
+		// Both sides are told, each with the other's collider (and a body's object besides its collider's).
+		static void Tell(Collider a, Collider b, string message)
+		{
+			if (a.IsLive && b.IsLive) Messages.Send(a.gameObject, message, b);
+			if (a.IsLive && b.IsLive) Messages.Send(b.gameObject, message, a);
+			Rigidbody body = b.attachedRigidbody;
+			if (body != null && body.gameObject != b.gameObject && a.IsLive && b.IsLive) Messages.Send(body.gameObject, message, a);
+		}
 
 		public static RaycastHit[] RaycastAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{

@@ -301,6 +301,7 @@ namespace UnityEngine.Internal
 				}
 				Time.s_DeltaTime = frameDelta;
 			}
+			Physics.Simulate();
 			CallAll("Update");
 			Coroutines.Resume(false);
 			Invokes.Run();
@@ -358,6 +359,7 @@ namespace UnityEngine.Internal
 			TypeIndex.Reset();
 			Time.Reset();
 			Random.Reset();
+			Physics.Reset();
 			s_FixedTime = 0f;
 			ResetSettings();
 		}
