@@ -429,8 +429,8 @@ namespace UnityEngine
 			return s_Frame;
 		}
 
-		// Pushes the controller out of the static world along the shortest way out of each box it
-		// went into; what it is pushed up from is below it.
+		// Pushes the controller out of the static world: up onto a box whose top is below its middle,
+		// else along the shortest way out; what it is pushed up from is below it.
 		internal static CollisionFlags PushOut(CharacterController controller)
 		{
 			CollisionFlags flags = CollisionFlags.None;
@@ -444,7 +444,12 @@ namespace UnityEngine
 				if (!mine.Intersects(theirs)) continue;
 				Vector3 push = Vector3.zero;
 				float best = float.MaxValue;
-				for (int axis = 0; axis < 3; axis++)
+				if (mine.center.y >= theirs.max.y)
+				{
+					// Standing on it: its top is below the controller's middle.
+					push.y = theirs.max.y - mine.min.y;
+				}
+				else for (int axis = 0; axis < 3; axis++)
 				{
 					float up = theirs.max[axis] - mine.min[axis], down = mine.max[axis] - theirs.min[axis];
 					if (up < best) { best = up; push = Vector3.zero; push[axis] = up; }

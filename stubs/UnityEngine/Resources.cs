@@ -110,6 +110,11 @@ namespace UnityEngine
 				found = ReadText(file);
 				key = path + "|" + typeof(TextAsset).FullName;
 			}
+			else if (untyped && path.StartsWith("Sound/"))
+			{
+				// The game's sounds are under Sound/, loaded untyped and cast to their clip.
+				found = Assets.Blank(typeof(AudioClip), name);
+			}
 			else if (untyped || systemTypeInstance == typeof(GameObject))
 			{
 				key = path + "|GameObject";
