@@ -48,22 +48,22 @@ public class QuestGenerateModel : BaseModel
 		public string ct = string.Empty;
 	}
 
+	/// <summary>An attack of the quest as the server sends it: its table row (AttackTable.Data).</summary>
 	[Serializable]
-	public class Attack
+	public class Attack : AttackTable.Data
 	{
-		public int id;
-		public List<int> effectIds = new List<int>();
-
 		public List<int> GetEffectIds()
 		{
 			return effectIds;
 		}
 	}
 
+	/// <summary>A skill of the quest as the server sends it: its table row (ActionSkillTable.Data).</summary>
 	[Serializable]
-	public class ActionSkill
+	public class ActionSkill : ActionSkillTable.Data
 	{
 		public int id;
+
 		/// <summary>The effects shown when the skill is touched; null when it has none.</summary>
 		public List<int> touchEffectIds;
 
@@ -173,11 +173,10 @@ public class QuestGenerateModel : BaseModel
 		}
 	}
 
+	/// <summary>A monster of the quest as the server sends it: its table row (MonsterTable.Data).</summary>
 	[Serializable]
-	public class Monster
+	public class Monster : MonsterTable.Data
 	{
-		public int id;
-		public int modelId;
 	}
 
 	[Serializable]
@@ -201,6 +200,9 @@ public class QuestGenerateModel : BaseModel
 	public class Param
 	{
 		public string qt = string.Empty;
+		/// <summary>The quest's mission: the stage event script (AISystem/StageEvent/...) and its arguments.</summary>
+		public string eventName = string.Empty;
+		public string eventArgs = string.Empty;
 		public List<Stage> stageDatas = new List<Stage>();
 		public List<Monster> monsters = new List<Monster>();
 		public List<Attack> attacks = new List<Attack>();

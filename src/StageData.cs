@@ -14,6 +14,14 @@ public class StageData : DataClassBase
 	public bool IsBoss;
 	public List<PlacementObject.SaveData> Objects = new List<PlacementObject.SaveData>();
 	public List<Door.SaveData> Doors = new List<Door.SaveData>();
+	/// <summary>
+	/// The stage's events, each named after its class: the points the party starts from
+	/// (StageEvent, by the warp's moveId) and the enemies spawn at (EnemySpawnPoint, by spawnId).
+	/// </summary>
+	public List<StageEvent.SaveData> Events = new List<StageEvent.SaveData>();
+	public List<TreasureBoxSpawnPoint.SaveData> TreasureBoxSpawnPoints = new List<TreasureBoxSpawnPoint.SaveData>();
+	public List<TouchWarpBox.SaveData> WarpBoxes = new List<TouchWarpBox.SaveData>();
+	public List<TouchHintBox.SaveData> HintBoxes = new List<TouchHintBox.SaveData>();
 
 	public Refer.StageCategory StageCategory1;
 	public Refer.TimeZone TimeZone1;
