@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
@@ -17,13 +16,5 @@ public class ActionObjectTable : ScriptableObject
 	public List<ActionObject> ActionObjects
 	{
 		get { return actionObjects; }
-	}
-
-	/// <summary>An action from its JSON text.</summary>
-	public static ActionObjectTable FromText(string json)
-	{
-		ActionObjectTable table = (ActionObjectTable)ScriptableObject.CreateInstance(typeof(ActionObjectTable));
-		JsonConvert.PopulateObject(json, table);
-		return table;
 	}
 }

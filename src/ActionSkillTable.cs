@@ -30,17 +30,18 @@ public class ActionSkillTable
 		Setup(quest.actionSkills);
 	}
 
-	public static void Setup<T>(List<T> skills)
+	/// <summary>The skills as the server sent them (the quest's, or a PvP fight's).</summary>
+	public static void Setup(List<QuestGenerateModel.ActionSkill> skills)
 	{
 		Datas.Clear();
 		if (skills == null)
 		{
 			return;
 		}
-		foreach (T skill in skills)
+		foreach (QuestGenerateModel.ActionSkill skill in skills)
 		{
-			Data data = JsonConvert.DeserializeObject<Data>(JsonConvert.SerializeObject(skill));
-			Datas[data.skillId] = data;
+			skill.skillId = skill.id;
+			Datas[skill.id] = skill;
 		}
 	}
 

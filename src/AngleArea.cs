@@ -8,6 +8,7 @@ using UnityEngine;
 /// </summary>
 public class AngleArea : MonoBehaviour
 {
+	[System.NonSerialized]
 	public Character owner;
 	public Color color = Color.white;
 	public float degree = 360.0f;

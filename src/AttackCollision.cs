@@ -27,6 +27,7 @@ public class AttackCollision : MonoBehaviour
 	}
 
 	public Attack attack = new Attack();
+	[System.NonSerialized]
 	public StageObject Attacker;
 	public AttackTable.HitData hit;
 	public int skillId = -1;
@@ -174,7 +175,8 @@ public class AttackCollision : MonoBehaviour
 
 	void Update()
 	{
-		Collider own = GetComponent<Collider>();
+		Collider[] colliders = GetComponents<Collider>();
+		Collider own = colliders.Length > 0 ? colliders[0] : null;
 		if (own != null && own.enabled && hit != null && Singleton<CharacterManager>.IsValid())
 		{
 			Bounds bounds = own.bounds;

@@ -66,16 +66,16 @@ public class AttackTable
 	}
 
 	/// <summary>Takes the attacks as the server sent them; each hit learns its attack and order.</summary>
-	public static void Setup<T>(List<T> attacks)
+	public static void Setup(List<QuestGenerateModel.Attack> attacks)
 	{
 		Datas.Clear();
 		if (attacks == null)
 		{
 			return;
 		}
-		foreach (T attack in attacks)
+		foreach (QuestGenerateModel.Attack attack in attacks)
 		{
-			Add(JsonConvert.DeserializeObject<Data>(JsonConvert.SerializeObject(attack)));
+			Add(attack);
 		}
 	}
 

@@ -8,6 +8,7 @@ using UnityEngine;
 /// </summary>
 public class BulletController : MonoBehaviour
 {
+	[System.NonSerialized]
 	public AttackCollision attackCollision;
 	public int AttackId = -1;
 	public int SkillId = -1;

@@ -20,11 +20,13 @@ public class CharacterManager : Singleton<CharacterManager>
 	/// <summary>
 	/// 自分のキャラ
 	/// </summary>
+	[System.NonSerialized]
 	public Character myChara;
 
 	/// <summary>
 	/// Helper
 	/// </summary>
+	[System.NonSerialized]
 	public Character helper;	
 	
 	#endregion
@@ -743,10 +745,7 @@ public class CharacterManager : Singleton<CharacterManager>
 		// Without asset bundles the action loads by path. With them it is read from the "Action"
 		// bundle and cast to ActionObjectTable.
 		if (!NetworkManager.UseAssetBundle) {
-			// An action shipped as a data file is read into its table.
-			Object asset = Singleton<ResourceManager>.I.Load(path);
-			TextAsset text = asset as TextAsset;
-			return text != null ? ActionObjectTable.FromText(text.text) : asset;
+			return Singleton<ResourceManager>.I.Load(path);
 		} else {
 			AssetModel am = Singleton<ResourceManager>.I.GetAssetModel(folder);
 			ActionObjectTable at = am.assetBundle.Load(path) as ActionObjectTable;

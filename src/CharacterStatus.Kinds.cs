@@ -385,6 +385,7 @@ public class CharacterStatusSpPoison : CharacterStatus
 /// <summary>The character fights for the attacker's side while it lasts.</summary>
 public class CharacterStatusConversion : CharacterStatus
 {
+	[System.NonSerialized]
 	public Character attacker;
 
 	public override bool IsBad()

@@ -11,6 +11,7 @@ public class CharacterStatus : MonoBehaviour
 {
 	public int statusId;
 	public AttackTable.HitData hit;
+	[System.NonSerialized]
 	public EffectController effect;
 
 	protected Character character;

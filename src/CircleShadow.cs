@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>A round shadow on the ground under its parent (a bone of the character).</summary>
 public class CircleShadow : MonoBehaviour
 {
+	[System.NonSerialized]
 	public Transform Parent;
 
 	void LateUpdate()

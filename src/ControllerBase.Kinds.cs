@@ -7,6 +7,7 @@ using UnityEngine;
 /// </summary>
 public class UserController : ControllerBase
 {
+	[System.NonSerialized]
 	public VirtualStick virtualStick;
 	public bool CanControll = true;
 	public bool FixedPosition;
@@ -178,8 +179,9 @@ public class UserController : ControllerBase
 }
 
 /// <summary>
-/// The AI of a character run from its AI asset (AIRuntimeController); with no asset, it goes for the
-/// nearest enemy and attacks when near.
+/// The AI of a character: its AI asset (run by an AIRuntimeController) chooses whom it goes for (its
+/// TargetObject, as the asset's actions set it); with no asset it goes for the nearest enemy. Standing
+/// idle while the stage plays, it attacks the target when near, else runs to it.
 /// </summary>
 public class AIControllerBase : ControllerBase
 {
@@ -196,13 +198,18 @@ public class AIControllerBase : ControllerBase
 		runtime.SetAIController();
 	}
 
+	bool HasAsset
+	{
+		get { return runtime != null && runtime.originalController != null; }
+	}
+
 	public override void Thinking()
 	{
-		if (owner == null || owner.IsDead() || (runtime != null && runtime.originalController != null))
+		if (runtime != null)
 		{
-			return;
+			runtime.enabled = IsPlaying();
 		}
-		if (!Singleton<StageManager>.IsValid() || Singleton<StageManager>.I.GetStageStateId() != StageManager.StateID.Playing)
+		if (owner == null || owner.IsDead() || !IsPlaying())
 		{
 			return;
 		}
@@ -210,8 +217,8 @@ public class AIControllerBase : ControllerBase
 		{
 			return;
 		}
-		Character target = FindNearestEnemy();
-		if (target == null)
+		Character target = HasAsset ? owner.TargetObject as Character : FindNearestEnemy();
+		if (target == null || target.IsDead() || !target.gameObject.activeInHierarchy)
 		{
 			return;
 		}
@@ -226,6 +233,17 @@ public class AIControllerBase : ControllerBase
 		{
 			owner.MoveToTarget(false, true, AttackRange * 0.5f);
 		}
+	}
+
+	/// <summary>The AI thinks while the stage plays and the stage lets it (not while it waits for characters).</summary>
+	static bool IsPlaying()
+	{
+		if (!Singleton<StageManager>.IsValid())
+		{
+			return false;
+		}
+		StageManagerStatePlaying playing = Singleton<StageManager>.I.StateContext.CurrentState as StageManagerStatePlaying;
+		return playing != null && playing.IsThinkingValid();
 	}
 
 	protected Character FindNearestEnemy()

@@ -13,13 +13,19 @@ public class ControllerBase : MonoBehaviour
 	}
 
 	public TargetMode targetMode = TargetMode.Auto;
+	[System.NonSerialized]
 	public Character owner;
 
 	protected Player leader;
 
+	/// <summary>The controller drives the character it is put on.</summary>
 	protected virtual void Awake()
 	{
 		owner = GetComponent<Character>();
+		if (owner != null)
+		{
+			owner.controller = this;
+		}
 	}
 
 	/// <summary>The user's own character is driven by the user.</summary>

@@ -7,7 +7,9 @@ using UnityEngine;
 public class DropItem : MonoBehaviour
 {
 	public Item m_Item;
+	[System.NonSerialized]
 	public GameObject model;
+	[System.NonSerialized]
 	public GameObject model2;
 	public bool isGot;
 

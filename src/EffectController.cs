@@ -20,6 +20,7 @@ public class EffectController : MonoBehaviour
 	public Vector3 LocalScale = Vector3.one;
 	public Vector3 originalPos;
 	public Quaternion originalRotation = Quaternion.identity;
+	[System.NonSerialized]
 	public Transform Parent;
 
 	float lifeTime = -1.0f;

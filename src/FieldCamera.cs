@@ -50,7 +50,9 @@ public class FieldCamera : MonoBehaviour
 
 	public static float defaultZoomLerpTime = 0.5f;
 
+	[System.NonSerialized]
 	public StageObject TargetCharacter;
+	[System.NonSerialized]
 	public StageObject ForcedLookTarget;
 	public LookMode lookMode = LookMode.PolarCenter;
 	public Polar endPolar = new Polar(10.0f, 45.0f, 180.0f);

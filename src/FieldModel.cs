@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The field of a stage: a grid of map chips read from the map table (a first line "x,z" with the
-/// size, then one line of chip ids per row), and the colour of the ground attribute under a point
+/// size, then one line of chip ids per row), each chip's model on the grid, and the colour of the ground attribute under a point
 /// (poison floors, slipping floors) from the attribute texture.
 /// </summary>
 public class FieldModel : MonoBehaviour
@@ -46,9 +46,28 @@ public class FieldModel : MonoBehaviour
 		return chips;
 	}
 
+	/// <summary>
+	/// The field's chips are laid out row by row, each chip's prefab (loaded with the stage) at its
+	/// place on the grid.
+	/// </summary>
 	public void Setup(List<int> chips)
 	{
 		mapChips = chips ?? new List<int>();
+		foreach (Transform child in transform)
+		{
+			Destroy(child.gameObject);
+		}
+		for (int i = 0; i < mapChips.Count && mapChipXSize > 0; ++i)
+		{
+			Object prefab = Singleton<ResourceManager>.I.Load(AssetModel.MapChip.GetPrefabAssetPath(mapChips[i]));
+			if (prefab == null)
+			{
+				continue;
+			}
+			GameObject chip = (GameObject)Instantiate(prefab);
+			chip.transform.parent = transform;
+			chip.transform.localPosition = new Vector3(i % mapChipXSize * ChipSize, 0.0f, i / mapChipXSize * ChipSize);
+		}
 		SetupMaterials();
 	}
 

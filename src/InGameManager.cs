@@ -1,9 +1,13 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The quest being played: the generated quest, its stages with their enemies, treasure boxes and
-/// doors, the party, the result, the timers, and the in-game UI.
+/// doors, the party, the result, the timers, and the in-game UI. On its start it loads what the quest
+/// needs (its tables, maps, actions, the party's and monsters' assets) and makes the in-game screen;
+/// the stage's states (StageManager) wait for that, then put the stage's enemies and boxes and the
+/// party on the field.
 /// </summary>
 public class InGameManager : Singleton<InGameManager>
 {
@@ -100,40 +104,47 @@ public class InGameManager : Singleton<InGameManager>
 	}
 
 	public const int PartyNum = 4;
+	const string InGameUIPath = "UI/Prefabs/UI_InGame";
+	const string ActionFolder = "Action";
 
-	public QuestGenerateModel.Param generate;
-	public Dictionary<int, Stage> stages = new Dictionary<int, Stage>();
-	public int currentStageId;
-	public Player[] players = new Player[PartyNum];
-	public List<Player> partyMembers = new List<Player>();
-	public List<Player> buddyMembers = new List<Player>();
-	public int CurrentCharacterSlotNo;
-	public Player LastPlayingPlayer;
-	public Result result = new Result();
-	public float playingTimer;
-	public float TimeAttackRestTime;
-	public bool IsTimeAttack;
-	public bool IsScenario;
-	public bool IsPointQuest;
-	public bool IsEnableContinue = true;
-	public bool IsDuringPause;
-	public bool existCannonWarp;
-	public bool existCarrying;
-	public bool existHotSprings;
-	public bool tutorial_ingame_chara_change;
-	public bool tutorial_ingame_minimap;
-	public int UserTeamId;
-	public int dialogWindowType;
-	public int chainCount;
-	public GameObject objectRoot;
-	public UI_InGame InGameUI;
-	public VirtualStick virtualStick;
-	public InGameLeaderSkill InGameLeaderSkill;
+	[System.NonSerialized] public QuestGenerateModel.Param generate;
+	[System.NonSerialized] public Dictionary<int, Stage> stages = new Dictionary<int, Stage>();
+	[System.NonSerialized] public int currentStageId;
+	[System.NonSerialized] public Player[] players = new Player[PartyNum];
+	[System.NonSerialized] public List<Player> partyMembers = new List<Player>();
+	[System.NonSerialized] public List<Player> buddyMembers = new List<Player>();
+	[System.NonSerialized] public int CurrentCharacterSlotNo;
+	[System.NonSerialized] public Player LastPlayingPlayer;
+	[System.NonSerialized] public Result result = new Result();
+	[System.NonSerialized] public float playingTimer;
+	[System.NonSerialized] public float TimeAttackRestTime;
+	[System.NonSerialized] public bool IsTimeAttack;
+	[System.NonSerialized] public bool IsScenario;
+	[System.NonSerialized] public bool IsPointQuest;
+	[System.NonSerialized] public bool IsEnableContinue = true;
+	[System.NonSerialized] public bool IsDuringPause;
+	[System.NonSerialized] public bool existCannonWarp;
+	[System.NonSerialized] public bool existCarrying;
+	[System.NonSerialized] public bool existHotSprings;
+	[System.NonSerialized] public bool tutorial_ingame_chara_change;
+	[System.NonSerialized] public bool tutorial_ingame_minimap;
+	[System.NonSerialized] public int UserTeamId;
+	[System.NonSerialized] public int dialogWindowType;
+	[System.NonSerialized] public int chainCount;
+	[System.NonSerialized] public GameObject objectRoot;
+	[System.NonSerialized] public UI_InGame InGameUI;
+	[System.NonSerialized] public VirtualStick virtualStick;
+	[System.NonSerialized] public InGameLeaderSkill InGameLeaderSkill;
+
+	/// <summary>The quest's assets are loaded and its screen made: the stages may be set.</summary>
+	public bool IsReady { get; private set; }
 
 	LogoType? playingLogo;
 	float logoTimer;
 	const float LogoTime = 2.0f;
 	List<string> emotionLog = new List<string>();
+	/// <summary>The token of the last continue, which the next one sends back.</summary>
+	string continueToken = string.Empty;
 
 	/// <summary>The team of the user's characters.</summary>
 	public static int GetUserTeamId()
@@ -146,8 +157,11 @@ public class InGameManager : Singleton<InGameManager>
 		base.Awake();
 		objectRoot = new GameObject("ObjectRoot");
 		objectRoot.transform.parent = transform;
-		virtualStick = gameObject.AddComponent<VirtualStick>();
+		GameObject stick = new GameObject("VirtualStick");
+		stick.transform.parent = transform;
+		virtualStick = stick.AddComponent<VirtualStick>();
 		generate = Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest;
+		InGameLeaderSkill = new InGameLeaderSkill();
 		SetupStages();
 	}
 
@@ -185,23 +199,217 @@ public class InGameManager : Singleton<InGameManager>
 		}
 	}
 
+	/// <summary>
+	/// Loads what the quest needs: the attack table, the quest's maps and data (with the skill and
+	/// monster tables), the actions of its attacks, the monsters and map chips of its stages, the
+	/// party's and the monsters' assets; then makes
+	/// the screen and starts the quest's mission script.
+	/// </summary>
+	IEnumerator Start()
+	{
+		Singleton<CharacterManager>.I.Init();
+		Singleton<CharacterManager>.I.myChara = null;
+		Singleton<CharacterManager>.I.helper = null;
+
+		AttackTable.Setup(generate);
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadInGameGenerateQuestAsync(generate));
+
+		List<string> actions = new List<string>();
+		foreach (AttackTable.Data attack in AttackTable.Datas.Values)
+		{
+			string path = ActionFolder + "/" + attack.actionId + ".asset";
+			if (!string.IsNullOrEmpty(attack.actionId) && !actions.Contains(path))
+			{
+				actions.Add(path);
+			}
+		}
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(actions, this));
+
+		List<string> monsters = new List<string>();
+		foreach (Stage stage in stages.Values)
+		{
+			foreach (Enemy enemy in stage.enemies)
+			{
+				string path = AssetModel.Monster.GetAssetPath((int)enemy.param.monsterId);
+				if (!monsters.Contains(path))
+				{
+					monsters.Add(path);
+				}
+			}
+		}
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(monsters, this));
+
+		List<string> mapChips = new List<string>();
+		foreach (Stage stage in stages.Values)
+		{
+			StageData map = stage.data != null ? Singleton<ResourceManager>.I.Load(AssetModel.StageData.GetAssetPath(stage.data.mapId)) as StageData : null;
+			if (map == null)
+			{
+				continue;
+			}
+			foreach (int chip in StageManager.LoadStageMap(map.MapChipID))
+			{
+				string path = AssetModel.MapChip.GetPrefabAssetPath(chip);
+				if (!mapChips.Contains(path))
+				{
+					mapChips.Add(path);
+				}
+			}
+		}
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(mapChips, this));
+
+		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadAsyncHandUnitsForInGame());
+		foreach (int monsterId in MonsterTable.Datas.Keys)
+		{
+			if (Singleton<GlobalDataManager>.I.monsterMotions.ContainsKey(monsterId))
+			{
+				yield return StartCoroutine(Singleton<CharacterManager>.I.LoadAsyncMonsterAnimations(monsterId));
+			}
+		}
+		if (!Singleton<EffectManager>.I.IsLoadedData())
+		{
+			yield return StartCoroutine(Singleton<EffectManager>.I.LoadDataAsync());
+		}
+
+		GameObject ui = (GameObject)Instantiate(Resources.Load(InGameUIPath));
+		ui.transform.parent = Singleton<UIManager>.I.UIParent.transform;
+		ui.transform.localScale = Vector3.one;
+		InGameUI = ui.GetComponent<UI_InGame>();
+
+		if (!string.IsNullOrEmpty(generate.eventName))
+		{
+			Singleton<StageManager>.I.ChangeEventListener(generate.eventName, generate.eventArgs);
+		}
+		IsReady = true;
+	}
+
+	/// <summary>
+	/// The party comes on the field at the point: the deck's hand units in order, the first driven by
+	/// the user, the others by their AI following it.
+	/// </summary>
+	public void SetupParty(Vector3 position, Quaternion rotation)
+	{
+		List<UnitModel.Param> units = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
+		partyMembers.Clear();
+		for (int i = 0; i < units.Count && i < PartyNum; i++)
+		{
+			Vector3 offset = rotation * new Vector3(i % 2 == 0 ? -i : i, 0.0f, -i);
+			Player player;
+			if (i == 0)
+			{
+				player = Singleton<CharacterManager>.I.PopUserPlayer<UserController>(units[i], position, rotation) as Player;
+				((UserController)player.controller).virtualStick = virtualStick;
+			}
+			else
+			{
+				player = Singleton<CharacterManager>.I.PopAIPlayer(units[i], position + offset, rotation) as Player;
+				FriendAIController ai = player.gameObject.AddComponent<FriendAIController>();
+				ai.SetupAIController(player.EquipWeapon != null ? player.EquipWeapon.type : Refer.WeaponType.None, 0);
+			}
+			player.PlayerSlotNo = i;
+			players[i] = player;
+			partyMembers.Add(player);
+		}
+		if (partyMembers.Count == 0)
+		{
+			return;
+		}
+		Singleton<CharacterManager>.I.myChara = players[0];
+		LastPlayingPlayer = players[0];
+		CurrentCharacterSlotNo = 0;
+		foreach (Player member in partyMembers)
+		{
+			FriendAIController ai = member.controller as FriendAIController;
+			if (ai != null)
+			{
+				ai.SetLeaderCharacter(players[0]);
+			}
+		}
+	}
+
+	/// <summary>The living party goes to the point (a new stage's start), standing by it.</summary>
+	public void MoveParty(Vector3 position, Quaternion rotation)
+	{
+		int i = 0;
+		foreach (Player member in partyMembers)
+		{
+			if (member == null || member.IsDead())
+			{
+				continue;
+			}
+			member.myTransform.position = position + rotation * new Vector3(i % 2 == 0 ? -i : i, 0.0f, -i);
+			member.myTransform.rotation = member.TargetRotate = rotation;
+			member.IsGravity = true;
+			i++;
+		}
+	}
+
+	/// <summary>
+	/// The stage's living enemies appear at their spawn points, and its boxes not yet opened at
+	/// theirs; an enemy whose point the map lacks stands at the field's origin.
+	/// </summary>
+	public void PopStageObjects(Stage stage)
+	{
+		foreach (Enemy enemy in stage.enemies)
+		{
+			if (!enemy.IsAlive)
+			{
+				continue;
+			}
+			EnemySpawnPoint point = Singleton<StageManager>.I.GetEnemySpawnPoint(enemy.spawnPointId);
+			Vector3 position = point != null ? point.transform.position : Vector3.zero;
+			Quaternion rotation = point != null ? point.transform.rotation : Quaternion.identity;
+			Character chara = Singleton<CharacterManager>.I.PopEnemyMonsterCharacter(enemy, position, rotation);
+			if (chara == null)
+			{
+				continue;
+			}
+			chara.stageEnemyData = enemy;
+			chara.baseData = enemy;
+			Singleton<StageManager>.I.AddStageObject(chara);
+		}
+		foreach (TreasureBox box in stage.treasureBoxs)
+		{
+			if (box.isOpened)
+			{
+				continue;
+			}
+			foreach (StageObject so in Singleton<StageManager>.I.stageObjects)
+			{
+				TreasureBoxSpawnPoint point = so as TreasureBoxSpawnPoint;
+				if (point != null && point.EventID == box.data.spawnId)
+				{
+					point.PopTreasureBox(box);
+					break;
+				}
+			}
+		}
+	}
+
 	void Update()
 	{
 		if (IsDuringPause)
 		{
 			return;
 		}
-		if (Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.GetStageStateId() == StageManager.StateID.Playing)
-		{
-			playingTimer += Time.deltaTime;
-			if (IsTimeAttack)
-			{
-				TimeAttackRestTime = Mathf.Max(0.0f, TimeAttackRestTime - Time.deltaTime);
-			}
-		}
 		if (playingLogo.HasValue)
 		{
 			logoTimer += Time.deltaTime;
+		}
+		// The whole party has fallen (the user has no character left): a continue is offered when the
+		// quest allows it, else the quest fails.
+		if (IsReady && partyMembers.Count > 0 && Singleton<CharacterManager>.I.myChara == null
+			&& Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying
+			&& !(Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop))
+		{
+			if (IsEnableContinue)
+			{
+				Singleton<StageManager>.I.Continue();
+			}
+			else
+			{
+				Singleton<StageManager>.I.FailMission();
+			}
 		}
 	}
 
@@ -222,7 +430,10 @@ public class InGameManager : Singleton<InGameManager>
 		return !IsScenario;
 	}
 
-	/// <summary>The player of the slot comes (back) on the field, untouchable for the info's time.</summary>
+	/// <summary>
+	/// The player of the slot comes (back) on the field at full strength when it had fallen, as the
+	/// user's character, untouchable for the info's time.
+	/// </summary>
 	public void AppearPlayer(int slotNo, AppearPlayerInfo appearInfo)
 	{
 		if (slotNo < 0 || slotNo >= players.Length || players[slotNo] == null)
@@ -230,9 +441,33 @@ public class InGameManager : Singleton<InGameManager>
 			return;
 		}
 		Player player = players[slotNo];
+		if (player.IsDead())
+		{
+			foreach (Player member in partyMembers)
+			{
+				if (member != null && member.IsDead())
+				{
+					member.gameObject.SetActive(true);
+					member.Hp = member.MaxHp;
+					member.Idle(false);
+				}
+			}
+			player.Hp = player.MaxHp;
+			player.Sp = player.MaxSp;
+		}
 		player.gameObject.SetActive(true);
 		CurrentCharacterSlotNo = slotNo;
 		LastPlayingPlayer = player;
+		Singleton<CharacterManager>.I.myChara = player;
+		if (!(player.controller is UserController))
+		{
+			if (player.controller != null)
+			{
+				Destroy(player.controller);
+			}
+			UserController user = player.gameObject.AddComponent<UserController>();
+			user.virtualStick = virtualStick;
+		}
 		if (appearInfo != null && appearInfo.noDamageTimer > 0.0f)
 		{
 			player.SetNoDamage(appearInfo.noDamageTimer);
@@ -303,7 +538,11 @@ public class InGameManager : Singleton<InGameManager>
 		ShowMessageDialog(desc);
 	}
 
-	/// <summary>Asks whether to continue for the cost, then asks again to confirm; true when both are yes.</summary>
+	/// <summary>
+	/// Asks whether to continue, then asks again to confirm paying for it; when both are yes the
+	/// continue is bought from the server (continueone: the quest's token, the crystals held).
+	/// True once it is bought; a refusal or a failed purchase (not enough crystals) is false.
+	/// </summary>
 	public void ShowContinueWithConfirmationDialog(int playerId, string msg, int cost, string name, string confirmation2, System.Action<bool> onComplete)
 	{
 		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, msg, (Dialog.Result first) => {
@@ -313,7 +552,25 @@ public class InGameManager : Singleton<InGameManager>
 				return;
 			}
 			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, confirmation2, (Dialog.Result second) => {
-				onComplete(second == Dialog.Result.Yes);
+				if (second != Dialog.Result.Yes)
+				{
+					onComplete(false);
+					return;
+				}
+				QuestContinueSendParam param = new QuestContinueSendParam();
+				param.qt = generate.qt;
+				param.ct = continueToken;
+				param.nowCrystal = Singleton<GlobalDataManager>.I.m_Player.status.crystal;
+				Singleton<NetworkManager>.I.Request<QuestContinueSendParam, QuestContinueModel>(QuestContinueModel.URL_ONE, param, (QuestContinueModel ret) => {
+					if (ret.Error != App.Network.Error.None)
+					{
+						Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (Dialog.Result ok) => onComplete(false));
+						return;
+					}
+					Singleton<GlobalDataManager>.I.m_Player.status.crystal = ret.result.crystal;
+					continueToken = ret.result.ct;
+					onComplete(true);
+				});
 			}, false);
 		}, false);
 	}

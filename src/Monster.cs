@@ -26,6 +26,24 @@ public class Monster : Character
 	public int MonsterType;
 	public int MonsterAi;
 
+	/// <summary>A monster starts idle, its states kept by a monster's state machine.</summary>
+	protected override void Awake()
+	{
+		base.Awake();
+		StateContext = new MonsterStateContext();
+		StateContext.SetState(new CharacterStateIdle(this), true);
+	}
+
+	/// <summary>A monster attacks with its skills in turn (its table's), where it has any.</summary>
+	public override int GetNormalAttackSkillId(int index)
+	{
+		if (monsterData != null && monsterData.skills.Count > 0)
+		{
+			return monsterData.skills[index % monsterData.skills.Count];
+		}
+		return base.GetNormalAttackSkillId(index);
+	}
+
 	/// <summary>Debuffs reach this monster (bosses turn them away).</summary>
 	public virtual bool IsDebuffEnabled
 	{

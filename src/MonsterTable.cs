@@ -38,22 +38,13 @@ public class MonsterTable
 
 	public static Dictionary<int, Data> Datas = new Dictionary<int, Data>();
 
+	/// <summary>The monsters of the quest as the server sent them.</summary>
 	public static void Setup(QuestGenerateModel.Param quest)
 	{
-		Setup(quest.monsters);
-	}
-
-	public static void Setup<T>(List<T> monsters)
-	{
 		Datas.Clear();
-		if (monsters == null)
+		foreach (QuestGenerateModel.Monster monster in quest.monsters)
 		{
-			return;
-		}
-		foreach (T monster in monsters)
-		{
-			Data data = JsonConvert.DeserializeObject<Data>(JsonConvert.SerializeObject(monster));
-			Datas[data.id] = data;
+			Datas[monster.id] = monster;
 		}
 	}
 

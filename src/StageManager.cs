@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -38,18 +39,19 @@ public class StageManager : Singleton<StageManager>
 		PLAY = State.PLAYING,
 	}
 
-	public StageManagerStateContext StateContext = new StageManagerStateContext();
-	public List<StageObject> stageObjects = new List<StageObject>();
-	public List<DropItem> dropItems = new List<DropItem>();
+	[System.NonSerialized] public StageManagerStateContext StateContext = new StageManagerStateContext();
+	[System.NonSerialized] public List<StageObject> stageObjects = new List<StageObject>();
+	[System.NonSerialized] public List<DropItem> dropItems = new List<DropItem>();
 	public GameObject fieldRoot;
-	public FieldModel FieldModel;
+	[System.NonSerialized] public FieldModel FieldModel;
 	public FieldCamera mainCamera;
 	public Vector2 baseObliqueness;
-	public StageEventListener StageEventListener;
-	public int StartEventId = -1;
-	public bool IsWhileStageChange;
-	public bool IsDuringWarp;
-	public bool IsFailed;
+	[System.NonSerialized] public StageEventListener StageEventListener;
+	/// <summary>The event the party starts at: a quest's first stage starts at event 0, a stage warped to at the warp's.</summary>
+	[System.NonSerialized] public int StartEventId = 0;
+	[System.NonSerialized] public bool IsWhileStageChange;
+	[System.NonSerialized] public bool IsDuringWarp;
+	[System.NonSerialized] public bool IsFailed;
 
 	int nextStageObjectId;
 	Dictionary<StageObject, int> stageObjectIds = new Dictionary<StageObject, int>();
@@ -74,8 +76,11 @@ public class StageManager : Singleton<StageManager>
 	protected override void Awake()
 	{
 		base.Awake();
-		fieldRoot = new GameObject("FieldRoot");
-		fieldRoot.transform.parent = transform;
+		if (fieldRoot == null)
+		{
+			fieldRoot = new GameObject("FieldRoot");
+			fieldRoot.transform.parent = transform;
+		}
 		GameObject listener = new GameObject("StageEventListener");
 		listener.transform.parent = transform;
 		listener.SetActive(false);
@@ -125,9 +130,21 @@ public class StageManager : Singleton<StageManager>
 		keepTime = 0.0f;
 	}
 
-	/// <summary>The stage data of every stage of the quest, loaded before the first setting ends.</summary>
+	/// <summary>
+	/// The stage data of every stage of the quest, once the quest's assets are loaded
+	/// (InGameManager); then onComplete.
+	/// </summary>
 	public void LoadAsyncStageDataRequest(Action onComplete)
 	{
+		StartCoroutine(LoadAsyncStageData(onComplete));
+	}
+
+	IEnumerator LoadAsyncStageData(Action onComplete)
+	{
+		while (!Singleton<InGameManager>.I.IsReady)
+		{
+			yield return null;
+		}
 		foreach (InGameManager.Stage stage in Singleton<InGameManager>.I.stages.Values)
 		{
 			if (stage.map == null && stage.data != null)
@@ -143,21 +160,13 @@ public class StageManager : Singleton<StageManager>
 
 	static StageData LoadStageData(int mapId)
 	{
-		UnityEngine.Object asset = Singleton<ResourceManager>.I.Load(AssetModel.StageData.GetAssetPath(mapId));
-		StageData map = asset as StageData;
-		if (map == null)
-		{
-			TextAsset text = asset as TextAsset;
-			map = (StageData)ScriptableObject.CreateInstance(typeof(StageData));
-			if (text != null)
-			{
-				Newtonsoft.Json.JsonConvert.PopulateObject(text.text, map);
-			}
-		}
-		return map;
+		return Singleton<ResourceManager>.I.Load(AssetModel.StageData.GetAssetPath(mapId)) as StageData;
 	}
 
-	/// <summary>Builds the stage: its field, its placed objects and its enemies' places.</summary>
+	/// <summary>
+	/// Builds the stage: its field, its placed objects and events, then its enemies and boxes
+	/// (InGameManager.PopStageObjects).
+	/// </summary>
 	public void CreateAsyncStageRequest(InGameManager.Stage stage, Action onComplete)
 	{
 		Cleanup(false);
@@ -169,8 +178,10 @@ public class StageManager : Singleton<StageManager>
 		{
 			CreateFieldModelRequest(stage.map.MapChipID, null);
 			PopObjects(stage.map);
+			PopEvents(stage.map);
 			ApplyEnvironment(stage.map);
 		}
+		Singleton<InGameManager>.I.PopStageObjects(stage);
 		if (onComplete != null)
 		{
 			onComplete();
@@ -247,16 +258,67 @@ public class StageManager : Singleton<StageManager>
 		}
 	}
 
-	/// <summary>The objects placed on the map.</summary>
+	/// <summary>The objects (and doors) placed on the map.</summary>
 	public void PopObjects(StageData map)
 	{
 		foreach (PlacementObject.SaveData placed in map.Objects)
 		{
 			PopPlacementObject(placed.PrefabId, placed.position, placed.rotation, placed.scale, placed.eventID);
 		}
+		foreach (StageEvent.SaveData placed in map.Doors)
+		{
+			PopPlacementObject(int.Parse(placed.name.Substring(4, 8)), placed.position, placed.rotation, placed.scale, placed.eventID);
+		}
 	}
 
-	/// <summary>A placed object of the stage made from its prefab, registered with an id.</summary>
+	/// <summary>
+	/// The map's events: each an object of the class its name gives (a start point, an enemy spawn
+	/// point...), the treasure box spawn points, the warp and hint boxes, with their ids.
+	/// </summary>
+	public void PopEvents(StageData map)
+	{
+		foreach (StageEvent.SaveData data in map.Events)
+		{
+			PopEvent(data, data.name);
+		}
+		foreach (TreasureBoxSpawnPoint.SaveData data in map.TreasureBoxSpawnPoints)
+		{
+			((TreasureBoxSpawnPoint)PopEvent(data, typeof(TreasureBoxSpawnPoint).Name)).treasureId = data.treasureId;
+		}
+		foreach (TouchWarpBox.SaveData data in map.WarpBoxes)
+		{
+			TouchWarpBox box = (TouchWarpBox)PopEvent(data, typeof(TouchWarpBox).Name);
+			box.boxId = data.boxId;
+			BoxCollider trigger = box.gameObject.AddComponent<BoxCollider>();
+			trigger.isTrigger = true;
+			box.SetupWarpPointEffect();
+		}
+		foreach (TouchHintBox.SaveData data in map.HintBoxes)
+		{
+			TouchHintBox box = (TouchHintBox)PopEvent(data, typeof(TouchHintBox).Name);
+			box.boxId = data.boxId;
+			BoxCollider trigger = box.gameObject.AddComponent<BoxCollider>();
+			trigger.isTrigger = true;
+		}
+	}
+
+	StageEvent PopEvent(StageEvent.SaveData data, string className)
+	{
+		GameObject obj = new GameObject(data.name);
+		obj.transform.parent = fieldRoot.transform;
+		obj.transform.position = data.position;
+		obj.transform.rotation = data.rotation;
+		obj.transform.localScale = data.scale;
+		StageEvent ev = (StageEvent)obj.AddComponent(className);
+		ev.EventID = data.eventID;
+		AddStageObject(ev);
+		return ev;
+	}
+
+	/// <summary>
+	/// A placed object of the stage made from its prefab, registered with an id. The object's script
+	/// (and whether it may be targeted) is the placement data's for the prefab id.
+	/// </summary>
 	public StageObject PopPlacementObject(int prefabId, Vector3 position, Quaternion rotation, Vector3 localScale, int eventId)
 	{
 		UnityEngine.Object prefab = Singleton<ResourceManager>.I.Load(AssetModel.PlacementObject.GetPrefabAssetPath(prefabId));
@@ -267,7 +329,20 @@ public class StageManager : Singleton<StageManager>
 		GameObject obj = (GameObject)Instantiate(prefab, position, rotation);
 		obj.transform.parent = fieldRoot.transform;
 		obj.transform.localScale = localScale;
-		StageObject so = obj.GetComponent<StageObject>();
+		GlobalDataManager.PlacementObjectData data = Singleton<GlobalDataManager>.I.placementObjectDatas != null ? Singleton<GlobalDataManager>.I.GetPlacementObjectData(prefabId) : null;
+		StageObject so = null;
+		foreach (StageObject existing in obj.GetComponents<StageObject>())
+		{
+			so = existing;
+		}
+		if (so == null && data != null && !string.IsNullOrEmpty(data.script))
+		{
+			so = obj.AddComponent(data.script) as StageObject;
+		}
+		if (so != null && data != null)
+		{
+			so.SetTargetable(data.isTargetable);
+		}
 		if (so != null)
 		{
 			StageEvent ev = so as StageEvent;

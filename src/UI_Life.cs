@@ -13,6 +13,7 @@ public class UI_Life : MonoBehaviour
 		Target,
 	}
 
+	[System.NonSerialized]
 	public StageObject parent;
 	public UISprite gauge;
 	public UISprite icon;

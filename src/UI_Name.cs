@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>The name shown over a player, following it.</summary>
 public class UI_Name : MonoBehaviour
 {
+	[System.NonSerialized]
 	public Player parent;
 	public UILabel nameLabel;
 

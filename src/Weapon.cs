@@ -47,7 +47,10 @@ public class Weapon
 		SetupModel(sourceParam.wId);
 	}
 
-	/// <summary>The weapon's model (and its second one for the other hand, where the kind has two).</summary>
+	/// <summary>
+	/// The weapon's model and, where the kind is held in both hands, its second: a glove's is the
+	/// same model again (mirrored by its holder), a double sword's the sub model.
+	/// </summary>
 	public void SetupModel(int id)
 	{
 		CleanupModel();
@@ -64,7 +67,7 @@ public class Weapon
 		Refer.WeaponType kind = (Refer.WeaponType)(id / 10000 % 10);
 		if (kind == Refer.WeaponType.Glove || kind == Refer.WeaponType.DoubleSword)
 		{
-			model2 = LoadModel(WeaponModel.GetModelPath(id, true));
+			model2 = LoadModel(WeaponModel.GetModelPath(id, kind == Refer.WeaponType.DoubleSword));
 			if (model2 != null)
 			{
 				renderer2 = model2.GetComponentInChildren<Renderer>();
