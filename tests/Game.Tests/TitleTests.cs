@@ -48,4 +48,82 @@ public class TitleTests : IDisposable
 		Assert.True(string.IsNullOrEmpty(Singleton<GlobalDataManager>.I.m_Account.token));
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
+
+	// A new player (the login answers that the account has no player yet) is registered at the start;
+	// then the area's first talk asks for a name.
+	[Fact]
+	public void NewPlayerRegistersAndNamesThemselves()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/regist/login", "{\"error\":15,\"result\":{}}");
+		host.Start(data, server);
+		Play.LogIn(host);
+		Assert.False(Singleton<GlobalDataManager>.I.m_Player.info.IsModiedName);
+
+		bool closed = false;
+		Open<UI_InputUserName>("UI/Prefabs/UI_InputUserName").m_OnClose = () => closed = true;
+		Assert.NotEqual("", InputValue("UI_InputUserName(Clone)/m_InputName"));
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Toggle Agreement\"");
+		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldo");
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
+
+		Assert.True(closed);
+		Assert.Equal("Aldo", Singleton<GlobalDataManager>.I.m_Player.info.name);
+	}
+
+	[Fact]
+	public void NameIsCheckedForTermsAndLengthBeforeItIsSent()
+	{
+		host.Start(data);
+		Open<UI_InputUserName>("UI/Prefabs/UI_InputUserName");
+		MessageManager texts = Singleton<MessageManager>.I;
+
+		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldo");
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
+		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_TERMS), DialogText());
+
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Toggle Agreement\"");
+		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldobrandini");
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
+		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_OVER), DialogText());
+		Assert.Equal("", Singleton<GlobalDataManager>.I.m_Player.info.name);
+	}
+
+	[Fact]
+	public void NameTheServerFindsOnItsNgWordListIsCleared()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/user/updatename", "{\"error\":67,\"result\":{}}");
+		host.Start(data, server);
+		Open<UI_InputUserName>("UI/Prefabs/UI_InputUserName");
+
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Toggle Agreement\"");
+		host.Execute("input UI_InputUserName(Clone)/m_InputName Badword");
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
+
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ERR_NG_WORD), DialogText());
+		Assert.Equal("", InputValue("UI_InputUserName(Clone)/m_InputName"));
+	}
+
+	// A screen that another screen (or the prefab of one) opens, opened as its caller does: made from
+	// its prefab under the system UI.
+	T Open<T>(string prefab) where T : Component
+	{
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load(prefab)) as GameObject;
+		go.transform.parent = Singleton<UIManager>.I.SystemGUIParent.transform;
+		go.transform.localScale = Vector3.one;
+		host.Execute("wait 0.1");
+		return go.GetComponent<T>();
+	}
+
+	static string InputValue(string path)
+	{
+		return GameHost.FindObject(path).GetComponent<UIInput>().value;
+	}
+
+	static string DialogText()
+	{
+		UI_Common ui = Singleton<UIManager>.I.CommonUI;
+		return ui.IsOpenDialog() ? ui.CurrentDialog.LabelBody.text : null;
+	}
 }
