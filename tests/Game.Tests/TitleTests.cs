@@ -105,12 +105,266 @@ public class TitleTests : IDisposable
 		Assert.Equal("", InputValue("UI_InputUserName(Clone)/m_InputName"));
 	}
 
+	// The birthday (the shop asks it before a purchase): the month stepped up from the selectors'
+	// first numbers, confirmed, sent.
+	[Fact]
+	public void BirthdayIsChosenConfirmedAndSent()
+	{
+		host.Start(data);
+		bool? registered = null;
+		Open<UI_InputBirthday>("UI/Prefabs/UI_InputBirthday").m_OnClose = ok => registered = ok;
+
+		host.Execute("call UI_InputBirthday(Clone)/Month OnButton \"Button Up\"");
+		host.Execute("call UI_InputBirthday(Clone) OnButton \"Button OK\"");
+		Assert.Equal(string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CONFIRM_BIRTHDAY), "1990", "2"), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		Assert.True(registered);
+		Assert.Equal("1990-05-01", Singleton<GlobalDataManager>.I.m_Player.info.birthday);
+	}
+
+	// The parental lock, as the options open it: a password set, then the lock taken off again.
+	[Fact]
+	public void ParentalLockIsSetAndReset()
+	{
+		host.Start(data);
+		Transform layer = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityHigh].transform;
+		bool set = false, reset = false;
+		UI_ParentalLock screen = Open<UI_ParentalLock>("UI/Prefabs/UI_ParentalLock", layer);
+		screen.Open(UI_ParentalLock.Type.Register);
+		screen.m_OnClose = (ok, password) => set = ok && password == "1234";
+		host.Execute("input UI_ParentalLock(Clone)/m_InputPasswordRegister 1234");
+		host.Execute("input UI_ParentalLock(Clone)/m_InputPasswordConfirmRegister 1234");
+		host.Execute("call UI_ParentalLock(Clone) OnButton \"Button OK Register\"");
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.FAMILY_SECURITY_SETTING_ON), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.True(set);
+
+		screen = Open<UI_ParentalLock>("UI/Prefabs/UI_ParentalLock", layer);
+		screen.Open(UI_ParentalLock.Type.Unregister);
+		screen.m_OnClose = (ok, password) => reset = ok;
+		host.Execute("input UI_ParentalLock(Clone)/m_InputPasswordUnregister 1234");
+		host.Execute("call UI_ParentalLock(Clone) OnButton \"Button OK Unregister\"");
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.FAMILY_SECURITY_SETTING_OFF), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.True(reset);
+	}
+
+	// The account register of the login menu: mail, password twice, a secret question and its answer;
+	// the account becomes an advanced one and the login menu closes.
+	[Fact]
+	public void AccountRegisterMakesTheAccountAnAdvancedOne()
+	{
+		host.Start(data);
+		bool? closed = null;
+		Open<UI_AccountLoginCN>(FeatureBase.UI_PATH_ROOT + "/" + UI_AccountLoginCN.UI_PATH).Open(ok => closed = ok);
+
+		host.Execute("call UI_AccountLoginCN(Clone) OnButton \"Button Menu Register\"");
+		host.Execute("input UI_AccountRegister(Clone)/m_InputEmail player@example.com");
+		host.Execute("input UI_AccountRegister(Clone)/m_InputPassword secret");
+		host.Execute("input UI_AccountRegister(Clone)/m_InputPasswordConfirm secret");
+		host.Execute("call UI_AccountRegister(Clone)/m_PopupSecretQuestion set_value " + Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SECRET_Q_1));
+		host.Execute("input UI_AccountRegister(Clone)/m_InputSecretAnswer Rex");
+		host.Execute("call UI_AccountRegister(Clone) OnButton \"Button OK\"");
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.REGISTER_COMPLETE), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		Assert.True(Singleton<GlobalDataManager>.I.m_Player.info.IsAdvanced);
+		Assert.False(closed);
+		Assert.Null(GameHost.FindObject("UI_AccountLoginCN(Clone)"));
+	}
+
+	// The account login by mail: the hint answered Yes, the mail and password sent; the account's
+	// server choice starts afresh.
+	[Fact]
+	public void AccountLoginByMailForgetsTheChosenZone()
+	{
+		host.Start(data);
+		PlayerPrefs.SetInt("last_server_id", 1);
+		bool? closed = null;
+		Open<UI_AccountLogin>("UI/Prefabs/UI_AccountLogin").Open(ok => closed = ok);
+
+		host.Execute("call UI_AccountLogin(Clone) OnButton \"Button Menu Wcat\"");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("input UI_AccountLogin(Clone)/m_InputWcatEmail player@example.com");
+		host.Execute("input UI_AccountLogin(Clone)/m_InputWcatPassword secret");
+		host.Execute("call UI_AccountLogin(Clone) OnButton \"Button Wcat OK\"");
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_LOGIN_SUCCESS), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		Assert.True(closed);
+		Assert.Null(GameHost.FindObject("UI_AccountLogin(Clone)"));
+		Assert.Equal(-1, PlayerPrefs.GetInt("last_server_id"));
+	}
+
+	[Fact]
+	public void AccountLoginChecksMailAndPasswordBeforeSending()
+	{
+		host.Start(data);
+		Open<UI_AccountLogin>("UI/Prefabs/UI_AccountLogin");
+		MessageManager texts = Singleton<MessageManager>.I;
+		host.Execute("call UI_AccountLogin(Clone) OnButton \"Button Menu Wcat\"");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+
+		host.Execute("call UI_AccountLogin(Clone) OnButton \"Button Wcat OK\"");
+		Assert.Equal(texts.GetMessage(Message.Common_msg.ACCOUNT_LOGIN_FAIL_USERNAME), DialogText());
+		host.Execute("input UI_AccountLogin(Clone)/m_InputWcatEmail \"player @example.com\"");
+		host.Execute("call UI_AccountLogin(Clone) OnButton \"Button Wcat OK\"");
+		Assert.Equal(texts.GetMessage(Message.Common_msg.REGISTER_ERR_MAIL_INVALID), DialogText());
+		host.Execute("input UI_AccountLogin(Clone)/m_InputWcatEmail player@example.com");
+		host.Execute("call UI_AccountLogin(Clone) OnButton \"Button Wcat OK\"");
+		Assert.Equal(texts.GetMessage(Message.Common_msg.ACCOUNT_LOGIN_FAIL_PASSWORD), DialogText());
+	}
+
+	// The reminder of the account login: its form filled, a mail to the support opened, back to the menu.
+	[Fact]
+	public void AccountReminderWritesTheMailToTheSupport()
+	{
+		host.Start(data);
+		Open<UI_AccountLogin>("UI/Prefabs/UI_AccountLogin");
+		string url = null;
+		Application.LogCallback opened = (text, trace, type) => { if (text.StartsWith("OpenURL ")) url = text.Substring(8); };
+		Application.logMessageReceived += opened;
+		try
+		{
+			host.Execute("call UI_AccountLogin(Clone) OnButton \"Button Menu Remind\"");
+			host.Execute("call UI_AccountLogin(Clone)/m_PlaceReminder/mPopupListAccountType set_value " + Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ACCOUNT_REGISTER_SELECT_MAIL));
+			host.Execute("input UI_AccountLogin(Clone)/m_PlaceReminder/mInputMail player@example.com");
+			host.Execute("input UI_AccountLogin(Clone)/m_PlaceReminder/mInputSecretAnswer Rex");
+			host.Execute("input UI_AccountLogin(Clone)/m_PlaceReminder/mInputCharacterName Aldo");
+			host.Execute("input UI_AccountLogin(Clone)/m_PlaceReminder/mInputTownRank 12");
+			host.Execute("call UI_AccountLogin(Clone)/m_PlaceReminder OnButton \"Button Reminder OK\"");
+		}
+		finally
+		{
+			Application.logMessageReceived -= opened;
+		}
+
+		Assert.StartsWith("mailto:" + Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_SUPPORT_LOGIN) + "?subject=", url);
+		Assert.Contains("Aldo", url);
+		Assert.Null(GameHost.FindObject("UI_AccountLogin(Clone)/m_PlaceReminder"));
+		Assert.NotNull(GameHost.FindObject("UI_AccountLogin(Clone)/m_PlaceMenu"));
+	}
+
+	// The bind screen: an account that has a player here binds it.
+	[Fact]
+	public void BindScreenBindsTheAccountsPlayer()
+	{
+		host.Start(data);
+		bool newPlayer = false;
+		Open<UI_FENNOTORBindAccount>("UI/Prefabs/UI_FENNOTORBindAccount").Open(() => newPlayer = true, true, WcatSdk.WcatSignIn.Account);
+		Assert.Null(GameHost.FindObject("UI_FENNOTORBindAccount(Clone)/Menu/Sprite BG/Button New"));
+
+		host.Execute("call UI_FENNOTORBindAccount(Clone) OnButton \"Button Bind\"");
+
+		Assert.Equal("角色已成功绑定", DialogText());
+		Assert.Null(GameHost.FindObject("UI_FENNOTORBindAccount(Clone)"));
+		Assert.False(newPlayer);
+	}
+
+	[Fact]
+	public void CacheClearAskedAndAnsweredYesStartsTheGameOver()
+	{
+		host.Start(data);
+		PlayerPrefs.SetInt("DL_START", 1);
+
+		host.Execute("call UI_Title(Clone) OnClick \"Button Cache Clear\"");
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CACHE_CLEAR_QUESTION), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+
+		Assert.Equal(0, PlayerPrefs.GetInt("DL_START"));
+		Assert.Contains("UI_Title(Clone)", host.Execute("screen"));
+	}
+
+	// A banned player: the check register's answer shows the BAN notice, whose account link writes a
+	// mail naming the player.
+	[Fact]
+	public void BannedPlayerSeesTheBanNotice()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/regist/checkregister", "{\"error\":16,\"result\":{\"userId\":7,\"userInfo\":{\"id\":7,\"name\":\"Aldo\"},\"userStatus\":{\"level\":3}}}");
+		host.Start(data, server);
+		string url = null;
+		Application.LogCallback opened = (text, trace, type) => { if (text.StartsWith("OpenURL ")) url = text.Substring(8); };
+		Application.logMessageReceived += opened;
+		try
+		{
+			Play.LogIn(host);
+			Assert.Contains("UI_BAN(Clone)", host.Execute("screen"));
+			host.Execute("call UI_BAN(Clone) OnButton \"Label Account\"");
+		}
+		finally
+		{
+			Application.logMessageReceived -= opened;
+		}
+
+		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.StartsWith("mailto:" + Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_BAN_MAIL_ADDRESS), url);
+		Assert.Contains(Uri.EscapeDataString(string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_BAN_MAIL_SUBJECT), 7)), url);
+	}
+
+	// A login the server fails, not retried: the fatal screen, whose dialog starts the game over.
+	[Fact]
+	public void FailedLoginNotRetriedEndsOnTheFatalScreen()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/regist/login", "{\"error\":2,\"result\":{}}");
+		host.Start(data, server);
+		Play.LogIn(host);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+		host.Execute("wait 2");
+
+		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_FATAL_ERROR), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// The name update: the player's name shown, a new one confirmed and sent.
+	[Fact]
+	public void NameUpdateIsConfirmedAndSent()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		bool closed = false;
+		Open<UI_UpdateName>("UI/Prefabs/UI_UpdateName").Open(() => closed = true);
+		Assert.Equal("Player", InputValue("UI_UpdateName(Clone)/m_InputName"));
+
+		host.Execute("input UI_UpdateName(Clone)/m_InputName Aldo");
+		host.Execute("call UI_UpdateName(Clone) OnButton \"Button OK\"");
+		Assert.Equal(string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_NAME_CONFIRM), "Aldo"), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+
+		Assert.True(closed);
+		Assert.Equal("Aldo", Singleton<GlobalDataManager>.I.m_Player.info.name);
+	}
+
+	// The comment update: the new comment sent; the player's info and the caller get the answer.
+	[Fact]
+	public void CommentUpdateIsSentAndHandedBack()
+	{
+		host.Start(data);
+		UserUpadateCommentModel.Param answer = null;
+		UI_UpdateComment screen = Open<UI_UpdateComment>("UI/Prefabs/UI_UpdateComment");
+		screen.Setup("Hi");
+		screen.m_OnClose = r => answer = r;
+
+		host.Execute("input UI_UpdateComment(Clone)/m_InputComment Hello");
+		host.Execute("call UI_UpdateComment(Clone) OnButton \"Button OK\"");
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_UPDATE_COMMENT), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		Assert.Equal("Hello", answer.comment);
+		Assert.Equal("Hello", Singleton<GlobalDataManager>.I.m_Player.info.comment);
+	}
+
 	// A screen that another screen (or the prefab of one) opens, opened as its caller does: made from
 	// its prefab under the system UI.
-	T Open<T>(string prefab) where T : Component
+	T Open<T>(string prefab, Transform parent = null) where T : Component
 	{
 		GameObject go = UnityEngine.Object.Instantiate(Resources.Load(prefab)) as GameObject;
-		go.transform.parent = Singleton<UIManager>.I.SystemGUIParent.transform;
+		go.transform.parent = parent ?? Singleton<UIManager>.I.SystemGUIParent.transform;
 		go.transform.localScale = Vector3.one;
 		host.Execute("wait 0.1");
 		return go.GetComponent<T>();
