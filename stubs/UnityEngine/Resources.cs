@@ -164,6 +164,7 @@ namespace UnityEngine
 		}
 
 		// Every object of that type: the loaded assets, and the components of the world's objects, inactive ones too.
+		// As the engine's, the array is one of that type (callers cast it: "as UIAtlas[]").
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
 			List<Object> result = new List<Object>();
@@ -180,7 +181,10 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
 			}
-			return result.ToArray();
+			if (!typeof(Object).IsAssignableFrom(type)) return result.ToArray();
+			Object[] typed = (Object[])Array.CreateInstance(type, result.Count);
+			result.CopyTo(typed);
+			return typed;
 		}
 	}
 }
