@@ -13,6 +13,8 @@ public class TitleTests : IDisposable
 	public void Dispose()
 	{
 		host.Stop();
+		// A static outlives the host in this process (a new start of the program would begin on the title).
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		Directory.Delete(data, true);
 	}
 
@@ -319,6 +321,44 @@ public class TitleTests : IDisposable
 		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_FATAL_ERROR), DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// The download of all the game's data from the menu: its list, the confirmation, the start, the
+	// download stage in the game with a lent deck while the files come, the finish and its reward
+	// question, back to the world with the player's own deck.
+	[Fact]
+	public void DownloadOfAllTheDataRunsToItsEnd()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (DL) CommonMenu\"");
+		host.Execute("call UI_Download_all(Clone) OnButton btn");
+		Assert.Equal(string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.DL_SURE_DOWNLOAD), 3), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.DL_GET_REWARD), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+
+		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(1, PlayerPrefs.GetInt("DL_ITEM_all"));
+		Assert.Equal(0, PlayerPrefs.GetInt("DL_START"));
+		Assert.Equal("a/zip/general_1.zip;a/zip/general_2.zip;", PlayerPrefs.GetString("DL_FILES"));
+		Assert.Equal(5, Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Count);
+	}
+
+	[Fact]
+	public void DataAlreadyDownloadedIsNotDownloadedAgain()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		PlayerPrefs.SetInt("DL_ITEM_all", 1);
+
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (DL) CommonMenu\"");
+		host.Execute("call UI_Download_all(Clone) OnButton btn");
+
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.DL_ALREADY_DOWNLOAD), DialogText());
+		Assert.Equal(0, PlayerPrefs.GetInt("DL_START"));
 	}
 
 	// The name update: the player's name shown, a new one confirmed and sent.
