@@ -51,6 +51,22 @@ public class TitleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// The account switch signs the SDK out and starts the title over; the start then signs in again
+	// and loads the zones before it logs in.
+	[Fact]
+	public void SwitchedAccountSignsInAgainAtTheStart()
+	{
+		host.Start(data);
+		host.Execute("call UI_Title(Clone) OnClick \"Button (btn_advanced)\"");
+		Assert.False(Singleton<WcatSdkObject>.I.IsLogin());
+		Assert.DoesNotContain("UILabel.text=\"Harbour\"", host.Execute("screen"));
+
+		host.Execute("call UI_Title(Clone) OnClick UI_Title(Clone)/m_SpriteButtonStart");
+		Assert.True(Singleton<WcatSdkObject>.I.IsLogin());
+		Assert.Contains("UILabel.text=\"Harbour\"", host.Execute("screen"));
+		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	// A new player (the login answers that the account has no player yet) is registered at the start;
 	// then the area's first talk asks for a name.
 	[Fact]
