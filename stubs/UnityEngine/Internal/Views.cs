@@ -28,8 +28,8 @@ namespace UnityEngine.Internal
 		// The prefab the view at the path describes, or null when there is no view.
 		internal static GameObject Load(string path)
 		{
-			string file = Path.Combine(Engine.ResourcesFolder, path.Replace('\\', '/') + ".prefab.json");
-			if (!File.Exists(file)) return null;
+			string file = Find(Engine.ResourcesFolder, path.Replace('\\', '/') + ".prefab.json");
+			if (file == null) return null;
 			JObject view = JObject.Parse(File.ReadAllText(file));
 			GameObject root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
 			Engine.MakeAsset(root);
@@ -44,6 +44,28 @@ namespace UnityEngine.Internal
 			foreach (KeyValuePair<Component, JObject> c in components)
 				Placeholder.Fill(c.Key);
 			return root;
+		}
+
+		// The file at the path below the folder, its parts matched without regard to case, as the engine's
+		// resource paths are ("guild/UI_Guild_MemberDetail" finds Guild/UI_Guild_MemberDetail).
+		static string Find(string folder, string path)
+		{
+			string found = folder;
+			foreach (string part in path.Split('/'))
+			{
+				if (part.Length == 0) continue;
+				if (!Directory.Exists(found)) return null;
+				string next = Path.Combine(found, part);
+				if (!File.Exists(next) && !Directory.Exists(next))
+				{
+					next = null;
+					foreach (string entry in Directory.EnumerateFileSystemEntries(found))
+						if (string.Equals(Path.GetFileName(entry), part, StringComparison.OrdinalIgnoreCase)) { next = entry; break; }
+					if (next == null) return null;
+				}
+				found = next;
+			}
+			return File.Exists(found) ? found : null;
 		}
 
 		static void Build(GameObject go, JObject node, List<KeyValuePair<Component, JObject>> components)
