@@ -46,7 +46,7 @@ public class ChatTests : IDisposable
 	// area's map entry opens it (area quest: its entry does not reach that point yet).
 	void OpenBoard()
 	{
-		Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+		host.Execute("call UI_Menu(Clone) OpenTopMenu");
 		host.Execute("call UI_Menu(Clone)/m_TopMenu/UI_ExtraMenu(Clone) OnClickIMMessageIcon");
 		host.Execute("wait 6");
 	}
