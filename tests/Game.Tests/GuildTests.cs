@@ -23,8 +23,9 @@ public class GuildTests : IDisposable
 		Directory.Delete(data, true);
 	}
 
-	// Logs in (the player's status as the server answers it), answers the area's first question, and
-	// opens the guild as the extra menu's guild icon does.
+	// Logs in (the player's status as the server answers it), answers the area's first question, opens
+	// the menus as the area's map entry does (here the area leaves them closed), and the guild as the
+	// extra menu's guild icon does.
 	void OpenGuild(string status = null)
 	{
 		server = TestServer.Copy(Path.Combine(data, "server"));
@@ -32,7 +33,9 @@ public class GuildTests : IDisposable
 		host.Start(data, server);
 		Play.LogIn(host);
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
-		Singleton<OutGameManager>.I.ExtraMenu.OnClickGuildIcon();
+		host.Execute("call UI_Menu(Clone) OpenTopMenu");
+		host.Execute("call UI_Menu(Clone) OpenBottomMenu");
+		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
 		host.Execute("wait 1");
 	}
 
