@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The main menu and the screens it opens, from the Host's start after the login: each job, then the
+// rules and error paths they rest on.
+public class HomeTests : IDisposable
+{
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "home-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		Directory.Delete(data, true);
+	}
+
+	// Job 1: the top menu shows the player's status and the badge of his presents and unread
+	// messages, the bottom menu its tabs; each icon of the extra menu opens its screen.
+	[Theory]
+	[InlineData(0, "Debris", "UI_Debris(Clone)")]
+	[InlineData(1, "Inn", "UI_Inn(Clone)")]
+	[InlineData(3, "Area", "UI_BlackMarket(Clone)")]
+	[InlineData(4, "Area", "UI_IMBoard(Clone)")]
+	[InlineData(5, "Area", "UI_Task(Clone)")]
+	[InlineData(6, "Guild", "UI_Guild(Clone)")]
+	[InlineData(7, "Area", "UI_GrowthFoundation(Clone)")]
+	public void MainMenuShowsTheStatusAndEachExtraIconOpensItsScreen(int icon, string scene, string screen)
+	{
+		LogIn();
+		Assert.Equal("Player", Label("m_TopMenu/m_LabelName"));
+		Assert.Equal("20", Label("m_TopMenu/m_LabelRankValue"));
+		Assert.Equal("10,000", Label("m_TopMenu/m_LabelGold"));
+		Assert.Equal("5,000", Label("m_TopMenu/m_LabelSoul"));
+		Assert.Equal("100", Label("m_TopMenu/m_LabelCrystal"));
+		Assert.Equal("5", Label("m_TopMenu/m_LabelNum"));
+		Assert.Equal("btn_bottom_quest", GameHost.FindObject("UI_Menu(Clone)/m_SpriteBottomQuest").GetComponent<UISprite>().spriteName);
+
+		TapExtraIcon(icon);
+
+		Assert.Equal(scene, Singleton<OutGameManager>.I.GetCurrentScene().ToString());
+		Assert.NotNull(GameHost.FindObject(screen));
+	}
+
+	// Job 2: the present box lists the presents; one is received, then all that are left.
+	[Fact]
+	public void PresentsAreListedReceivedOneByOneAndAllAtOnce()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		LogIn(server);
+		host.Execute("call UI_Menu(Clone) OnButtonPresent");
+		Assert.Equal(new[] { "Gold", "Crystal", "Soul" }, PresentTitles());
+
+		host.Execute("call UI_Present(Clone)/m_PresentList/UI_PresentListItem(Clone) OnButton \"Button Get\"");
+		Assert.Equal(string.Format(Text(Message.Common_msg.PRESENT_RESULT_RECEIVE), 1), DialogText());
+		Assert.Equal("15,000", Label("m_TopMenu/m_LabelGold"));
+		TestServer.Answer(server, "ajax/present/list", "{\"error\":0,\"result\":{\"userPresents\":[" + Present("102", "Crystal") + "," + Present("103", "Soul") + "],\"userPresentNum\":2,\"pageNumMax\":1}}");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Equal(new[] { "Crystal", "Soul" }, PresentTitles());
+
+		TestServer.Answer(server, "ajax/present/receive", File.ReadAllText(Path.Combine(server, "ajax/present/receive.json")).Replace("\"receivePresentNum\": 1", "\"receivePresentNum\": 2"));
+		host.Execute("call UI_Present(Clone) OnButton \"Button Receive All\"");
+		Assert.Equal(string.Format(Text(Message.Common_msg.PRESENT_CONFIRM_RECEIVE_BATCH), 2), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Equal(string.Format(Text(Message.Common_msg.PRESENT_RESULT_RECEIVE), 2), DialogText());
+		TestServer.Answer(server, "ajax/present/list", "{\"error\":0,\"result\":{\"userPresents\":[],\"userPresentNum\":0,\"pageNumMax\":0}}");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Empty(PresentTitles());
+		Assert.NotNull(GameHost.FindObject("UI_Present(Clone)/m_LabelNotFound"));
+		Assert.False(GameHost.FindObject("UI_Present(Clone)/m_ButtonReceiveAll").GetComponent<UIButton>().isEnabled);
+	}
+
+	// A present past its time is not received: the server counts none, and the box says so.
+	[Fact]
+	public void ExpiredPresentIsNotReceived()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/present/receive", File.ReadAllText(Path.Combine(server, "ajax/present/receive.json")).Replace("\"receivePresentNum\": 1", "\"receivePresentNum\": 0"));
+		LogIn(server);
+		host.Execute("call UI_Menu(Clone) OnButtonPresent");
+
+		host.Execute("call UI_Present(Clone)/m_PresentList/UI_PresentListItem(Clone) OnButton \"Button Get\"");
+
+		Assert.Equal(Text(Message.Common_msg.SYS_PRESENT_WARN_NORECEIVE), DialogText());
+	}
+
+	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
+	// menus as the area does once it has landed.
+	void LogIn(string server = null)
+	{
+		host.Start(data, server);
+		Play.LogIn(host);
+		if (Singleton<UIManager>.I.CommonUI.IsOpenDialog()) host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		if (!Singleton<OutGameManager>.I.Menu.IsActiveTopMenu()) host.Execute("call UI_Menu(Clone) OpenTopMenu");
+		if (!Singleton<OutGameManager>.I.Menu.IsActiveBottomMenu()) host.Execute("call UI_Menu(Clone) OpenBottomMenu");
+	}
+
+	// A tap on the icon of the extra menu (its button's handler), the menu expanded first.
+	void TapExtraIcon(int index)
+	{
+		host.Execute("call UI_ExtraMenu(Clone) ExpandExtraMenu");
+		UI_ExtraMenuIcon icon = Singleton<OutGameManager>.I.ExtraMenu.GetComponentsInChildren<UI_ExtraMenuIcon>()[index];
+		icon.SendMessage("OnButton", icon.gameObject);
+		host.Execute("wait 1");
+	}
+
+	static string[] PresentTitles()
+	{
+		return GameHost.FindObject("UI_Present(Clone)/m_PresentList").GetComponentsInChildren<UI_PresentListItem>().Select(i => i.m_Present.name).ToArray();
+	}
+
+	static string Present(string id, string name)
+	{
+		return "{\"id\":\"" + id + "\",\"name\":\"" + name + "\",\"type\":5,\"comment\":\"\",\"timeInfo\":\"\",\"expire\":\"\",\"val\":\"50\"}";
+	}
+
+	static string Label(string path)
+	{
+		return GameHost.FindObject("UI_Menu(Clone)/" + path).GetComponent<UILabel>().text;
+	}
+
+	static string Text(Message.Common_msg id)
+	{
+		return Singleton<MessageManager>.I.GetMessage(id);
+	}
+
+	static string DialogText()
+	{
+		UI_Common ui = Singleton<UIManager>.I.CommonUI;
+		return ui.IsOpenDialog() ? ui.CurrentDialog.LabelBody.text : null;
+	}
+}
