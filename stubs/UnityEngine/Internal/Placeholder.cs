@@ -3,8 +3,8 @@
 // MonoBehaviour of that name, if the game has one. On objects made from a placeholder (and their
 // children) GetComponent<T> adds a missing T, Find of a missing child makes a blank child, and a
 // component added gets, in its null serialized fields, what a loaded prefab would hold: blank child
-// objects for GameObject/Component fields, a few blank elements for arrays and lists of them, empty
-// arrays and lists, empty strings and new instances of [Serializable] classes, whose own null fields
+// objects for GameObject/Component fields, a few blank elements for arrays and lists of them (and for
+// the empty slots of an array of them the code made itself), empty arrays and lists, empty strings and new instances of [Serializable] classes, whose own null fields
 // are filled alike (also in instances the code made itself). A stand-in's script (NGUI's) gets only
 // its missing art, since its empty object fields mean its own object or one found when used (and a
 // field of its own type, as an atlas's replacement, is a link, not art); the engine's own components
@@ -71,6 +71,10 @@ namespace UnityEngine.Internal
 				object current = f.GetValue(target);
 				if (current != null && !artOnly && depth < 7 && current.GetType().IsClass && !(current is Object || current is string || current is IList))
 					FillFields(current, current.GetType(), owner, depth + 1, false);
+				Array array = current as Array;
+				if (array != null && !artOnly && IsObjectType(array.GetType().GetElementType()))
+					for (int i = 0; i < array.Length; i++)
+						if (array.GetValue(i) == null) array.SetValue(Blank(array.GetType().GetElementType(), f.Name + i, owner, depth), i);
 				if (current != null || artOnly && (!Assets.IsArt(f.FieldType) || f.FieldType == type)) continue;
 				object value = Blank(f.FieldType, f.Name, owner, depth);
 				if (value != null) f.SetValue(target, value);
