@@ -86,6 +86,53 @@ public class HomeTests : IDisposable
 		Assert.Equal(Text(Message.Common_msg.SYS_PRESENT_WARN_NORECEIVE), DialogText());
 	}
 
+	// Job 3: the task of the login is done, its reward claimed, the next task shown; the login stamp
+	// of the day is checked in; the serial codes are listed with the gift code row, one code sent.
+	[Fact]
+	public void TaskRewardLoginStampAndSerialCodes()
+	{
+		LogIn();
+		TapExtraIcon(5);
+		Assert.Equal("Raise your trainer rank to 20", GameHost.FindObject("UI_Task(Clone)/m_TaskDescription").GetComponent<UILabel>().text);
+		host.Execute("call UI_Task(Clone) OnGetReward UI_Task(Clone)/m_RewardButton");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Equal("20/25", GameHost.FindObject("UI_Task(Clone)/m_ProgressLabel").GetComponent<UILabel>().text);
+		Assert.Equal("130", Label("m_TopMenu/m_LabelCrystal"));
+		host.Execute("call UI_Task(Clone) OnClose UI_Task(Clone)");
+
+		host.Execute("call UI_AreaTopMenu(Clone) OnClickSigninIcon");
+		Assert.Equal(3, GameHost.FindObject("UI_LoginStamp(Clone)").GetComponentsInChildren<UI_LoginStampItem>().Length);
+		host.Execute("call UI_LoginStamp(Clone) OnButton \"Button Login\"");
+		host.Execute("wait 1");
+		Assert.Equal("You received Crystal.", DialogText());
+		Assert.Equal("Login days: 2", GameHost.FindObject("UI_LoginStamp(Clone)/m_LoginTimeLabel").GetComponent<UILabel>().text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Null(GameHost.FindObject("UI_LoginStamp(Clone)"));
+
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+		Assert.Equal(new[] { "Account takeover code", "Campaign code", Text(Message.Common_msg.SYS_SERIAL_GIFT) }, SerialNames());
+		Assert.Null(GameHost.FindObject("m_SerialInput/m_LabelNotFound"));
+		host.Execute("input m_SerialInput/m_ListObject/UI_SerialCodeListItem(Clone)/m_InputSerial ABCD1234");
+		host.Execute("call m_SerialInput/m_ListObject/UI_SerialCodeListItem(Clone) OnButton Button");
+		Assert.StartsWith("The takeover code was accepted.", DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Null(GameHost.FindObject("m_SerialInput"));
+	}
+
+	// With no takeover code the list holds the gift code row alone and says none was found.
+	[Fact]
+	public void EmptySerialListSaysNoneWasFound()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/serial/list", "{\"error\":0,\"result\":{\"serials\":[]}}");
+		LogIn(server);
+
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+
+		Assert.Equal(new[] { Text(Message.Common_msg.SYS_SERIAL_GIFT) }, SerialNames());
+		Assert.Equal(Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_InputSerial_NotFound), GameHost.FindObject("m_SerialInput/m_LabelNotFound").GetComponent<UILabel>().text);
+	}
+
 	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
 	// menus as the area does once it has landed.
 	void LogIn(string server = null)
@@ -109,6 +156,11 @@ public class HomeTests : IDisposable
 	static string[] PresentTitles()
 	{
 		return GameHost.FindObject("UI_Present(Clone)/m_PresentList").GetComponentsInChildren<UI_PresentListItem>().Select(i => i.m_Present.name).ToArray();
+	}
+
+	static string[] SerialNames()
+	{
+		return GameHost.FindObject("m_SerialInput/m_ListObject").GetComponentsInChildren<UI_SerialCodeListItem>().Select(i => i.transform.Find("m_LabelName").GetComponent<UILabel>().text).ToArray();
 	}
 
 	static string Present(string id, string name)
