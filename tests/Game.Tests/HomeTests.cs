@@ -133,6 +133,35 @@ public class HomeTests : IDisposable
 		Assert.Equal(Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_InputSerial_NotFound), GameHost.FindObject("m_SerialInput/m_LabelNotFound").GetComponent<UILabel>().text);
 	}
 
+	// Job 4: the options are changed (a volume, the voice, the camera shake, the hand, the graphics
+	// mode, the skill cut-in), then the game quits; the next start shows them as they were left.
+	[Fact]
+	public void OptionsAreChangedAndKept()
+	{
+		LogIn();
+		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		host.Execute("call UI_Option(Clone) OnButton \"Button Sound\"");
+		host.Execute("call UI_Option(Clone)/Sound/BGM/Slider set_value 0.2");
+		host.Execute("tap UI_Option(Clone)/Sound/UI_Option_Sound_Ext(Clone)/Toggle Voice");
+		foreach (string button in new[] { "Toggle CameraShake", "Button Handedness L", "Button Graphics Mode Performance", "Toggle Screen Skill CutIn", "Button Back" })
+			host.Execute("call UI_Option(Clone) OnButton \"" + button + "\"");
+		Assert.Null(GameHost.FindObject("UI_Option(Clone)"));
+		host.Execute("quit");
+		host.Stop();
+
+		LogIn();
+		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		host.Execute("call UI_Option(Clone) OnButton \"Button Sound\"");
+
+		Assert.Equal(0.2f, GameHost.FindObject("UI_Option(Clone)/Sound/BGM/Slider").GetComponent<UISlider>().value);
+		Assert.Null(GameHost.FindObject("UI_Option(Clone)/Sound/Voice"));
+		ConfigModel.Param config = Singleton<GlobalDataManager>.I.m_Config;
+		Assert.Equal(ConfigModel.Param.CameraShakeType.None, config.CameraShake);
+		Assert.Equal(ConfigModel.Param.SkillIconPos.L, config.skillIcon);
+		Assert.Equal(ConfigModel.Param.GraphicsModeType.Performance, config.graphicsMode);
+		Assert.False(config.isValidSkillProduction);
+	}
+
 	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
 	// menus as the area does once it has landed.
 	void LogIn(string server = null)
