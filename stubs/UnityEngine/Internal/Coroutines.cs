@@ -108,7 +108,8 @@ namespace UnityEngine.Internal
 			}
 		}
 
-		// A coroutine will resume within `horizon` seconds (a WaitForSeconds beyond it does not count).
+		// A coroutine will resume within `horizon` seconds (a WaitForSeconds beyond it does not count; one
+		// waiting on a coroutine that has ended resumes on the next frame).
 		internal static bool AnyDue(float horizon)
 		{
 			foreach (Coroutine c in s_Running)
@@ -118,7 +119,7 @@ namespace UnityEngine.Internal
 				{
 					if (c.m_ResumeTime <= Time.s_Time + horizon) return true;
 				}
-				else if (!(c.m_Wait is Coroutine))
+				else if (!(c.m_Wait is Coroutine) || ((Coroutine)c.m_Wait).m_Done)
 				{
 					return true;
 				}
