@@ -56,18 +56,20 @@ namespace UnityEngine.Internal
 			return go;
 		}
 
-		internal static void Fill(Component c)
+		// Fills the component's empty fields, but those a view names as empty (`keepEmpty`).
+		internal static void Fill(Component c, ICollection<string> keepEmpty = null)
 		{
 			GameObject go = c.m_GameObject;
 			bool standIn = c.GetType().Assembly == typeof(Object).Assembly;
 			if (go.m_FillDepth >= MaxFillDepth || standIn && !(c is MonoBehaviour)) return;
-			FillFields(c, c.GetType(), go, 0, standIn);
+			FillFields(c, c.GetType(), go, 0, standIn, keepEmpty);
 		}
 
-		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly)
+		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly, ICollection<string> keepEmpty = null)
 		{
 			foreach (FieldInfo f in Cloner.SerializedFields(type))
 			{
+				if (keepEmpty != null && keepEmpty.Contains(f.Name)) continue;
 				object current = f.GetValue(target);
 				if (current != null && !artOnly && depth < 7 && current.GetType().IsClass && !(current is Object || current is string || current is IList))
 					FillFields(current, current.GetType(), owner, depth + 1, false);

@@ -6,7 +6,8 @@
 // "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them),
 // or {"target": path, "method": name} for a delegate such as EventDelegate (a list of them for a list).
 // A [Serializable] class field takes an object of its own fields' values. The prefab is then a
-// placeholder (Internal/Placeholder.cs): whatever the view leaves out is made when asked for; with
+// placeholder (Internal/Placeholder.cs): whatever the view leaves out is made when asked for (a field the
+// view sets to null stays empty, as a prefab's unassigned field); with
 // "exact": true at its top, the objects the view describes hold what it says and no more (a missing
 // component or child is not made when asked for), as a prefab file's objects do.
 //
@@ -42,7 +43,12 @@ namespace UnityEngine.Internal
 			foreach (Transform t in root.m_Transform.SelfAndDescendants())
 				t.m_GameObject.m_Placeholder = !exact;
 			foreach (KeyValuePair<Component, JObject> c in components)
-				Placeholder.Fill(c.Key);
+			{
+				List<string> empty = new List<string>();
+				foreach (JProperty p in c.Value.Properties())
+					if (p.Value.Type == JTokenType.Null) empty.Add(p.Name);
+				Placeholder.Fill(c.Key, empty);
+			}
 			return root;
 		}
 
