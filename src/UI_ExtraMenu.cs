@@ -933,6 +933,7 @@ public class UI_ExtraMenu : UIController
                 // The menu only closes after a successful fetch. Choosing Yes on an error dialog
                 // repeats the whole request, and No leaves for the fatal scene.
                 HideExtraMenu(false);
+                Singleton<GlobalDataManager>.I.growthFoundationListModel = ret;
                 StartCoroutine(
                 UI_GrowthFoundation.OpenGrowthFoundation(ret, lastRet =>
                 {

@@ -162,6 +162,49 @@ public class HomeTests : IDisposable
 		Assert.False(config.isValidSkillProduction);
 	}
 
+	// Job 5: the VIP levels from the purchase screen's VIP head: the player's level page with its
+	// rewards, the next level's page, a reward's detail, the level's gift pack bought; then the growth
+	// fund: its rewards listed, the fund bought, a reward received.
+	[Fact]
+	public void VipPagesAndTheGrowthFund()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		LogIn(server);
+		host.Execute("call UI_Menu(Clone) OnButton \"Button Recharge\"");
+		host.Execute("call UI_Purchase(Clone)/UI_VipHead(Clone) OnButton UI_Purchase(Clone)/UI_VipHead(Clone)");
+		Assert.Equal("VIP 1", VipPageText());
+		Assert.Equal(new[] { "item_gem_mid", "item_soul_mid" }, VipPage().GetComponentsInChildren<UI_VipIcon>().Take(2).Select(i => i.transform.Find("m_SpriteIcon").GetComponent<UISprite>().spriteName).ToArray());
+		host.Execute("call UI_VipDetail(Clone) OnButton Right");
+		Assert.Equal("VIP 2", VipPageText());
+		Assert.Equal("2", GameHost.FindObject("UI_VipDetail(Clone)/m_HeadRoot/UI_VipLogo(Clone)/m_LabelLevel").GetComponent<UILabel>().text);
+		UI_VipIcon reward = VipPage().GetComponentsInChildren<UI_VipIcon>()[1];
+		reward.SendMessage("OnButton", reward.gameObject);
+		Assert.Equal("Gold", GameHost.FindObject("UI_VipDetail(Clone)/UI_VipIconDetail(Clone)/m_TitleLabel").GetComponent<UILabel>().text);
+		host.Execute("call UI_VipDetail(Clone) OnButton Left");
+		VipPage().SendMessage("OnButton", VipPage().transform.Find("BuyButton").gameObject);
+		Assert.Equal(string.Format(Text(Message.Common_msg.GACHA_CONFIRM), 100, 100), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.False(VipPage().transform.Find("BuyButton").gameObject.activeSelf);
+		Assert.Equal("0", Label("m_TopMenu/m_LabelCrystal"));
+		host.Execute("call UI_VipDetail(Clone) OnButton \"Button Close\"");
+
+		TestServer.Answer(server, "ajax/regist/checkregister", File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json")).Replace("\"crystal\": 100,", "\"crystal\": 2000,").Replace("\"vipLevel\": 1,", "\"vipLevel\": 2,"));
+		host.Stop();
+		LogIn(server);
+		TapExtraIcon(7);
+		Assert.Equal(new[] { "level1", "level10", "level20" }, GameHost.FindObject("UI_GrowthFoundation(Clone)/grid").GetComponentsInChildren<UI_GrowthFoundationItem>().Select(i => i.transform.Find("condition").GetComponent<UISprite>().spriteName).ToArray());
+		host.Execute("call UI_GrowthFoundation(Clone) OnButton \"Button Buy Found\"");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Equal(Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.GROWTH_FOUNDATION_BUY_SUCCESS), DialogText());
+		Assert.Equal("1,000", Label("m_TopMenu/m_LabelCrystal"));
+		TestServer.Answer(server, "ajax/growthfoundation/list", File.ReadAllText(Path.Combine(server, "ajax/growthfoundation/list.json")).Replace("\"bought\": false", "\"bought\": true"));
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Null(GameHost.FindObject("UI_GrowthFoundation(Clone)/buyButton"));
+		host.Execute("call UI_GrowthFoundation(Clone)/grid/UI_GrowthFoundationItem(Clone) OnButton \"Button Get\"");
+		host.Execute("wait 1");
+		Assert.Equal("6", Label("m_TopMenu/m_LabelNum"));
+	}
+
 	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
 	// menus as the area does once it has landed.
 	void LogIn(string server = null)
@@ -185,6 +228,17 @@ public class HomeTests : IDisposable
 	static string[] PresentTitles()
 	{
 		return GameHost.FindObject("UI_Present(Clone)/m_PresentList").GetComponentsInChildren<UI_PresentListItem>().Select(i => i.m_Present.name).ToArray();
+	}
+
+	// The VIP page on show (the detail keeps two pages and slides the other one out of sight).
+	static UI_VipDetailPage VipPage()
+	{
+		return GameHost.FindObject("UI_VipDetail(Clone)/m_PagePanel").GetComponentsInChildren<UI_VipDetailPage>().First(p => p.transform.localPosition.x == 0f);
+	}
+
+	static string VipPageText()
+	{
+		return VipPage().transform.Find("m_PowerDescLabel").GetComponent<UILabel>().text;
 	}
 
 	static string[] SerialNames()
