@@ -205,6 +205,60 @@ public class HomeTests : IDisposable
 		Assert.Equal("6", Label("m_TopMenu/m_LabelNum"));
 	}
 
+	// Job 6: the black market lists its goods, sells one (sold out after) and refreshes them for
+	// crystals; the pop market (the arena's) lists, sells and refreshes for arena points; the
+	// purchase screen lists the crystal packs and a purchase goes to the billing stand-in, which
+	// answers unpaid: the screen closes with nothing bought and nothing granted.
+	[Fact]
+	public void MarketsListSellAndRefreshAndAPurchaseIsNotPaid()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		LogIn(server);
+		TapExtraIcon(3);
+		Assert.Equal(new[] { "Soul", "Gold" }, Goods("UI_BlackMarket(Clone)"));
+		host.Execute("call UI_BlackMarket(Clone)/m_PanelItemList/UI_ProductItemButton(Clone) OnButton InfoBoard");
+		Assert.Equal("Buy Soul for 2000 Gold?", DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Equal(Text(Message.Common_msg.VIP_BLACKMARKET_BUY_FINISHED), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Equal("8,000", Label("m_TopMenu/m_LabelGold"));
+		Assert.NotNull(GameHost.FindObject("UI_BlackMarket(Clone)/m_PanelItemList/UI_ProductItemButton(Clone)/m_SoldOutCover"));
+		host.Execute("call UI_BlackMarket(Clone) OnButton RefreshButton");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Equal(new[] { "Crystal", "Soul" }, Goods("UI_BlackMarket(Clone)"));
+		Assert.Equal("90", Label("m_TopMenu/m_LabelCrystal"));
+		host.Execute("call UI_BlackMarket(Clone) OnButton BackButton");
+
+		string arena = "{\"marketType\":10,\"nextAutoRefreshTime\":\"2026-12-15 04:00:00\",\"requiredVipLevel\":0,\"nextRefreshGold\":10,\"goods\":[";
+		string gold = "{\"id\":7,\"entityType\":2,\"entityValue\":\"\",\"entityNum\":10000,\"name\":\"Gold\",\"desc\":\"\",\"value\":\"10000\",\"currency\":88,\"cost\":100,\"status\":0}";
+		string soul = "{\"id\":8,\"entityType\":9,\"entityValue\":\"\",\"entityNum\":2000,\"name\":\"Soul\",\"desc\":\"\",\"value\":\"2000\",\"currency\":88,\"cost\":200,\"status\":0}";
+		TestServer.Answer(server, "ajax/market/all", "{\"error\":0,\"result\":{\"crystal\":90,\"market\":[" + arena + gold + "," + soul + "]}]}}");
+		TestServer.Answer(server, "ajax/market/buy", "{\"error\":0,\"result\":{\"market\":[" + arena + gold.Replace("\"status\":0", "\"status\":1") + "," + soul + "]}],\"sentByPresent\":false,\"userStatus\":{\"level\":20,\"crystal\":90,\"money\":18000,\"soul\":5800,\"arenaPoint\":200},\"userWeapons\":[],\"userItems\":[],\"userOrnaments\":[]}}");
+		TestServer.Answer(server, "ajax/market/refresh", "{\"error\":0,\"result\":{\"market\":[" + arena + soul + "]}],\"userStatus\":{\"level\":20,\"crystal\":80,\"money\":18000,\"soul\":5800,\"arenaPoint\":200}}}");
+		UI_PopMarket market = Open<UI_PopMarket>("Resources_CN/UI/Prefabs/UI_PopMarket");
+		market.Open(CNMarketModel.MarketType.Arena);
+		host.Execute("wait 0.1");
+		Assert.Equal(new[] { "Gold", "Soul" }, Goods("UI_PopMarket(Clone)"));
+		Assert.Equal("300", GameHost.FindObject("UI_PopMarket(Clone)/m_MarketPropertyLabel").GetComponent<UILabel>().text);
+		host.Execute("call UI_PopMarket(Clone)/m_PanelItemList/UI_ProductItemButton(Clone) OnButton InfoBoard");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Equal("200", GameHost.FindObject("UI_PopMarket(Clone)/m_MarketPropertyLabel").GetComponent<UILabel>().text);
+		host.Execute("call UI_PopMarket(Clone) OnButton RefreshButton");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Equal(new[] { "Soul" }, Goods("UI_PopMarket(Clone)"));
+		host.Execute("call UI_PopMarket(Clone) OnButton BackButton");
+
+		host.Execute("call UI_Menu(Clone) OnButton \"Button Recharge\"");
+		Assert.Equal(new[] { "60 Crystals", "300 Crystals" }, GameHost.FindObject("UI_Purchase(Clone)/m_PanelItemList").GetComponentsInChildren<UI_PurchaseListItem>().Select(i => i.m_Info.name).ToArray());
+		bool? bought = null;
+		GameHost.FindObject("UI_Purchase(Clone)").GetComponent<UI_Purchase>().m_OnClose = b => bought = b;
+		host.Execute("call UI_Purchase(Clone)/m_PanelItemList/UI_PurchaseListItem(Clone) OnButton \"Button BG\"");
+		Assert.Equal(0, Singleton<WcatSdkObject>.I.payResParam.payresult);
+		Assert.False(bought);
+		Assert.Equal("80", Label("m_TopMenu/m_LabelCrystal"));
+	}
+
 	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
 	// menus as the area does once it has landed.
 	void LogIn(string server = null)
@@ -228,6 +282,20 @@ public class HomeTests : IDisposable
 	static string[] PresentTitles()
 	{
 		return GameHost.FindObject("UI_Present(Clone)/m_PresentList").GetComponentsInChildren<UI_PresentListItem>().Select(i => i.m_Present.name).ToArray();
+	}
+
+	// A screen made from its prefab under the system GUI, as the screen that opens it does.
+	T Open<T>(string prefab) where T : Component
+	{
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load(prefab)) as GameObject;
+		go.transform.parent = Singleton<UIManager>.I.SystemGUIParent.transform;
+		go.transform.localScale = Vector3.one;
+		return go.GetComponent<T>();
+	}
+
+	static string[] Goods(string market)
+	{
+		return GameHost.FindObject(market + "/m_PanelItemList").GetComponentsInChildren<UI_ProductItemButton>().Select(i => i.transform.Find("m_ProductName").GetComponent<UILabel>().text).ToArray();
 	}
 
 	// The VIP page on show (the detail keeps two pages and slides the other one out of sight).
