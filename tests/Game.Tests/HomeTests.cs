@@ -259,6 +259,40 @@ public class HomeTests : IDisposable
 		Assert.Equal("80", Label("m_TopMenu/m_LabelCrystal"));
 	}
 
+	// Job 7: the friend screen lists the players followed; a player's detail unfollows and follows
+	// him again; the followers' list follows one back from his row. Then the account switch of the
+	// options goes through the reset screen back to the title, signed out.
+	[Fact]
+	public void FriendsAreListedFollowedAndTheResetLeadsToTheTitle()
+	{
+		LogIn();
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (Friend) CommonMenu\"");
+		Assert.Equal(OutGameManager.Scene.Friend, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(new[] { "Alice", "Bob" }, Friends("m_FollowList").Select(i => i.m_FriendInfo.userInfo.name).ToArray());
+		host.Execute("call UI_Friend(Clone)/m_FollowList/m_ItemPrefab(Clone) OnButton Root");
+		Assert.Equal("Alice", GameHost.FindObject("UI_Friend(Clone)/m_FriendDetail/m_LabelName").GetComponent<UILabel>().text);
+		host.Execute("call UI_Friend(Clone)/m_FriendDetail OnButton \"UnFollow Button\"");
+		Assert.False(Friends("m_FollowList")[0].m_FriendInfo.following);
+		Assert.NotNull(GameHost.FindObject("UI_Friend(Clone)/m_FriendDetail/m_FollowButton"));
+		host.Execute("call UI_Friend(Clone)/m_FriendDetail OnButton \"Follow Button\"");
+		Assert.True(Friends("m_FollowList")[0].m_FriendInfo.following);
+		host.Execute("call UI_Friend(Clone)/m_FriendDetail OnButton \"Close Button\"");
+		Assert.Null(GameHost.FindObject("UI_Friend(Clone)/m_FriendDetail"));
+
+		host.Execute("call UI_Friend(Clone) OnButton \"Button Follower\"");
+		UI_FriendListItem carol = Friends("m_FollowerList")[1];
+		Assert.Equal("Carol", carol.m_FriendInfo.userInfo.name);
+		carol.SendMessage("OnButton", new GameObject("Button"));
+		host.Execute("wait 1");
+		Assert.True(carol.m_FriendInfo.following);
+
+		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		host.Execute("call UI_Option(Clone) OnButton \"Button Account\"");
+		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.NotNull(GameHost.FindObject("UI_Title(Clone)"));
+		Assert.False(Singleton<WcatSdkObject>.I.IsLogin());
+	}
+
 	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
 	// menus as the area does once it has landed.
 	void LogIn(string server = null)
@@ -291,6 +325,11 @@ public class HomeTests : IDisposable
 		go.transform.parent = Singleton<UIManager>.I.SystemGUIParent.transform;
 		go.transform.localScale = Vector3.one;
 		return go.GetComponent<T>();
+	}
+
+	static UI_FriendListItem[] Friends(string list)
+	{
+		return GameHost.FindObject("UI_Friend(Clone)/" + list).GetComponentsInChildren<UI_FriendListItem>();
 	}
 
 	static string[] Goods(string market)
