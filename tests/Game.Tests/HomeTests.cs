@@ -293,6 +293,165 @@ public class HomeTests : IDisposable
 		Assert.False(Singleton<WcatSdkObject>.I.IsLogin());
 	}
 
+	// A player who has not chosen his name yet sees "???" and no badge, and the present box is locked.
+	[Fact]
+	public void UnnamedPlayerHasNoBadgeAndALockedPresentBox()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/regist/checkregister", File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json")).Replace("\"name\": \"Player\"", "\"name\": \"" + UserInfoModel.SYS_DEFAULT_NAME + "\""));
+		LogIn(server);
+
+		Assert.Equal("???", Label("m_TopMenu/m_LabelName"));
+		Assert.Equal("0", Label("m_TopMenu/m_LabelNum"));
+		host.Execute("call UI_Menu(Clone) OnButtonPresent UI_Menu(Clone)/m_CommonMenuButtonPresent");
+		Assert.Equal(Text(Message.Common_msg.MENU_WARN_LOCKED), DialogText());
+		Assert.Null(GameHost.FindObject("UI_Present(Clone)"));
+	}
+
+	// The present list the server cannot give offers a retry; declined, the game goes to the fatal screen.
+	[Fact]
+	public void PresentListErrorOffersARetryElseTheFatalScreen()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/present/list", "{\"error\":188,\"result\":{}}");
+		LogIn(server);
+
+		host.Execute("call UI_Menu(Clone) OnButtonPresent UI_Menu(Clone)/m_CommonMenuButtonPresent");
+		Assert.NotNull(GameHost.FindObject("UI_Dialog(Clone)/Anchor/Button Yes"));
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+
+		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// An icon the tutorial has not opened yet (the arena) shows its hint for a second and opens nothing.
+	[Fact]
+	public void LockedExtraIconShowsItsHintAndOpensNothing()
+	{
+		LogIn();
+		host.Execute("call UI_ExtraMenu(Clone) ExpandExtraMenu");
+		UI_ExtraMenuIcon icon = Singleton<OutGameManager>.I.ExtraMenu.GetComponentsInChildren<UI_ExtraMenuIcon>()[8];
+		Assert.Equal("menu_sidebar_8_off", icon.transform.Find("m_MenuButton").GetComponent<UISprite>().spriteName);
+
+		icon.SendMessage("OnButton", icon.gameObject);
+		Assert.True(icon.transform.Find("m_DisableDispObj").gameObject.activeSelf);
+		Assert.False(Singleton<GlobalDataManager>.I.m_Environment.autoOpenPvp);
+		host.Execute("wait 1.5");
+		Assert.False(icon.transform.Find("m_DisableDispObj").gameObject.activeSelf);
+	}
+
+	// The growth fund needs VIP 2 (below it the buy button is off) and the crystals it costs: with too
+	// few the player is offered the purchase screen.
+	[Fact]
+	public void GrowthFundNeedsVipTwoAndEnoughCrystals()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		LogIn(server);
+		TapExtraIcon(7);
+		Assert.False(GameHost.FindObject("UI_GrowthFoundation(Clone)/buyButton").GetComponent<UIButton>().isEnabled);
+		host.Stop();
+
+		TestServer.Answer(server, "ajax/regist/checkregister", File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json")).Replace("\"vipLevel\": 1,", "\"vipLevel\": 2,"));
+		LogIn(server);
+		TapExtraIcon(7);
+		Assert.True(GameHost.FindObject("UI_GrowthFoundation(Clone)/buyButton").GetComponent<UIButton>().isEnabled);
+		host.Execute("call UI_GrowthFoundation(Clone) OnButton \"Button Buy Found\"");
+		Assert.Equal(Text(Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.NotNull(GameHost.FindObject("UI_Purchase(Clone)"));
+	}
+
+	// The black market sells nothing the player cannot pay for, and a market above his VIP level
+	// sends him to the purchase screen instead.
+	[Fact]
+	public void BlackMarketChecksTheMoneyAndTheVipLevel()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/market/all", File.ReadAllText(Path.Combine(server, "ajax/market/all.json")).Replace("\"cost\": 2000,", "\"cost\": 20000,"));
+		LogIn(server);
+		TapExtraIcon(3);
+
+		host.Execute("call UI_BlackMarket(Clone)/m_PanelItemList/UI_ProductItemButton(Clone) OnButton InfoBoard");
+		Assert.Equal(CNMarketModel.GetLackCurrencyMsg(CNMarketModel.CheckPurchaseState.LACK_MONEY), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		host.Execute("call UI_BlackMarket(Clone) OnButton TopMarket");
+		Assert.Equal(new[] { "Crystal", "Soul" }, Goods("UI_BlackMarket(Clone)"));
+		host.Execute("call UI_BlackMarket(Clone)/m_PanelItemList/UI_ProductItemButton(Clone) OnButton InfoBoard");
+		Assert.NotNull(GameHost.FindObject("UI_Purchase(Clone)"));
+		Assert.Equal(10000, Singleton<GlobalDataManager>.I.m_Player.status.money);
+	}
+
+	// A code the server finds invalid is said so, and the list stays open for another try.
+	[Fact]
+	public void InvalidSerialCodeKeepsTheListOpen()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/serial/input", "{\"error\":88,\"result\":{}}");
+		LogIn(server);
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+
+		host.Execute("input m_SerialInput/m_ListObject/UI_SerialCodeListItem(Clone)/m_InputSerial WRONG");
+		host.Execute("call m_SerialInput/m_ListObject/UI_SerialCodeListItem(Clone) OnButton Button");
+		Assert.StartsWith(Text(Message.Common_msg.ERR_SERIAL_CODE_IS_INVALID), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		Assert.NotNull(GameHost.FindObject("m_SerialInput/m_ListObject"));
+	}
+
+	// With every mission done the task screen says there is none left.
+	[Fact]
+	public void FinishedMissionsLeaveNoTask()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/regist/checkregister", File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json")).Replace("\"allMissionFinished\": false", "\"allMissionFinished\": true"));
+		LogIn(server);
+
+		TapExtraIcon(5);
+
+		Assert.NotNull(GameHost.FindObject("UI_Task(Clone)/m_NoTaskPanel"));
+		Assert.Null(GameHost.FindObject("UI_Task(Clone)/m_TaskPanel"));
+	}
+
+	// The camera's zoom on a hit cannot be changed while the camera zoom is off.
+	[Fact]
+	public void HitZoomStaysAsItWasWhileTheZoomIsOff()
+	{
+		LogIn();
+		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		host.Execute("call UI_Option(Clone) OnButton \"Toggle CameraZoom\"");
+		host.Execute("call UI_Option(Clone) OnButton \"Toggle CameraAttackHitZoomIn\"");
+
+		Assert.False(Singleton<GlobalDataManager>.I.m_Config.cameraZoom);
+		Assert.True(Singleton<GlobalDataManager>.I.m_Config.cameraAttackHitZoomIn);
+	}
+
+	// Only a test's own call makes the billing stand-in answer paid: the order is then checked, the
+	// player's status comes from the VIP check, and the purchase screen reports the purchase.
+	[Fact]
+	public void PaidPurchaseIsCheckedAndGranted()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/gold/checkorder", "{\"error\":0,\"result\":{\"success\":1}}");
+		TestServer.Answer(server, "ajax/user/checkvip", File.ReadAllText(Path.Combine(server, "ajax/user/checkvip.json")).Replace("\"crystal\": 100,", "\"crystal\": 220,"));
+		LogIn(server);
+		host.Execute("call UI_Menu(Clone) OnButton \"Button Recharge\"");
+		bool? bought = null;
+		GameHost.FindObject("UI_Purchase(Clone)").GetComponent<UI_Purchase>().m_OnClose = b => bought = b;
+		WcatSdk.WcatPayment.PayResult = 1;
+		try
+		{
+			host.Execute("call UI_Purchase(Clone)/m_PanelItemList/UI_PurchaseListItem(Clone) OnButton \"Button BG\"");
+			host.Execute("wait 2");
+		}
+		finally
+		{
+			WcatSdk.WcatPayment.PayResult = 0;
+		}
+
+		Assert.True(bought);
+		Assert.Equal("220", Label("m_TopMenu/m_LabelCrystal"));
+	}
+
 	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
 	// menus as the area does once it has landed.
 	void LogIn(string server = null)
