@@ -398,6 +398,26 @@ public class HomeTests : IDisposable
 		Assert.NotNull(GameHost.FindObject("m_SerialInput/m_ListObject"));
 	}
 
+	// A gift code's rewards are listed in a dialog whose only way out is the present box's entrance,
+	// which closes the code list and opens the box.
+	[Fact]
+	public void GiftCodeLeadsToThePresentBox()
+	{
+		LogIn();
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+		UI_SerialCodeListItem gift = GameHost.FindObject("m_SerialInput/m_ListObject").GetComponentsInChildren<UI_SerialCodeListItem>()[2];
+		gift.transform.Find("m_InputSerial").GetComponent<UIInput>().value = "SPRING";
+		gift.SendMessage("OnButton", gift.gameObject);
+		host.Execute("wait 0.5");
+		Assert.Equal("Spring gift: you received\nCrystalx50\nGoldx3000\n", DialogText());
+		Assert.Null(GameHost.FindObject("UI_Dialog(Clone)/Anchor/Button OK"));
+
+		host.Execute("call UI_Present_Entrance(Clone) OnButton UI_Present_Entrance(Clone)");
+
+		Assert.Null(GameHost.FindObject("m_SerialInput"));
+		Assert.Equal(3, GameHost.FindObject("UI_Present(Clone)/m_PresentList").GetComponentsInChildren<UI_PresentListItem>().Length);
+	}
+
 	// With every mission done the task screen says there is none left.
 	[Fact]
 	public void FinishedMissionsLeaveNoTask()
