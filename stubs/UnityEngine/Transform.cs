@@ -103,7 +103,7 @@ namespace UnityEngine
 		public Transform Find(string name)
 		{
 			Transform found = FindExisting(name);
-			if (found == null && m_GameObject.m_Placeholder && !name.Contains("(Clone)")) found = Placeholder.MakeChildPath(this, name);
+			if (found == null && m_GameObject.m_Placeholder && !name.Contains("(Clone)") && !Placeholder.IsScreen(name)) found = Placeholder.MakeChildPath(this, name);
 			return found;
 		}
 

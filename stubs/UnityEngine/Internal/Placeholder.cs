@@ -1,9 +1,11 @@
 // Part of the engine stand-in: placeholder prefabs, for the prefabs and scene objects whose files are
 // not here. A placeholder prefab is named after the last part of its path and carries the game's
 // MonoBehaviour of that name, if the game has one. On objects made from a placeholder (and their
-// children) GetComponent<T> adds a missing T, Find of a missing child makes a blank child, and a
+// children) GetComponent<T> adds a missing T, Find of a missing child makes a blank child (not one
+// named after a clone or a game screen, which the game itself makes from their prefabs), and a
 // component added gets, in its null serialized fields, what a loaded prefab would hold: blank child
-// objects for GameObject/Component fields, a few blank elements for arrays and lists of them, empty
+// objects for GameObject/Component fields (a game script's type that an object above already carries
+// links to that one), a few blank elements for arrays and lists of them, empty
 // arrays and lists, empty strings and new instances of [Serializable] classes, whose own null fields
 // are filled alike (also in instances the code made itself). A stand-in's script (NGUI's) gets only
 // its missing art, since its empty object fields mean its own object or one found when used (and a
@@ -32,6 +34,16 @@ namespace UnityEngine.Internal
 			Type script = TypeIndex.Find(name, typeof(MonoBehaviour));
 			if (script != null && !script.IsAbstract) go.AddComponent(script);
 			return go;
+		}
+
+		// Whether the path's last part names one of the game's screens (a UIController): the game
+		// makes a screen from its prefab, so, like a "(Clone)", it is never a missing part to make.
+		internal static bool IsScreen(string path)
+		{
+			Type t = TypeIndex.Find(path.Substring(path.LastIndexOf('/') + 1), typeof(MonoBehaviour));
+			for (; t != null; t = t.BaseType)
+				if (t.Name == "UIController") return true;
+			return false;
 		}
 
 		internal static Transform MakeChildPath(Transform parent, string path)
@@ -115,6 +127,12 @@ namespace UnityEngine.Internal
 
 		static Component BlankComponent(Type t, string name, GameObject owner)
 		{
+			// A field of a game script's type that the owner or an object above it carries (an
+			// "Owner" back to the screen) links to it, as a prefab wires it, rather than a second one.
+			if (typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly != typeof(Object).Assembly)
+				for (Transform p = owner.m_Transform; p != null; p = p.m_Parent)
+					foreach (Component c in p.m_GameObject.m_Components)
+						if (!c.m_Destroyed && t.IsInstanceOfType(c)) return c;
 			Transform child = MakeChild(owner.m_Transform, name).m_Transform;
 			if (t.IsAssignableFrom(typeof(Transform))) return child;
 			Type concrete = Assets.Concrete(t);
