@@ -21,7 +21,7 @@ public class UI_PortalDifficultMenu : MonoBehaviour
 
 	// The button of difficulty i + 1.
 	[SerializeField]
-	List<GameObject> m_DifficultyButtons = new List<GameObject>();
+	List<GameObject> m_DifficultyButtons;
 
 	public UI_Portal Owner { get; set; }
 
