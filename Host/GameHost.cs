@@ -347,8 +347,11 @@ public class GameHost
 
 	static MethodInfo FindHandler(Type type, string name, bool withArg)
 	{
-		MethodInfo[] all = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToArray();
+		// As the engine's messages find them: a base class's private handler counts too.
+		List<MethodInfo> all = new List<MethodInfo>();
+		for (Type t = type; t != null; t = t.BaseType)
+			all.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition));
 		return all.FirstOrDefault(m => m.GetParameters().Length == (withArg ? 1 : 0)) ?? all.FirstOrDefault();
 	}
 
