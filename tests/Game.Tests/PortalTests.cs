@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// The co-op portal from the Host's start: its menus down to a quest and a room, the rooms (created,
+// published, joined), the co-op unit, the talk button and the online dialog; then the rules they rest on.
+public class PortalTests : IDisposable
+{
+	const string Portal = "UI_Portal(Clone)";
+	const string Room = Portal + "/Panel (Portal)/Room";
+	const string Slots = Room + "/Panel Player List/";
+
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "portal-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		Directory.Delete(data, true);
+	}
+
+	// Logs in, then the portal button of the bottom menu.
+	void OpenPortal(string server = null)
+	{
+		host.Start(data, server);
+		Play.LogIn(host);
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (btn_bottom_portal)\"");
+	}
+
+	// From the top: the first mission, its first difficulty, its first quest.
+	void SelectQuest()
+	{
+		host.Execute("tap " + Portal + "/topMenu/m_MissionList/UI_PortalMissionListItem(Clone)/buttonMessage");
+		host.Execute("call " + Portal + "/difficultMenu OnButton " + Portal + "/difficultMenu/m_DifficultyButtons0");
+		host.Execute("call " + Portal + "/questMenu/m_QuestList/UI_QuestListItem(Clone) OnButton \"Button BG\"");
+	}
+
+	static string Text(string path)
+	{
+		return GameHost.FindObject(path).GetComponent<UILabel>().text;
+	}
+
+	static string[] Texts(string path, string label)
+	{
+		GameObject parent = GameHost.FindObject(path);
+		return Array.ConvertAll(parent.GetComponentsInChildren<UILabel>(), l => l.name == label ? l.text : null)
+			.Where(t => t != null).ToArray();
+	}
+
+	[Fact]
+	public void TopMenusLeadToAQuestAndItsRoomByNumber()
+	{
+		OpenPortal();
+		Assert.Equal(OutGameManager.Scene.Portal, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.DoesNotContain("communication error", host.Execute("screen"));
+		Assert.Equal(new[] { "Forest Gate", "Volcano Gate" }, Texts(Portal + "/topMenu/m_MissionList", "titleLabel"));
+		Assert.Equal("Festival Gate", Text(Portal + "/topMenu/m_MissionList/UI_PortalEventLocationListItem(Clone)/m_LabelName"));
+
+		host.Execute("tap " + Portal + "/topMenu/m_MissionList/UI_PortalMissionListItem(Clone)/buttonMessage");
+		Assert.Equal("Forest Gate", Text(Portal + "/difficultMenu/m_LabelLocationName"));
+		Assert.NotNull(GameHost.FindObject(Portal + "/difficultMenu/m_DifficultyButtons1"));
+		Assert.Null(GameHost.FindObject(Portal + "/difficultMenu/m_DifficultyButtons2"));
+
+		host.Execute("call " + Portal + "/difficultMenu OnButton " + Portal + "/difficultMenu/m_DifficultyButtons0");
+		Assert.Equal(new[] { "Forest Wolves", "Forest Boars" }, Texts(Portal + "/questMenu/m_QuestList", "m_LabelName"));
+
+		host.Execute("call " + Portal + "/questMenu/m_QuestList/UI_QuestListItem(Clone) OnButton \"Button BG\"");
+		Assert.Equal("Forest Wolves", Text(Portal + "/selectMenu/m_LabelQuestName"));
+
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Join\"");
+		foreach (char digit in "17002")
+			host.Execute("call " + Portal + "/searchNumMenu OnClick \"Button " + digit + "\"");
+		Assert.Equal("17002", Text(Portal + "/searchNumMenu/m_LabelNumber"));
+		host.Execute("call " + Portal + "/searchNumMenu OnClick \"Button Join\"");
+
+		Assert.Equal("17002", Text(Room + "/m_LabelPartyNumber"));
+		Assert.Equal("Erin", Text(Slots + "1_Player/UI_PortalLobbyPlayerItem/nameLabel"));
+		Assert.Equal("Player", Text(Slots + "2_Player/UI_PortalLobbyPlayerItem/nameLabel"));
+	}
+
+	// The stand-in server's data, where the room refresh answers the room the player creates.
+	string CreatedRoom()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		AnswerRoom(server, room => { });
+		return server;
+	}
+
+	// The room refresh answers the created room as changed (its answer's result).
+	static void AnswerRoom(string server, Action<JObject> change)
+	{
+		JObject room = JObject.Parse(File.ReadAllText(Path.Combine(server, "ajax", "coop", "create.json")));
+		change((JObject)room["result"]);
+		TestServer.Answer(server, "ajax/coop/server", room.ToString());
+	}
+
+	static readonly JObject Published = JObject.Parse("{\"slotState1\": 1, \"slotState2\": 1, \"slotState3\": 1, \"availableNum\": 3}");
+	static readonly JObject Guest = JObject.Parse("{\"status\": 20, \"userInfo\": {\"userId\": 2006, \"name\": \"Frank\", \"level\": 9, \"bpName\": \"Archer\", \"equipment\": {\"eid\": \"20060\", \"ucid\": \"20060\", \"uwid\": \"20060\", \"uaid\": \"0\"}, \"card\": {\"ucId\": \"20060\", \"name\": \"Frank's hero\"}, \"weapon\": {\"uwId\": \"20060\", \"name\": \"Bow\"}}}");
+
+	[Fact]
+	public void RoomIsCreatedPublishedAndAGuestJoins()
+	{
+		string server = CreatedRoom();
+		OpenPortal(server);
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Create\"");
+
+		Assert.Equal("17003", Text(Room + "/m_LabelPartyNumber"));
+		Assert.Equal("Player", Text(Slots + "1_Player/UI_PortalLobbyPlayerItem/nameLabel"));
+		Assert.NotNull(GameHost.FindObject(Slots + "2_Player/Slot"));
+		Assert.Null(GameHost.FindObject(Slots + "2_Player/Wait"));
+		Assert.False(GameHost.FindObject(Room + "/Button Decide").GetComponent<UIButton>().isEnabled);
+
+		host.Execute("tap " + Room + "/Info Header/Change/ChangeButtons/Coop4/ButtonOpenRoom");
+		AnswerRoom(server, room => room["publishInfo"] = Published);
+		host.Execute("call " + Room + "/m_OpenOnlineDialog OnButton RandomMatching");
+
+		Assert.NotNull(GameHost.FindObject(Room + "/Info Header/Change/ChangeButtons/Coop4/ButtonOpenRoom/Sprite (icn_opened)"));
+		Assert.NotNull(GameHost.FindObject(Slots + "2_Player/Wait"));
+		Assert.NotNull(GameHost.FindObject(Slots + "4_Player/Wait"));
+
+		AnswerRoom(server, room =>
+		{
+			room["publishInfo"] = Published;
+			room["userLobby"]["slotInfos"][1] = Guest;
+		});
+		host.Execute("wait 4");
+
+		Assert.Equal("Frank", Text(Slots + "2_Player/UI_PortalLobbyPlayerItem/nameLabel"));
+		Assert.Null(GameHost.FindObject(Slots + "2_Player/Wait"));
+		Assert.NotNull(GameHost.FindObject(Slots + "3_Player/Wait"));
+		Assert.True(GameHost.FindObject(Room + "/Button Decide").GetComponent<UIButton>().isEnabled);
+	}
+
+	// The co-op unit: the list of the deck's units opens on the room's unit; another unit dropped on
+	// its slot (the drag itself is the screen's) and decided is sent, and the room shows it. The talk
+	// button opens the co-op chat; the online dialog's toggle keeps the matching random.
+	[Fact]
+	public void CoopUnitIsChangedAndSentTalkButtonAndOnlineDialog()
+	{
+		string server = CreatedRoom();
+		TestServer.Answer(server, "ajax/coop/updatedeck", "{\"error\": 0, \"result\": {}, \"deck\": \"updated\"}");
+		OpenPortal(server);
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Create\"");
+		bool sent = false;
+		Singleton<NetworkManager>.I.hooks.Add(answer => sent |= answer.Contains("\"updated\""));
+
+		host.Execute("tap " + Room + "/Button Change");
+		UI_UnitCoopList list = GameHost.FindObject("UI_UnitCoopList(Clone)").GetComponent<UI_UnitCoopList>();
+		Assert.Equal("Reichardt", list.SelectUnitListItems[0].m_Unit.Card.name);
+		UI_UnitListItem ann = list.StockUnitListItems.First(item => item.m_Unit != null && item.m_Unit.ueId == "4002");
+		typeof(UI_UnitSelectList).GetMethod("OnDropItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { ann, new GameObject("Empty0") });
+		AnswerRoom(server, room => room["userLobby"]["slotInfos"][0]["userInfo"]["card"]["name"] = "Ann");
+		host.Execute("call UI_UnitCoopList(Clone) OnButton \"Button Decide\"");
+		host.Execute("wait 1");
+
+		Assert.True(sent);
+		Assert.Null(GameHost.FindObject("UI_UnitCoopList(Clone)"));
+		Assert.Equal("Ann", Singleton<CoopManager>.I.GetLocalClientInfo().card.name);
+
+		host.Execute("tap " + Room + "/Info Header/Change/ChangeButtons/Coop4/ButtonOpenRoom");
+		host.Execute("call " + Room + "/m_OpenOnlineDialog OnButton ToggleButton");
+		Assert.False(GameHost.FindObject(Room + "/m_OpenOnlineDialog/mutualFollowMatchingButton").GetComponent<UIButton>().isEnabled);
+		host.Execute("call " + Room + "/m_OpenOnlineDialog OnButton CloseButton");
+		Assert.Null(GameHost.FindObject(Room + "/m_OpenOnlineDialog"));
+		Assert.Null(Singleton<CoopManager>.I.RoomInfo.publishInfo);
+
+		host.Execute("call " + Room + " OnButton \"Button Back\"");
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Back\"");
+		host.Execute("call " + Portal + "/questMenu OnButton \"Button Back\"");
+		host.Execute("call " + Portal + "/difficultMenu OnButton \"Button Back\"");
+		host.Execute("call UI_PortalTalkButton(Clone) OnButton");
+		Assert.Equal("Co-op", Text("UI_IMBoard(Clone)/m_TitleLabel"));
+	}
+}
