@@ -177,4 +177,131 @@ public class PortalTests : IDisposable
 		host.Execute("call UI_PortalTalkButton(Clone) OnButton");
 		Assert.Equal("Co-op", Text("UI_IMBoard(Clone)/m_TitleLabel"));
 	}
+
+	static string DialogText()
+	{
+		UI_Common ui = Singleton<UIManager>.I.CommonUI;
+		return ui.IsOpenDialog() ? ui.CurrentDialog.LabelBody.text : null;
+	}
+
+	static string Message(Message.Common_msg message)
+	{
+		return Singleton<MessageManager>.I.GetMessage(message);
+	}
+
+	// A room of the room list joined: there the player is a guest (no recruiting), gets ready and takes
+	// it back; then leaving cancels the room.
+	[Fact]
+	public void GuestJoinsFromTheRoomListGetsReadyAndLeaves()
+	{
+		OpenPortal();
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button RandomJoin\"");
+
+		Assert.Equal("17002", Singleton<CoopManager>.I.RoomInfo.userLobby.partyNumber);
+		Assert.False(Singleton<CoopManager>.I.IsRoomOwner());
+		Assert.Null(GameHost.FindObject(Room + "/Info Header/Change/ChangeButtons/Coop4/ButtonOpenRoom"));
+
+		host.Execute("tap " + Room + "/Button Decide");
+		Assert.NotNull(GameHost.FindObject(Slots + "2_Player/UI_PortalLobbyPlayerItem/readyIcon"));
+		Assert.False(GameHost.FindObject(Room + "/Button Decide").GetComponent<UIButton>().isEnabled);
+
+		host.Execute("tap " + Room + "/Button Back");
+		Assert.Null(GameHost.FindObject(Slots + "2_Player/UI_PortalLobbyPlayerItem/readyIcon"));
+		Assert.NotNull(Singleton<CoopManager>.I.RoomInfo);
+
+		host.Execute("tap " + Room + "/Button Back");
+		Assert.Null(Singleton<CoopManager>.I.RoomInfo);
+		Assert.Equal("Forest Wolves", Text(Portal + "/selectMenu/m_LabelQuestName"));
+	}
+
+	[Fact]
+	public void RoomListWithoutAFreeSlotSaysNoRoomWasFound()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		JObject list = JObject.Parse(File.ReadAllText(Path.Combine(server, "ajax", "coop", "search.json")));
+		((JArray)list["result"]["lobbies"]).RemoveAt(1);
+		TestServer.Answer(server, "ajax/coop/search", list.ToString());
+		OpenPortal(server);
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button RandomJoin\"");
+
+		Assert.Equal(Message(global::Message.Common_msg.PORTAL_NOT_FOUND_PARTY), DialogText());
+		Assert.Null(Singleton<CoopManager>.I.RoomInfo);
+	}
+
+	// The number joins only with all its digits; a room with no free slot says so and the search stays.
+	[Fact]
+	public void RoomNumberJoinsOnlyWhenWholeAndAFullRoomSaysSo()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/coop/apply", "{\"error\": 18, \"result\": {}}");
+		OpenPortal(server);
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Join\"");
+		foreach (string button in new[] { "1", "7", "0", "0", "9", "9", "Delete", "Join" })
+			host.Execute("call " + Portal + "/searchNumMenu OnClick \"Button " + button + "\"");
+		Assert.Equal("1700", Text(Portal + "/searchNumMenu/m_LabelNumber"));
+		Assert.NotEqual(Message(global::Message.Common_msg.PORTAL_FAILED_NO_SLOT), DialogText());
+
+		host.Execute("call " + Portal + "/searchNumMenu OnClick \"Button 1\"");
+		host.Execute("call " + Portal + "/searchNumMenu OnClick \"Button Join\"");
+		Assert.Equal(Message(global::Message.Common_msg.PORTAL_FAILED_NO_SLOT), DialogText());
+		Assert.NotNull(GameHost.FindObject(Portal + "/searchNumMenu"));
+	}
+
+	// A room its owner dissolved: the refresh's answer says so, and its dialog leads back to the top.
+	[Fact]
+	public void DissolvedRoomIsLeftForTheTop()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		OpenPortal(server);
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button RandomJoin\"");
+		TestServer.Answer(server, "ajax/coop/server", "{\"error\": 19, \"result\": {}}");
+		host.Execute("wait 4");
+
+		Assert.Equal(Message(global::Message.Common_msg.PORTAL_WARNING_DISSOLUTION), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		Assert.Equal(UI_Portal.Place.Top, GameHost.FindObject(Portal).GetComponent<UI_Portal>().CurrentPlace);
+		Assert.Null(Singleton<CoopManager>.I.RoomInfo);
+	}
+
+	// The owner who starts before the guests are ready is asked first.
+	[Fact]
+	public void OwnerStartingBeforeTheGuestsAreReadyIsAsked()
+	{
+		string server = CreatedRoom();
+		AnswerRoom(server, room => room["userLobby"]["slotInfos"][1] = Guest);
+		OpenPortal(server);
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Create\"");
+		host.Execute("tap " + Room + "/Button Decide");
+
+		Assert.Equal(Message(global::Message.Common_msg.COOP_CONFIRM_READY_START), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+		Assert.True(Singleton<CoopManager>.I.IsInLobby());
+	}
+
+	// The unit the room already has is not sent again; a failed update ends in the fatal screen.
+	[Fact]
+	public void SameCoopUnitIsNotSentAndAFailedUpdateIsFatal()
+	{
+		string server = CreatedRoom();
+		TestServer.Answer(server, "ajax/coop/updatedeck", "{\"error\": 1, \"result\": {}}");
+		OpenPortal(server);
+		SelectQuest();
+		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Create\"");
+
+		host.Execute("tap " + Room + "/Button Change");
+		host.Execute("call UI_UnitCoopList(Clone) OnButton \"Button Decide\"");
+		Assert.Equal(OutGameManager.Scene.Portal, Singleton<OutGameManager>.I.GetCurrentScene());
+
+		host.Execute("tap " + Room + "/Button Change");
+		UI_UnitCoopList list = GameHost.FindObject("UI_UnitCoopList(Clone)").GetComponent<UI_UnitCoopList>();
+		UI_UnitListItem ann = list.StockUnitListItems.First(item => item.m_Unit != null && item.m_Unit.ueId == "4002");
+		typeof(UI_UnitSelectList).GetMethod("OnDropItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { ann, new GameObject("Empty0") });
+		host.Execute("call UI_UnitCoopList(Clone) OnButton \"Button Decide\"");
+		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
 }
