@@ -99,7 +99,7 @@ public class PortalTests : IDisposable
 	}
 
 	static readonly JObject Published = JObject.Parse("{\"slotState1\": 1, \"slotState2\": 1, \"slotState3\": 1, \"availableNum\": 3}");
-	static readonly JObject Guest = JObject.Parse("{\"status\": 20, \"userInfo\": {\"userId\": 2006, \"name\": \"Frank\", \"level\": 9, \"bpName\": \"Archer\", \"equipment\": {\"eid\": \"20060\", \"ucid\": \"20060\", \"uwid\": \"20060\", \"uaid\": \"0\"}, \"card\": {\"ucId\": \"20060\", \"name\": \"Frank's hero\"}, \"weapon\": {\"uwId\": \"20060\", \"name\": \"Bow\"}}}");
+	static readonly JObject Guest = JObject.Parse("{\"status\": 20, \"userInfo\": {\"userId\": 2006, \"name\": \"Frank\", \"level\": 9, \"bpName\": \"Archer\", \"equipment\": {\"eid\": \"20060\", \"ucid\": \"20060\", \"uwid\": \"20060\", \"uaid\": \"0\"}, \"card\": {\"ucId\": \"20060\", \"cId\": 10500200, \"name\": \"Frank's hero\", \"modelId\": 10500200, \"lv\": 9, \"tribeName1\": \"Human\"}, \"weapon\": {\"uwId\": \"20060\", \"wId\": 1050011, \"name\": \"Bow\"}}}");
 
 	[Fact]
 	public void RoomIsCreatedPublishedAndAGuestJoins()
@@ -303,5 +303,26 @@ public class PortalTests : IDisposable
 		typeof(UI_UnitSelectList).GetMethod("OnDropItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { ann, new GameObject("Empty0") });
 		host.Execute("call UI_UnitCoopList(Clone) OnButton \"Button Decide\"");
 		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// A room joined straight from a chat invitation (as its row's tap joins, see ChatTests): the portal
+	// opens on the lobby, which names the room's quest, with no error dialog of the portal's own requests.
+	[Fact]
+	public void RoomJoinedFromAnInvitationOpensOnItsLobby()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		CoopManager coop = Singleton<CoopManager>.I;
+		coop.IsDirectJion = true;
+		coop.PortalMessage = IMMessageFactory.createMessage<IMMessagePortal>();
+		coop.PortalMessage.content.partyNumber = "17002";
+		coop.gameType = CoopManager.GameType.Coop4;
+		coop.JoinRoom(90011, "17002", RoomModel.SlotInfo.Status.WAITING, ret => Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.Portal));
+		host.Execute("wait 2");
+
+		Assert.Equal(UI_Portal.Place.Room, GameHost.FindObject(Portal).GetComponent<UI_Portal>().CurrentPlace);
+		Assert.Equal("Forest Wolves", Text(Room + "/m_LabelQuestName"));
+		Assert.Equal("Erin", Text(Slots + "1_Player/UI_PortalLobbyPlayerItem/nameLabel"));
+		Assert.DoesNotContain("communication error", host.Execute("screen"));
 	}
 }
