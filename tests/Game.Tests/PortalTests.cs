@@ -62,7 +62,7 @@ public class PortalTests : IDisposable
 
 		host.Execute("tap " + Portal + "/topMenu/m_MissionList/UI_PortalMissionListItem(Clone)/buttonMessage");
 		Assert.Equal("Forest Gate", Text(Portal + "/difficultMenu/m_LabelLocationName"));
-		Assert.NotNull(GameHost.FindObject(Portal + "/difficultMenu/m_DifficultyButtons1"));
+		Assert.Equal("Normal", Text(Portal + "/difficultMenu/m_DifficultyButtons1"));
 		Assert.Null(GameHost.FindObject(Portal + "/difficultMenu/m_DifficultyButtons2"));
 
 		host.Execute("call " + Portal + "/difficultMenu OnButton " + Portal + "/difficultMenu/m_DifficultyButtons0");
