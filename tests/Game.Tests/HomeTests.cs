@@ -18,7 +18,8 @@ public class HomeTests : IDisposable
 	}
 
 	// Job 1: the top menu shows the player's status and the badge of his presents and unread
-	// messages, the bottom menu its tabs; each icon of the extra menu opens its screen.
+	// messages, the bottom menu its tabs, the common menu the badges of its friend and present
+	// buttons; each icon of the extra menu opens its screen.
 	[Theory]
 	[InlineData(0, "Debris", "UI_Debris(Clone)")]
 	[InlineData(1, "Inn", "UI_Inn(Clone)")]
@@ -36,7 +37,11 @@ public class HomeTests : IDisposable
 		Assert.Equal("5,000", Label("m_TopMenu/m_LabelSoul"));
 		Assert.Equal("100", Label("m_TopMenu/m_LabelCrystal"));
 		Assert.Equal("5", Label("m_TopMenu/m_LabelNum"));
-		Assert.Equal("btn_bottom_quest", GameHost.FindObject("UI_Menu(Clone)/m_SpriteBottomQuest").GetComponent<UISprite>().spriteName);
+		Assert.Equal("btn_bottom_quest", GameHost.FindObject("UI_Menu(Clone)/Bottom/Button (btn_bottom_quest)/Icon").GetComponent<UISprite>().spriteName);
+		host.Execute("tap UI_Menu(Clone)/Anchor (TopMenu)/TopMenu/Button Pouch");
+		Assert.Equal("2", Label("CommonMenu/Button (Friend) CommonMenu/Badge/Num"));
+		Assert.Equal("3", Label("CommonMenu/Button (Present) CommonMenu/Badge/Num"));
+		host.Execute("tap UI_Menu(Clone)/CommonMenu/Button (Back) CommonMenu");
 
 		TapExtraIcon(icon);
 
@@ -50,7 +55,7 @@ public class HomeTests : IDisposable
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
 		LogIn(server);
-		host.Execute("call UI_Menu(Clone) OnButtonPresent");
+		TapCommonMenu("Button (Present) CommonMenu");
 		Assert.Equal(new[] { "Gold", "Crystal", "Soul" }, PresentTitles());
 
 		host.Execute("call UI_Present(Clone)/m_PresentList/UI_PresentListItem(Clone) OnButton \"Button Get\"");
@@ -79,7 +84,7 @@ public class HomeTests : IDisposable
 		string server = TestServer.Copy(Path.Combine(data, "server"));
 		TestServer.Answer(server, "ajax/present/receive", File.ReadAllText(Path.Combine(server, "ajax/present/receive.json")).Replace("\"receivePresentNum\": 1", "\"receivePresentNum\": 0"));
 		LogIn(server);
-		host.Execute("call UI_Menu(Clone) OnButtonPresent");
+		TapCommonMenu("Button (Present) CommonMenu");
 
 		host.Execute("call UI_Present(Clone)/m_PresentList/UI_PresentListItem(Clone) OnButton \"Button Get\"");
 
@@ -109,7 +114,7 @@ public class HomeTests : IDisposable
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
 		Assert.Null(GameHost.FindObject("UI_LoginStamp(Clone)"));
 
-		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+		TapCommonMenu("Button (Serial) CommonMenu");
 		Assert.Equal(new[] { "Account takeover code", "Campaign code", Text(Message.Common_msg.SYS_SERIAL_GIFT) }, SerialNames());
 		Assert.Null(GameHost.FindObject("m_SerialInput/m_LabelNotFound"));
 		host.Execute("input m_SerialInput/m_ListObject/UI_SerialCodeListItem(Clone)/m_InputSerial ABCD1234");
@@ -127,7 +132,7 @@ public class HomeTests : IDisposable
 		TestServer.Answer(server, "ajax/serial/list", "{\"error\":0,\"result\":{\"serials\":[]}}");
 		LogIn(server);
 
-		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+		TapCommonMenu("Button (Serial) CommonMenu");
 
 		Assert.Equal(new[] { Text(Message.Common_msg.SYS_SERIAL_GIFT) }, SerialNames());
 		Assert.Equal(Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_InputSerial_NotFound), GameHost.FindObject("m_SerialInput/m_LabelNotFound").GetComponent<UILabel>().text);
@@ -139,7 +144,7 @@ public class HomeTests : IDisposable
 	public void OptionsAreChangedAndKept()
 	{
 		LogIn();
-		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		TapCommonMenu("Button (Option) CommonMenu");
 		host.Execute("call UI_Option(Clone) OnButton \"Button Sound\"");
 		host.Execute("call UI_Option(Clone)/Sound/BGM/Slider set_value 0.2");
 		host.Execute("tap UI_Option(Clone)/Sound/UI_Option_Sound_Ext(Clone)/Toggle Voice");
@@ -150,7 +155,7 @@ public class HomeTests : IDisposable
 		host.Stop();
 
 		LogIn();
-		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		TapCommonMenu("Button (Option) CommonMenu");
 		host.Execute("call UI_Option(Clone) OnButton \"Button Sound\"");
 
 		Assert.Equal(0.2f, GameHost.FindObject("UI_Option(Clone)/Sound/BGM/Slider").GetComponent<UISlider>().value);
@@ -170,7 +175,7 @@ public class HomeTests : IDisposable
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
 		LogIn(server);
-		host.Execute("call UI_Menu(Clone) OnButton \"Button Recharge\"");
+		host.Execute("tap UI_Menu(Clone)/Anchor (TopMenu)/TopMenu/Status/Sprite (header02)/Button Recharge");
 		host.Execute("call UI_Purchase(Clone)/UI_VipHead(Clone) OnButton UI_Purchase(Clone)/UI_VipHead(Clone)");
 		Assert.Equal("VIP 1", VipPageText());
 		Assert.Equal(new[] { "item_gem_mid", "item_soul_mid" }, VipPage().GetComponentsInChildren<UI_VipIcon>().Take(2).Select(i => i.transform.Find("m_SpriteIcon").GetComponent<UISprite>().spriteName).ToArray());
@@ -249,7 +254,7 @@ public class HomeTests : IDisposable
 		Assert.Equal(new[] { "Soul" }, Goods("UI_PopMarket(Clone)"));
 		host.Execute("call UI_PopMarket(Clone) OnButton BackButton");
 
-		host.Execute("call UI_Menu(Clone) OnButton \"Button Recharge\"");
+		host.Execute("tap UI_Menu(Clone)/Anchor (TopMenu)/TopMenu/Status/Sprite (header02)/Button Recharge");
 		Assert.Equal(new[] { "60 Crystals", "300 Crystals" }, GameHost.FindObject("UI_Purchase(Clone)/m_PanelItemList").GetComponentsInChildren<UI_PurchaseListItem>().Select(i => i.m_Info.name).ToArray());
 		bool? bought = null;
 		GameHost.FindObject("UI_Purchase(Clone)").GetComponent<UI_Purchase>().m_OnClose = b => bought = b;
@@ -266,7 +271,7 @@ public class HomeTests : IDisposable
 	public void FriendsAreListedFollowedAndTheResetLeadsToTheTitle()
 	{
 		LogIn();
-		host.Execute("call UI_Menu(Clone) OnButton \"Button (Friend) CommonMenu\"");
+		TapCommonMenu("Button (Friend) CommonMenu");
 		Assert.Equal(OutGameManager.Scene.Friend, Singleton<OutGameManager>.I.GetCurrentScene());
 		Assert.Equal(new[] { "Alice", "Bob" }, Friends("m_FollowList").Select(i => i.m_FriendInfo.userInfo.name).ToArray());
 		host.Execute("call UI_Friend(Clone)/m_FollowList/m_ItemPrefab(Clone) OnButton Root");
@@ -286,7 +291,7 @@ public class HomeTests : IDisposable
 		host.Execute("wait 1");
 		Assert.True(carol.m_FriendInfo.following);
 
-		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		TapCommonMenu("Button (Option) CommonMenu");
 		host.Execute("call UI_Option(Clone) OnButton \"Button Account\"");
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 		Assert.NotNull(GameHost.FindObject("UI_Title(Clone)"));
@@ -303,7 +308,7 @@ public class HomeTests : IDisposable
 
 		Assert.Equal("???", Label("m_TopMenu/m_LabelName"));
 		Assert.Equal("0", Label("m_TopMenu/m_LabelNum"));
-		host.Execute("call UI_Menu(Clone) OnButtonPresent UI_Menu(Clone)/m_CommonMenuButtonPresent");
+		TapCommonMenu("Button (Present) CommonMenu");
 		Assert.Equal(Text(Message.Common_msg.MENU_WARN_LOCKED), DialogText());
 		Assert.Null(GameHost.FindObject("UI_Present(Clone)"));
 	}
@@ -316,7 +321,7 @@ public class HomeTests : IDisposable
 		TestServer.Answer(server, "ajax/present/list", "{\"error\":188,\"result\":{}}");
 		LogIn(server);
 
-		host.Execute("call UI_Menu(Clone) OnButtonPresent UI_Menu(Clone)/m_CommonMenuButtonPresent");
+		TapCommonMenu("Button (Present) CommonMenu");
 		Assert.NotNull(GameHost.FindObject("UI_Dialog(Clone)/Anchor/Button Yes"));
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
 
@@ -388,7 +393,7 @@ public class HomeTests : IDisposable
 		string server = TestServer.Copy(Path.Combine(data, "server"));
 		TestServer.Answer(server, "ajax/serial/input", "{\"error\":88,\"result\":{}}");
 		LogIn(server);
-		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+		TapCommonMenu("Button (Serial) CommonMenu");
 
 		host.Execute("input m_SerialInput/m_ListObject/UI_SerialCodeListItem(Clone)/m_InputSerial WRONG");
 		host.Execute("call m_SerialInput/m_ListObject/UI_SerialCodeListItem(Clone) OnButton Button");
@@ -404,7 +409,7 @@ public class HomeTests : IDisposable
 	public void GiftCodeLeadsToThePresentBox()
 	{
 		LogIn();
-		host.Execute("call UI_Menu(Clone) OnButton \"Button (Serial) CommonMenu\"");
+		TapCommonMenu("Button (Serial) CommonMenu");
 		UI_SerialCodeListItem gift = GameHost.FindObject("m_SerialInput/m_ListObject").GetComponentsInChildren<UI_SerialCodeListItem>()[2];
 		gift.transform.Find("m_InputSerial").GetComponent<UIInput>().value = "SPRING";
 		gift.SendMessage("OnButton", gift.gameObject);
@@ -437,7 +442,7 @@ public class HomeTests : IDisposable
 	public void HitZoomStaysAsItWasWhileTheZoomIsOff()
 	{
 		LogIn();
-		host.Execute("call UI_Menu(Clone) OnButtonOption UI_Menu(Clone)/m_CommonMenuButtonOption");
+		TapCommonMenu("Button (Option) CommonMenu");
 		host.Execute("call UI_Option(Clone) OnButton \"Toggle CameraZoom\"");
 		host.Execute("call UI_Option(Clone) OnButton \"Toggle CameraAttackHitZoomIn\"");
 
@@ -454,7 +459,7 @@ public class HomeTests : IDisposable
 		TestServer.Answer(server, "ajax/gold/checkorder", "{\"error\":0,\"result\":{\"success\":1}}");
 		TestServer.Answer(server, "ajax/user/checkvip", File.ReadAllText(Path.Combine(server, "ajax/user/checkvip.json")).Replace("\"crystal\": 100,", "\"crystal\": 220,"));
 		LogIn(server);
-		host.Execute("call UI_Menu(Clone) OnButton \"Button Recharge\"");
+		host.Execute("tap UI_Menu(Clone)/Anchor (TopMenu)/TopMenu/Status/Sprite (header02)/Button Recharge");
 		bool? bought = null;
 		GameHost.FindObject("UI_Purchase(Clone)").GetComponent<UI_Purchase>().m_OnClose = b => bought = b;
 		WcatSdk.WcatPayment.PayResult = 1;
@@ -481,6 +486,13 @@ public class HomeTests : IDisposable
 		if (Singleton<UIManager>.I.CommonUI.IsOpenDialog()) host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
 		if (!Singleton<OutGameManager>.I.Menu.IsActiveTopMenu()) host.Execute("call UI_Menu(Clone) OpenTopMenu");
 		if (!Singleton<OutGameManager>.I.Menu.IsActiveBottomMenu()) host.Execute("call UI_Menu(Clone) OpenBottomMenu");
+	}
+
+	// A tap on the top menu's menu button, then on the button of the common menu it opens.
+	void TapCommonMenu(string button)
+	{
+		host.Execute("tap UI_Menu(Clone)/Anchor (TopMenu)/TopMenu/Button Pouch");
+		host.Execute("tap UI_Menu(Clone)/CommonMenu/" + button);
 	}
 
 	// A tap on the icon of the extra menu (its button's handler), the menu expanded first.
