@@ -56,18 +56,20 @@ namespace UnityEngine.Internal
 			return go;
 		}
 
-		internal static void Fill(Component c)
+		// leave: fields the prefab holds empty (a view's null), which stay so.
+		internal static void Fill(Component c, ICollection<string> leave = null)
 		{
 			GameObject go = c.m_GameObject;
 			bool standIn = c.GetType().Assembly == typeof(Object).Assembly;
 			if (go.m_FillDepth >= MaxFillDepth || standIn && !(c is MonoBehaviour)) return;
-			FillFields(c, c.GetType(), go, 0, standIn);
+			FillFields(c, c.GetType(), go, 0, standIn, leave);
 		}
 
-		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly)
+		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly, ICollection<string> leave = null)
 		{
 			foreach (FieldInfo f in Cloner.SerializedFields(type))
 			{
+				if (leave != null && leave.Contains(f.Name)) continue;
 				object current = f.GetValue(target);
 				if (current != null && !artOnly && depth < 7 && current.GetType().IsClass && !(current is Object || current is string || current is IList))
 					FillFields(current, current.GetType(), owner, depth + 1, false);

@@ -3,7 +3,8 @@
 // name, whether it is active, its components and children) and the values of the components' fields (or
 // public properties, such as enabled), as the prefab file would hold them. A value is a number, text (an
 // enum by name), an object {"x":..} for a struct, the path of an object in the prefab ("" the root,
-// "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them),
+// "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them;
+// null for one the prefab leaves empty, which then stays empty),
 // or {"target": path, "method": name} for a delegate such as EventDelegate (a list of them for a list).
 // A [Serializable] class field takes an object of its own fields' values. The prefab is then a
 // placeholder (Internal/Placeholder.cs): whatever the view leaves out is made when asked for; with
@@ -16,6 +17,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 
@@ -42,7 +44,7 @@ namespace UnityEngine.Internal
 			foreach (Transform t in root.m_Transform.SelfAndDescendants())
 				t.m_GameObject.m_Placeholder = !exact;
 			foreach (KeyValuePair<Component, JObject> c in components)
-				Placeholder.Fill(c.Key);
+				Placeholder.Fill(c.Key, c.Value.Properties().Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name).ToList());
 			return root;
 		}
 
