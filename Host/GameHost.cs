@@ -195,23 +195,40 @@ public class GameHost
 	}
 
 	// The live object at a path ("A/B/C"): the first part names any live object, the rest its descendants.
+	// "Name#2" is the second of that name (in the order the screen lists them), as list items share a name.
 	public static GameObject FindObject(string path)
 	{
 		string[] parts = path.Split('/');
+		string first;
+		int nth = Nth(parts[0], out first);
 		foreach (GameObject go in Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject))
 		{
-			if (go.name != parts[0]) continue;
+			if (go.name != first) continue;
 			Transform t = go.transform;
 			for (int i = 1; i < parts.Length && t != null; i++)
 			{
+				string name;
+				int n = Nth(parts[i], out name);
 				Transform next = null;
 				foreach (Transform c in t)
-					if (c.name == parts[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+					if (c.name == name && c.gameObject.activeInHierarchy && --n == 0) { next = c; break; }
 				t = next;
 			}
-			if (t != null) return t.gameObject;
+			if (t != null && --nth == 0) return t.gameObject;
 		}
 		return null;
+	}
+
+	static int Nth(string part, out string name)
+	{
+		int hash = part.LastIndexOf('#'), n;
+		if (hash > 0 && int.TryParse(part.Substring(hash + 1), out n) && n > 0)
+		{
+			name = part.Substring(0, hash);
+			return n;
+		}
+		name = part;
+		return 1;
 	}
 
 	// Splits the arguments into an object path (which may hold spaces) and `rest` more arguments:
