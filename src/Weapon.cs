@@ -47,7 +47,7 @@ public class Weapon
 		SetupModel(sourceParam.wId);
 	}
 
-	/// <summary>The weapon's model (and its second one for the other hand, where the kind has two).</summary>
+	/// <summary>The weapon's model (and a second one for the other hand, where the kind holds two).</summary>
 	public void SetupModel(int id)
 	{
 		CleanupModel();
@@ -64,7 +64,9 @@ public class Weapon
 		Refer.WeaponType kind = (Refer.WeaponType)(id / 10000 % 10);
 		if (kind == Refer.WeaponType.Glove || kind == Refer.WeaponType.DoubleSword)
 		{
-			model2 = LoadModel(WeaponModel.GetModelPath(id, true));
+			// Only a double sword has a second model of its own ("_sub", the one the loaders fetch);
+			// a glove's left hand wears a second one of the same model.
+			model2 = LoadModel(WeaponModel.GetModelPath(id, kind == Refer.WeaponType.DoubleSword));
 			if (model2 != null)
 			{
 				renderer2 = model2.GetComponentInChildren<Renderer>();
