@@ -739,11 +739,12 @@ public partial class UI_Gacha : UIController
 	}
 
 	/// <summary>
-	/// 武器ガチャ演出画面を開く（複数）
+	/// 武器ガチャ演出画面を開く（複数）: the reveal of five or ten weapons (InitializeWeaponGachaResult),
+	/// which ends on the multiple result page.
 	/// </summary>
 	private void OpenGachaWeaponMultiEffectPage()
 	{
-		StartCoroutine( "OpenGachaWeaponMultiEffectPage_Impl" );
+		StartCoroutine( "InitializeWeaponGachaResult" );
 	}
 	private IEnumerator OpenGachaWeaponMultiEffectPage_Impl()
 	{

@@ -108,7 +108,7 @@ public partial class UI_Gacha : UIController
 		yield return new WaitForSeconds(fTime);
 
 		// 不要コルーチンをストップ
-		StopCoroutine("OpenGachaWeaponMultiEffectPage_Impl");
+		StopCoroutine("InitializeWeaponGachaResult");
 
 		// エフェクト破棄
 		if (m_ObjGachaEffectCut01 != null)

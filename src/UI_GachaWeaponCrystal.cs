@@ -120,6 +120,7 @@ public class UI_GachaWeaponCrystal : MonoBehaviour
 		{
 			SetupSimple();
 		}
+		SetupInfoSprite();
 
 		// ボタンを押した時のコールバック
 		m_OnButton = (item)=>
