@@ -37,11 +37,12 @@ public class UI_WeaponEditListItem : MonoBehaviour
 		m_ObjEquiped.SetActive(isEquiped);
 	}
 
-	/// <summary>The weapon's image into the icon.</summary>
+	/// <summary>The weapon's image into the icon; with no image loaded for its path the icon stays empty.</summary>
 	public void LoadWeaponObject()
 	{
-		Singleton<ResourceManager>.I.LoadAsyncRequest(Weapon.GetImagePath(), this, (asset) => {
-			if (m_TextureIcon != null) { m_TextureIcon.mainTexture = asset.asset as Texture2D; }
+		string path = Weapon.GetImagePath();
+		Singleton<ResourceManager>.I.LoadAsyncRequest(new List<string> { path }, this, (assets) => {
+			if (m_TextureIcon != null && assets.results.ContainsKey(path)) { m_TextureIcon.mainTexture = assets.results[path].asset as Texture2D; }
 		});
 	}
 }
