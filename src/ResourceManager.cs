@@ -144,16 +144,10 @@ public class ResourceManager : Singleton<ResourceManager>
             yield return new WaitForEndOfFrame();
         }
 
-        try
-        {
-            if (onComplete != null) onComplete(assets);
-        }
-        finally
-        {
-            // The busy flag is cleared in finally, so an exception thrown by onComplete cannot
-            // leave every later LoadAsync refused.
-            m_IsExec = false;
-        }
+        // The load is over before its caller hears of it, so a load the caller starts from
+        // onComplete (the next step of its own chain) is not refused as an overlapping one.
+        m_IsExec = false;
+        if (onComplete != null) onComplete(assets);
     }
 
     // インゲームのプリロード
