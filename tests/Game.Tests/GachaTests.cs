@@ -247,6 +247,24 @@ public class GachaTests : IDisposable
 		}
 	}
 
+	// A banner's link: the event draw's banner asks for its draw, the news banner opens the news page.
+	[Fact]
+	public void EventBannersLinkToTheirDrawAndToTheNews()
+	{
+		Open();
+		host.Execute("tap UI_GachaEventBanner(Clone)/Texture Banner/Collider");
+		Assert.Equal(string.Format(Message(global::Message.Common_msg.GACHA_CONFIRM), 10, 100), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+
+		string url = null;
+		Application.LogCallback opened = (text, trace, type) => { if (text.StartsWith("OpenURL ")) url = text.Substring(8); };
+		Application.logMessageReceived += opened;
+		try { host.Execute("tap UI_GachaEventBanner(Clone)#2/Texture Banner/Collider"); }
+		finally { Application.logMessageReceived -= opened; }
+		Assert.Equal(Singleton<NotificationManager>.I.ReplaceUrl(GlobalDataManager.NotificationUrl_News), url);
+		Assert.Equal(100, Crystal);
+	}
+
 	// The server's own crystal check: its refusal gives the same dialog; No leaves the draws as they were.
 	[Fact]
 	public void ServerFindingTooFewCrystalsGivesTheShortageDialog()
