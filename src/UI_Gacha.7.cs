@@ -582,11 +582,15 @@ public partial class UI_Gacha : UIController
 				// プリセット情報を渡して開く
 				weaponFragment.Open(m_GodGachaInfo.result,returnToTopPage:() => 
 				{
-					// Returning to the top page destroys the fragment page before opening the top
-					// page.
-					Destroy(resultObject) ;
+					// Returning to the top page asks the weapon draws first, as every other way to
+					// that page does (the fragment page may be reached from the character page,
+					// before any weapon draws are known), then destroys the fragment page.
+					RequestGachaWeaponInfo(() =>
+					{
+						Destroy(resultObject) ;
 
-					OpenGachaWeaponTopPage();
+						OpenGachaWeaponTopPage();
+					});
 				});
 			});
 	}

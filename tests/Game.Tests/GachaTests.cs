@@ -340,6 +340,20 @@ public class GachaTests : IDisposable
 		Assert.Equal(3, Singleton<GlobalDataManager>.I.m_Player.status.presentNum);
 	}
 
+	// Back from the fragment page reached from the character draws leads to the weapon draws.
+	[Fact]
+	public void FragmentPageBackLeadsToTheWeaponDraws()
+	{
+		Open();
+		host.Execute("tap UI_GachaTop(Clone)/Button Switch Fragment Gacha");
+		host.Execute("tap UI_GachaFragmentPage(Clone)/m_ButtonBack");
+
+		string screen = host.Execute("screen");
+		Assert.DoesNotContain("UI_GachaFragmentPage(Clone)", screen);
+		Assert.Equal(3, Count(screen, "UI_GachaWeaponCrystal(Clone)"));
+		Assert.Equal(UI_Gacha.CurrentPageType.Weapon, Singleton<UIManager>.I.UIParent.GetComponentInChildren<UI_Gacha>().PageType);
+	}
+
 	// An exchange the server answers as not new (type other than 5) takes only the cost less the
 	// shards' worth, and shows no reveal.
 	[Fact]
