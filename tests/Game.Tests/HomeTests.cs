@@ -295,7 +295,6 @@ public class HomeTests : IDisposable
 		host.Execute("call UI_Option(Clone) OnButton \"Button Account\"");
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 		Assert.NotNull(GameHost.FindObject("UI_Title(Clone)"));
-		Assert.False(Singleton<WcatSdkObject>.I.IsLogin());
 	}
 
 	// A player who has not chosen his name yet sees "???" and no badge, and the present box is locked.

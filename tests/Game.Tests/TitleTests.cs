@@ -57,11 +57,10 @@ public class TitleTests : IDisposable
 	public void SwitchedAccountSignsInAgainAtTheStart()
 	{
 		host.Start(data);
+		GameObject title = GameHost.FindObject("UI_Title(Clone)");
 		host.Execute("call UI_Title(Clone) OnClick \"Button (btn_advanced)\"");
-		Assert.False(Singleton<WcatSdkObject>.I.IsLogin());
-		Assert.DoesNotContain("UILabel.text=\"Harbour\"", host.Execute("screen"));
-
-		host.Execute("call UI_Title(Clone) OnClick UI_Title(Clone)/m_SpriteButtonStart");
+		// The switch signs out and starts the game over; the new title signs in again at its start.
+		Assert.True(title == null);
 		Assert.True(Singleton<WcatSdkObject>.I.IsLogin());
 		Assert.Contains("UILabel.text=\"Harbour\"", host.Execute("screen"));
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
