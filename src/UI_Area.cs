@@ -475,6 +475,16 @@ public partial class UI_Area : UIController
 			while (isLoading)
 				yield return null;
 		}
+		// An area change event names the area to open next.
+		if (Singleton<GlobalDataManager>.I.m_ChangeAreaId > 0)
+		{
+			AreaModel.Param changed = Singleton<GlobalDataManager>.I.m_CurrentWorld.areas.Find(a => a.areaId == Singleton<GlobalDataManager>.I.m_ChangeAreaId);
+			Singleton<GlobalDataManager>.I.m_ChangeAreaId = -1;
+			if (changed != null)
+				Singleton<GlobalDataManager>.I.m_CurrentArea = changed;
+		}
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.lastAreaId = Singleton<GlobalDataManager>.I.m_CurrentArea.areaId;
+		yield return StartCoroutine(RequestQuestList());
 		yield return StartCoroutine(RequestDailyBonus(bonus => m_DailyBonus = bonus));
 
 		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
@@ -483,6 +493,46 @@ public partial class UI_Area : UIController
 		if (onComplete != null)
 			onComplete(true);
 		ShowDailyBobus(null);
+	}
+
+	/// <summary>
+	/// The quest list of the current area at the last difficulty: its locations, quests and helpers,
+	/// kept by world, area and difficulty until a clear drops it. On an error Yes asks again, No
+	/// goes to the fatal screen.
+	/// </summary>
+	IEnumerator RequestQuestList()
+	{
+		QuestListSendParam sendParam = new QuestListSendParam();
+		sendParam.wid = Singleton<GlobalDataManager>.I.m_CurrentWorld.worldId;
+		sendParam.aid = Singleton<GlobalDataManager>.I.m_CurrentArea.areaId;
+		sendParam.hard = m_IsEventMode ? 0 : Singleton<GlobalDataManager>.I.m_CommonSaveData.lastQuestDifficultyValue;
+		QuestListModel ret;
+		if (!Singleton<GlobalDataManager>.I.questListModelCache.TryGetValue(sendParam, out ret))
+		{
+			yield return StartCoroutine(Singleton<NetworkManager>.I.RequestCoroutine<QuestListSendParam, QuestListModel>(QuestListModel.URL, sendParam, r => ret = r));
+			if (ret.Error != App.Network.Error.None)
+			{
+				bool retried = false;
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, sel =>
+				{
+					if (sel == Dialog.Result.Yes)
+						retried = true;
+					else
+						SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
+				});
+				while (!retried)
+					yield return null;
+				yield return StartCoroutine(RequestQuestList());
+				yield break;
+			}
+			Singleton<GlobalDataManager>.I.questListModelCache[sendParam] = ret;
+		}
+		Singleton<GlobalDataManager>.I.m_CurrentArea.questList = ret.result;
+		m_FriendInfo.m_HelperInfos = ret.result.friends;
+		m_NewsId = ret.result.newsId;
+		m_RecommendUpdateVersionName = ret.result.recommendUpdateVersionName;
+		m_ExploreBadgeNum = ret.result.ExploreCompleteNum;
+		ShowExploreBadge();
 	}
 
 	/// <summary>
@@ -501,6 +551,7 @@ public partial class UI_Area : UIController
 		foreach (var data in quests.Select((q, i) => new { q, i }))
 		{
 			var itemObj = Instantiate(Resources.Load("UI/Prefabs/UI_QuestListItem")) as GameObject;
+			itemObj.name = itemObj.name + data.i;
 			itemObj.transform.parent = m_LocationInfo.m_QuestList.transform;
 			itemObj.transform.localScale = Vector3.one;
 			itemObj.transform.localPosition = Vector3.down * y;
