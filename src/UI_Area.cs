@@ -484,7 +484,10 @@ public partial class UI_Area : UIController
 				Singleton<GlobalDataManager>.I.m_CurrentArea = changed;
 		}
 		Singleton<GlobalDataManager>.I.m_CommonSaveData.lastAreaId = Singleton<GlobalDataManager>.I.m_CurrentArea.areaId;
+		// A difficulty the area does not allow (yet) falls back to one it does.
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.ClampDifficulty(Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty);
 		yield return StartCoroutine(RequestQuestList());
+		difficultButton.Setup();
 		yield return StartCoroutine(RequestDailyBonus(bonus => m_DailyBonus = bonus));
 
 		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
@@ -536,8 +539,11 @@ public partial class UI_Area : UIController
 	}
 
 	/// <summary>
-	/// Lays out the quest list of the current location: one item a quest that is not locked, one
-	/// under the other; tapping a quest makes it the current quest and goes on to the helpers.
+	/// Lays out the quest list of the current location, one item under the other: each quest that is
+	/// not locked, its talk before it (a quest whose talk is not read yet is shown locked and only
+	/// says so when tapped) and, once it is cleared, its talk after it. Tapping a quest makes it the
+	/// current quest and goes on to the helpers; tapping a talk plays it, then sends it as read and
+	/// shows its reward.
 	/// </summary>
 	protected virtual void UpdateQuestList()
 	{
@@ -548,26 +554,77 @@ public partial class UI_Area : UIController
 		LocationModel.Param location = Singleton<GlobalDataManager>.I.m_CurrentLocation;
 		var quests = m_LocationInfo.m_Quests.Where(q => q.QuestStatus != QuestModel.Param.Status.Lock && (location == null || q.locationId == location.locationId));
 		float y = 0f;
-		foreach (var data in quests.Select((q, i) => new { q, i }))
+		System.Func<string, int, UI_QuestListItem> addItem = (prefab, no) =>
 		{
-			var itemObj = Instantiate(Resources.Load("UI/Prefabs/UI_QuestListItem")) as GameObject;
-			itemObj.name = itemObj.name + data.i;
+			var itemObj = Instantiate(Resources.Load("UI/Prefabs/" + prefab)) as GameObject;
+			itemObj.name = itemObj.name + no;
 			itemObj.transform.parent = m_LocationInfo.m_QuestList.transform;
 			itemObj.transform.localScale = Vector3.one;
 			itemObj.transform.localPosition = Vector3.down * y;
 			var item = itemObj.GetComponent<UI_QuestListItem>();
-			item.Open(data.q, (data.i + 1).ToString(), OnQuestListItem);
+			m_LocationInfo.m_QuestListItems.Add(item);
+			return item;
+		};
+		foreach (var data in quests.Select((q, i) => new { q, i }))
+		{
+			string questCode = (data.i + 1).ToString();
+			if (!string.IsNullOrEmpty(data.q.beforeTalkEventName))
+			{
+				var talk = (UI_QuestListTalkItem)addItem("UI_QuestListTalkItem", data.i);
+				talk.Open(data.q, questCode, UI_QuestListItem.ItemType.BeforeTalk, OnQuestListTalkItem);
+				y += talk.GetHeight();
+			}
+
+			var item = addItem("UI_QuestListItem", data.i);
+			if (data.q.IsReady)
+			{
+				item.Open(data.q, questCode, OnQuestListItem);
+			}
+			else
+			{
+				MessageDialogContext context = new MessageDialogContext();
+				context.message = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ERR_QUEST_NOT_OPEN);
+				item.Open(data.q, questCode, context.OpenMessageDialog);
+				item.SetLockedQuest(true);
+			}
 			if (data.q.QuestStatus == QuestModel.Param.Status.New)
 				item.NewAnimation();
 			y += item.GetHeight();
-			m_LocationInfo.m_QuestListItems.Add(item);
+
+			if (!string.IsNullOrEmpty(data.q.afterTalkEventName) && data.q.IsCleared)
+			{
+				var talk = (UI_QuestListTalkItem)addItem("UI_QuestListTalkItem", data.i);
+				talk.Open(data.q, questCode, UI_QuestListItem.ItemType.AfterTalk, OnQuestListTalkItem);
+				y += talk.GetHeight();
+			}
 		}
 	}
 
 	private void OnQuestListItem(UI_QuestListItem item)
 	{
 		Singleton<GlobalDataManager>.I.m_CurrentQuest = item.m_Quest;
+		m_CurrentQuestCode = item.m_QuestCode;
 		ChangePlace(Place.Friend);
+	}
+
+	/// <summary>
+	/// Plays the talk; once it has ended (or been skipped) it is sent as read, its reward shown, and
+	/// the list laid out again with the talk read.
+	/// </summary>
+	private void OnQuestListTalkItem(UI_QuestListTalkItem item, string talkName)
+	{
+		Singleton<UIManager>.I.CommonUI.OpenTalk(talkName, gameObject, (bool hasSkiped) =>
+		{
+			SendTalkReadModel(item, talkName, hasSkiped, () =>
+			{
+				if (item.m_ItemType == UI_QuestListItem.ItemType.BeforeTalk)
+					item.m_Quest.beforeRead = 1;
+				else
+					item.m_Quest.afterRead = 1;
+				UpdateQuestList();
+				ChangeQuestViewMode(m_LocationInfo.m_ShowParamIndex);
+			});
+		});
 	}
 
 	bool IsLocationCompleted(int locationId)

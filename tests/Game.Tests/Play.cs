@@ -15,17 +15,22 @@ public static class Play
 			host.Execute("wait 1");
 	}
 
-	// From the logged-in area to the in-game scene, as a user would start a quest: once the map shows
-	// its locations, the first map
-	// entry's question (the recommended graphics settings) answered No, the first location of the map,
-	// its first quest, the first helper, then the deck's start button (the quest's generation), and
-	// waits until the in-game scene has loaded.
-	public static void StartQuest(GameHost host)
+	// On the area: waits until the map shows its locations and answers the first map entry's question
+	// (the recommended graphics settings) No.
+	public static void ShowMap(GameHost host)
 	{
 		for (int i = 0; i < 30 && GameHost.FindObject("UI_AreaLocation(Clone)0") == null; i++)
 			host.Execute("wait 1");
 		if (Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable())
 			host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+	}
+
+	// From the logged-in area to the in-game scene, as a user would start a quest: the map, its first
+	// location, its first quest, the first helper, then the deck's start button (the quest's
+	// generation); waits until the in-game scene has loaded.
+	public static void StartQuest(GameHost host)
+	{
+		ShowMap(host);
 		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
 		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/Button BG");
 		host.Execute("call UI_Area(Clone)/Anchor (Friend)/Window List/Friend List/UI_FriendListItemQuest(Clone) OnButton Button");

@@ -32,4 +32,86 @@ public class QuestTests : IDisposable
 		Assert.Equal("Mira", Singleton<GlobalDataManager>.I.m_HelperInfo.userInfo.name);
 		Assert.Equal("quest-token", Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.qt);
 	}
+
+	// Job 1: the world map from the area's world button: each open area drawn with its marks (cleared,
+	// new, locked), the closed and update-only ones as unknown marks that only tell so; the chosen
+	// area opens with its own quest list.
+	[Fact]
+	public void WorldMapMarksTheAreasAndOpensTheChosenOne()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string areas = File.ReadAllText(Path.Combine(server, "ajax/area/list.json")).Replace("\"areaId\": 2", "\"areaId\": 0").Replace("\"areaId\": 1,", "\"areaId\": 2,").Replace("\"areaId\": 0", "\"areaId\": 1");
+		TestServer.Answer(server, "ajax/area/list", areas);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button (btn_back) Map");
+		string world = host.Execute("screen");
+		Assert.Equal(4, Count(world, "UI_WorldArea(Clone)"));
+		Assert.Equal(2, Count(world, "UI_WorldAreaUnknown(Clone)"));
+		Assert.Contains("m_SpriteLock", world);
+		Assert.Contains("m_SpriteNew", world);
+		host.Execute("tap UI_World(Clone)/m_WorldAreaList/UI_WorldAreaUnknown(Clone)");
+		Assert.Equal("This area cannot be entered yet.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		host.Execute("tap UI_World(Clone)/m_WorldAreaList/UI_WorldArea(Clone)");
+		Play.ShowMap(host);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
+		Assert.Equal(6, Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Count);
+	}
+
+	// Job 2, the difficulty: a cleared area offers it; a tap on Normal saves Hard and opens the area
+	// again with its quests at Hard.
+	[Fact]
+	public void DifficultyButtonOpensTheAreaAgainAtHard()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/difficultButton/Normal");
+		Play.ShowMap(host);
+
+		Assert.Equal(AreaModel.Param.Difficulty.Hard, Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty);
+		Assert.Contains("UISprite.spriteName=\"icn_questsign_new_hard\"", host.Execute("screen"));
+		Assert.Contains(new QuestListSendParam { wid = 1, aid = 1, hard = 1 }, Singleton<GlobalDataManager>.I.questListModelCache.Keys);
+	}
+
+	// Job 2, the talks: a quest whose talk before it is unread is locked and says so; the talk played
+	// to its end is sent as read, its reward shown, and the quest opens to its helpers.
+	[Fact]
+	public void ReadTalkGivesItsRewardAndOpensItsQuest()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)1 OnButton");
+		const string list = "UI_Area(Clone)/Anchor (Location)/Window List/Quest List/";
+
+		host.Execute("tap " + list + "UI_QuestListItem(Clone)0/Button BG");
+		Assert.Equal("This quest is not open.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		host.Execute("tap " + list + "UI_QuestListTalkItem(Clone)0/Button BG");
+		Assert.Contains("Something stirs deep in the Old Forest.", host.Execute("screen"));
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		Assert.Equal("5", Singleton<OutGameManager>.I.Menu.AreaTalkReadReward.GetComponentInChildren<UILabel>().text);
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.status.presentNum);
+		host.Execute("call UI_Menu(Clone)/m_AreaTalkReadReward OnButton");
+
+		host.Execute("tap " + list + "UI_QuestListItem(Clone)0/Button BG");
+		Assert.Equal(1004, Singleton<GlobalDataManager>.I.m_CurrentQuest.questId);
+		Assert.Equal(UI_Area.Place.Friend, UI_Area.current_ui_area.CurrentPlace);
+	}
+
+	static int Count(string text, string part)
+	{
+		int n = 0;
+		for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + part.Length)) n++;
+		return n;
+	}
 }
