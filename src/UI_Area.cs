@@ -589,6 +589,12 @@ public partial class UI_Area : UIController
 			}
 			if (data.q.QuestStatus == QuestModel.Param.Status.New)
 				item.NewAnimation();
+			// A quest that can be swept gets the sweep button, which shows itself as its quest allows.
+			if (data.q.QuestCanBeSweep && m_Sweep != null)
+			{
+				CNFeatureManager.I.AppendUI<UI_SweepQuest>(UI_SweepQuest.UI_PATH, item.transform,
+					CNFeatureManager.I.Hash(new object[] { "QuestItem", item, "AreaUI", this, "SweepUI", m_Sweep }));
+			}
 			y += item.GetHeight();
 
 			if (!string.IsNullOrEmpty(data.q.afterTalkEventName) && data.q.IsCleared)

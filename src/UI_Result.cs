@@ -70,16 +70,21 @@ public class UI_Result : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A sweep shows its rewards step by step: each step shows the status won so far.
+	/// A sweep shows its rewards step by step: each step shows the status and the drops won so far.
 	/// </summary>
 	public void StepSweepReward(QuestCompleteModel.Param result)
 	{
 		ShowStatus(result);
+		CreateDropItems(result.retRewards.drops);
 	}
 
+	// The sweep has ended: all it won, and the love of the cards that went.
 	public void OnSweepFinished()
 	{
 		ShowStatus(m_Result);
+		CreateDropItems(m_Result.retRewards.drops);
+		foreach (UI_ResultLoveListItem item in m_LoveItems)
+			item.Open(null);
 	}
 
 	private void OnButton(GameObject gObj)
@@ -112,6 +117,9 @@ public class UI_Result : MonoBehaviour
 
 	private void CreateDropItems(QuestCompleteModel.Drop drops)
 	{
+		foreach (UI_ResultDropItem old in m_DropItems)
+			Destroy(old.gameObject);
+		m_DropItems.Clear();
 		List<UI_ResultDropItem.DropItemInfo> infos = new List<UI_ResultDropItem.DropItemInfo>();
 		foreach (IGrouping<int, int> item in drops.getItems.GroupBy(id => id))
 			infos.Add(NewDropItemInfo(UI_ResultDropItem.DropItemInfo.Type.Item, item.Key, item.Count(), ItemModel.GetImagePath(item.Key)));

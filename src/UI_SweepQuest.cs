@@ -180,6 +180,11 @@ public class UI_SweepQuest : FeatureBase
 						TransitionManager.I.FadeIn(0.0f, 1.0f);
 						++UserSweepTimes;
 						m_SweepUI.RefreshSweepTimes();
+						// The result's retry sweeps the same quest again.
+						if (retry)
+						{
+							RetrySweep();
+						}
 					};
 
 					TransitionManager.I.ColorOut(transitionInfo);

@@ -85,6 +85,8 @@ public class UI_SweepResult : FeatureBase
 		
 		m_QuestResult = ret.result;
 		m_QuestResultBefore = null;
+		// The progress bar shows over the result while the rewards step in.
+		gameObject.SetActive(true);
 
 		if (m_ResultUI != null)
 		{

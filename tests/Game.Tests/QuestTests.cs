@@ -108,6 +108,40 @@ public class QuestTests : IDisposable
 		Assert.Equal(UI_Area.Place.Friend, UI_Area.current_ui_area.CurrentPlace);
 	}
 
+	// Job 3: a quest with two sub-missions cleared or more offers its sweep (one with fewer does not);
+	// the sweep, paid with crystals for want of a ticket, shows its result with all it won, and its
+	// retry asks again and sweeps the quest once more.
+	[Fact]
+	public void SweepShowsItsResultAndRetries()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		const string list = "UI_Area(Clone)/Anchor (Location)/Window List/Quest List/";
+		Assert.Null(GameHost.FindObject(list + "UI_QuestListItem(Clone)1/UI_SweepQuest(Clone)"));
+
+		host.Execute("tap " + list + "UI_QuestListItem(Clone)0/UI_SweepQuest(Clone)/Button Sweep");
+		Assert.Contains("Label Cost  UILabel.text=\"10\"", host.Execute("screen"));
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+
+		string result = host.Execute("screen");
+		Assert.Contains("Label Exp  UILabel.text=\"120\"", result);
+		Assert.Contains("Label Gold  UILabel.text=\"300\"", result);
+		Assert.Contains("m_LabelNum  UILabel.text=\"x2\"", result);
+		Assert.Contains("m_LabelLove  UILabel.text=\"15/", result);
+		Assert.Equal(9, Singleton<GlobalDataManager>.I.m_Player.status.autoBattleTimes);
+
+		host.Execute("tap UI_Result(Clone)/Buttons/UI_SweepRetry(Clone)/Button Retry Sweep");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentQuest.userUsedAutoBattleTimes);
+		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
+	}
+
 	static int Count(string text, string part)
 	{
 		int n = 0;
