@@ -3,8 +3,10 @@
 // frame loop updates; it waits its delay, moves its value over simulated time (time or speed,
 // easing, islocal, looptype) and calls onstart/onupdate/oncomplete, by SendMessage to the named
 // target (default the tweened object) with the given params, or directly when a delegate is given.
-// Like any component it rests while its object is inactive. A later tween of the same kind on the
-// same object takes over from an earlier running one; value tweens run side by side.
+// Like any component it rests while its object is inactive. The frame loop counts a running tween
+// as work still due, but not a looping one once begun, nor one its own completion starts again. A
+// later tween of the same kind on the same object takes over from an earlier running one; value
+// tweens run side by side.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,6 +59,11 @@ public partial class iTween : MonoBehaviour
 	bool reverse;
 	bool begun;
 	bool disposed;
+	// Started again by its own completion (the same name on the same object): a loop kept by the
+	// game, such as a mark that bounces for ever. Like a looping tween it is not waited out.
+	bool repeating;
+	static GameObject s_CompletingObject;
+	static string s_CompletingName;
 	bool isLocal;
 	bool ignoreTimeScale;
 	EaseType easeType;
@@ -189,6 +196,7 @@ public partial class iTween : MonoBehaviour
 		ignoreTimeScale = ArgBool("ignoretimescale", false);
 		easeType = args.Contains("easetype") ? ParseEase(args["easetype"]) : DefaultEase;
 		loopType = args.Contains("looptype") ? ParseLoop(args["looptype"]) : LoopType.none;
+		repeating = _name != null && _name == s_CompletingName && gameObject == s_CompletingObject;
 		tweens.Add(this);
 	}
 
@@ -447,7 +455,7 @@ public partial class iTween : MonoBehaviour
 
 	void Hold()
 	{
-		if (!holding && !disposed)
+		if (!holding && !disposed && !repeating)
 		{
 			holding = true;
 			StartCoroutine(HoldUntilDone());
@@ -551,7 +559,19 @@ public partial class iTween : MonoBehaviour
 		Apply(1f);
 		Callback("onupdate");
 		Dispose();
-		Callback("oncomplete");
+		GameObject completingObject = s_CompletingObject;
+		string completingName = s_CompletingName;
+		s_CompletingObject = gameObject;
+		s_CompletingName = _name;
+		try
+		{
+			Callback("oncomplete");
+		}
+		finally
+		{
+			s_CompletingObject = completingObject;
+			s_CompletingName = completingName;
+		}
 	}
 
 	// ---------------------------------------------------------------------------------------------
