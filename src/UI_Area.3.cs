@@ -773,8 +773,16 @@ public partial class UI_Area :  UIController
 					{
 						m_isClearActing = true;
 					}
-				// Each talk chains to the next index on close, so talks play strictly in order.
-				Singleton<UIManager>.I.CommonUI.OpenTalk(talkEventName, gameObject, () =>{ ShowAreaTalkEvent(++no, onComplete); });
+				// Each talk chains to the next index on close, so talks play strictly in order; a
+				// talk played is kept as seen.
+				TalkEventStep step = new TalkEventStep();
+				step.talkEventName = talkEventName;
+				step.area = this;
+				step.state = new TalkEventState();
+				step.state.no = no;
+				step.state.onComplete = onComplete;
+				step.state.area = this;
+				Singleton<UIManager>.I.CommonUI.OpenTalk(talkEventName, gameObject, step.ShowNext);
 			}
 			else
 			{

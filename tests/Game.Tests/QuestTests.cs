@@ -142,6 +142,60 @@ public class QuestTests : IDisposable
 		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
 	}
 
+	// Job 5, the rewards: past the result, the rewards of the sub-mission and the first clear, then
+	// the buildings the town opened, each screen closing on its OK; then the result closes.
+	[Fact]
+	public void ResultShowsItsRewardsThenTheBuildingsOpened()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		File.Copy(Path.Combine(server, "ajax/quest/complete.json"), Path.Combine(server, "ajax/quest/auto.json"), true);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/UI_SweepQuest(Clone)/Button Sweep");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		string rewards = host.Execute("screen");
+		Assert.Contains("m_LabelMessage  UILabel.text=\"Mission cleared! Reward received.\"", rewards);
+		Assert.Equal(2, Count(rewards, "m_LabelMessage  UILabel.text=\"First clear reward received.\""));
+		host.Execute("call UI_Result(Clone)/UI_ResultRewardDialog(Clone) OnButton \"Button OK\"");
+		string buildings = host.Execute("screen");
+		Assert.Contains("UILabel.text=\"The forge is open in your town.\"", buildings);
+		Assert.Contains("UILabel.text=\"The tavern is open in your town.\"", buildings);
+		host.Execute("call UI_Result(Clone)/UI_ResultOpenBuildingDialog(Clone) OnButton \"Button OK\"");
+
+		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
+	}
+
+	// Job 5, the area clear: once the area's last quest is done, the map plays the area's clear talk
+	// (kept as seen), shows the character it gives, and goes on to the world.
+	[Fact]
+	public void AreaClearTalkGivesItsCharacterAndGoesToTheWorld()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string list = File.ReadAllText(Path.Combine(server, "ajax/quest/list.json"))
+			.Replace("\"questStatus\": 2", "\"questStatus\": 4").Replace("\"questStatus\": 0", "\"questStatus\": 4")
+			.Replace("\"areaStatus\": 6,", "\"areaStatus\": 6, \"areaClear\": { \"areaTalkEventName\": \"talk_area_1_clear\", \"card\": { \"ucId\": \"9100\", \"cId\": 10500100, \"name\": \"Lyra\", \"modelId\": 10500100, \"rar\": 4, \"motionType\": 1 } },");
+		TestServer.Answer(server, "ajax/quest/list", list);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		Assert.Contains("The Forest Guardian has fallen.", host.Execute("screen"));
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("wait 2");
+		Assert.Contains("messageLabel  UILabel.text=\"Lyra joined your party!\"", host.Execute("screen"));
+		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("talk_area_1_clear"));
+
+		host.Execute("call UI_AreaClear(Clone) OnButton");
+		host.Execute("wait 2");
+		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	static int Count(string text, string part)
 	{
 		int n = 0;
