@@ -257,9 +257,9 @@ public partial class NetworkManager : Singleton<NetworkManager>
 	}
 
 	/// <summary>
-	/// Loads each asset from the resources by its path without the extension, a preload one a
-	/// frame (it stops when SetPreload(false) is called), any other load at once. An asset that is
-	/// not there sets AssetNotFound on it and on the whole request.
+	/// Loads each asset from the resources by its path without the extension (a preload one a
+	/// frame); a preload stops when SetPreload(false) is called. An asset that is not there sets
+	/// AssetNotFound on it and on the whole request.
 	/// </summary>
 	private IEnumerator LoadAssets(List<string> paths, Action<AssetsModel> onComplete, bool isPreload, bool isLoadingView)
 	{
@@ -273,8 +273,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		var assets = new AssetsModel();
 		foreach (string path in paths)
 		{
-			// Only a preload spreads over frames (it may be stopped); the resources are at hand,
-			// so any other load is done at once, as one of assets already loaded is.
+			// A preload takes a frame an asset; other loads read the resources at once, as a cached
+			// bundle is read (ResourceManager drops a load asked while another is running).
 			if (isPreload) yield return null;
 			if (isPreload && !m_IsPreload) break;
 
