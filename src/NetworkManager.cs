@@ -280,7 +280,9 @@ public partial class NetworkManager : Singleton<NetworkManager>
 
 			var asset = new AssetModel();
 			string ext = Path.GetExtension(path);
-			asset.asset = Resources.Load(ext.Length == 0 ? path : path.Substring(0, path.Length - ext.Length));
+			// A picture loads as a texture (its callers cast it so); any other file as its prefab or data.
+			bool picture = ext == ".png" || ext == ".jpg";
+			asset.asset = Resources.Load(ext.Length == 0 ? path : path.Substring(0, path.Length - ext.Length), picture ? typeof(Texture2D) : typeof(UnityEngine.Object));
 			if (asset.asset == null)
 			{
 				asset.Error = App.Network.Error.AssetNotFound;
