@@ -468,6 +468,8 @@ public partial class UI_Area : UIController
 	/// </summary>
 	public virtual IEnumerator Open_Impl(System.Action<bool> onComplete)
 	{
+		// The screen starts at the horizon, before any place is entered.
+		m_CurrentPlace = Place.Holizon;
 		if (Singleton<GlobalDataManager>.I.m_CurrentWorld.areas == null || Singleton<GlobalDataManager>.I.m_CurrentWorld.areas.Count <= 0)
 		{
 			bool isLoading = true;

@@ -119,7 +119,8 @@ public class GuildTests : IDisposable
 		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
 		host.Execute("wait 2");
 		Assert.Equal(OutGameManager.Scene.Point, Singleton<OutGameManager>.I.GetCurrentScene());
-		UI_Point_GuildItem[] ranks = Live<UI_Point_GuildItem>();
+		host.Execute("tap UI_Point(Clone)/Tabs/Rank Guild Points/Off");
+		UI_Point_GuildItem[] ranks = GameHost.FindObject("UI_Point(Clone)/Guild Rank/Scroll/Grid").GetComponentsInChildren<UI_Point_GuildItem>();
 		Assert.Equal(new[] { 1, 2, 3 }, ranks.Select(r => r.m_GuildData.pointRank).OrderBy(r => r));
 		Assert.Equal(1200, ranks.Single(r => r.m_GuildData.id == 1).m_GuildData.pointScore);
 	}

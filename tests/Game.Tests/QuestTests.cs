@@ -196,6 +196,53 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// Job 4: the point event's ranking from the guild's rank button: the total points ranking (each
+	// player's points and rank, the player's own row), the single rankings the server makes
+	// available, the guild ranking, the bonus groups of the total ranking; its activity button opens
+	// the event page, the first event's quests with the battles left, and the list of the events.
+	[Fact]
+	public void PointRankingsBonusesAndTheEventPage()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/guild/updateuserinfo", "{\"error\":0,\"result\":{\"id\":10,\"userId\":1,\"guildId\":1,\"position\":1}}");
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_Menu(Clone) OpenTopMenu");
+		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
+		host.Execute("wait 1");
+		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
+		host.Execute("wait 1");
+
+		string ranking = host.Execute("screen");
+		ranking = ranking.Substring(ranking.IndexOf("Total Rank"));
+		ranking = ranking.Substring(ranking.IndexOf("Grid"));
+		int erin = ranking.IndexOf("m_LabelName  UILabel.text=\"Erin\""), player = ranking.IndexOf("m_LabelName  UILabel.text=\"Player\""), ivo = ranking.IndexOf("m_LabelName  UILabel.text=\"Ivo\"");
+		Assert.True(0 < erin && erin < player && player < ivo);
+		Assert.Contains("m_LabelRankNum  UILabel.text=\"1500\"", ranking);
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.userPointInfos.pointInfos[Refer.RankListType.PERSONAL_POINT].pointRank);
+		host.Execute("tap UI_Point(Clone)/Total Rank/Button (View Total Points Bonus)");
+		string bonus = host.Execute("screen");
+		Assert.Equal(2, Count(bonus, "UI_Point_BonusGroup(Clone)"));
+		Assert.Contains("m_LabelName  UILabel.text=\"Ranks 2 to 5\"", bonus);
+		Assert.Contains("m_IconNum  UILabel.text=\"x30\"", bonus);
+
+		host.Execute("tap UI_Point(Clone)/Tabs/Rank Single Points/Off");
+		Assert.Equal(2, GameHost.FindObject("UI_Point(Clone)/Single Rank/List").GetComponentsInChildren<UI_Point_SingleRankItem>().Length);
+		host.Execute("tap UI_Point(Clone)/Tabs/Rank Guild Points/Off");
+		Assert.Equal(3, GameHost.FindObject("UI_Point(Clone)/Guild Rank/Scroll/Grid").GetComponentsInChildren<UI_Point_GuildItem>().Length);
+
+		host.Execute("tap UI_Point(Clone)/Button (Point Activity)");
+		host.Execute("wait 2");
+		Assert.Equal(OutGameManager.Scene.PointEvent, Singleton<OutGameManager>.I.GetCurrentScene());
+		string page = host.Execute("screen");
+		Assert.Contains("timesLabel  UILabel.text=\"Event quests left: 2\"", page);
+		Assert.Contains("m_LabelName  UILabel.text=\"The Serpent's Lair\"", page);
+		Assert.Contains("m_LabelName  UILabel.text=\"The Serpent Awakens\"", page);
+		host.Execute("tap UI_PointEvent(Clone)/Anchor (Location)/Window List/Window List BG/Panel Front/Button (btn_back) Location");
+		Assert.Equal(2, Count(host.Execute("screen"), "UI_EventLocationListItem(Clone)"));
+	}
+
 	static int Count(string text, string part)
 	{
 		int n = 0;
