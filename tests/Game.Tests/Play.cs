@@ -39,8 +39,12 @@ public static class Play
 			host.Execute("wait 1");
 	}
 
+	// On the area once it has opened: its map entered (its opening asks the server first).
 	static bool OnArea()
 	{
-		return Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Area && Singleton<OutGameManager>.I.GetNextScene() == OutGameManager.Scene.None;
+		if (Singleton<OutGameManager>.I.GetCurrentScene() != OutGameManager.Scene.Area || Singleton<OutGameManager>.I.GetNextScene() != OutGameManager.Scene.None)
+			return false;
+		UnityEngine.GameObject area = GameHost.FindObject("UI_Area(Clone)");
+		return area != null && area.GetComponent<UI_Area>().CurrentPlace == UI_Area.Place.Map;
 	}
 }
