@@ -6,8 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// The result of a quest (also of a sweep, which steps its rewards in): the experience, gold and
-/// souls won, the drops, the love of the cards that went, then the rewards and the buildings
-/// opened. "Button Next" goes on; "Button Retry" (or the sweep's retry) plays the quest again.
+/// souls won, the drops, the love of the cards that went (a point event quest's points counted up
+/// after them), then its bonus cards, the rewards and the buildings opened. "Button Next" goes on;
+/// "Button Retry" (or the sweep's retry) plays the quest again.
 /// </summary>
 public class UI_Result : MonoBehaviour
 {
@@ -37,6 +38,8 @@ public class UI_Result : MonoBehaviour
 	}
 
 	private Action<bool> m_OnClose;
+	// A point event quest's own result: its points, the gold, souls and drops counted up.
+	private UI_Result_Point m_ResultPoint;
 	private List<UI_ResultDropItem>		m_DropItems	= new List<UI_ResultDropItem>();
 	private List<UI_ResultLoveListItem>	m_LoveItems	= new List<UI_ResultLoveListItem>();
 
@@ -46,6 +49,11 @@ public class UI_Result : MonoBehaviour
 		ShowStatus(result);
 		CreateDropItems(result.retRewards.drops);
 		CreateLoveItems(result.userCards);
+		if (Singleton<GlobalDataManager>.I.m_CommonSaveData.isLastPointQuestEvent)
+		{
+			m_ResultPoint = CNFeatureManager.I.AppendUI<UI_Result_Point>(UI_Result_Point.UI_PATH, transform);
+			m_ResultPoint.InitUI();
+		}
 		if (onComplete != null)
 			onComplete();
 	}
@@ -67,6 +75,8 @@ public class UI_Result : MonoBehaviour
 			while (!isOpened)
 				yield return null;
 		}
+		if (m_ResultPoint != null)
+			yield return StartCoroutine(m_ResultPoint.Open(this));
 	}
 
 	/// <summary>
@@ -179,6 +189,22 @@ public class UI_Result : MonoBehaviour
 	private void ShowRewards(bool isRetry)
 	{
 		m_ButtonPlayerNext.isEnabled = false;
+		// A point event quest's bonus cards come first: one is chosen, then the rewards.
+		if (m_Result.retRewards.bonusCards.Count > 0 && m_ResultPoint != null)
+		{
+			UI_ResultBonusExt bonus = CNFeatureManager.I.AppendUI<UI_ResultBonusExt>(UI_ResultBonusExt.UI_PATH, transform);
+			bonus.Open(m_Result, () =>
+			{
+				Destroy(bonus.gameObject);
+				ShowQuestRewards(isRetry);
+			});
+			return;
+		}
+		ShowQuestRewards(isRetry);
+	}
+
+	private void ShowQuestRewards(bool isRetry)
+	{
 		QuestCompleteModel.ResultReward rewards = m_Result.retRewards;
 		if (rewards.questRewards.IsValid || rewards.areaRewards.IsValid || rewards.subMissionRewards.IsNewSubMissionClear || rewards.subMissionAllClearRewards.IsValid)
 		{

@@ -243,6 +243,47 @@ public class QuestTests : IDisposable
 		Assert.Equal(2, Count(host.Execute("screen"), "UI_EventLocationListItem(Clone)"));
 	}
 
+	// Job 4 and 5, a point event quest's result: the event page's quest started (as a guild event),
+	// cleared (the stage's clear, which the battle brings, is stood in for by its result state), its
+	// result counts up the points, a bonus card is chosen, then the rewards and the buildings, and
+	// the player is back on the area.
+	[Fact]
+	public void PointQuestResultCountsItsPointsAndItsBonusCard()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/guild/updateuserinfo", "{\"error\":0,\"result\":{\"id\":10,\"userId\":1,\"guildId\":1,\"position\":1}}");
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_Menu(Clone) OpenTopMenu");
+		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
+		host.Execute("wait 1");
+		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (quest)\"");
+		host.Execute("wait 2");
+		host.Execute("tap UI_PointEvent(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/Button BG");
+		host.Execute("call UI_PointEvent(Clone)/Anchor (Friend)/Window List/Friend List/UI_FriendListItemQuest(Clone) OnButton Button");
+		host.Execute("tap UI_PointEvent(Clone)/Anchor (Deck)/Window List/WindowListBG/Panel Front/Button (btn_challenge) Deck");
+		host.Execute("wait 2");
+		Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
+		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.isLastPointQuestEvent);
+
+		Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateResult(Singleton<StageManager>.I));
+		host.Execute("wait 3");
+		Assert.Contains("m_LabelPoint  UILabel.text=\"1200\"", host.Execute("screen"));
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		host.Execute("tap UI_Result(Clone)/UI_ResultBonusExt(Clone)/Cards/Card 2/Sprite Card Back");
+		string bonus = host.Execute("screen");
+		Assert.Contains("Label Hint  UILabel.text=\"The bonus card doubles your points!\"", bonus);
+		Assert.Contains("Label Info  UILabel.text=\"Points x2\nfor this quest\"", bonus);
+		host.Execute("tap UI_Result(Clone)/UI_ResultBonusExt(Clone)/Button Result Next");
+		host.Execute("call UI_Result(Clone)/UI_ResultRewardDialog(Clone) OnButton \"Button OK\"");
+		host.Execute("call UI_Result(Clone)/UI_ResultOpenBuildingDialog(Clone) OnButton \"Button OK\"");
+		host.Execute("wait 3");
+
+		Assert.Equal(SceneManager.Scene.OutGame, SceneManager.CurrentScene);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	static int Count(string text, string part)
 	{
 		int n = 0;
