@@ -1,17 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// 武器強化の詳細: the weapon, its values now and after the levels to be added (one more, or as
-/// many as the plus and minus buttons set, up to its highest level), and the gold it costs.
+/// many as the plus and minus buttons set, up to its highest level), and the gold they cost.
 /// Decide or back.
 /// </summary>
 public class UI_WeaponEnhanceDetail : MonoBehaviour
 {
 	public WeaponModel.Param m_Weapon;
 	/// <summary>
-	/// The weapon's values at each next level, one after another.
+	/// The values of the weapon's kind at each level (the server's table for its weapon id).
 	/// </summary>
 	public List<DeckGetCompoWeaponDataModel.NextLevelParam> mNextLevelDataList = new List<DeckGetCompoWeaponDataModel.NextLevelParam>();
 	public Action<UI_WeaponEnhanceDetail, bool> m_OnButton;
@@ -45,20 +46,18 @@ public class UI_WeaponEnhanceDetail : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Between one and the levels left to the weapon's highest.
+	/// Between one and the levels left to the weapon's highest; the cost is that of each level
+	/// passed.
 	/// </summary>
 	private void SetLevelUpCount(int count)
 	{
-		int max = Mathf.Max(1, Mathf.Min(m_Weapon.levelMax - m_Weapon.level, mNextLevelDataList != null ? mNextLevelDataList.Count : 0));
-		m_LevelUpCount = Mathf.Clamp(count, 1, max);
+		var nextLevels = (mNextLevelDataList == null) ? new List<DeckGetCompoWeaponDataModel.NextLevelParam>()
+			: mNextLevelDataList.Where(d => d.level > m_Weapon.level && d.level <= m_Weapon.levelMax).OrderBy(d => d.level).ToList();
+		m_LevelUpCount = Mathf.Clamp(count, 1, Mathf.Max(1, nextLevels.Count));
 
-		int cost = 0;
-		DeckGetCompoWeaponDataModel.NextLevelParam next = null;
-		for (int i = 0; mNextLevelDataList != null && i < m_LevelUpCount && i < mNextLevelDataList.Count; i++)
-		{
-			next = mNextLevelDataList[i];
-			cost += next.cMoney;
-		}
+		var passed = nextLevels.Take(m_LevelUpCount).ToList();
+		int cost = passed.Sum(d => d.cMoney);
+		DeckGetCompoWeaponDataModel.NextLevelParam next = passed.LastOrDefault();
 		mEnoughLevel = m_Weapon.level < m_Weapon.levelMax;
 		mEnoughGold = Singleton<GlobalDataManager>.I.m_Player.status.gold >= cost;
 
