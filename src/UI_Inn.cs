@@ -530,7 +530,7 @@ public partial class UI_Inn : UIController
 
 		prefab = Resources.Load(prefabname_others) as GameObject;
 		obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
-		obj.transform.parent = m_PlaceWeaponCreate.transform;
+		obj.transform.parent = m_PlaceWeaponTrade.transform;
 		obj.transform.localScale = Vector3.one;
 		obj.transform.localPosition = Vector3.zero;
 		this.m_WeaponTradeList = obj.GetComponent<UI_WeaponEditList>();
