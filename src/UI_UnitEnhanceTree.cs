@@ -66,6 +66,7 @@ public class UI_UnitEnhanceTree : MonoBehaviour
 			m_ExceedAddParam = ret.result.exceedAddParam;
 			m_Unit.Card += m_CardDetail;
 			CreateItems(ret.result.skills);
+			m_Menu.gameObject.SetActive(true);
 			m_Menu.Open(this, chara, m_Unit);
 			TutorialEnhance();
 		});

@@ -16,8 +16,8 @@ public class UI_UnitEnhanceTreeItem : MonoBehaviour
 		public UILabel text;
 	}
 
-	public SkillTreeListModel.Skill m_Skill;
-	public UI_UnitEnhanceTreeItem m_PrevItem;
+	[NonSerialized] public SkillTreeListModel.Skill m_Skill;
+	[NonSerialized] public UI_UnitEnhanceTreeItem m_PrevItem;
 	public Label m_Label;
 	public Action<UI_UnitEnhanceTreeItem> m_OnClick;
 
