@@ -15,8 +15,8 @@ public class UI_UnitEnhanceDetail : MonoBehaviour
 		Crystal,
 	}
 
-	public UIPanel panel;
-	public UI_UnitEnhanceTreeItem treeItem;
+	[NonSerialized] public UIPanel panel;
+	[NonSerialized] public UI_UnitEnhanceTreeItem treeItem;
 	public Action<ResultType, UI_UnitEnhanceDetail> m_OnClick;
 
 	[SerializeField] private UILabel m_LabelEffect;
