@@ -655,13 +655,6 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 									EffectController effectController = Singleton<EffectManager>.I.Create(EffectManager.Effect.LevelUp, item.transform);
 									// The effect's children are moved to the 3DEffect layer,
 									// presumably so the camera that draws that layer renders them.
-									// This loop dereferences effectController before the null
-									// check below.
-									Transform[] componentsInChildren = effectController.GetComponentsInChildren<Transform>();
-									foreach (Transform transform in componentsInChildren)
-									{
-										transform.gameObject.layer = LayerMask.NameToLayer("3DEffect");
-									}
 									if (effectController != null)
 									{
 										Transform[] componentsInChildren2 = effectController.GetComponentsInChildren<Transform>();
