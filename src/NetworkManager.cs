@@ -257,8 +257,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
 	}
 
 	/// <summary>
-	/// Loads each asset from the resources by its path without the extension, one a frame; a
-	/// preload stops when SetPreload(false) is called. An asset that is not there sets
+	/// Loads each asset from the resources by its path without the extension (a preload one a
+	/// frame); a preload stops when SetPreload(false) is called. An asset that is not there sets
 	/// AssetNotFound on it and on the whole request.
 	/// </summary>
 	private IEnumerator LoadAssets(List<string> paths, Action<AssetsModel> onComplete, bool isPreload, bool isLoadingView)
@@ -273,7 +273,9 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		var assets = new AssetsModel();
 		foreach (string path in paths)
 		{
-			yield return null;
+			// A preload takes a frame an asset; other loads read the resources at once, as a cached
+			// bundle is read (ResourceManager drops a load asked while another is running).
+			if (isPreload) yield return null;
 			if (isPreload && !m_IsPreload) break;
 
 			var asset = new AssetModel();
