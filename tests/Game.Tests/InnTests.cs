@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The inn from the Host's start (login, the area, the inn's bottom button), on the stand-in server's
+// player of five characters, six weapons, two accessories, runes and items: its jobs, then the rules
+// they rest on.
+public class InnTests : IDisposable
+{
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "inn-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		Directory.Delete(data, true);
+	}
+
+	static PlayerModel.Param Player
+	{
+		get { return Singleton<GlobalDataManager>.I.m_Player; }
+	}
+
+	static string DialogText
+	{
+		get
+		{
+			UI_Dialog dialog = Singleton<UIManager>.I.CommonUI.CurrentDialog;
+			return dialog != null && dialog.gameObject.activeInHierarchy ? dialog.LabelBody.text : null;
+		}
+	}
+
+	// Runs a command that must find its object.
+	string Do(string command)
+	{
+		string output = host.Execute(command);
+		Assert.DoesNotContain("no object", output);
+		return output;
+	}
+
+	// Logs in as a new user would, answers the area's first question (the recommended graphics) and
+	// opens the inn from the bottom menu.
+	void OpenInn(string server = null)
+	{
+		host.Start(data, server);
+		Play.LogIn(host);
+		if (DialogText != null) Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("call UI_Menu(Clone) OnButton \"Button (btn_bottom_deck)\"");
+		Do("wait 5");
+		Assert.Equal(OutGameManager.Scene.Inn, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// The inn, then the blacksmith and one of its four menus (Enhance, Evolution, Sell, Trade).
+	void OpenBlacksmith(string menu)
+	{
+		OpenInn();
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (btn_town_buki)\"");
+		Do("wait 3");
+		Do("call UI_InnWeaponTopMenu(Clone) OnButton \"Button (" + menu + ") WeaponTop\"");
+		Do("wait 3");
+	}
+
+	static WeaponModel.Param Weapon(string uwId)
+	{
+		return Player.stockWeapons.FirstOrDefault(w => w.uwId == uwId);
+	}
+
+	// Job 4: a weapon is enhanced from its detail, after the question; the shop shows the result.
+	[Fact]
+	public void WeaponIsEnhanced()
+	{
+		OpenBlacksmith("Enhance");
+		Do("tap m_PlaceWeaponCreate/UI_WeaponEditList_v3(Clone)/m_Grid/Weapon 0");
+		Do("wait 2");
+		Assert.Contains("m_LabelLevel  UILabel.text=\"5 > 6\"", Do("screen"));
+		Do("tap UI_WeaponEnhanceDetail(Clone)/m_ButtonDecide");
+		Assert.Equal("Enhance Iron Sword?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+
+		Assert.Equal(6, Weapon("2001").level);
+		Assert.Equal(9900, Player.status.gold);
+		// The shop's result stands on the 3D shop, not under the UI.
+		Assert.Equal("6", GameHost.FindObject("weaponshop_v3(Clone)/Result/Label Level").GetComponent<UILabel>().text);
+		Do("tap weaponshop_v3(Clone)/Result/Button Close");
+		Do("wait 3");
+		Do("tap m_PlaceWeaponCreate/UI_WeaponEditList_v3(Clone)/m_Grid/Weapon 5");
+		Do("wait 2");
+		Assert.Contains("m_LabelLevel  UILabel.text=\"6 > 7\"", Do("screen"));
+	}
+
+	// Job 4: a weapon at its level limit evolves into its next form, for gold and a seal stone.
+	[Fact]
+	public void WeaponEvolves()
+	{
+		OpenBlacksmith("Evolution");
+		Do("tap m_PlaceWeaponCreate/UI_WeaponEditList_v3(Clone)/m_Grid/Weapon 3");
+		Do("wait 2");
+		Do("tap UI_WeaponEvolutionDetail(Clone)/m_ButtonDecide");
+		Assert.Equal("Evolve Knight Sword?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+		Do("tap weaponshop_v3(Clone)/Result/Button Close");
+		Do("wait 3");
+
+		Assert.Equal("Royal Sword", Weapon("2004").name);
+		Assert.Equal(9500, Player.status.gold);
+		Assert.Contains("UILabel.text=\"Royal Sword\"", Do("screen"));
+	}
+
+	// Job 4: a weapon that is not equipped is sold for its price; the equipped one is refused.
+	[Fact]
+	public void WeaponIsSold()
+	{
+		OpenBlacksmith("Sell");
+		Do("tap m_PlaceWeaponSell/UI_WeaponEditList_v3(Clone)/m_Grid/Weapon 4");
+		Do("tap m_PlaceWeaponSell/UI_WeaponEditList_v3(Clone)/m_Grid/Weapon 0");
+		Do("tap m_PlaceWeaponSell/UI_WeaponEditList_v3(Clone)/m_ButtonDecide");
+		Do("wait 2");
+		Assert.Equal("Sell Wooden Sword for 50 gold?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+
+		Assert.Equal("Sold Wooden Sword for 50 gold.", DialogText);
+		Assert.Equal(10050, Player.status.gold);
+		Assert.Null(Weapon("2005"));
+		Assert.NotNull(Weapon("2001"));
+	}
+
+	// Job 4: the weapon trade: the smith's talk, a prize, the material, the trade; the prize joins the stock.
+	[Fact]
+	public void WeaponIsTraded()
+	{
+		OpenBlacksmith("Trade");
+		for (int i = 0; i < 3; i++) Do("tap UI_SimpleTalk(Clone)");
+		Do("wait 2");
+		Do("tap m_PlaceWeaponTrade/UI_WeaponEditList_v3(Clone)/m_Grid/Weapon 0");
+		Do("wait 2");
+		Do("tap m_PlaceWeaponTrade/UI_WeaponEditList_v3(Clone)/m_Grid/Weapon 0");
+		Do("tap m_PlaceWeaponTrade/UI_WeaponEditList_v3(Clone)/m_ButtonDecide");
+		Do("wait 2");
+		Assert.Contains("UI_WeaponTradeDetail_v2(Clone)", Do("screen"));
+		Do("tap UI_WeaponTradeDetail_v2(Clone)/m_ButtonDecide");
+		Do("wait 3");
+		Do("tap weaponshop_v3(Clone)/Result/Button Close");
+		Do("wait 3");
+
+		Assert.Equal("Dragon Blade", Weapon("2007").name);
+		Assert.Null(Weapon("2006"));
+	}
+
+	// Job 4: the card trade: the trader's talk, a prize, a material character, the trade's result.
+	[Fact]
+	public void CardIsTraded()
+	{
+		OpenInn();
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (CharaTrade) Inn\"");
+		Do("wait 3");
+		for (int i = 0; i < 5; i++) Do("tap UI_SimpleTalk(Clone)");
+		Do("wait 2");
+		Press("UI_CardTradePrizeList(Clone)/m_Grid/Prize 0");
+		Do("wait 2");
+		Press("UI_CardTradeMaterialList(Clone)/m_Grid/Card 2");
+		Do("tap UI_CardTradeMaterialList(Clone)/m_ButtonDecide");
+		Do("wait 2");
+		Assert.Contains("UI_CardTradeDetail(Clone)", Do("screen"));
+		Do("tap UI_CardTradeDetail(Clone)/m_ButtonDecide");
+		Do("wait 3");
+
+		Assert.Contains("m_LabelName  UILabel.text=\"Selene\"", Do("screen"));
+		Assert.Contains(Player.stockCards, c => c.name == "Selene");
+		Assert.DoesNotContain(Player.stockCards, c => c.name == "Lyra");
+	}
+
+	// A list item of the unit lists takes a press, then its button.
+	void Press(string item)
+	{
+		Do("call " + item + " OnPressButton " + item);
+		Do("call " + item + " OnButton " + item);
+	}
+
+	// Job 3: the enhance tree of the leader: a skill that follows a learned one is learned for soul.
+	[Fact]
+	public void TreeSkillIsLearned()
+	{
+		OpenInn();
+		Do("call UI_UnitBar(Clone) OnButton \"Button Show Enhance Tree\"");
+		Do("wait 3");
+		Do("tap UI_UnitEnhanceTree(Clone)/Tree/Item 2");
+		Do("wait 2");
+		Assert.Contains("m_LabelEffect  UILabel.text=\"ATK +10\"", Do("screen"));
+		Do("tap UI_UnitEnhanceTree(Clone)/Menu/m_UI_UnitEnhanceDetail/m_ButtonNormal");
+		Assert.Equal("Open this using ATK +10?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+
+		Assert.Equal(4800, Player.status.soul);
+		Assert.Contains("m_LabelSoul  UILabel.text=\"4,800\"", Do("screen"));
+	}
+}
