@@ -199,4 +199,41 @@ public class InnTests : IDisposable
 		Assert.Equal(4800, Player.status.soul);
 		Assert.Contains("m_LabelSoul  UILabel.text=\"4,800\"", Do("screen"));
 	}
+
+	// Job 3: the limit break of the leader, from the tree's menu: a rune is offered, asked for and spent.
+	[Fact]
+	public void LimitIsBroken()
+	{
+		OpenInn();
+		Do("call UI_UnitBar(Clone) OnButton \"Button Show Enhance Tree\"");
+		Do("wait 3");
+		Do("tap UI_UnitEnhanceTree(Clone)/Menu/limitBreakButton");
+		Do("wait 2");
+		Assert.Contains("m_LabelExceed  UILabel.text=\"0/4\"", Do("screen"));
+		Do("tap UI_UnitEnhanceLimitBreakDetail(Clone)/m_Grid/Rune 0");
+		Assert.Equal("Break the limit using 1 Seal Stone? (you hold 5)", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+
+		Assert.Equal(1, (int)Player.stockCards.First(c => c.ucId == "1001").exceedCnt);
+		Assert.Equal(1, (int)Player.decks[0].HandLeaderUnit.Card.exceedCnt);
+		Assert.Equal(4, Player.GetStockItemNum(301));
+		Assert.DoesNotContain("UI_UnitEnhanceLimitBreakDetail(Clone)", Do("screen"));
+	}
+
+	// Job 4: the blacksmith's back button leaves the shop for the inn's top.
+	[Fact]
+	public void BlacksmithIsLeft()
+	{
+		OpenInn();
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (btn_town_buki)\"");
+		Do("wait 3");
+		Assert.Contains("m_PlaceWeaponTop", Do("screen"));
+		Do("call UI_InnWeaponTopMenu(Clone) OnButton \"Button (btn_back) WeaponTop\"");
+		Do("wait 3");
+
+		string screen = Do("screen");
+		Assert.Contains("m_PlaceInnTop", screen);
+		Assert.DoesNotContain("m_PlaceWeaponTop", screen);
+	}
 }
