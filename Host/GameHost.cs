@@ -347,9 +347,15 @@ public class GameHost
 
 	static MethodInfo FindHandler(Type type, string name, bool withArg)
 	{
-		MethodInfo[] all = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-			.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToArray();
-		return all.FirstOrDefault(m => m.GetParameters().Length == (withArg ? 1 : 0)) ?? all.FirstOrDefault();
+		// Up the class chain, as the engine's messages find a base class's private handler.
+		for (Type t = type; t != null; t = t.BaseType)
+		{
+			MethodInfo[] all = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToArray();
+			MethodInfo found = all.FirstOrDefault(m => m.GetParameters().Length == (withArg ? 1 : 0)) ?? all.FirstOrDefault();
+			if (found != null) return found;
+		}
+		return null;
 	}
 
 	// Presses the screen at a point for a while (a frame if no time is given), then lets go.
