@@ -302,6 +302,9 @@ public class GameHost
 		GameObject go = TakeObject(args, 0, out rest);
 		Collider[] colliders = go.GetComponents<Collider>();
 		if (colliders.Length > 0 && !colliders.Any(c => c.enabled)) throw new HostError("no click: the collider of " + PathOf(go.transform) + " is off");
+		// As NGUI's touch: the press, its release, then the click, in one frame.
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
