@@ -236,4 +236,77 @@ public class InnTests : IDisposable
 		Assert.Contains("m_PlaceInnTop", screen);
 		Assert.DoesNotContain("m_PlaceWeaponTop", screen);
 	}
+
+	static string Label(string path)
+	{
+		return GameHost.FindObject(path).GetComponent<UILabel>().text;
+	}
+
+	// The stock items of the unit list, in their order on the screen.
+	static UI_UnitListItem[] Stock()
+	{
+		Transform units = GameHost.FindObject("UI_UnitEditList(Clone)/Stock/Units").transform;
+		return Enumerable.Range(0, units.childCount).Select(i => units.GetChild(i))
+			.Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<UI_UnitListItem>()).ToArray();
+	}
+
+	static string[] StockLevels()
+	{
+		return Stock().Select(i => i.transform.Find("m_LabelLevel").GetComponent<UILabel>().text).ToArray();
+	}
+
+	static string[] StockNames()
+	{
+		return Stock().Select(i => i.m_Unit.Name).ToArray();
+	}
+
+	// Job 1: the unit list: sorted by level, a unit chosen (its menu), then its detail: parameters,
+	// skills and description.
+	[Fact]
+	public void UnitListSortsAndShowsAUnitsDetail()
+	{
+		OpenInn();
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (CardEdit) Inn\"");
+		Do("wait 3");
+		Do("call UI_UnitEditList(Clone) OnButton \"Button Rotation\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button Sort Level\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button Order Asc\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button OK\"");
+		Do("wait 1");
+		Assert.Equal("Level", Label("UI_UnitEditList(Clone)/m_LabelSort"));
+		Assert.Equal(new[] { "5", "10", "12", "15", "20" }, StockLevels());
+		Assert.Equal(new[] { "Morris", "Lyra", "Gilbert", "Ann", "Reichardt" }, StockNames());
+
+		Do("tap UI_UnitEditList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone)");
+		Do("wait 1");
+		Assert.Equal("Morris", Label("UI_UnitMenu(Clone)/m_NameLabel"));
+		Do("tap UI_UnitMenu(Clone)/m_ParentUnitListItem/UI_UnitListItem_Valet(Clone)");
+		Do("wait 2");
+
+		const string pages = "UI_UnitDetail_China(Clone)/Scroll View/Pages/";
+		Assert.Equal("400", Label(pages + "Page Param/Parameter Window/HP/baseValue"));
+		Assert.Equal("70", Label(pages + "Page Param/Parameter Window/Atk/totalValue"));
+		Assert.Equal("Border Guard", Label(pages + "Page Skill/Skill Window/leaderSkillName"));
+		Assert.Equal("Power Strike", Label(pages + "Page Skill/Skill Window/actionSkillName1"));
+		Assert.Equal("A knight of the border guard.", Label(pages + "Page Description/Description Window/m_LabelDescription"));
+	}
+
+	// The sort list's Back hands back the sort it opened with: the stock keeps its order.
+	[Fact]
+	public void SortListBackKeepsTheOrder()
+	{
+		OpenInn();
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (CardEdit) Inn\"");
+		Do("wait 3");
+		string[] before = StockNames();
+		Do("call UI_UnitEditList(Clone) OnButton \"Button Rotation\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button Sort Level\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button Order Desc\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button Back\"");
+		Do("wait 1");
+
+		Assert.Equal(before, StockNames());
+		Assert.NotEqual(new[] { "Reichardt", "Ann", "Gilbert", "Lyra", "Morris" }, before);
+		Assert.Equal(ConfigModel.Param.SortTypeCharacter.Favorite, Singleton<GlobalDataManager>.I.m_CommonSaveData.sort_v2.unitEditType);
+	}
 }
