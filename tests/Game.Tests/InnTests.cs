@@ -309,4 +309,41 @@ public class InnTests : IDisposable
 		Assert.NotEqual(new[] { "Reichardt", "Ann", "Gilbert", "Lyra", "Morris" }, before);
 		Assert.Equal(ConfigModel.Param.SortTypeCharacter.Favorite, Singleton<GlobalDataManager>.I.m_CommonSaveData.sort_v2.unitEditType);
 	}
+
+	// Job 2: the leader's weapon changed from the unit bar: the list of swords, another chosen and kept.
+	[Fact]
+	public void LeaderIsEquippedWithAnotherWeapon()
+	{
+		OpenInn();
+		Do("call UI_UnitBar(Clone) OnButton \"Button Weapon Change\"");
+		Do("wait 3");
+		Assert.Equal("Iron Sword", Label("UI_WeaponEditListEq_v3(Clone)/m_LabelSelected"));
+		Assert.Equal("Knight Sword", Label("UI_WeaponEditListEq_v3(Clone)/m_Grid/Weapon 2/m_LabelName"));
+		Do("tap UI_WeaponEditListEq_v3(Clone)/m_Grid/Weapon 2");
+		Do("tap UI_WeaponEditListEq_v3(Clone)/m_ButtonDecide");
+		Do("wait 3");
+
+		Assert.Equal("2004", Player.decks[0].HandLeaderUnit.uwId);
+		Assert.Equal("Knight Sword", Label("UI_UnitBar(Clone)/m_WeaponLabel"));
+		Assert.Contains("m_PlaceInnTop", Do("screen"));
+	}
+
+	// Job 2: the leader's accessory changed from the weapon list's accessory button.
+	[Fact]
+	public void LeaderIsGivenAnotherAccessory()
+	{
+		OpenInn();
+		Do("call UI_UnitBar(Clone) OnButton \"Button Weapon Change\"");
+		Do("wait 3");
+		Do("tap UI_WeaponEditListEq_v3(Clone)/m_ButtonAccessory");
+		Do("wait 2");
+		Assert.Equal("* Bronze Circlet", Label("UI_AccessoryEquipList(Clone)/m_Grid/Accessory 0"));
+		Do("tap UI_AccessoryEquipList(Clone)/m_Grid/Accessory 1");
+		Assert.Equal("* Silver Circlet", Label("UI_AccessoryEquipList(Clone)/m_Grid/Accessory 1"));
+		Do("tap UI_AccessoryEquipList(Clone)/m_ButtonDecide");
+		Do("wait 3");
+
+		Assert.Equal("3002", Player.decks[0].HandLeaderUnit.uaId);
+		Assert.Contains("m_PlaceInnTop", Do("screen"));
+	}
 }
