@@ -346,4 +346,99 @@ public class InnTests : IDisposable
 		Assert.Equal("3002", Player.decks[0].HandLeaderUnit.uaId);
 		Assert.Contains("m_PlaceInnTop", Do("screen"));
 	}
+
+	// The fragment screen, from the extra menu beside the inn's bottom menu, on one of its three pages.
+	void OpenDebris(string page)
+	{
+		OpenInn();
+		Do("call UI_ExtraMenu(Clone) OnClickParticleIcon");
+		Do("wait 5");
+		Assert.Equal(OutGameManager.Scene.Debris, Singleton<OutGameManager>.I.GetCurrentScene());
+		Do("call UI_Debris(Clone) OnButton \"Button " + page + "\"");
+		Do("wait 3");
+	}
+
+	// Job 5: a character made of its fragments: the synthesis panel, its costs, the new character.
+	[Fact]
+	public void CharacterIsMadeOfFragments()
+	{
+		OpenDebris("Character");
+		const string page = "UI_Debris(Clone)/m_CharaDebrisPage/";
+		Assert.Equal("12", Label(page + "m_ItemParent/UI_DebrisCharaItem(Clone)/m_DebrisNum"));
+		Do("tap " + page + "m_ItemParent/UI_DebrisCharaItem(Clone)");
+		Do("wait 3");
+		Assert.Equal("Selene", Label(page + "m_CharaDebrisSynthesis/m_CharaterName"));
+		Assert.Equal("x1000", Label(page + "m_CharaDebrisSynthesis/m_GoldCost/m_LabelRequire"));
+		Do("call " + page + "m_CharaDebrisSynthesis OnButton \"Button OK\"");
+		Do("wait 3");
+
+		Assert.Equal("Selene joined you!", Label(page + "m_SynthesisResult/m_LabelNewPartner"));
+		Assert.Contains(Player.stockCards, c => c.name == "Selene");
+		Assert.Equal(2, Player.GetStockItemNum(9001));
+		Assert.Equal(9000, Player.status.gold);
+	}
+
+	// Job 5: a weapon made of its fragments, shown on the shop, then the page again.
+	[Fact]
+	public void WeaponIsMadeOfFragments()
+	{
+		OpenDebris("Weapon");
+		const string page = "UI_Debris(Clone)/m_WeaponDebrisPage/";
+		Do("tap " + page + "m_ItemParent/UI_DebrisWeaponItem(Clone)");
+		Do("wait 2");
+		Do("call UI_Debris(Clone)/m_WeaponDebrisPage OnButton \"Button Decide\"");
+		Do("wait 2");
+		Assert.Equal("Dragon Blade", Label(page + "m_WeaponSynthesisDetail/m_LabelWeaponName"));
+		Assert.Equal("x5", Label(page + "m_WeaponSynthesisDetail/m_LabelDebrisCost/m_LabelRequire"));
+		Do("call " + page + "m_WeaponSynthesisDetail OnButton \"Button OK\"");
+		Do("wait 5");
+		Assert.Equal("Dragon Blade", GameHost.FindObject("weaponshop_v2(Clone)/Result/Label Name").GetComponent<UILabel>().text);
+		Do("tap weaponshop_v2(Clone)/Result/Button Close");
+		Do("wait 5");
+
+		Assert.Equal("Dragon Blade", Weapon("2007").name);
+		Assert.Equal(3, Player.GetStockItemNum(9101));
+		Assert.Equal("8000", Label(page + "m_GoldOwned"));
+	}
+
+	// Job 5: a rune made of character fragments of one rarity, three put in by taps.
+	[Fact]
+	public void RuneIsMadeOfFragments()
+	{
+		OpenDebris("Rune");
+		const string page = "UI_Debris(Clone)/m_RuneDebrisPage/m_RuneSynthesis/";
+		Do("call UI_Debris(Clone)/m_RuneDebrisPage OnButton \"Rune 3\"");
+		Do("wait 3");
+		Assert.Equal("/3", Label(page + "m_DebrisCostNeed"));
+		Assert.Equal("Takes character fragments of rarity 4", Label(page + "m_DebrisCostLabel"));
+		for (int i = 0; i < 3; i++) Do("tap " + page + "m_ItemParent/UI_DebrisCharaItem_Rune(Clone)");
+		Assert.Equal("3", Label(page + "m_DebrisCostSet"));
+		Do("call UI_Debris(Clone)/m_RuneDebrisPage/m_RuneSynthesis OnButton \"Button Synthesis\"");
+		Do("wait 5");
+		Assert.NotNull(GameHost.FindObject(page + "m_RuneModeParent/item_200040(Clone)"));
+		Do("call UI_Debris(Clone)/m_RuneDebrisPage/m_RuneSynthesis OnButton \"Rune Display Close\"");
+		Do("wait 3");
+
+		Assert.Equal(1, Player.GetStockItemNum(107));
+		Assert.Equal(1, Player.GetStockItemNum(9003));
+		Assert.Equal(2000, Player.status.soul);
+		Assert.Equal("1", Label(page + "m_ItemParent/UI_DebrisCharaItem_Rune(Clone)/m_DebrisNum"));
+	}
+
+	// A fragment put in past the rune's need is refused: the count stays at the need.
+	[Fact]
+	public void RuneTakesNoMoreFragmentsThanItNeeds()
+	{
+		OpenDebris("Rune");
+		const string page = "UI_Debris(Clone)/m_RuneDebrisPage/m_RuneSynthesis/";
+		Do("call UI_Debris(Clone)/m_RuneDebrisPage OnButton \"Rune 3\"");
+		Do("wait 3");
+		Assert.Null(GameHost.FindObject(page + "m_ButtonSynthesis"));
+		Assert.NotNull(GameHost.FindObject(page + "m_ButtonSynthesisDisable"));
+		for (int i = 0; i < 4; i++) Do("tap " + page + "m_ItemParent/UI_DebrisCharaItem_Rune(Clone)");
+
+		Assert.Equal("3", Label(page + "m_DebrisCostSet"));
+		Assert.NotNull(GameHost.FindObject(page + "m_ButtonSynthesis"));
+		Assert.Null(GameHost.FindObject(page + "m_ButtonSynthesisDisable"));
+	}
 }
