@@ -441,4 +441,70 @@ public class InnTests : IDisposable
 		Assert.NotNull(GameHost.FindObject(page + "m_ButtonSynthesis"));
 		Assert.Null(GameHost.FindObject(page + "m_ButtonSynthesisDisable"));
 	}
+
+	const string RuneButton = "UI_ItemList(Clone)/m_PlaceRuneList/UI_RuneTab(Clone)/m_PanelItemList/UI_RuneListRow(Clone)/m_RowsTrans/UI_ItemListItemButton(Clone)";
+
+	// The item list, from the top menu's item button.
+	void OpenItems()
+	{
+		OpenInn();
+		Do("call UI_Menu(Clone) OnButtonPouch m_TopMenuItemButton");
+		Do("wait 3");
+	}
+
+	// Job 6: the item list opens on the runes; a rune is sold after the question.
+	[Fact]
+	public void RuneIsSoldFromTheItemList()
+	{
+		OpenItems();
+		Assert.Equal("x10", Label(RuneButton + "/m_LabelNum"));
+		Do("call " + RuneButton + " OnButton \"Button Item\"");
+		Do("wait 1");
+		Assert.Equal("Red Rune", Label("UI_ItemList(Clone)/m_ItemSale/m_LabelName"));
+		Assert.Equal("100", Label("UI_ItemList(Clone)/m_ItemSale/m_LabelPrice"));
+		Do("call UI_ItemList(Clone)/m_ItemSale OnButton \"Button Sell\"");
+		Assert.Equal("Sell 1 Red Rune for 100 gold?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+
+		Assert.Equal("Sold 1 Red Rune for 100 gold.", DialogText);
+		Assert.Equal(9, Player.GetStockItemNum(101));
+		Assert.Equal(10100, Player.status.gold);
+		Assert.Equal("x9", Label(RuneButton + "/m_LabelNum"));
+	}
+
+	// The sale window counts up to what is held: Max sells them all, Plus stops there.
+	[Fact]
+	public void SaleCountStaysWithinWhatIsHeld()
+	{
+		OpenItems();
+		Do("call " + RuneButton + " OnButton \"Button Item\"");
+		Do("call UI_ItemList(Clone)/m_ItemSale OnButton \"Button Max\"");
+		Do("call UI_ItemList(Clone)/m_ItemSale OnButton \"Button Plus\"");
+		Assert.Equal("10", Label("UI_ItemList(Clone)/m_ItemSale/m_LabelSellNum"));
+		Assert.Equal("1000", Label("UI_ItemList(Clone)/m_ItemSale/m_LabelPrice"));
+		for (int i = 0; i < 12; i++) Do("call UI_ItemList(Clone)/m_ItemSale OnButton \"Button Minus\"");
+		Assert.Equal("1", Label("UI_ItemList(Clone)/m_ItemSale/m_LabelSellNum"));
+	}
+
+	// Job 6: a boost used from the consumption tab.
+	[Fact]
+	public void BoostIsUsedFromTheItemList()
+	{
+		OpenItems();
+		Do("call UI_ItemList(Clone) OnButton \"Button Consumption\"");
+		Do("wait 2");
+		Assert.Equal("x3", Label("UI_ConsumptionItemTab(Clone)/m_Grid/Item 0/m_LabelNum"));
+		Do("call UI_ConsumptionItemTab(Clone)/m_Grid/Item 0 OnButton \"Button Item\"");
+		Do("wait 1");
+		Assert.Equal("Doubles the experience won for an hour.", Label("UI_ItemList(Clone)/m_ItemUse/m_LabelDesc"));
+		Do("call UI_ItemList(Clone)/m_ItemUse OnButton \"Button Use\"");
+		Assert.Equal("Use EXP Boost?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+
+		Assert.Equal("EXP Boost is now in effect.", DialogText);
+		Assert.Equal(2, Player.GetStockItemNum(201));
+		Assert.Equal("x2", Label("UI_ConsumptionItemTab(Clone)/m_Grid/Item 0/m_LabelNum"));
+	}
 }
