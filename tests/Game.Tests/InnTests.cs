@@ -507,4 +507,42 @@ public class InnTests : IDisposable
 		Assert.Equal(2, Player.GetStockItemNum(201));
 		Assert.Equal("x2", Label("UI_ConsumptionItemTab(Clone)/m_Grid/Item 0/m_LabelNum"));
 	}
+
+	// Job 6: the main character's rank up. Nothing in the game's code opens this screen (no caller of
+	// UI_MainCharaRankUp.Open), so the test opens it on the leader as its prefab would be: the logo and
+	// the message, a tap for the parameters, a tap to close.
+	[Fact]
+	public void MainCharacterRankUpShowsItsMessageThenItsParameters()
+	{
+		OpenInn();
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_MainCharaRankUp")) as GameObject;
+		go.transform.parent = Singleton<UIManager>.I.SystemGUIParent.transform;
+		UI_MainCharaRankUp rankUp = go.GetComponent<UI_MainCharaRankUp>();
+		bool closed = false;
+		rankUp.Open(Player.decks[0].HandLeaderUnit, () => closed = true);
+		Do("wait 3");
+
+		Assert.Equal("Reichardt's rank rose to 3!", Label("UI_MainCharaRankUp(Clone)/messageLabel"));
+		Do("call UI_MainCharaRankUp(Clone) OnButton");
+		Do("wait 1");
+		Assert.NotNull(GameHost.FindObject("UI_MainCharaRankUp(Clone)/pageParam"));
+		Assert.Null(GameHost.FindObject("UI_MainCharaRankUp(Clone)/messageObject"));
+		Do("call UI_MainCharaRankUp(Clone) OnButton");
+		Do("wait 1");
+		Assert.True(closed);
+	}
+
+	// Job 6: the rebirth result. Nothing in the game's code calls UI_Common.OpenRebirthDialog, so the
+	// test calls it: the result lays out its grid of drop items, three rows of eight.
+	[Fact]
+	public void RebirthResultLaysOutItsDropItems()
+	{
+		OpenInn();
+		Singleton<UIManager>.I.CommonUI.OpenRebirthDialog(r => { });
+		Do("wait 1");
+
+		Transform place = GameHost.FindObject("UI_RebirthResult(Clone)/m_PlaceCard").transform;
+		Assert.Equal(24, place.childCount);
+		Assert.Equal(new Vector3(560, -160, 0), place.GetChild(23).localPosition);
+	}
 }
