@@ -374,6 +374,12 @@ public class GameHost
 	// Presses at the first point, moves to the second over the time given (half a second if none), lets go.
 	void Drag(List<string> args, StringBuilder output)
 	{
+		float ignored;
+		if (args.Count > 0 && !float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ignored))
+		{
+			DragObject(args);
+			return;
+		}
 		float x1 = Number(args, 0), y1 = Number(args, 1), x2 = Number(args, 2), y2 = Number(args, 3), seconds = Number(args, 4, 0.5f);
 		Engine.PointerDown(x1, y1);
 		Engine.Step();
@@ -386,6 +392,46 @@ public class GameHost
 		}
 		Engine.PointerUp();
 		Engine.Step();
+	}
+
+	// drag <path> <path>: NGUI's drag of one object onto another. The pointer goes from the first
+	// object's point on the screen to the second's (through the camera that draws it) and lets go;
+	// the first object is pressed, told the touch left it, then (after the pointer's release) told of
+	// its release, and the second of the drop.
+	void DragObject(List<string> args)
+	{
+		GameObject from = null, to = null;
+		for (int n = 1; n < args.Count && to == null; n++)
+		{
+			from = FindObject(string.Join(" ", args.Take(n)));
+			to = from == null ? null : FindObject(string.Join(" ", args.Skip(n)));
+		}
+		if (from == null || to == null) throw new HostError("no objects: " + string.Join(" ", args));
+		Vector3 p1 = ScreenPoint(from), p2 = ScreenPoint(to);
+		Engine.PointerDown(p1.x, p1.y);
+		from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+		const int frames = 10;
+		for (int i = 1; i <= frames; i++)
+		{
+			Engine.PointerMove(p1.x + (p2.x - p1.x) * i / frames, p1.y + (p2.y - p1.y) * i / frames);
+			Engine.Step();
+			if (i == frames / 2) from.SendMessage("OnDragOut", SendMessageOptions.DontRequireReceiver);
+		}
+		Engine.PointerUp();
+		Engine.Step();
+		from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+	}
+
+	// Where an object is on the screen, through the first enabled camera that draws its layer.
+	static Vector3 ScreenPoint(GameObject go)
+	{
+		Camera cam = Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0 && c.GetComponent<UICamera>() != null)
+			?? Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0);
+		if (cam == null) throw new HostError("no camera draws " + PathOf(go.transform));
+		return cam.WorldToScreenPoint(go.transform.position);
 	}
 
 	// Types into the object's UIInput: sets its value, then submits it as NGUI does.
