@@ -19,6 +19,18 @@ public class UICamera : MonoBehaviour
 	/// <summary>Length of the raycast; 0 or less means the camera's whole depth.</summary>
 	public float rangeDistance = -1f;
 
+	// A 2D UI's camera is orthographic and sees the widgets at its own depth (NGUI's UI Root sets its
+	// camera so, near -10, far 10); a camera no view describes is given that setting.
+	void Awake()
+	{
+		if (!gameObject.m_Placeholder) return;
+		Camera c = GetComponent<Camera>();
+		if (c == null) return;
+		c.orthographic = true;
+		c.nearClipPlane = -10f;
+		c.farClipPlane = 10f;
+	}
+
 	void OnEnable() { list.Add(this); }
 
 	void OnDisable() { list.Remove(this); }
