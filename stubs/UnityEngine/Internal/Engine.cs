@@ -187,13 +187,15 @@ namespace UnityEngine.Internal
 				foreach (Transform t in all)
 					foreach (Component c in t.m_GameObject.m_Components.ToArray())
 						DestroyComponent(c);
+				// Taken out of its parent (or the roots) before it is marked: a destroyed object equals
+				// nothing, not even itself, so the list could not find it afterwards.
+				if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
+				else s_Roots.Remove(go);
 				foreach (Transform t in all)
 				{
 					t.m_GameObject.m_Destroyed = true;
 					t.m_Destroyed = true;
 				}
-				if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
-				else s_Roots.Remove(go);
 			}
 			else if (comp != null)
 			{
@@ -202,8 +204,8 @@ namespace UnityEngine.Internal
 					Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
 					return;
 				}
-				DestroyComponent(comp);
 				comp.m_GameObject.m_Components.Remove(comp);
+				DestroyComponent(comp);
 			}
 			else
 			{
