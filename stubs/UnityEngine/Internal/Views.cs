@@ -4,7 +4,8 @@
 // public properties, such as enabled), as the prefab file would hold them. A value is a number, text (an
 // enum by name), an object {"x":..} for a struct, the path of an object in the prefab ("" the root,
 // "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them),
-// or {"target": path, "method": name} for a delegate such as EventDelegate (a list of them for a list).
+// or {"target": path, "method": name} for a delegate such as EventDelegate (a list of them for a list);
+// null is an empty field (None), which stays empty.
 // A [Serializable] class field takes an object of its own fields' values. The prefab is then a
 // placeholder (Internal/Placeholder.cs): whatever the view leaves out is made when asked for; with
 // "exact": true at its top, the objects the view describes hold what it says and no more (a missing
@@ -42,7 +43,12 @@ namespace UnityEngine.Internal
 			foreach (Transform t in root.m_Transform.SelfAndDescendants())
 				t.m_GameObject.m_Placeholder = !exact;
 			foreach (KeyValuePair<Component, JObject> c in components)
+			{
 				Placeholder.Fill(c.Key);
+				// A field the view gives null holds None in the prefab: the blank the filling put there goes.
+				foreach (JProperty p in c.Value.Properties())
+					if (p.Value.Type == JTokenType.Null) Empty(c.Key, p.Name);
+			}
 			return root;
 		}
 
@@ -85,6 +91,18 @@ namespace UnityEngine.Internal
 			PropertyInfo p = c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
 			if (p == null || !p.CanWrite) throw new InvalidDataException("view: no field " + c.GetType().Name + "." + name);
 			p.SetValue(c, Value(p.PropertyType, value, root));
+		}
+
+		static void Empty(Component c, string name)
+		{
+			FieldInfo f = null;
+			for (Type t = c.GetType(); t != null && f == null; t = t.BaseType)
+				f = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
+			if (f == null) return;
+			Object blank = f.GetValue(c) as Object;
+			GameObject go = blank is Component ? ((Component)blank).m_GameObject : blank as GameObject;
+			if (go != null && go.m_Transform.parent == c.m_GameObject.m_Transform) Object.DestroyImmediate(go);
+			f.SetValue(c, null);
 		}
 
 		static object Value(Type type, JToken value, GameObject root)
