@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources and UnityEngine.TextAsset. A data file under the game's resource
 // folder (Assets/Resources/<path>.*) loads as a TextAsset; a GameObject (or an untyped load with no file)
-// is the prefab of its view (Internal/Views.cs), else a placeholder prefab (Internal/Placeholder.cs); a
+// is the prefab of its view (Internal/Views.cs), else a placeholder prefab (Internal/Placeholder.cs), but
+// an untyped load under a Motions/ folder is a clip; a
 // component type is that component on the prefab; missing art (textures, clips, materials...) is a blank
 // object of its type.
 using System;
@@ -88,6 +89,12 @@ namespace UnityEngine
 		{
 			if (path == null) return null;
 			bool untyped = systemTypeInstance == typeof(Object);
+			// The game keeps its animation clips under Motions/ and casts an untyped load of one to AnimationClip.
+			if (untyped && path.Contains("/Motions/") && FindFile(path) == null)
+			{
+				systemTypeInstance = typeof(AnimationClip);
+				untyped = false;
+			}
 			string key = path + "|" + (untyped ? "GameObject" : systemTypeInstance.FullName);
 			string askedKey = key;
 			Object found;
