@@ -20,6 +20,9 @@ public class ControllerBase : MonoBehaviour
 	protected virtual void Awake()
 	{
 		owner = GetComponent<Character>();
+		// A controller added to a character drives it (the town's carpenters, citizens and walker
+		// are given theirs by AddComponent alone).
+		if (owner != null) owner.controller = this;
 	}
 
 	/// <summary>The user's own character is driven by the user.</summary>
