@@ -104,7 +104,8 @@ namespace UnityEngine.Internal
 
 		// Builds a level's objects as a scene file would hold them: a root named after the level with one
 		// child per script, named after it; all exist before the first Awake. They are placeholders
-		// (see Internal/Placeholder.cs): what the scene file would have set up is made when asked for.
+		// (see Internal/Placeholder.cs): what the scene file would have set up is made when asked for,
+		// unless a view describes the object.
 		public static GameObject BuildScene(string rootName, params Type[] scripts)
 		{
 			GameObject root = new GameObject(rootName);
@@ -112,6 +113,16 @@ namespace UnityEngine.Internal
 			root.m_ActiveSelf = false;
 			foreach (Type t in scripts)
 			{
+				// A script's object described by a view (Assets/Resources/<level>/<script>.prefab.json) is
+				// that object as the scene file holds it (a link the scene leaves None stays empty).
+				GameObject view = Views.Load(rootName + "/" + t.Name);
+				if (view != null)
+				{
+					GameObject obj = (GameObject)Cloner.Instantiate(view, root.m_Transform, false, null, null);
+					obj.m_Name = t.Name;
+					obj.m_FillDepth = 0;
+					continue;
+				}
 				GameObject child = Placeholder.MakeChild(root.m_Transform, t.Name);
 				child.m_FillDepth = 0;
 				child.AddComponent(t);
