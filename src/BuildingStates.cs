@@ -35,6 +35,7 @@ public class BuildingStateConstruction : BuildingStateBase
 	public override void OnEnter(IState prevState)
 	{
 		owner.isStartup = true;
+		AssignCarpenter();
 	}
 
 	public override IState Update()
@@ -42,16 +43,13 @@ public class BuildingStateConstruction : BuildingStateBase
 		// The record gets its rest time from the server's answer; until then the work waits.
 		if (owner.Info == null || string.IsNullOrEmpty(owner.Info.buildRestTime))
 		{
-			return null;
+			return this;
 		}
+		AssignCarpenter();
 		TimeSpan rest = TimeSpan.Parse(owner.Info.buildRestTime);
 		if (totalTime == TimeSpan.Zero)
 		{
 			totalTime = rest;
-			if (null == owner.Character && Singleton<TownManager>.I.CityBases != null && Singleton<TownManager>.I.CityBases.ModelObject != null)
-			{
-				owner.SetCharacter(Singleton<TownManager>.I.GetCarpenter(owner));
-			}
 		}
 		TimeSpan remain = rest - (TownManager.GetNowDateTime() - owner.ConstructStartTime);
 		if (remain.Ticks <= 0)
@@ -62,12 +60,24 @@ public class BuildingStateConstruction : BuildingStateBase
 		owner.ProgressObject.SetActive(true);
 		owner.ProgressSlider.value = (totalTime.Ticks <= 0) ? 1f : 1f - (float)((double)remain.Ticks / totalTime.Ticks);
 		owner.ProgressLabel.text = TownManager.GetRemainingTimeString(remain);
-		return null;
+		return this;
 	}
 
 	public override void OnExit(IState nextState)
 	{
 		owner.ProgressObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// A carpenter comes out of the city base to work here, once the base stands.
+	/// </summary>
+	private void AssignCarpenter()
+	{
+		TownManager town = Singleton<TownManager>.I;
+		if (null == owner.Character && town.CityBases != null && town.CityBases.ModelObject != null)
+		{
+			owner.SetCharacter(town.GetCarpenter(owner));
+		}
 	}
 
 	/// <summary>

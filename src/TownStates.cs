@@ -84,7 +84,7 @@ public class TownStateInTheBath : StateBase<TownManager>
 		{
 			return new TownStateIdle(owner);
 		}
-		return null;
+		return this;
 	}
 	public override void OnExit(IState nextState)
 	{

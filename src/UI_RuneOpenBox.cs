@@ -3,11 +3,10 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// ルーン崩壊演出: 石を集めて出てきたアイテムの数を見せ, 閉じると知らせる.
+/// ルーン崩壊演出: 石を集めて出てきたアイテムを見せ, 閉じると知らせる.
 /// </summary>
 public class UI_RuneOpenBox : FeatureBase
 {
-	[SerializeField] private GameObject boxRoot = null;
 	[SerializeField] private UILabel itemNumLabel = null;
 	[SerializeField] private UIButton closeButton = null;
 	private Action<bool> onClose;
@@ -19,27 +18,30 @@ public class UI_RuneOpenBox : FeatureBase
 	public void Init()
 	{
 		onClose = null;
-		boxRoot.SetActive(false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
-	/// 集めた建物それぞれで出てきたアイテムの数を出す.
+	/// 集めた建物それぞれで出てきたアイテム ("名前 x数") を出す.
 	/// </summary>
 	public void Open(List<int> ubIds, TownGetRunesModel.Param result, Action<bool> onClose)
 	{
 		this.onClose = onClose;
-		int num = 0;
+		List<string> lines = new List<string>();
 		foreach (int ubId in ubIds)
 		{
 			TownGetRunesModel.Param.RuneGetInfo reward = result.addstones.Find(o => o.ubId == ubId);
 			if (reward != null)
 			{
-				num += reward.addItem.Count;
+				foreach (VipRewardTemplate item in reward.addItem)
+				{
+					lines.Add(item.name + " x" + item.entityNum);
+				}
 			}
 		}
-		itemNumLabel.text = num.ToString();
+		itemNumLabel.text = string.Join("\n", lines.ToArray());
 		UIEventListener.Get(closeButton.gameObject).onClick = (go) => Close();
-		boxRoot.SetActive(true);
+		gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -52,7 +54,7 @@ public class UI_RuneOpenBox : FeatureBase
 
 	private void Close()
 	{
-		boxRoot.SetActive(false);
+		gameObject.SetActive(false);
 		if (onClose != null)
 		{
 			onClose(true);
