@@ -51,17 +51,16 @@ public class TitleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
-	// The account switch signs the SDK out and starts the title over; the start then signs in again
-	// and loads the zones before it logs in.
+	// The account switch signs the SDK out and starts the game over; the new title signs in again
+	// (the SDK stand-in signs the account in at once) and loads the zones before it logs in.
 	[Fact]
 	public void SwitchedAccountSignsInAgainAtTheStart()
 	{
 		host.Start(data);
+		UI_Title first = GameHost.FindObject("UI_Title(Clone)").GetComponent<UI_Title>();
 		host.Execute("call UI_Title(Clone) OnClick \"Button (btn_advanced)\"");
-		Assert.False(Singleton<WcatSdkObject>.I.IsLogin());
-		Assert.DoesNotContain("UILabel.text=\"Harbour\"", host.Execute("screen"));
 
-		host.Execute("call UI_Title(Clone) OnClick UI_Title(Clone)/m_SpriteButtonStart");
+		Assert.True(first == null);
 		Assert.True(Singleton<WcatSdkObject>.I.IsLogin());
 		Assert.Contains("UILabel.text=\"Harbour\"", host.Execute("screen"));
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
