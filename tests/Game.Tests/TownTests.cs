@@ -100,4 +100,149 @@ public class TownTests : IDisposable
 		Assert.Equal("10,500", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
 		Assert.Equal(0, Find(town, 102).ProductionValue);
 	}
+
+	[Fact]
+	public void AetherAndRunesAreCollectedFromTheirIcons()
+	{
+		EnterTown();
+
+		host.Execute("call FieldPanel/UI_SoulProductionValueIcon(Clone) OnButton");
+		host.Execute("wait 2");
+		Assert.Equal("5,150", Label("UI_Menu(Clone)/m_TopMenu/m_LabelSoul"));
+
+		host.Execute("call FieldPanel/UI_RuneProductionValueIcon(Clone) OnButton");
+		Assert.Equal("Red Rune x2", Label("UI_RuneOpenBox(Clone)/itemNumLabel"));
+		Assert.Equal(12, Player.stockItems.Find(o => o.iId == 101).num);
+		Assert.Equal("2099-01-01 00:00:00", Find(Singleton<TownManager>.I, 104).Info.stoneCollectExpectedDate);
+	}
+
+	// A collection the server refuses asks to retry and keeps the gold as it was.
+	[Fact]
+	public void RefusedCollectionAsksToRetry()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/bulkmoneys", "{\"error\":75,\"result\":{}}");
+		EnterTown(server);
+
+		host.Execute("call FieldPanel/UI_ProductionValueIcon(Clone) OnButton");
+		host.Execute("wait 2");
+
+		Assert.True(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+		Assert.Equal(10000, Player.status.gold);
+	}
+
+	[Fact]
+	public void RotatedBuildingIsSentWhenItsMenuClosesAndADraggedOneMoves()
+	{
+		TownManager town = EnterTown();
+		Building flower = Find(town, 108);
+
+		Touch(host, flower);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickRotate");
+		Assert.Equal(0, flower.Info.rotation);
+		Touch(host, town.CityBases);
+		Assert.Equal(Refer.TownDirectionType.Type3, flower.DirectionType);
+		Assert.Equal(3, flower.Info.rotation);
+
+		Touch(host, flower);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickMove");
+		Drag(flower.transform.position + new Vector3(1, 0, 1), flower.transform.position + new Vector3(5, 0, 1));
+		Assert.Equal(4, flower.PosX);
+		Assert.Equal(Building.MoveMode.None, flower.MoveStateMode);
+		// A drag onto the city base is no place for it: the building stays in its move.
+		Touch(host, flower);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickMove");
+		Drag(flower.transform.position + new Vector3(1, 0, 1), town.CityBases.transform.position + new Vector3(1, 0, 1));
+		Assert.Equal(Building.MoveMode.BuildingMove, flower.MoveStateMode);
+		Assert.False(town.IsEnablePlacement(flower));
+	}
+
+	[Fact]
+	public void StoredBuildingLeavesTheFieldAndComesBackFromTheShop()
+	{
+		TownManager town = EnterTown();
+		Touch(host, Find(town, 108));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickInfo");
+		host.Execute("call UI_TownPanel(Clone)/BuildingInfo OnClickStorage");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+
+		Assert.Null(Find(town, 108));
+		Assert.Equal(3, Player.town.keepList.Find(o => o.bId == 30).num);
+
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickShop");
+		host.Execute("call UI_TownPanel(Clone)/ShopMenu/UI_BuildingCategory OnButtonStorage");
+		Assert.Equal("Lv1 x3", Label("UI_ShopList(Clone)/grid/Item 0/valueLabel"));
+		host.Execute("tap UI_ShopList(Clone)/grid/Item 0");
+		host.Execute("call UI_TownPanel(Clone)/BuildingMoveMenu OnClickDecide");
+
+		Building placed = Find(town, 111);
+		Assert.Equal("Flower Bed", placed.Data.name);
+		Assert.Equal(2, Player.town.keepList.Find(o => o.bId == 30).num);
+		Assert.Contains(Player.town.userCityBuildingArr, o => o.ubId == 111);
+	}
+
+	[Fact]
+	public void BuildingFromTheShopSendsACarpenterAndSkippingCompletesIt()
+	{
+		TownManager town = EnterTown();
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickShop");
+		host.Execute("call UI_TownPanel(Clone)/ShopMenu/UI_BuildingCategory OnButtonResource");
+		Assert.Equal("Gold Mine", Label("UI_ShopList(Clone)/grid/Item 0/nameLabel"));
+		host.Execute("tap UI_ShopList(Clone)/grid/Item 0");
+		Assert.Equal("100", Label("UI_TownPanel(Clone)/UI_BuildingConfirm/costLabel"));
+		host.Execute("tap UI_TownPanel(Clone)/UI_BuildingConfirm/okButton");
+
+		// Placed where the screen's middle meets the ground, on the city base: it is dragged aside.
+		Building mine = town.Buildings.Last();
+		Assert.Equal(Building.MoveMode.ConstructMove, mine.MoveStateMode);
+		Assert.False(town.IsEnablePlacement(mine));
+		Drag(mine.transform.position + new Vector3(2, 0, 2), mine.transform.position + new Vector3(-4, 0, 2));
+		Assert.True(town.IsEnablePlacement(mine));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMoveMenu OnClickDecide");
+
+		Assert.Equal(110, mine.Info.ubId);
+		Assert.IsType<BuildingStateConstruction>(mine.StateContext.CurrentState);
+		Assert.NotNull(mine.Character);
+		Assert.Equal("0/2", Label("UI_TownPanel(Clone)/UI_CarpenterMenu/numLabel"));
+		Assert.Equal("9,900", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+
+		Touch(host, mine);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickComplete");
+		host.Execute("tap UI_TownPanel(Clone)/BuildingSkipMenu/okButton");
+		host.Execute("wait 5");
+		Assert.IsType<BuildingStateIdle>(mine.StateContext.CurrentState);
+		Assert.Equal("Gold Mine Lv1\n\nDigs gold.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+	}
+
+	[Fact]
+	public void CancelledLevelUpReturnsTheBuildingToItsLevel()
+	{
+		TownManager town = EnterTown();
+		Building mine = Find(town, 109);
+		Touch(host, mine);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickCancel");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("wait 1");
+
+		Assert.Equal(1, mine.Level);
+		Assert.Equal(1, mine.Info.bLevel);
+		Assert.Equal("bld_00001810(Clone)", mine.ModelObject.name);
+		Assert.Null(mine.Character);
+		Assert.Equal("10,300", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+	}
+
+	// With the shop list open (enableShopList), the shop offers what the server lists, not every
+	// building the master has for sale.
+	[Fact]
+	public void ShopOffersTheBuildingsTheServerLists()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/shoplist", "{\"error\":0,\"result\":{\"bIds\":[21]}}");
+		EnterTown(server);
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickShop");
+		host.Execute("call UI_TownPanel(Clone)/ShopMenu/UI_BuildingCategory OnButtonResource");
+
+		Assert.Equal("Rune Altar", Label("UI_ShopList(Clone)/grid/Item 0/nameLabel"));
+		Assert.Null(GameHost.FindObject("UI_ShopList(Clone)/grid/Item 1"));
+	}
 }
