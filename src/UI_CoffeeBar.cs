@@ -498,11 +498,14 @@ public class UI_CoffeeBar : UIController
 	{
 		CleanUI();
 		m_HasEffect = false;
-		// The café data is fetched first. Setup then runs with the café deck's units at
+		// The room and the deck's card images are loaded first; then the café data is fetched and
+		// handed on (SetupCafe). Setup then runs with the café deck's units at
 		// m_OpenLoveCoffeeBarIndex, and only if that succeeds, again with the current deck minus
 		// the familiar and tarot cards. The caller's onComplete receives the second Setup's
 		// result, or false from the first.
+		LoadAssets((loaded) => {
 		RequestCoffeeBarData((param, ret)=>{
+			SetupCafe(param);
 			Setup(param.cafeInfo.decks[GAME_GLOBAL.I.m_OpenLoveCoffeeBarIndex].units, (success)=>
             {
 				if(!success){
@@ -513,7 +516,32 @@ public class UI_CoffeeBar : UIController
                 && o.Card.cId != CardModel.Param.CHARACTER_ID_TAROT  ),  onComplete);
 			});
 		});
+		});
 
+	}
+
+	/// <summary>
+	/// What the café answers is handed on: the seats each VIP level opens, each unit's love, and,
+	/// while the café is in use, the units seated and when their coffee is done.
+	/// </summary>
+	protected void SetupCafe(CoffeeBarInfoModel.Param param)
+	{
+		m_LoveInfoList = param.loveInfos;
+		foreach (var item in m_LoveSlotLists.Select((v, i) => new { v, i }))
+		{
+			// A seat opens at the lowest VIP level whose seat count reaches it.
+			var seat = param.openSeatInfo.Where(o => o.seatNum > item.i).OrderBy(o => o.vipLevel).FirstOrDefault();
+			item.v.SetupVip(seat == null ? int.MaxValue : seat.vipLevel);
+		}
+		Array.Clear(m_SelectUnits, 0, m_SelectUnits.Length);
+		foreach (var ucId in param.cafeStatus.ucIds.Take(m_SelectUnits.Length).Select((v, i) => new { v, i }))
+		{
+			m_SelectUnits[ucId.i] = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.Find(o => o.ucId == ucId.v);
+		}
+		if (!string.IsNullOrEmpty(param.cafeStatus.cafeNextHavestTime))
+		{
+			ExpireTime = TownManager.GetDateTimeFromString(param.cafeStatus.cafeNextHavestTime);
+		}
 	}
 
 	/// <summary>
@@ -1031,7 +1059,10 @@ public class UI_CoffeeBar : UIController
                     });
                     return;
                 }
-				
+				// The units sit down: the café shows them drinking until their coffee is done.
+				ExpireTime = TownManager.GetDateTimeFromString(response.result.cafeNextHavestTime);
+				CleanUINotCleanAssets();
+				Setup(m_StockUnits, (b) => {});
 			});
 	}
 

@@ -245,4 +245,88 @@ public class TownTests : IDisposable
 		Assert.Equal("Rune Altar", Label("UI_ShopList(Clone)/grid/Item 0/nameLabel"));
 		Assert.Null(GameHost.FindObject("UI_ShopList(Clone)/grid/Item 1"));
 	}
+
+	// The coffee bar from the building's menu: two of the deck's units are seated (a unit card
+	// dropped on an empty seat, as the café's drop resolves it) and sent for coffee.
+	[Fact]
+	public void CoffeeBarSeatsTheChosenUnits()
+	{
+		TownManager town = EnterTown();
+		Touch(host, Find(town, 106));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
+		host.Execute("wait 3");
+		Assert.Equal(OutGameManager.Scene.CoffeeBar, Singleton<OutGameManager>.I.GetCurrentScene());
+		UI_CoffeeBar bar = GameHost.FindObject("UI_CoffeeBar(Clone)").GetComponent<UI_CoffeeBar>();
+		Assert.False(bar.m_ButtonOK.isEnabled);
+
+		Seat(bar, "1002", 0);
+		Seat(bar, "1003", 1);
+		Assert.True(bar.m_ButtonOK.isEnabled);
+		host.Execute("tap UI_CoffeeBar(Clone)/Footer/Button Decide");
+
+		Assert.Equal(UI_CoffeeBar.ShowModel.View, bar.m_ShowModel);
+		Assert.Equal(new DateTime(2099, 1, 1), bar.ExpireTime);
+		Assert.False(bar.m_ButtonOK.isEnabled);
+		Assert.Equal("Ann", Label("UI_CoffeeBar(Clone)/Slots/Slot0/Full0/m_LabelName"));
+	}
+
+	void Seat(UI_CoffeeBar bar, string ucId, int seat)
+	{
+		UI_UnitListItem card = bar.StockUnitListItems.First(o => o.gameObject.activeSelf && o.m_Unit.ucId == ucId);
+		typeof(UI_CoffeeBar).GetMethod("OnDropItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.Invoke(bar, new object[] { card, GameHost.FindObject("UI_CoffeeBar(Clone)/Slots/Slot" + seat + "/Empty" + seat) });
+	}
+
+	// Units whose coffee is done: the café's icon in the town opens it, and the harvest shows the
+	// love each unit gained and keeps it on the player's cards.
+	[Fact]
+	public void CoffeeBarHarvestShowsTheLoveEachUnitGained()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/info", File.ReadAllText(Path.Combine(server, "ajax/city/info.json")).Replace("\"occupied\": 0", "\"occupied\": 1"));
+		TestServer.Answer(server, "ajax/city/cafeinfo", File.ReadAllText(Path.Combine(server, "ajax/city/cafeinfo.json")).Replace("\"occupied\": 0", "\"occupied\": 1")
+			.Replace("\"cafeNextHavestTime\": null", "\"cafeNextHavestTime\": \"2020-01-01 00:00:00\"").Replace("\"ucIds\": []", "\"ucIds\": [\"1002\", \"1003\"]"));
+		EnterTown(server);
+
+		host.Execute("call FieldPanel/UI_LoveProductionValueIcon(Clone) OnButton");
+		host.Execute("wait 3");
+		UI_CoffeeBar bar = GameHost.FindObject("UI_CoffeeBar(Clone)").GetComponent<UI_CoffeeBar>();
+		Assert.Equal(UI_CoffeeBar.ShowModel.View, bar.m_ShowModel);
+		host.Execute("tap UI_CoffeeBar(Clone)/Footer/Button Decide");
+		host.Execute("wait 3");
+
+		Assert.Equal("50/100", Label("UI_CoffeeBar(Clone)/Slots/Slot0/Full0/m_LoveLabel"));
+		Assert.Equal("60/100", Label("UI_CoffeeBar(Clone)/Slots/Slot1/Full1/m_LoveLabel"));
+		Assert.Equal("Bond level 30", Label("UI_CoffeeBarDialog(Clone)/Anchor/Label Body"));
+		Assert.Equal(60, (int)Player.stockCards.Find(c => c.ucId == "1003").love);
+
+		host.Execute("tap UI_CoffeeBarDialog(Clone)/Anchor/Button OK");
+		host.Execute("wait 2");
+		Assert.Equal(UI_CoffeeBar.ShowModel.Edit, bar.m_ShowModel);
+		host.Execute("tap UI_CoffeeBar(Clone)/Footer/Button Cancel");
+		host.Execute("wait 3");
+		Assert.IsType<TownStateIdle>(Singleton<TownManager>.I.State.CurrentState);
+	}
+
+	[Fact]
+	public void CoinFountainGrantsTheWishedGold()
+	{
+		TownManager town = EnterTown();
+		Touch(host, Find(town, 105));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
+		Assert.Equal("Wishes left today: 3/5", Label("UI_CoinFountain(Clone)/m_WishInfoTitle"));
+		Assert.Equal("Make a wish for 10 crystals and get 1000 gold.", Label("UI_CoinFountain(Clone)/m_WishInfoContent"));
+
+		host.Execute("tap UI_CoinFountain(Clone)/Bottom/WishBtn");
+
+		Assert.Equal("1500 gold", Label("UI_CoinFountain(Clone)/WishResult/m_WishResultNum"));
+		Assert.Equal("Great luck!", Label("UI_CoinFountain(Clone)/WishResult/m_WishResultTitle"));
+		Assert.Equal("Wishes left today: 2/5", Label("UI_CoinFountain(Clone)/m_WishInfoTitle"));
+		Assert.Equal("11,500", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+		// A touch closes the result; then the fountain can be left.
+		host.Execute("touch 100 100");
+		Assert.Null(GameHost.FindObject("UI_CoinFountain(Clone)/WishResult"));
+		host.Execute("tap UI_CoinFountain(Clone)/Top/BackBtn");
+		Assert.Null(GameHost.FindObject("UI_CoinFountain(Clone)"));
+	}
 }
