@@ -3,9 +3,9 @@
 // name, whether it is active, its components and children) and the values of the components' fields (or
 // public properties, such as enabled), as the prefab file would hold them. A value is a number, text (an
 // enum by name), an object {"x":..} for a struct, the path of an object in the prefab ("" the root,
-// "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them),
-// or {"target": path, "method": name} for a delegate such as EventDelegate (a list of them for a list);
-// null is an empty field (None), which stays empty.
+// "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them;
+// null for one the prefab leaves empty, which then stays empty),
+// or {"target": path, "method": name} for a delegate such as EventDelegate (a list of them for a list).
 // A [Serializable] class field takes an object of its own fields' values. The prefab is then a
 // placeholder (Internal/Placeholder.cs): whatever the view leaves out is made when asked for; with
 // "exact": true at its top, the objects the view describes hold what it says and no more (a missing
@@ -17,6 +17,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 
@@ -29,8 +30,8 @@ namespace UnityEngine.Internal
 		// The prefab the view at the path describes, or null when there is no view.
 		internal static GameObject Load(string path)
 		{
-			string file = Path.Combine(Engine.ResourcesFolder, path.Replace('\\', '/') + ".prefab.json");
-			if (!File.Exists(file)) return null;
+			string file = Find(Engine.ResourcesFolder, path.Replace('\\', '/') + ".prefab.json");
+			if (file == null) return null;
 			JObject view = JObject.Parse(File.ReadAllText(file));
 			GameObject root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
 			Engine.MakeAsset(root);
@@ -43,13 +44,30 @@ namespace UnityEngine.Internal
 			foreach (Transform t in root.m_Transform.SelfAndDescendants())
 				t.m_GameObject.m_Placeholder = !exact;
 			foreach (KeyValuePair<Component, JObject> c in components)
-			{
-				Placeholder.Fill(c.Key);
-				// A field the view gives null holds None in the prefab: the blank the filling put there goes.
-				foreach (JProperty p in c.Value.Properties())
-					if (p.Value.Type == JTokenType.Null) Empty(c.Key, p.Name);
-			}
+				Placeholder.Fill(c.Key, c.Value.Properties().Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name).ToList());
 			return root;
+		}
+
+		// The file at the path below the folder, its parts matched without regard to case, as the engine's
+		// resource paths are ("guild/UI_Guild_MemberDetail" finds Guild/UI_Guild_MemberDetail).
+		static string Find(string folder, string path)
+		{
+			string found = folder;
+			foreach (string part in path.Split('/'))
+			{
+				if (part.Length == 0) continue;
+				if (!Directory.Exists(found)) return null;
+				string next = Path.Combine(found, part);
+				if (!File.Exists(next) && !Directory.Exists(next))
+				{
+					next = null;
+					foreach (string entry in Directory.EnumerateFileSystemEntries(found))
+						if (string.Equals(Path.GetFileName(entry), part, StringComparison.OrdinalIgnoreCase)) { next = entry; break; }
+					if (next == null) return null;
+				}
+				found = next;
+			}
+			return File.Exists(found) ? found : null;
 		}
 
 		static void Build(GameObject go, JObject node, List<KeyValuePair<Component, JObject>> components)
@@ -91,18 +109,6 @@ namespace UnityEngine.Internal
 			PropertyInfo p = c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
 			if (p == null || !p.CanWrite) throw new InvalidDataException("view: no field " + c.GetType().Name + "." + name);
 			p.SetValue(c, Value(p.PropertyType, value, root));
-		}
-
-		static void Empty(Component c, string name)
-		{
-			FieldInfo f = null;
-			for (Type t = c.GetType(); t != null && f == null; t = t.BaseType)
-				f = t.GetField(name, Fields | BindingFlags.DeclaredOnly);
-			if (f == null) return;
-			Object blank = f.GetValue(c) as Object;
-			GameObject go = blank is Component ? ((Component)blank).m_GameObject : blank as GameObject;
-			if (go != null && go.m_Transform.parent == c.m_GameObject.m_Transform) Object.DestroyImmediate(go);
-			f.SetValue(c, null);
 		}
 
 		static object Value(Type type, JToken value, GameObject root)
