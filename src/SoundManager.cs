@@ -1044,7 +1044,7 @@ public class SoundManager : Singleton<SoundManager>
 		m_AudioSourceJingle.transform.parent = transform;
 		string directory = "Sound/Jingle";
 		string path = directory + "/" + name;
-		m_AudioSourceJingle.clip = (AudioClip)Resources.Load(path);
+		m_AudioSourceJingle.clip = (AudioClip)Resources.Load(path, typeof(AudioClip));
 		m_AudioSourceJingle.volume = Singleton<GlobalDataManager>.I.m_Config.volumeSe;
 		m_AudioSourceJingle.loop = isLoop;
 		m_AudioSourceJingle.priority = 128;
@@ -1172,7 +1172,7 @@ public class SoundManager : Singleton<SoundManager>
 		{
 			if(isLocal)
 			{
-				clip = (AudioClip)Resources.Load(directory + "/" + name);
+				clip = (AudioClip)Resources.Load(directory + "/" + name, typeof(AudioClip));
 			}
 			else
 			{
