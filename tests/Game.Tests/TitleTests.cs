@@ -51,8 +51,8 @@ public class TitleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
-	// The account switch signs the SDK out and starts the title over; the start then signs in again
-	// and loads the zones before it logs in.
+	// The account switch signs the SDK out and starts the game over; the new title signs in again
+	// (the SDK stand-in signs the account in at once) and loads the zones before it logs in.
 	[Fact]
 	public void SwitchedAccountSignsInAgainAtTheStart()
 	{
