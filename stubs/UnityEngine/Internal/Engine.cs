@@ -106,7 +106,7 @@ namespace UnityEngine.Internal
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(go, c);
-			if (go.m_Placeholder) Placeholder.Fill(c, noLinks);
+			if (go.m_Placeholder) Placeholder.Fill(c, null, noLinks);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null && IsLive(go)) Activate(mb);
 			return c;
@@ -199,13 +199,15 @@ namespace UnityEngine.Internal
 				foreach (Transform t in all)
 					foreach (Component c in t.m_GameObject.m_Components.ToArray())
 						DestroyComponent(c);
+				// Taken out of its parent (or the roots) before it is marked: a destroyed object equals
+				// nothing, not even itself, so the list could not find it afterwards.
+				if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
+				else s_Roots.Remove(go);
 				foreach (Transform t in all)
 				{
 					t.m_GameObject.m_Destroyed = true;
 					t.m_Destroyed = true;
 				}
-				if (go.m_Transform.m_Parent != null) go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
-				else s_Roots.Remove(go);
 			}
 			else if (comp != null)
 			{
@@ -214,8 +216,8 @@ namespace UnityEngine.Internal
 					Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
 					return;
 				}
-				DestroyComponent(comp);
 				comp.m_GameObject.m_Components.Remove(comp);
+				DestroyComponent(comp);
 			}
 			else
 			{
