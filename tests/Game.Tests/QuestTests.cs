@@ -284,6 +284,54 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// Job 5, the retire: a quest the stage's AI fails (its FailedQuest action) is retired on the
+	// server, the player's status taken from its answer, and the player is back on the area.
+	[Fact]
+	public void FailedQuestIsRetiredAndTheAreaOpens()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+
+		new AISystem.Actions.FailedQuest().OnEnter();
+		host.Execute("wait 3");
+
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(15, Singleton<GlobalDataManager>.I.m_Player.status.exp);
+	}
+
+	// Job 6, the explore: once explores are open the map offers its shortcut with the count of the
+	// explores completed (the quest list's explores with no time left), and it leads to the explore;
+	// a quest played on an explore ends on the explore's result (its answer brings the explore's
+	// rewards), which closes onto the explore.
+	[Fact]
+	public void ExploreShortcutCountsTheCompletedAndAnExploreQuestEndsOnItsResult()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string register = File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json"));
+		TestServer.Answer(server, "ajax/regist/checkregister", register.Replace("\"userId\": 1,", "\"userId\": 1, \"isExploreOpen\": true,"));
+		string complete = File.ReadAllText(Path.Combine(server, "ajax/quest/complete.json"));
+		TestServer.Answer(server, "ajax/quest/complete", complete.Replace("\"retRewards\": {", "\"retRewards\": { \"exploreRewards\": { \"exploreId\": 7, \"explorePoint\": 40, \"rewards\": [] },"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		Assert.Contains("Label Num  UILabel.text=\"1\"", host.Execute("screen"));
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button Explore");
+		host.Execute("wait 2");
+		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
+
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (btn_bottom_quest)\"");
+		Play.StartQuest(host);
+		Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateResult(Singleton<StageManager>.I));
+		host.Execute("wait 3");
+		UI_ExploreResult result = GameHost.FindObject("UI_ExploreResult(Clone)").GetComponent<UI_ExploreResult>();
+		Assert.Equal(40, result.rewards.explorePoint);
+		host.Execute("call UI_ExploreResult(Clone) OnClickClose");
+		host.Execute("wait 3");
+		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	static int Count(string text, string part)
 	{
 		int n = 0;
