@@ -195,23 +195,40 @@ public class GameHost
 	}
 
 	// The live object at a path ("A/B/C"): the first part names any live object, the rest its descendants.
+	// "Name#2" is the second of that name (in the order the screen lists them), as list items share a name.
 	public static GameObject FindObject(string path)
 	{
 		string[] parts = path.Split('/');
+		string first;
+		int nth = Nth(parts[0], out first);
 		foreach (GameObject go in Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject))
 		{
-			if (go.name != parts[0]) continue;
+			if (go.name != first) continue;
 			Transform t = go.transform;
 			for (int i = 1; i < parts.Length && t != null; i++)
 			{
+				string name;
+				int n = Nth(parts[i], out name);
 				Transform next = null;
 				foreach (Transform c in t)
-					if (c.name == parts[i] && c.gameObject.activeInHierarchy) { next = c; break; }
+					if (c.name == name && c.gameObject.activeInHierarchy && --n == 0) { next = c; break; }
 				t = next;
 			}
-			if (t != null) return t.gameObject;
+			if (t != null && --nth == 0) return t.gameObject;
 		}
 		return null;
+	}
+
+	static int Nth(string part, out string name)
+	{
+		int hash = part.LastIndexOf('#'), n;
+		if (hash > 0 && int.TryParse(part.Substring(hash + 1), out n) && n > 0)
+		{
+			name = part.Substring(0, hash);
+			return n;
+		}
+		name = part;
+		return 1;
 	}
 
 	// Splits the arguments into an object path (which may hold spaces) and `rest` more arguments:
@@ -302,6 +319,9 @@ public class GameHost
 		GameObject go = TakeObject(args, 0, out rest);
 		Collider[] colliders = go.GetComponents<Collider>();
 		if (colliders.Length > 0 && !colliders.Any(c => c.enabled)) throw new HostError("no click: the collider of " + PathOf(go.transform) + " is off");
+		// As NGUI's touch: the press, its release, then the click, in one frame.
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
@@ -347,12 +367,15 @@ public class GameHost
 
 	static MethodInfo FindHandler(Type type, string name, bool withArg)
 	{
-		// As the engine's messages find them: a base class's private handler counts too.
-		List<MethodInfo> all = new List<MethodInfo>();
+		// Up the class chain, as the engine's messages find a base class's private handler.
 		for (Type t = type; t != null; t = t.BaseType)
-			all.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition));
-		return all.FirstOrDefault(m => m.GetParameters().Length == (withArg ? 1 : 0)) ?? all.FirstOrDefault();
+		{
+			MethodInfo[] all = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToArray();
+			MethodInfo found = all.FirstOrDefault(m => m.GetParameters().Length == (withArg ? 1 : 0)) ?? all.FirstOrDefault();
+			if (found != null) return found;
+		}
+		return null;
 	}
 
 	// Presses the screen at a point for a while (a frame if no time is given), then lets go.
@@ -368,6 +391,12 @@ public class GameHost
 	// Presses at the first point, moves to the second over the time given (half a second if none), lets go.
 	void Drag(List<string> args, StringBuilder output)
 	{
+		float ignored;
+		if (args.Count > 0 && !float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out ignored))
+		{
+			DragObject(args);
+			return;
+		}
 		float x1 = Number(args, 0), y1 = Number(args, 1), x2 = Number(args, 2), y2 = Number(args, 3), seconds = Number(args, 4, 0.5f);
 		Engine.PointerDown(x1, y1);
 		Engine.Step();
@@ -380,6 +409,46 @@ public class GameHost
 		}
 		Engine.PointerUp();
 		Engine.Step();
+	}
+
+	// drag <path> <path>: NGUI's drag of one object onto another. The pointer goes from the first
+	// object's point on the screen to the second's (through the camera that draws it) and lets go;
+	// the first object is pressed, told the touch left it, then (after the pointer's release) told of
+	// its release, and the second of the drop.
+	void DragObject(List<string> args)
+	{
+		GameObject from = null, to = null;
+		for (int n = 1; n < args.Count && to == null; n++)
+		{
+			from = FindObject(string.Join(" ", args.Take(n)));
+			to = from == null ? null : FindObject(string.Join(" ", args.Skip(n)));
+		}
+		if (from == null || to == null) throw new HostError("no objects: " + string.Join(" ", args));
+		Vector3 p1 = ScreenPoint(from), p2 = ScreenPoint(to);
+		Engine.PointerDown(p1.x, p1.y);
+		from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+		const int frames = 10;
+		for (int i = 1; i <= frames; i++)
+		{
+			Engine.PointerMove(p1.x + (p2.x - p1.x) * i / frames, p1.y + (p2.y - p1.y) * i / frames);
+			Engine.Step();
+			if (i == frames / 2) from.SendMessage("OnDragOut", SendMessageOptions.DontRequireReceiver);
+		}
+		Engine.PointerUp();
+		Engine.Step();
+		from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+	}
+
+	// Where an object is on the screen, through the first enabled camera that draws its layer.
+	static Vector3 ScreenPoint(GameObject go)
+	{
+		Camera cam = Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0 && c.GetComponent<UICamera>() != null)
+			?? Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0);
+		if (cam == null) throw new HostError("no camera draws " + PathOf(go.transform));
+		return cam.WorldToScreenPoint(go.transform.position);
 	}
 
 	// Types into the object's UIInput: sets its value, then submits it as NGUI does.

@@ -1,0 +1,332 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The town from the Host's start: a logged-in player taps the town's tab at the bottom; then the
+// buildings, the coffee bar and the coin fountain, the town missions and the citizens.
+public class TownTests : IDisposable
+{
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "town-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		Directory.Delete(data, true);
+	}
+
+	// Logs in and taps the town's tab; waits until the town is set up and waiting for taps.
+	internal static TownManager EnterTown(GameHost host, string data, string server = null)
+	{
+		host.Start(data, server);
+		Play.LogIn(host);
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (btn_bottom_simcity)\"");
+		for (int i = 0; i < 30 && !(Singleton<TownManager>.IsValid() && Singleton<TownManager>.I.State.CurrentState is TownStateIdle); i++)
+			host.Execute("wait 1");
+		return Singleton<TownManager>.I;
+	}
+
+	TownManager EnterTown(string server = null)
+	{
+		return EnterTown(host, data, server);
+	}
+
+	// A touch on the screen where the building stands (the middle of its footprint).
+	internal static void Touch(GameHost host, Building building)
+	{
+		Vector3 p = CameraManager.I.root3D.WorldToScreenPoint(building.transform.position + new Vector3(building.GridX, 0f, building.GridZ));
+		host.Execute(string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", p.x, p.y));
+	}
+
+	// A drag on the ground from one field point to another.
+	void Drag(Vector3 from, Vector3 to)
+	{
+		Vector3 a = CameraManager.I.root3D.WorldToScreenPoint(from), b = CameraManager.I.root3D.WorldToScreenPoint(to);
+		host.Execute(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", a.x, a.y, b.x, b.y));
+	}
+
+	internal static Building Find(TownManager town, int ubId)
+	{
+		return town.Buildings.FirstOrDefault(b => b.Info != null && b.Info.ubId == ubId);
+	}
+
+	static string Label(string path)
+	{
+		return GameHost.FindObject(path).GetComponent<UILabel>().text;
+	}
+
+	static PlayerModel.Param Player { get { return Singleton<GlobalDataManager>.I.m_Player; } }
+
+	string Server()
+	{
+		return TestServer.Copy(Path.Combine(data, "server"));
+	}
+
+	[Fact]
+	public void EnteringTheTownPlacesItsBuildingsAndShowsTheMoney()
+	{
+		TownManager town = EnterTown();
+
+		Assert.NotNull(GameHost.FindObject("TownManager(Clone)/mdl_obj_9000_ship(Clone)"));
+		Assert.NotNull(GameHost.FindObject("TownManager(Clone)/field_chips_40x41_1(Clone)"));
+		Assert.Equal(9, town.Buildings.Count);
+		Building mine = Find(town, 102);
+		Assert.Equal("bld_00001810(Clone)", mine.ModelObject.name);
+		Assert.Equal(Building.GetFieldPosition(2, 2), mine.transform.position);
+		Assert.Equal("bld_00001820(Clone)", Find(town, 109).ModelObject.name);
+		Assert.IsType<BuildingStateConstruction>(Find(town, 109).StateContext.CurrentState);
+		Assert.Same(Find(town, 101), town.CityBases);
+		Assert.Equal("10,000", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+		Assert.Equal("5,000", Label("UI_Menu(Clone)/m_TopMenu/m_LabelSoul"));
+		Assert.Equal("100", Label("UI_Menu(Clone)/m_TopMenu/m_LabelCrystal"));
+		Assert.Equal("1/2", Label("UI_TownPanel(Clone)/UI_CarpenterMenu/numLabel"));
+	}
+
+	[Fact]
+	public void TappingABuildingShowsItsInfoAndItsIconCollectsTheGold()
+	{
+		TownManager town = EnterTown();
+
+		Touch(host, Find(town, 108));
+		Assert.Equal("Flower Bed", Label("UI_TownPanel(Clone)/BuildingMenu/buildingNameLabel"));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickInfo");
+		Assert.Equal("Brightens the street.", Label("UI_TownPanel(Clone)/BuildingInfo/detailLabel"));
+
+		host.Execute("call FieldPanel/UI_ProductionValueIcon(Clone) OnButton");
+		host.Execute("wait 2");
+		Assert.Equal("10,500", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+		Assert.Equal(0, Find(town, 102).ProductionValue);
+	}
+
+	[Fact]
+	public void AetherAndRunesAreCollectedFromTheirIcons()
+	{
+		EnterTown();
+
+		host.Execute("call FieldPanel/UI_SoulProductionValueIcon(Clone) OnButton");
+		host.Execute("wait 2");
+		Assert.Equal("5,150", Label("UI_Menu(Clone)/m_TopMenu/m_LabelSoul"));
+
+		host.Execute("call FieldPanel/UI_RuneProductionValueIcon(Clone) OnButton");
+		Assert.Equal("Red Rune x2", Label("UI_RuneOpenBox(Clone)/itemNumLabel"));
+		Assert.Equal(12, Player.stockItems.Find(o => o.iId == 101).num);
+		Assert.Equal("2099-01-01 00:00:00", Find(Singleton<TownManager>.I, 104).Info.stoneCollectExpectedDate);
+	}
+
+	// A collection the server refuses asks to retry and keeps the gold as it was.
+	[Fact]
+	public void RefusedCollectionAsksToRetry()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/bulkmoneys", "{\"error\":75,\"result\":{}}");
+		EnterTown(server);
+
+		host.Execute("call FieldPanel/UI_ProductionValueIcon(Clone) OnButton");
+		host.Execute("wait 2");
+
+		Assert.True(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+		Assert.Equal(10000, Player.status.gold);
+	}
+
+	[Fact]
+	public void RotatedBuildingIsSentWhenItsMenuClosesAndADraggedOneMoves()
+	{
+		TownManager town = EnterTown();
+		Building flower = Find(town, 108);
+
+		Touch(host, flower);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickRotate");
+		Assert.Equal(0, flower.Info.rotation);
+		Touch(host, town.CityBases);
+		Assert.Equal(Refer.TownDirectionType.Type3, flower.DirectionType);
+		Assert.Equal(3, flower.Info.rotation);
+
+		Touch(host, flower);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickMove");
+		Drag(flower.transform.position + new Vector3(1, 0, 1), flower.transform.position + new Vector3(5, 0, 1));
+		Assert.Equal(4, flower.PosX);
+		Assert.Equal(Building.MoveMode.None, flower.MoveStateMode);
+		// A drag onto the city base is no place for it: the building stays in its move.
+		Touch(host, flower);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickMove");
+		Drag(flower.transform.position + new Vector3(1, 0, 1), town.CityBases.transform.position + new Vector3(1, 0, 1));
+		Assert.Equal(Building.MoveMode.BuildingMove, flower.MoveStateMode);
+		Assert.False(town.IsEnablePlacement(flower));
+	}
+
+	[Fact]
+	public void StoredBuildingLeavesTheFieldAndComesBackFromTheShop()
+	{
+		TownManager town = EnterTown();
+		Touch(host, Find(town, 108));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickInfo");
+		host.Execute("call UI_TownPanel(Clone)/BuildingInfo OnClickStorage");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+
+		Assert.Null(Find(town, 108));
+		Assert.Equal(3, Player.town.keepList.Find(o => o.bId == 30).num);
+
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickShop");
+		host.Execute("call UI_TownPanel(Clone)/ShopMenu/UI_BuildingCategory OnButtonStorage");
+		Assert.Equal("Lv1 x3", Label("UI_ShopList(Clone)/grid/Item 0/valueLabel"));
+		host.Execute("tap UI_ShopList(Clone)/grid/Item 0");
+		host.Execute("call UI_TownPanel(Clone)/BuildingMoveMenu OnClickDecide");
+
+		Building placed = Find(town, 111);
+		Assert.Equal("Flower Bed", placed.Data.name);
+		Assert.Equal(2, Player.town.keepList.Find(o => o.bId == 30).num);
+		Assert.Contains(Player.town.userCityBuildingArr, o => o.ubId == 111);
+	}
+
+	[Fact]
+	public void BuildingFromTheShopSendsACarpenterAndSkippingCompletesIt()
+	{
+		TownManager town = EnterTown();
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickShop");
+		host.Execute("call UI_TownPanel(Clone)/ShopMenu/UI_BuildingCategory OnButtonResource");
+		Assert.Equal("Gold Mine", Label("UI_ShopList(Clone)/grid/Item 0/nameLabel"));
+		host.Execute("tap UI_ShopList(Clone)/grid/Item 0");
+		Assert.Equal("100", Label("UI_TownPanel(Clone)/UI_BuildingConfirm/costLabel"));
+		host.Execute("tap UI_TownPanel(Clone)/UI_BuildingConfirm/okButton");
+
+		// Placed where the screen's middle meets the ground, on the city base: it is dragged aside.
+		Building mine = town.Buildings.Last();
+		Assert.Equal(Building.MoveMode.ConstructMove, mine.MoveStateMode);
+		Assert.False(town.IsEnablePlacement(mine));
+		Drag(mine.transform.position + new Vector3(2, 0, 2), mine.transform.position + new Vector3(-4, 0, 2));
+		Assert.True(town.IsEnablePlacement(mine));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMoveMenu OnClickDecide");
+
+		Assert.Equal(110, mine.Info.ubId);
+		Assert.IsType<BuildingStateConstruction>(mine.StateContext.CurrentState);
+		Assert.NotNull(mine.Character);
+		Assert.Equal("0/2", Label("UI_TownPanel(Clone)/UI_CarpenterMenu/numLabel"));
+		Assert.Equal("9,900", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+
+		Touch(host, mine);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickComplete");
+		host.Execute("tap UI_TownPanel(Clone)/BuildingSkipMenu/okButton");
+		host.Execute("wait 5");
+		Assert.IsType<BuildingStateIdle>(mine.StateContext.CurrentState);
+		Assert.Equal("Gold Mine Lv1\n\nDigs gold.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+	}
+
+	[Fact]
+	public void CancelledLevelUpReturnsTheBuildingToItsLevel()
+	{
+		TownManager town = EnterTown();
+		Building mine = Find(town, 109);
+		Touch(host, mine);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickCancel");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("wait 1");
+
+		Assert.Equal(1, mine.Level);
+		Assert.Equal(1, mine.Info.bLevel);
+		Assert.Equal("bld_00001810(Clone)", mine.ModelObject.name);
+		Assert.Null(mine.Character);
+		Assert.Equal("10,300", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+	}
+
+	// With the shop list open (enableShopList), the shop offers what the server lists, not every
+	// building the master has for sale.
+	[Fact]
+	public void ShopOffersTheBuildingsTheServerLists()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/shoplist", "{\"error\":0,\"result\":{\"bIds\":[21]}}");
+		EnterTown(server);
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickShop");
+		host.Execute("call UI_TownPanel(Clone)/ShopMenu/UI_BuildingCategory OnButtonResource");
+
+		Assert.Equal("Rune Altar", Label("UI_ShopList(Clone)/grid/Item 0/nameLabel"));
+		Assert.Null(GameHost.FindObject("UI_ShopList(Clone)/grid/Item 1"));
+	}
+
+	// The coffee bar from the building's menu: two of the deck's units are seated (a unit card
+	// dropped on an empty seat, as the café's drop resolves it) and sent for coffee.
+	[Fact]
+	public void CoffeeBarSeatsTheChosenUnits()
+	{
+		TownManager town = EnterTown();
+		Touch(host, Find(town, 106));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
+		host.Execute("wait 3");
+		Assert.Equal(OutGameManager.Scene.CoffeeBar, Singleton<OutGameManager>.I.GetCurrentScene());
+		UI_CoffeeBar bar = GameHost.FindObject("UI_CoffeeBar(Clone)").GetComponent<UI_CoffeeBar>();
+		Assert.False(bar.m_ButtonOK.isEnabled);
+
+		Seat(bar, "1002", 0);
+		Seat(bar, "1003", 1);
+		Assert.True(bar.m_ButtonOK.isEnabled);
+		host.Execute("tap UI_CoffeeBar(Clone)/Footer/Button Decide");
+
+		Assert.Equal(UI_CoffeeBar.ShowModel.View, bar.m_ShowModel);
+		Assert.Equal(new DateTime(2099, 1, 1), bar.ExpireTime);
+		Assert.False(bar.m_ButtonOK.isEnabled);
+		Assert.Equal("Ann", Label("UI_CoffeeBar(Clone)/Slots/Slot0/Full0/m_LabelName"));
+	}
+
+	void Seat(UI_CoffeeBar bar, string ucId, int seat)
+	{
+		UI_UnitListItem card = bar.StockUnitListItems.First(o => o.gameObject.activeSelf && o.m_Unit.ucId == ucId);
+		typeof(UI_CoffeeBar).GetMethod("OnDropItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.Invoke(bar, new object[] { card, GameHost.FindObject("UI_CoffeeBar(Clone)/Slots/Slot" + seat + "/Empty" + seat) });
+	}
+
+	// Units whose coffee is done: the café's icon in the town opens it, and the harvest shows the
+	// love each unit gained and keeps it on the player's cards.
+	[Fact]
+	public void CoffeeBarHarvestShowsTheLoveEachUnitGained()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/info", File.ReadAllText(Path.Combine(server, "ajax/city/info.json")).Replace("\"occupied\": 0", "\"occupied\": 1"));
+		TestServer.Answer(server, "ajax/city/cafeinfo", File.ReadAllText(Path.Combine(server, "ajax/city/cafeinfo.json")).Replace("\"occupied\": 0", "\"occupied\": 1")
+			.Replace("\"cafeNextHavestTime\": null", "\"cafeNextHavestTime\": \"2020-01-01 00:00:00\"").Replace("\"ucIds\": []", "\"ucIds\": [\"1002\", \"1003\"]"));
+		EnterTown(server);
+
+		host.Execute("call FieldPanel/UI_LoveProductionValueIcon(Clone) OnButton");
+		host.Execute("wait 3");
+		UI_CoffeeBar bar = GameHost.FindObject("UI_CoffeeBar(Clone)").GetComponent<UI_CoffeeBar>();
+		Assert.Equal(UI_CoffeeBar.ShowModel.View, bar.m_ShowModel);
+		host.Execute("tap UI_CoffeeBar(Clone)/Footer/Button Decide");
+		host.Execute("wait 3");
+
+		Assert.Equal("50/100", Label("UI_CoffeeBar(Clone)/Slots/Slot0/Full0/m_LoveLabel"));
+		Assert.Equal("60/100", Label("UI_CoffeeBar(Clone)/Slots/Slot1/Full1/m_LoveLabel"));
+		Assert.Equal("Bond level 30", Label("UI_CoffeeBarDialog(Clone)/Anchor/Label Body"));
+		Assert.Equal(60, (int)Player.stockCards.Find(c => c.ucId == "1003").love);
+
+		host.Execute("tap UI_CoffeeBarDialog(Clone)/Anchor/Button OK");
+		host.Execute("wait 2");
+		Assert.Equal(UI_CoffeeBar.ShowModel.Edit, bar.m_ShowModel);
+		host.Execute("tap UI_CoffeeBar(Clone)/Footer/Button Cancel");
+		host.Execute("wait 3");
+		Assert.IsType<TownStateIdle>(Singleton<TownManager>.I.State.CurrentState);
+	}
+
+	[Fact]
+	public void CoinFountainGrantsTheWishedGold()
+	{
+		TownManager town = EnterTown();
+		Touch(host, Find(town, 105));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
+		Assert.Equal("Wishes left today: 3/5", Label("UI_CoinFountain(Clone)/m_WishInfoTitle"));
+		Assert.Equal("Make a wish for 10 crystals and get 1000 gold.", Label("UI_CoinFountain(Clone)/m_WishInfoContent"));
+
+		host.Execute("tap UI_CoinFountain(Clone)/Bottom/WishBtn");
+
+		Assert.Equal("1500 gold", Label("UI_CoinFountain(Clone)/WishResult/m_WishResultNum"));
+		Assert.Equal("Great luck!", Label("UI_CoinFountain(Clone)/WishResult/m_WishResultTitle"));
+		Assert.Equal("Wishes left today: 2/5", Label("UI_CoinFountain(Clone)/m_WishInfoTitle"));
+		Assert.Equal("11,500", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+		// A touch closes the result; then the fountain can be left.
+		host.Execute("touch 100 100");
+		Assert.Null(GameHost.FindObject("UI_CoinFountain(Clone)/WishResult"));
+		host.Execute("tap UI_CoinFountain(Clone)/Top/BackBtn");
+		Assert.Null(GameHost.FindObject("UI_CoinFountain(Clone)"));
+	}
+}
