@@ -271,6 +271,18 @@ public partial class UI_Area :  UIController
 				yield break;
 		}
 	}
+	// The daily bonus window, made hidden when the day's answer holds a login bonus; entering the map shows it.
+	private void CreateDailyBonusUI()
+	{
+		if (m_DailyBonus == null || m_DailyBonus.loginBonus == null || null != m_DailyBonusUI)
+			return;
+		var obj = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_DailyBonus")) as UnityEngine.GameObject;
+		obj.transform.parent = Singleton<UIManager>.I.SystemGUIParent.transform;
+		obj.transform.localScale = UnityEngine.Vector3.one;
+		obj.SetActive(false);
+		m_DailyBonusUI = obj.GetComponent<UI_DailyBonus>();
+	}
+
 	// デイリーボーナスを表示
 	private void ShowDailyBobus(Action onComplete)
 	{

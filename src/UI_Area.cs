@@ -491,13 +491,13 @@ public partial class UI_Area : UIController
 		yield return StartCoroutine(RequestQuestList());
 		difficultButton.Setup();
 		yield return StartCoroutine(RequestDailyBonus(bonus => m_DailyBonus = bonus));
+		CreateDailyBonusUI();
 
 		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
 		AreaLocationEventUpdate();
 		ChangePlace(Place.Map);
 		if (onComplete != null)
 			onComplete(true);
-		ShowDailyBobus(null);
 	}
 
 	/// <summary>

@@ -332,6 +332,29 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// The daily bonus: a day's login bonus in the answer asked on opening the area shows its window
+	// as the map is entered, before the map's other notices; a tap closes it and the presents are
+	// counted from its answer.
+	[Fact]
+	public void DailyBonusWindowShowsOnEnteringTheMap()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/user/dailybonus", "{ \"error\": 0, \"result\": { \"presentNum\": 4, \"loginBonus\": { \"dayNumber\": 3, \"getLoginBonus\": { \"name\": \"Crystal x5\" } } } }");
+		host.Start(data, server);
+		Play.LogIn(host);
+		host.Execute("wait 2");
+
+		string screen = host.Execute("screen");
+		Assert.Contains("m_LabelDay  UILabel.text=\"3\"", screen);
+		Assert.Contains("m_LabelBonus  UILabel.text=\"Crystal x5\"", screen);
+		Assert.False(Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable());
+		host.Execute("tap UI_DailyBonus(Clone)");
+		host.Execute("wait 2");
+		Assert.Null(GameHost.FindObject("UI_DailyBonus(Clone)"));
+		Assert.Equal(4, Singleton<GlobalDataManager>.I.m_Player.status.presentNum);
+		Assert.True(Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable());
+	}
+
 	static int Count(string text, string part)
 	{
 		int n = 0;
