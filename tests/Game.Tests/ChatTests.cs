@@ -28,6 +28,7 @@ public class ChatTests : IDisposable
 	{
 		host.Start(data, server);
 		Play.LogIn(host);
+		Play.ShowMap(host);
 		host.Execute("wait 12");
 	}
 

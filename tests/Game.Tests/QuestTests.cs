@@ -142,6 +142,24 @@ public class QuestTests : IDisposable
 		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
 	}
 
+	// Job 3, the rule of the sweep button: a quest offers it from its second sub-mission cleared on,
+	// a sub-mission cleared completely counting as cleared (the second quest: one cleared halfway,
+	// one completely).
+	[Fact]
+	public void SweepButtonShowsFromTheSecondSubMissionCleared()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string quests = File.ReadAllText(Path.Combine(server, "ajax/quest/list.json"));
+		TestServer.Answer(server, "ajax/quest/list", System.Text.RegularExpressions.Regex.Replace(quests, "(\"sm2Id\": 10022,\\s*\"sm2Status\": )2", "${1}4"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+
+		Assert.NotNull(GameHost.FindObject("UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)1/UI_SweepQuest(Clone)"));
+	}
+
 	// Job 5, the rewards: past the result, the rewards of the sub-mission and the first clear, then
 	// the buildings the town opened, each screen closing on its OK; then the result closes.
 	[Fact]
@@ -282,6 +300,59 @@ public class QuestTests : IDisposable
 
 		Assert.Equal(SceneManager.Scene.OutGame, SceneManager.CurrentScene);
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// Job 4, the challenges: a player who has played the arena (a PvP deck) opens its challenge list
+	// from the arena's top: the own rank and challenges left, and each opponent with its rank, marked
+	// green when above the player and red when below, its leader's title and the levels of its deck.
+	[Fact]
+	public void ChallengeListShowsTheOpponentsAroundTheOwnRank()
+	{
+		EnterArena();
+
+		host.Execute("call PVP_Select(Clone) OnButton \"Button (Challenge)\"");
+		host.Execute("wait 2");
+		string screen = host.Execute("screen");
+		Assert.Contains("selfRanking  UILabel.text=\"12\"", screen);
+		Assert.Contains("challengeNum  UILabel.text=\"5\"", screen);
+		Assert.Equal(2, Count(screen, "Challenge_list_item(Clone)"));
+		Challenge_List_Item first = GameHost.FindObject("Challenge_list(Clone)/grid/Challenge_list_item(Clone)").GetComponent<Challenge_List_Item>();
+		Assert.Equal("Rolf", first.name.text);
+		Assert.Equal("green_tra", first.m_RankingIcon.spriteName);
+		Assert.Equal("Rolf's leader", first.one_title.text);
+		Assert.Contains("m_RankingIcon  UISprite.spriteName=\"red_tra\"", screen);
+	}
+
+	// Job 4, the arena's rank rewards: the charts decode the rank reward tables shipped with the game
+	// (Shop/PvpRankReward.csv, Shop/PvpReward.csv), and the reward window shows the gold and souls of
+	// the bracket the player's rank falls in.
+	[Fact]
+	public void ArenaRewardWindowShowsTheBracketOfTheOwnRank()
+	{
+		EnterArena();
+
+		host.Execute("call PVP_Select(Clone) OnButton \"Button (Charts)\"");
+		host.Execute("wait 2");
+		host.Execute("call PVP_Charts(Clone) OnButton reward");
+		host.Execute("wait 1");
+
+		string screen = host.Execute("screen");
+		Assert.Contains("title  UILabel.text=\"Rank 12 reward\"", screen);
+		Assert.Contains("glodNum  UILabel.text=\"3000\"", screen);
+		Assert.Contains("soulNum  UILabel.text=\"2000\"", screen);
+	}
+
+	// Logs in as a player with a PvP deck and opens the arena from the area's top menu.
+	void EnterArena()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string register = File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json"));
+		TestServer.Answer(server, "ajax/regist/checkregister", register.Replace("\"pvp_deck\": []", "\"pvp_deck\": [ { \"ueid\": \"4001\", \"card_id\": \"1001\", \"weapon_id\": \"2001\", \"order_id\": 0 } ], \"pvp_extra_info\": { \"leadercard\": { \"ucId\": \"1001\", \"lsName\": \"Border Guard\" } }"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaTopMenu(Clone) OnClickArenaIcon");
+		host.Execute("wait 2");
 	}
 
 	// Job 5, the retire: a quest the stage's AI fails (its FailedQuest action) is retired on the
