@@ -33,6 +33,33 @@ public class QuestTests : IDisposable
 		Assert.Equal("quest-token", Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.qt);
 	}
 
+	// Job 2, the helpers: the helper list holds each helper the quest list brought (name, rank and
+	// comment) and the choice of none; with none chosen the quest starts with no helper.
+	[Fact]
+	public void HelperListOffersEachHelperAndNone()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/Button BG");
+		const string list = "UI_Area(Clone)/Anchor (Friend)/Window List/Friend List/";
+
+		string screen = host.Execute("screen");
+		Assert.Equal(3, Count(screen, "UI_FriendListItemQuest(Clone)"));
+		Assert.Equal("Tobias", GameHost.FindObject(list + "UI_FriendListItemQuest(Clone)#2/m_LabelName").GetComponent<UILabel>().text);
+		Assert.Equal("32", GameHost.FindObject(list + "UI_FriendListItemQuest(Clone)#2/m_LabelRank").GetComponent<UILabel>().text);
+		Assert.Equal("No helper", GameHost.FindObject(list + "UI_FriendListItemQuest(Clone)#3/m_LabelName").GetComponent<UILabel>().text);
+
+		host.Execute("call " + list + "UI_FriendListItemQuest(Clone)#3 OnButton Button");
+		host.Execute("tap UI_Area(Clone)/Anchor (Deck)/Window List/WindowListBG/Panel Front/Button (btn_challenge) Deck");
+		for (int i = 0; i < 10 && SceneManager.CurrentScene != SceneManager.Scene.InGame; i++)
+			host.Execute("wait 1");
+
+		Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
+		Assert.Null(Singleton<GlobalDataManager>.I.m_HelperInfo);
+	}
+
 	// Job 1: the world map from the area's world button: each open area drawn with its marks (cleared,
 	// new, locked), the closed and update-only ones as unknown marks that only tell so; the chosen
 	// area opens with its own quest list.
