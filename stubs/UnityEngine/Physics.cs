@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics: colliders (box, sphere, capsule, character controller), rigidbodies,
 // layers and ray casts. Rays are tested against the enabled colliders of live objects (a capsule as its
-// bounding box); nothing is simulated: bodies don't fall or collide, a CharacterController moves as told.
+// bounding box); nothing is simulated: bodies don't fall or collide, a CharacterController moves as told
+// but for the ground: moving down, it stops on the top of a solid collider under it.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Internal;
@@ -280,9 +281,23 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
-			transform.position += motion;
-			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
+			Vector3 from = transform.position;
+			Vector3 to = from + motion;
 			isGrounded = motion.y <= 0f;
+			if (motion.y < 0f)
+			{
+				// Falling stops on the top of a solid collider under the feet (the pivot), as on a field
+				// (other characters are not ground).
+				Ray down = new Ray(new Vector3(to.x, from.y + stepOffset, to.z), Vector3.down);
+				foreach (RaycastHit hit in Physics.RaycastAll(down, stepOffset - motion.y))
+				{
+					if (hit.collider.isTrigger || hit.collider is CharacterController || hit.collider.transform.IsChildOf(transform)) continue;
+					to.y = hit.point.y;
+					break;
+				}
+			}
+			transform.position = to;
+			velocity = Time.deltaTime > 0f ? (to - from) / Time.deltaTime : Vector3.zero;
 			collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;
 			return collisionFlags;
 		}
