@@ -373,6 +373,8 @@ public partial class TownManager : Singleton<TownManager>
                 // up null.
                 unit = new UnitModel.Param();
                 unit.Card = walker.card;
+                // The walker's card comes without its weapon: it carries the default one of its type.
+                unit.Weapon = null;
                 unit.UcId = walker.UcId;
             }
             if (null == unit)

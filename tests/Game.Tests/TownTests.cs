@@ -98,7 +98,8 @@ public class TownTests : IDisposable
 		host.Execute("call FieldPanel/UI_ProductionValueIcon(Clone) OnButton");
 		host.Execute("wait 2");
 		Assert.Equal("10,500", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
-		Assert.Equal(0, Find(town, 102).ProductionValue);
+		// The mine starts again from nothing (a gold a second of the clock, which runs on meanwhile).
+		Assert.InRange(Find(town, 102).ProductionValue, 0, 5);
 	}
 
 	[Fact]
@@ -328,5 +329,117 @@ public class TownTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_CoinFountain(Clone)/WishResult"));
 		host.Execute("tap UI_CoinFountain(Clone)/Top/BackBtn");
 		Assert.Null(GameHost.FindObject("UI_CoinFountain(Clone)"));
+	}
+
+	// The mission board's balloon (a mission cleared) opens the town missions; the cleared one's
+	// reward is received.
+	[Fact]
+	public void TownMissionsOpenFromTheBalloonAndAClearedOneIsReceived()
+	{
+		EnterTown();
+		Assert.NotNull(GameHost.FindObject("FieldPanel/UI_TownMissionBalloon(Clone)/clearIconObject"));
+
+		host.Execute("call FieldPanel/UI_TownMissionBalloon(Clone) OnButton");
+		Assert.Contains("UILabel.text=\"Collect gold 3 times\"", host.Execute("screen"));
+		Assert.Equal(3, GameObject.FindObjectsOfType<UI_TownMissionListItem>().Length);
+
+		host.Execute("call UI_TownMission(Clone)/MissionList/UI_TownMissionListItem(Clone) OnButton \"Sprite BG (Clear)\"");
+		Assert.Equal("The rewards were received.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		Assert.Equal("10,500", Label("UI_Menu(Clone)/m_TopMenu/m_LabelGold"));
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		UI_TownMissionListItem[] left = GameObject.FindObjectsOfType<UI_TownMissionListItem>();
+		Assert.Equal(new[] { "502", "503" }, left.Select(o => o.m_TownMission.id).OrderBy(id => id));
+	}
+
+	// The missions' batch receipt is offered for the cleared missions of the page, after a question.
+	[Fact]
+	public void TownMissionsReceiveAllAsksForTheClearedOnes()
+	{
+		EnterTown();
+		host.Execute("call FieldPanel/UI_TownMissionBalloon(Clone) OnButton");
+		host.Execute("call UI_TownMission(Clone) OnButton \"Button Get All\"");
+		Assert.Equal("Receive all 1 rewards?", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+		Assert.Equal(10000, Player.status.gold);
+	}
+
+	static TownCharacter Citizen(TownManager town, string ucId)
+	{
+		var walkers = (System.Collections.Generic.List<TownCharacter>)typeof(TownManager).GetField("walkCharas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(town);
+		return walkers.First(w => w.Card.ucId == ucId);
+	}
+
+	void Touch(TownCharacter citizen)
+	{
+		Vector3 p = CameraManager.I.root3D.WorldToScreenPoint(citizen.transform.position + Vector3.up * 1.5f);
+		host.Execute(string.Format(CultureInfo.InvariantCulture, "touch {0} {1}", p.x, p.y));
+	}
+
+	// A citizen tapped for the first time today greets (love), the talk it has then plays, and at
+	// its end the citizen, fond enough, awakes for the runes it asks.
+	[Fact]
+	public void CitizenGreetsTalksAndAwakes()
+	{
+		TownManager town = EnterTown();
+		Touch(Citizen(town, "1002"));
+		host.Execute("wait 2");
+		Assert.Equal(30, (int)Player.stockCards.Find(c => c.ucId == "1002").love);
+		Assert.Equal("Ann", Label("UI_Talk_SD(Clone)/m_LabelName"));
+
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		Assert.Equal("Red Rune 10/3\n", Label("UI_TownPanel(Clone)/UI_GiftMenu/costLabel"));
+		host.Execute("tap UI_TownPanel(Clone)/UI_GiftMenu/okButton");
+		host.Execute("wait 3");
+
+		Assert.Equal(OutGameManager.Scene.CharaEvolu, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(7, Player.stockItems.Find(o => o.iId == 101).num);
+		Assert.Equal(1, (int)Player.stockCards.Find(c => c.ucId == "1002").evolveStep);
+	}
+
+	// A citizen greeted today is not greeted again; one short of the runes asked is not awaked.
+	[Fact]
+	public void GreetedCitizenIsNotGreetedAgainAndShortRunesStopTheAwaking()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/info", File.ReadAllText(Path.Combine(server, "ajax/city/info.json")).Replace("\"num\": 3", "\"num\": 30"));
+		TownManager town = EnterTown(server);
+		Touch(Citizen(town, "1003"));
+		host.Execute("wait 2");
+		Assert.Equal(0, (int)Player.stockCards.Find(c => c.ucId == "1003").love);
+
+		Touch(Citizen(town, "1002"));
+		host.Execute("wait 2");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_TownPanel(Clone)/UI_GiftMenu/okButton");
+		Assert.Equal("You do not have enough materials.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		Assert.Equal(OutGameManager.Scene.Town, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(10, Player.stockItems.Find(o => o.iId == 101).num);
+	}
+
+	// A friend's town from the main menu's list: the friend's buildings and walkers, nothing of it
+	// to select; back home, the player's own town again.
+	[Fact]
+	public void VisitingAFriendsTownShowsItsBuildingsAndComesBack()
+	{
+		TownManager town = EnterTown();
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickOdekake");
+		Assert.Equal("Tomas", Label("UI_TravelList(Clone)/grid/Friend 1/Label Name"));
+		host.Execute("tap UI_TravelList(Clone)/grid/Friend 0");
+		for (int i = 0; i < 10 && !(town.NowPlayingMode == TownManager.PlayingMode.Odekake && town.State.CurrentState is TownStateIdle); i++)
+			host.Execute("wait 1");
+
+		Assert.Equal(new[] { 201, 202, 203, 204, 205 }, town.Buildings.Select(b => b.Info.ubId).OrderBy(id => id));
+		Assert.Equal("Erin", Label("UI_TownPanel(Clone)/OdekakeMenu/nameLabel"));
+		Assert.Equal("Lyra", Citizen(town, "9002").Card.name);
+		Touch(host, Find(town, 203));
+		Assert.Null(town.GetTargetBuilding());
+
+		host.Execute("tap UI_TownPanel(Clone)/OdekakeMenu/backButton");
+		for (int i = 0; i < 10 && !(town.NowPlayingMode == TownManager.PlayingMode.MyHome && town.State.CurrentState is TownStateIdle); i++)
+			host.Execute("wait 1");
+		Assert.Equal(9, town.Buildings.Count);
 	}
 }
