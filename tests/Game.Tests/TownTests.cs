@@ -398,17 +398,14 @@ public class TownTests : IDisposable
 		Assert.Equal(1, (int)Player.stockCards.Find(c => c.ucId == "1002").evolveStep);
 	}
 
-	// A citizen greeted today is not greeted again; one short of the runes asked is not awaked.
+	// One short of the runes asked, a citizen is not awaked; greeted today, with no talk waiting, it
+	// is not greeted again (the greet's answer would set its love back to 30).
 	[Fact]
-	public void GreetedCitizenIsNotGreetedAgainAndShortRunesStopTheAwaking()
+	public void ShortRunesStopTheAwakingAndAGreetedCitizenIsNotGreetedAgain()
 	{
 		string server = Server();
 		TestServer.Answer(server, "ajax/city/info", File.ReadAllText(Path.Combine(server, "ajax/city/info.json")).Replace("\"num\": 3", "\"num\": 30"));
 		TownManager town = EnterTown(server);
-		Touch(Citizen(town, "1003"));
-		host.Execute("wait 2");
-		Assert.Equal(0, (int)Player.stockCards.Find(c => c.ucId == "1003").love);
-
 		Touch(Citizen(town, "1002"));
 		host.Execute("wait 2");
 		host.Execute("tap UI_Talk_SD(Clone)");
@@ -417,6 +414,11 @@ public class TownTests : IDisposable
 		Assert.Equal("You do not have enough materials.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
 		Assert.Equal(OutGameManager.Scene.Town, Singleton<OutGameManager>.I.GetCurrentScene());
 		Assert.Equal(10, Player.stockItems.Find(o => o.iId == 101).num);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		Touch(Citizen(town, "1002"));
+		host.Execute("wait 2");
+		Assert.Equal(100, (int)Player.stockCards.Find(c => c.ucId == "1002").love);
 	}
 
 	// A friend's town from the main menu's list: the friend's buildings and walkers, nothing of it
