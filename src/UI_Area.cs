@@ -533,6 +533,7 @@ public partial class UI_Area : UIController
 			Singleton<GlobalDataManager>.I.questListModelCache[sendParam] = ret;
 		}
 		Singleton<GlobalDataManager>.I.m_CurrentArea.questList = ret.result;
+		Singleton<GlobalDataManager>.I.isShowTownMissionShortCut = ret.result.showTownMission == 1;
 		m_FriendInfo.m_HelperInfos = ret.result.friends;
 		m_NewsId = ret.result.newsId;
 		m_RecommendUpdateVersionName = ret.result.recommendUpdateVersionName;
