@@ -364,6 +364,19 @@ public class TownTests : IDisposable
 		Assert.Equal(10000, Player.status.gold);
 	}
 
+	// On the area's map the town missions' button shows (the quest list says so) and opens them.
+	[Fact]
+	public void TheAreaMapsTownMissionButtonOpensTheMissions()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		Assert.True(GameHost.FindObject("UI_Area(Clone)/Anchor (Map)/Buttons/Button TownMission").activeInHierarchy);
+
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button TownMission");
+		Assert.Equal(3, GameObject.FindObjectsOfType<UI_TownMissionListItem>().Length);
+	}
+
 	static TownCharacter Citizen(TownManager town, string ucId)
 	{
 		var walkers = (System.Collections.Generic.List<TownCharacter>)typeof(TownManager).GetField("walkCharas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(town);
