@@ -20,13 +20,15 @@ public class UICamera : MonoBehaviour
 	public float rangeDistance = -1f;
 
 	// A 2D UI's camera is orthographic and sees the widgets at its own depth (NGUI's UI Root sets its
-	// camera so, near -10, far 10); a camera no view describes is given that setting.
+	// camera so, size 1, near -10, far 10, and scales the widgets into it); a camera no view describes
+	// is given that setting.
 	void Awake()
 	{
 		if (!gameObject.m_Placeholder) return;
 		Camera c = GetComponent<Camera>();
 		if (c == null) return;
 		c.orthographic = true;
+		c.orthographicSize = 1f;
 		c.nearClipPlane = -10f;
 		c.farClipPlane = 10f;
 	}
