@@ -396,8 +396,8 @@ public class GameHost
 
 	// drag <path> <path>: NGUI's drag of one object onto another. The pointer goes from the first
 	// object's point on the screen to the second's (through the camera that draws it) and lets go;
-	// the first object is pressed, told the touch left it, then (after the pointer's release) told of
-	// its release, and the second of the drop.
+	// the first object is pressed, told the touch left it, then (as the pointer lets go) told of its
+	// release, and the second of the drop.
 	void DragObject(List<string> args)
 	{
 		GameObject from = null, to = null;
@@ -414,12 +414,14 @@ public class GameHost
 		const int frames = 10;
 		for (int i = 1; i <= frames; i++)
 		{
+			// The pointer follows the target, which may still be moving into place.
+			p2 = ScreenPoint(to);
 			Engine.PointerMove(p1.x + (p2.x - p1.x) * i / frames, p1.y + (p2.y - p1.y) * i / frames);
 			Engine.Step();
 			if (i == frames / 2) from.SendMessage("OnDragOut", SendMessageOptions.DontRequireReceiver);
 		}
+		// NGUI's camera tells of the release and the drop in the frame the pointer lets go.
 		Engine.PointerUp();
-		Engine.Step();
 		from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
 		Engine.Step();
@@ -428,7 +430,7 @@ public class GameHost
 	// Where an object is on the screen, through the first enabled camera that draws its layer.
 	static Vector3 ScreenPoint(GameObject go)
 	{
-		Camera cam = Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0 && c.GetComponent<UICamera>() != null)
+		Camera cam = Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0 && c.GetComponents<UICamera>().Length > 0)
 			?? Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0);
 		if (cam == null) throw new HostError("no camera draws " + PathOf(go.transform));
 		return cam.WorldToScreenPoint(go.transform.position);
