@@ -347,6 +347,87 @@ public class InnTests : IDisposable
 		Assert.Contains("m_PlaceInnTop", Do("screen"));
 	}
 
+	// Job 2: a unit of the stock dragged onto the hand's empty fourth slot, then the hand decided.
+	[Fact]
+	public void HandTakesAStockUnitIntoItsEmptySlot()
+	{
+		OpenInn();
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (CardEdit) Inn\"");
+		Do("wait 3");
+		Assert.Equal("Morris", StockNames()[0]);
+		Do("drag UI_UnitEditList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone) UI_UnitEditList(Clone)/Slots/Slot3/Empty3");
+		Do("wait 2");
+		Assert.Equal("Morris", GameHost.FindObject("UI_UnitEditList(Clone)/Slots/Slot3/Unit3/UI_UnitListItemM(Clone)").GetComponent<UI_UnitListItem>().m_Unit.Name);
+		Do("call UI_UnitEditList(Clone) OnButton \"Button Decide\"");
+		Do("wait 3");
+
+		Assert.Equal(new[] { "4001", "4002", "4003", "4005" }, Player.decks[0].HandUnits.Select(u => u.ueId).ToArray());
+		Assert.Contains("m_PlaceInnTop", Do("screen"));
+	}
+
+	// The follower screen with the strongest unit (Reichardt) dragged onto the base slot.
+	void OpenFollowersOfReichardt(string server = null)
+	{
+		OpenInn(server);
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (btn_follow_entry)\"");
+		Do("wait 3");
+		SortFollowerStock("Desc");
+		Do("drag UI_UnitFollowerEditList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone) UI_UnitFollowerEditList(Clone)/BaseSlot/Empty0");
+		Do("wait 3");
+	}
+
+	void SortFollowerStock(string order)
+	{
+		Do("call UI_UnitFollowerEditList(Clone) OnButton \"Button Rotation\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button Sort Level\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button Order " + order + "\"");
+		Do("call UI_UnitSortList(Clone) OnButton \"Button OK\"");
+		Do("wait 1");
+	}
+
+	// Job 2: a follower: the weakest unit (Morris) dragged under Reichardt, its weapon warning
+	// accepted, then decided.
+	[Fact]
+	public void FollowerIsSetUnderTheBaseUnit()
+	{
+		OpenFollowersOfReichardt();
+		SortFollowerStock("Asc");
+		Do("drag UI_UnitFollowerEditList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone) UI_UnitFollowerEditList(Clone)/FollowerSlots/FollowerSlot0/FollowerEmpty0");
+		Do("wait 2");
+		Assert.Equal("This follower's skill does not work with this weapon. Set it anyway?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 1");
+		Do("call UI_UnitFollowerEditList(Clone) OnButton \"Button Decide\"");
+		Do("wait 3");
+
+		UnitModel.Param reichardt = Player.CurrentDeck.units.First(u => u.ueId == "4001");
+		Assert.Equal(1, reichardt.FollowersInfo.RetinuesCount);
+		Assert.Equal("1005", Player.retinues.First(r => r.id == "5001").retinueCardId);
+		Assert.Contains("m_PlaceInnTop", Do("screen"));
+	}
+
+	// Job 2: a follower slot upgraded for crystals from its button under the base unit.
+	[Fact]
+	public void FollowerSlotIsUpgradedForCrystals()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string register = Path.Combine(server, "ajax", "regist", "checkregister.json");
+		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(register));
+		answer["result"]["userStatus"]["crystal"] = 600;
+		File.WriteAllText(register, answer.ToString());
+		OpenFollowersOfReichardt(server);
+		const string button = "UI_UnitFollowerEditList(Clone)/FollowerSlots/FollowerSlot1/FollowerSoltUpgradeButton1";
+		Assert.NotNull(GameHost.FindObject(button));
+		Do("call UI_UnitFollowerEditList(Clone) OnButton FollowerSoltUpgradeButton1");
+		Do("wait 1");
+		Assert.Equal("500", Label("UI_FollowerUpgradeSlotDialog(Clone)/m_crystalLabel"));
+		Do("call UI_FollowerUpgradeSlotDialog(Clone) OnYes");
+		Do("wait 6");
+
+		Assert.Equal(3, Player.retinues.First(r => r.id == "5002").rarity);
+		Assert.Null(GameHost.FindObject(button));
+	}
+
 	// The fragment screen, from the extra menu beside the inn's bottom menu, on one of its three pages.
 	void OpenDebris(string page)
 	{
