@@ -306,7 +306,8 @@ namespace UnityEngine
 			transform.position += motion;
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
 			collisionFlags = Physics.PushOut(this);
-			isGrounded = (collisionFlags & CollisionFlags.Below) != 0;
+			// Standing on what it was pushed up by, or not rising (as on a field with no collider).
+			isGrounded = (collisionFlags & CollisionFlags.Below) != 0 || motion.y <= 0f;
 			return collisionFlags;
 		}
 
