@@ -13,10 +13,12 @@ public class ControllerBase : MonoBehaviour
 	}
 
 	public TargetMode targetMode = TargetMode.Auto;
+	[System.NonSerialized]
 	public Character owner;
 
 	protected Player leader;
 
+	/// <summary>The controller drives the character it is put on.</summary>
 	protected virtual void Awake()
 	{
 		owner = GetComponent<Character>();
