@@ -74,9 +74,13 @@ public class FieldCamera : MonoBehaviour
 	Vector3 shakeAmount;
 	float shakeTime;
 
-	/// <summary>The camera starts on the target: at the angles and distance given, within its bounds.</summary>
+	/// <summary>
+	/// The camera starts on the target: at the angles and distance given, within its bounds. It is the
+	/// game's 3D camera (what the field shows on the screen and the UI, as the heal figures' places).
+	/// </summary>
 	public void Init(StageObject target, float degH, float degV, float distance, float minDistance, float maxDistance, Vector3 offset)
 	{
+		Singleton<CameraManager>.I.root3D = camera;
 		TargetCharacter = target;
 		this.minDistance = minDistance;
 		this.maxDistance = maxDistance;

@@ -247,9 +247,31 @@ public class InGameManager : Singleton<InGameManager>
 			{
 				continue;
 			}
+			// A stage with something to carry: the party's carrying motions are loaded with them.
+			foreach (PlacementObject.SaveData placed in map.Objects)
+			{
+				GlobalDataManager.PlacementObjectData data = Singleton<GlobalDataManager>.I.GetPlacementObjectData(placed.PrefabId);
+				existCarrying |= data != null && typeof(CarryableObjectBase).IsAssignableFrom(System.Type.GetType(data.script) ?? typeof(object));
+			}
 			foreach (int chip in StageManager.LoadStageMap(map.MapChipID))
 			{
 				string path = AssetModel.MapChip.GetPrefabAssetPath(chip);
+				if (!mapChips.Contains(path))
+				{
+					mapChips.Add(path);
+				}
+			}
+			// The objects placed on the map, and the stage's treasure boxes (their prefab by rarity).
+			foreach (string path in StageManager.GetStageDataAssetsList(new List<StageData> { map }))
+			{
+				if (!mapChips.Contains(path))
+				{
+					mapChips.Add(path);
+				}
+			}
+			foreach (TreasureBox box in stage.treasureBoxs)
+			{
+				string path = AssetModel.PlacementObject.GetPrefabAssetPath(box.data.rarity + 1);
 				if (!mapChips.Contains(path))
 				{
 					mapChips.Add(path);

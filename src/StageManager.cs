@@ -223,15 +223,17 @@ public class StageManager : Singleton<StageManager>
 		keepChips = chips;
 	}
 
-	/// <summary>The paths of the placed objects of the stages.</summary>
+	/// <summary>The paths of the placed objects (and doors) of the stages.</summary>
 	public static List<string> GetStageDataAssetsList(List<StageData> stageDatas)
 	{
 		List<string> paths = new List<string>();
 		foreach (StageData map in stageDatas)
 		{
-			foreach (PlacementObject.SaveData placed in map.Objects)
+			List<StageEvent.SaveData> placedAll = new List<StageEvent.SaveData>(map.Objects);
+			placedAll.AddRange(map.Doors);
+			foreach (StageEvent.SaveData placed in placedAll)
 			{
-				string path = AssetModel.PlacementObject.GetPrefabAssetPath(placed.PrefabId);
+				string path = AssetModel.PlacementObject.GetPrefabAssetPath(int.Parse(placed.name.Substring(4, 8)));
 				if (!paths.Contains(path))
 				{
 					paths.Add(path);
@@ -510,8 +512,10 @@ public class StageManager : Singleton<StageManager>
 	{
 	}
 
+	/// <summary>The hint box was touched while something is left to clear: its hint shows.</summary>
 	public void OnTouchHintBox(TouchHintBox box)
 	{
+		box.SetupHintMessage();
 	}
 
 	/// <summary>The stage's event script: the AI asset of that name with its arguments.</summary>
