@@ -987,6 +987,15 @@ public class CharacterStatusCarrying : CharacterStatus
 	{
 		ObjectId = objectId;
 	}
+
+	/// <summary>The status taken off: the character lets the object go.</summary>
+	void OnDestroy()
+	{
+		if (character != null)
+		{
+			character.LoseCarryableObject(ObjectId, FoceIdleMotion, FoceDamage);
+		}
+	}
 }
 
 /// <summary>A rule of the stage that forbids something while it stands; breaking it shows its effect.</summary>
