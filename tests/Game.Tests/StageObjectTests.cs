@@ -125,6 +125,8 @@ public class StageObjectQuestFixture : IDisposable
 	public StageObjectQuestFixture()
 	{
 		Host.Start(Path.Combine(folder, "app"), StageObjectQuest.ServerData(Path.Combine(folder, "server"), string.Empty));
+		// The quest's second sub mission is the boxes' (the hint box tells of those left).
+		Singleton<GlobalDataManager>.I.m_CurrentQuest.sm2Id = 2;
 		StageObjectQuest.Start(Host);
 	}
 
@@ -176,9 +178,10 @@ public class StageObjectRuleTests : IClassFixture<StageObjectQuestFixture>
 		Assert.Contains(door.inGameDoor, stage.CurrentStage.doors);
 	}
 
-	// Only the user's character opens a box: a party member the AI drives does not.
+	// Only the user's character opens a box, a party member the AI drives does not; the hint box tells
+	// of the box left on the stage (its hint goes when he leaves it), and of nothing once it is opened.
 	[Fact]
-	public void BoxOpensToTheUsersCharacterOnly()
+	public void BoxOpensToTheUsersCharacterOnlyAndTheHintTellsOfIt()
 	{
 		TreasureBox box = StageObjectQuest.Find<TreasureBox>();
 		Player buddy = Singleton<InGameManager>.I.partyMembers[1];
@@ -186,9 +189,19 @@ public class StageObjectRuleTests : IClassFixture<StageObjectQuestFixture>
 		host.Execute("wait 0.2");
 		Assert.False(box.IsOpened);
 
+		TouchHintBox hintBox = StageObjectQuest.Find<TouchHintBox>();
+		StageObjectQuest.Touch(host, hintBox);
+		GameObject hint = GameObject.Find("logo_stagehint(Clone)");
+		Assert.True(hint.activeSelf);
+		Assert.True(hint.transform.FindChild("boxnotclear").gameObject.activeSelf);
+		Assert.False(hint.transform.FindChild("enemynotclear").gameObject.activeSelf);
+
 		StageObjectQuest.Touch(host, box);
 		Assert.True(box.IsOpened);
 		Assert.False(Singleton<InGameManager>.I.stages[2].treasureBoxs[0].isOpened);
+		Assert.True(hint == null);
+		StageObjectQuest.Touch(host, hintBox);
+		Assert.True(GameObject.Find("logo_stagehint(Clone)") == null);
 	}
 
 	// The capsule heals the one who touched it, once; the bell heals the whole party; the flower
