@@ -257,8 +257,8 @@ public partial class NetworkManager : Singleton<NetworkManager>
 	}
 
 	/// <summary>
-	/// Loads each asset from the resources by its path without the extension, one a frame; a
-	/// preload stops when SetPreload(false) is called. An asset that is not there sets
+	/// Loads each asset from the resources by its path without the extension (a preload one a
+	/// frame); a preload stops when SetPreload(false) is called. An asset that is not there sets
 	/// AssetNotFound on it and on the whole request.
 	/// </summary>
 	private IEnumerator LoadAssets(List<string> paths, Action<AssetsModel> onComplete, bool isPreload, bool isLoadingView)
@@ -273,12 +273,16 @@ public partial class NetworkManager : Singleton<NetworkManager>
 		var assets = new AssetsModel();
 		foreach (string path in paths)
 		{
-			yield return null;
+			// A preload takes a frame an asset; other loads read the resources at once, as a cached
+			// bundle is read (ResourceManager drops a load asked while another is running).
+			if (isPreload) yield return null;
 			if (isPreload && !m_IsPreload) break;
 
 			var asset = new AssetModel();
 			string ext = Path.GetExtension(path);
-			asset.asset = Resources.Load(ext.Length == 0 ? path : path.Substring(0, path.Length - ext.Length));
+			// A picture loads as a texture (its callers cast it so); any other file as its prefab or data.
+			bool picture = ext == ".png" || ext == ".jpg";
+			asset.asset = Resources.Load(ext.Length == 0 ? path : path.Substring(0, path.Length - ext.Length), picture ? typeof(Texture2D) : typeof(UnityEngine.Object));
 			if (asset.asset == null)
 			{
 				asset.Error = App.Network.Error.AssetNotFound;

@@ -76,6 +76,11 @@ public class StageManager : Singleton<StageManager>
 	protected override void Awake()
 	{
 		base.Awake();
+		// The field's camera is the 3D camera of the scene (damage numbers, touches are cast from it).
+		if (mainCamera != null && Singleton<CameraManager>.IsValid())
+		{
+			Singleton<CameraManager>.I.root3D = mainCamera.camera;
+		}
 		if (fieldRoot == null)
 		{
 			fieldRoot = new GameObject("FieldRoot");

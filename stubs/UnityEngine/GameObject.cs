@@ -162,8 +162,12 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			}
-			if (m_Placeholder) return GetComponent(type);
-			return null;
+			if (!m_Placeholder) return null;
+			// One the object holds, only inactive now, is not found (as in Unity); only a missing one is made.
+			foreach (Transform t in m_Transform.SelfAndDescendants())
+				foreach (Component c in t.m_GameObject.m_Components)
+					if (!c.m_Destroyed && type.IsInstanceOfType(c)) return null;
+			return GetComponent(type);
 		}
 
 		public T GetComponentInChildren<T>()
