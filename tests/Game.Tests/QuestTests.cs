@@ -33,6 +33,33 @@ public class QuestTests : IDisposable
 		Assert.Equal("quest-token", Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.qt);
 	}
 
+	// Job 2, the helpers: the helper list holds each helper the quest list brought (name, rank and
+	// comment) and the choice of none; with none chosen the quest starts with no helper.
+	[Fact]
+	public void HelperListOffersEachHelperAndNone()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/Button BG");
+		const string list = "UI_Area(Clone)/Anchor (Friend)/Window List/Friend List/";
+
+		string screen = host.Execute("screen");
+		Assert.Equal(3, Count(screen, "UI_FriendListItemQuest(Clone)"));
+		Assert.Equal("Tobias", GameHost.FindObject(list + "UI_FriendListItemQuest(Clone)#2/m_LabelName").GetComponent<UILabel>().text);
+		Assert.Equal("32", GameHost.FindObject(list + "UI_FriendListItemQuest(Clone)#2/m_LabelRank").GetComponent<UILabel>().text);
+		Assert.Equal("No helper", GameHost.FindObject(list + "UI_FriendListItemQuest(Clone)#3/m_LabelName").GetComponent<UILabel>().text);
+
+		host.Execute("call " + list + "UI_FriendListItemQuest(Clone)#3 OnButton Button");
+		host.Execute("tap UI_Area(Clone)/Anchor (Deck)/Window List/WindowListBG/Panel Front/Button (btn_challenge) Deck");
+		for (int i = 0; i < 10 && SceneManager.CurrentScene != SceneManager.Scene.InGame; i++)
+			host.Execute("wait 1");
+
+		Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
+		Assert.Null(Singleton<GlobalDataManager>.I.m_HelperInfo);
+	}
+
 	// Job 1: the world map from the area's world button: each open area drawn with its marks (cleared,
 	// new, locked), the closed and update-only ones as unknown marks that only tell so; the chosen
 	// area opens with its own quest list.
@@ -140,6 +167,24 @@ public class QuestTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
 		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentQuest.userUsedAutoBattleTimes);
 		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
+	}
+
+	// Job 3, the rule of the sweep button: a quest offers it from its second sub-mission cleared on,
+	// a sub-mission cleared completely counting as cleared (the second quest: one cleared halfway,
+	// one completely).
+	[Fact]
+	public void SweepButtonShowsFromTheSecondSubMissionCleared()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string quests = File.ReadAllText(Path.Combine(server, "ajax/quest/list.json"));
+		TestServer.Answer(server, "ajax/quest/list", System.Text.RegularExpressions.Regex.Replace(quests, "(\"sm2Id\": 10022,\\s*\"sm2Status\": )2", "${1}4"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+
+		Assert.NotNull(GameHost.FindObject("UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)1/UI_SweepQuest(Clone)"));
 	}
 
 	// Job 5, the rewards: past the result, the rewards of the sub-mission and the first clear, then
@@ -282,6 +327,130 @@ public class QuestTests : IDisposable
 
 		Assert.Equal(SceneManager.Scene.OutGame, SceneManager.CurrentScene);
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// Job 4, the challenges: a player who has played the arena (a PvP deck) opens its challenge list
+	// from the arena's top: the own rank and challenges left, and each opponent with its rank, marked
+	// green when above the player and red when below, its leader's title and the levels of its deck.
+	[Fact]
+	public void ChallengeListShowsTheOpponentsAroundTheOwnRank()
+	{
+		EnterArena();
+
+		host.Execute("call PVP_Select(Clone) OnButton \"Button (Challenge)\"");
+		host.Execute("wait 2");
+		string screen = host.Execute("screen");
+		Assert.Contains("selfRanking  UILabel.text=\"12\"", screen);
+		Assert.Contains("challengeNum  UILabel.text=\"5\"", screen);
+		Assert.Equal(2, Count(screen, "Challenge_list_item(Clone)"));
+		Challenge_List_Item first = GameHost.FindObject("Challenge_list(Clone)/grid/Challenge_list_item(Clone)").GetComponent<Challenge_List_Item>();
+		Assert.Equal("Rolf", first.name.text);
+		Assert.Equal("green_tra", first.m_RankingIcon.spriteName);
+		Assert.Equal("Rolf's leader", first.one_title.text);
+		Assert.Contains("m_RankingIcon  UISprite.spriteName=\"red_tra\"", screen);
+	}
+
+	// Job 4, the arena's rank rewards: the charts decode the rank reward tables shipped with the game
+	// (Shop/PvpRankReward.csv, Shop/PvpReward.csv), and the reward window shows the gold and souls of
+	// the bracket the player's rank falls in.
+	[Fact]
+	public void ArenaRewardWindowShowsTheBracketOfTheOwnRank()
+	{
+		EnterArena();
+
+		host.Execute("call PVP_Select(Clone) OnButton \"Button (Charts)\"");
+		host.Execute("wait 2");
+		host.Execute("call PVP_Charts(Clone) OnButton reward");
+		host.Execute("wait 1");
+
+		string screen = host.Execute("screen");
+		Assert.Contains("title  UILabel.text=\"Rank 12 reward\"", screen);
+		Assert.Contains("glodNum  UILabel.text=\"3000\"", screen);
+		Assert.Contains("soulNum  UILabel.text=\"2000\"", screen);
+	}
+
+	// Logs in as a player with a PvP deck and opens the arena from the area's top menu.
+	void EnterArena()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string register = File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json"));
+		TestServer.Answer(server, "ajax/regist/checkregister", register.Replace("\"pvp_deck\": []", "\"pvp_deck\": [ { \"ueid\": \"4001\", \"card_id\": \"1001\", \"weapon_id\": \"2001\", \"order_id\": 0 } ], \"pvp_extra_info\": { \"leadercard\": { \"ucId\": \"1001\", \"lsName\": \"Border Guard\" } }"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaTopMenu(Clone) OnClickArenaIcon");
+		host.Execute("wait 2");
+	}
+
+	// Job 5, the retire: a quest the stage's AI fails (its FailedQuest action) is retired on the
+	// server, the player's status taken from its answer, and the player is back on the area.
+	[Fact]
+	public void FailedQuestIsRetiredAndTheAreaOpens()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+
+		new AISystem.Actions.FailedQuest().OnEnter();
+		host.Execute("wait 3");
+
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(15, Singleton<GlobalDataManager>.I.m_Player.status.exp);
+	}
+
+	// Job 6, the explore: once explores are open the map offers its shortcut with the count of the
+	// explores completed (the quest list's explores with no time left), and it leads to the explore;
+	// a quest played on an explore ends on the explore's result (its answer brings the explore's
+	// rewards), which closes onto the explore.
+	[Fact]
+	public void ExploreShortcutCountsTheCompletedAndAnExploreQuestEndsOnItsResult()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string register = File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json"));
+		TestServer.Answer(server, "ajax/regist/checkregister", register.Replace("\"userId\": 1,", "\"userId\": 1, \"isExploreOpen\": true,"));
+		string complete = File.ReadAllText(Path.Combine(server, "ajax/quest/complete.json"));
+		TestServer.Answer(server, "ajax/quest/complete", complete.Replace("\"retRewards\": {", "\"retRewards\": { \"exploreRewards\": { \"exploreId\": 7, \"explorePoint\": 40, \"rewards\": [] },"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		Assert.Contains("Label Num  UILabel.text=\"1\"", host.Execute("screen"));
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button Explore");
+		host.Execute("wait 2");
+		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
+
+		host.Execute("call UI_Menu(Clone) OnButton \"Button (btn_bottom_quest)\"");
+		Play.StartQuest(host);
+		Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateResult(Singleton<StageManager>.I));
+		host.Execute("wait 3");
+		UI_ExploreResult result = GameHost.FindObject("UI_ExploreResult(Clone)").GetComponent<UI_ExploreResult>();
+		Assert.Equal(40, result.rewards.explorePoint);
+		host.Execute("call UI_ExploreResult(Clone) OnClickClose");
+		host.Execute("wait 3");
+		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// The daily bonus: a day's login bonus in the answer asked on opening the area shows its window
+	// as the map is entered, before the map's other notices; a tap closes it and the presents are
+	// counted from its answer.
+	[Fact]
+	public void DailyBonusWindowShowsOnEnteringTheMap()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/user/dailybonus", "{ \"error\": 0, \"result\": { \"presentNum\": 4, \"loginBonus\": { \"dayNumber\": 3, \"getLoginBonus\": { \"name\": \"Crystal x5\" } } } }");
+		host.Start(data, server);
+		Play.LogIn(host);
+		host.Execute("wait 2");
+
+		string screen = host.Execute("screen");
+		Assert.Contains("m_LabelDay  UILabel.text=\"3\"", screen);
+		Assert.Contains("m_LabelBonus  UILabel.text=\"Crystal x5\"", screen);
+		Assert.False(Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable());
+		host.Execute("tap UI_DailyBonus(Clone)");
+		host.Execute("wait 2");
+		Assert.Null(GameHost.FindObject("UI_DailyBonus(Clone)"));
+		Assert.Equal(4, Singleton<GlobalDataManager>.I.m_Player.status.presentNum);
+		Assert.True(Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable());
 	}
 
 	static int Count(string text, string part)
