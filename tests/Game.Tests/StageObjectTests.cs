@@ -34,16 +34,12 @@ public static class StageObjectQuest
 		});
 	}
 
-	// From the Host's start: logs in, asks for the quest as the area's start button does (the quest
-	// generated, the in-game scene) and waits until the stage plays.
+	// From the Host's start: logs in, starts the area's first quest and waits until the stage plays.
 	public static void Start(GameHost host)
 	{
 		Play.LogIn(host);
-		Singleton<NetworkManager>.I.Request<QuestGenerateModel.RequestSendForm, QuestGenerateModel>(QuestGenerateModel.addres, new QuestGenerateModel.RequestSendForm(), (QuestGenerateModel ret) => {
-			Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest = ret.result;
-			Singleton<OutGameManager>.I.ChangeScene(OutGameManager.Scene.GoToInGame, true);
-		});
-		for (int i = 0; i < 60 && !IsPlaying(); i++)
+		Play.StartQuest(host);
+		for (int i = 0; i < 30 && !IsPlaying(); i++)
 			host.Execute("wait 1");
 		Assert.True(IsPlaying());
 	}
@@ -124,9 +120,13 @@ public class StageObjectQuestFixture : IDisposable
 
 	public StageObjectQuestFixture()
 	{
-		Host.Start(Path.Combine(folder, "app"), StageObjectQuest.ServerData(Path.Combine(folder, "server"), string.Empty));
+		string server = StageObjectQuest.ServerData(Path.Combine(folder, "server"), string.Empty);
 		// The quest's second sub mission is the boxes' (the hint box tells of those left).
-		Singleton<GlobalDataManager>.I.m_CurrentQuest.sm2Id = 2;
+		string list = Path.Combine(server, "ajax", "quest", "list.json");
+		JObject answer = JObject.Parse(File.ReadAllText(list));
+		answer["result"]["quests"][0]["sm2Id"] = 2;
+		File.WriteAllText(list, answer.ToString());
+		Host.Start(Path.Combine(folder, "app"), server);
 		StageObjectQuest.Start(Host);
 	}
 
