@@ -1,0 +1,293 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The quests from the Host's start: the world map and its areas, an area's locations, quests and
+// helpers, the start of a quest, sweeps, point events and the results after a quest.
+public class QuestTests : IDisposable
+{
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "quest-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		Directory.Delete(data, true);
+	}
+
+	// Job 2: the chosen location's quest list, its first quest's helpers, the deck's start: the quest is
+	// generated for that quest, deck and helper, and the in-game scene loads.
+	[Fact]
+	public void StartingAQuestLoadsTheInGameScene()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+
+		Play.StartQuest(host);
+
+		Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
+		Assert.Equal(1001, Singleton<GlobalDataManager>.I.m_CurrentQuest.questId);
+		Assert.Equal("Mira", Singleton<GlobalDataManager>.I.m_HelperInfo.userInfo.name);
+		Assert.Equal("quest-token", Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.qt);
+	}
+
+	// Job 1: the world map from the area's world button: each open area drawn with its marks (cleared,
+	// new, locked), the closed and update-only ones as unknown marks that only tell so; the chosen
+	// area opens with its own quest list.
+	[Fact]
+	public void WorldMapMarksTheAreasAndOpensTheChosenOne()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string areas = File.ReadAllText(Path.Combine(server, "ajax/area/list.json")).Replace("\"areaId\": 2", "\"areaId\": 0").Replace("\"areaId\": 1,", "\"areaId\": 2,").Replace("\"areaId\": 0", "\"areaId\": 1");
+		TestServer.Answer(server, "ajax/area/list", areas);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button (btn_back) Map");
+		string world = host.Execute("screen");
+		Assert.Equal(4, Count(world, "UI_WorldArea(Clone)"));
+		Assert.Equal(2, Count(world, "UI_WorldAreaUnknown(Clone)"));
+		Assert.Contains("m_SpriteLock", world);
+		Assert.Contains("m_SpriteNew", world);
+		host.Execute("tap UI_World(Clone)/m_WorldAreaList/UI_WorldAreaUnknown(Clone)");
+		Assert.Equal("This area cannot be entered yet.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		host.Execute("tap UI_World(Clone)/m_WorldAreaList/UI_WorldArea(Clone)");
+		Play.ShowMap(host);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentArea.areaId);
+		Assert.Equal(6, Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Count);
+	}
+
+	// Job 2, the difficulty: a cleared area offers it; a tap on Normal saves Hard and opens the area
+	// again with its quests at Hard.
+	[Fact]
+	public void DifficultyButtonOpensTheAreaAgainAtHard()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/difficultButton/Normal");
+		Play.ShowMap(host);
+
+		Assert.Equal(AreaModel.Param.Difficulty.Hard, Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty);
+		Assert.Contains("UISprite.spriteName=\"icn_questsign_new_hard\"", host.Execute("screen"));
+		Assert.Contains(new QuestListSendParam { wid = 1, aid = 1, hard = 1 }, Singleton<GlobalDataManager>.I.questListModelCache.Keys);
+	}
+
+	// Job 2, the talks: a quest whose talk before it is unread is locked and says so; the talk played
+	// to its end is sent as read, its reward shown, and the quest opens to its helpers.
+	[Fact]
+	public void ReadTalkGivesItsRewardAndOpensItsQuest()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)1 OnButton");
+		const string list = "UI_Area(Clone)/Anchor (Location)/Window List/Quest List/";
+
+		host.Execute("tap " + list + "UI_QuestListItem(Clone)0/Button BG");
+		Assert.Equal("This quest is not open.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		host.Execute("tap " + list + "UI_QuestListTalkItem(Clone)0/Button BG");
+		Assert.Contains("Something stirs deep in the Old Forest.", host.Execute("screen"));
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		Assert.Equal("5", Singleton<OutGameManager>.I.Menu.AreaTalkReadReward.GetComponentInChildren<UILabel>().text);
+		Assert.Equal(1, Singleton<GlobalDataManager>.I.m_Player.status.presentNum);
+		host.Execute("call UI_Menu(Clone)/m_AreaTalkReadReward OnButton");
+
+		host.Execute("tap " + list + "UI_QuestListItem(Clone)0/Button BG");
+		Assert.Equal(1004, Singleton<GlobalDataManager>.I.m_CurrentQuest.questId);
+		Assert.Equal(UI_Area.Place.Friend, UI_Area.current_ui_area.CurrentPlace);
+	}
+
+	// Job 3: a quest with two sub-missions cleared or more offers its sweep (one with fewer does not);
+	// the sweep, paid with crystals for want of a ticket, shows its result with all it won, and its
+	// retry asks again and sweeps the quest once more.
+	[Fact]
+	public void SweepShowsItsResultAndRetries()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		const string list = "UI_Area(Clone)/Anchor (Location)/Window List/Quest List/";
+		Assert.Null(GameHost.FindObject(list + "UI_QuestListItem(Clone)1/UI_SweepQuest(Clone)"));
+
+		host.Execute("tap " + list + "UI_QuestListItem(Clone)0/UI_SweepQuest(Clone)/Button Sweep");
+		Assert.Contains("Label Cost  UILabel.text=\"10\"", host.Execute("screen"));
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+
+		string result = host.Execute("screen");
+		Assert.Contains("Label Exp  UILabel.text=\"120\"", result);
+		Assert.Contains("Label Gold  UILabel.text=\"300\"", result);
+		Assert.Contains("m_LabelNum  UILabel.text=\"x2\"", result);
+		Assert.Contains("m_LabelLove  UILabel.text=\"15/", result);
+		Assert.Equal(9, Singleton<GlobalDataManager>.I.m_Player.status.autoBattleTimes);
+
+		host.Execute("tap UI_Result(Clone)/Buttons/UI_SweepRetry(Clone)/Button Retry Sweep");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_CurrentQuest.userUsedAutoBattleTimes);
+		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
+	}
+
+	// Job 5, the rewards: past the result, the rewards of the sub-mission and the first clear, then
+	// the buildings the town opened, each screen closing on its OK; then the result closes.
+	[Fact]
+	public void ResultShowsItsRewardsThenTheBuildingsOpened()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		File.Copy(Path.Combine(server, "ajax/quest/complete.json"), Path.Combine(server, "ajax/quest/auto.json"), true);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/UI_SweepQuest(Clone)/Button Sweep");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		string rewards = host.Execute("screen");
+		Assert.Contains("m_LabelMessage  UILabel.text=\"Mission cleared! Reward received.\"", rewards);
+		Assert.Equal(2, Count(rewards, "m_LabelMessage  UILabel.text=\"First clear reward received.\""));
+		host.Execute("call UI_Result(Clone)/UI_ResultRewardDialog(Clone) OnButton \"Button OK\"");
+		string buildings = host.Execute("screen");
+		Assert.Contains("UILabel.text=\"The forge is open in your town.\"", buildings);
+		Assert.Contains("UILabel.text=\"The tavern is open in your town.\"", buildings);
+		host.Execute("call UI_Result(Clone)/UI_ResultOpenBuildingDialog(Clone) OnButton \"Button OK\"");
+
+		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
+	}
+
+	// Job 5, the area clear: once the area's last quest is done, the map plays the area's clear talk
+	// (kept as seen), shows the character it gives, and goes on to the world.
+	[Fact]
+	public void AreaClearTalkGivesItsCharacterAndGoesToTheWorld()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string list = File.ReadAllText(Path.Combine(server, "ajax/quest/list.json"))
+			.Replace("\"questStatus\": 2", "\"questStatus\": 4").Replace("\"questStatus\": 0", "\"questStatus\": 4")
+			.Replace("\"areaStatus\": 6,", "\"areaStatus\": 6, \"areaClear\": { \"areaTalkEventName\": \"talk_area_1_clear\", \"card\": { \"ucId\": \"9100\", \"cId\": 10500100, \"name\": \"Lyra\", \"modelId\": 10500100, \"rar\": 4, \"motionType\": 1 } },");
+		TestServer.Answer(server, "ajax/quest/list", list);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		Assert.Contains("The Forest Guardian has fallen.", host.Execute("screen"));
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("wait 2");
+		Assert.Contains("messageLabel  UILabel.text=\"Lyra joined your party!\"", host.Execute("screen"));
+		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsLocationTalk("talk_area_1_clear"));
+
+		host.Execute("call UI_AreaClear(Clone) OnButton");
+		host.Execute("wait 2");
+		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// Job 4: the point event's ranking from the guild's rank button: the total points ranking (each
+	// player's points and rank, the player's own row), the single rankings the server makes
+	// available, the guild ranking, the bonus groups of the total ranking; its activity button opens
+	// the event page, the first event's quests with the battles left, and the list of the events.
+	[Fact]
+	public void PointRankingsBonusesAndTheEventPage()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/guild/updateuserinfo", "{\"error\":0,\"result\":{\"id\":10,\"userId\":1,\"guildId\":1,\"position\":1}}");
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_Menu(Clone) OpenTopMenu");
+		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
+		host.Execute("wait 1");
+		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
+		host.Execute("wait 1");
+
+		string ranking = host.Execute("screen");
+		ranking = ranking.Substring(ranking.IndexOf("Total Rank"));
+		ranking = ranking.Substring(ranking.IndexOf("Grid"));
+		int erin = ranking.IndexOf("m_LabelName  UILabel.text=\"Erin\""), player = ranking.IndexOf("m_LabelName  UILabel.text=\"Player\""), ivo = ranking.IndexOf("m_LabelName  UILabel.text=\"Ivo\"");
+		Assert.True(0 < erin && erin < player && player < ivo);
+		Assert.Contains("m_LabelRankNum  UILabel.text=\"1500\"", ranking);
+		Assert.Equal(2, Singleton<GlobalDataManager>.I.m_Player.userPointInfos.pointInfos[Refer.RankListType.PERSONAL_POINT].pointRank);
+		host.Execute("tap UI_Point(Clone)/Total Rank/Button (View Total Points Bonus)");
+		string bonus = host.Execute("screen");
+		Assert.Equal(2, Count(bonus, "UI_Point_BonusGroup(Clone)"));
+		Assert.Contains("m_LabelName  UILabel.text=\"Ranks 2 to 5\"", bonus);
+		Assert.Contains("m_IconNum  UILabel.text=\"x30\"", bonus);
+
+		host.Execute("tap UI_Point(Clone)/Tabs/Rank Single Points/Off");
+		Assert.Equal(2, GameHost.FindObject("UI_Point(Clone)/Single Rank/List").GetComponentsInChildren<UI_Point_SingleRankItem>().Length);
+		host.Execute("tap UI_Point(Clone)/Tabs/Rank Guild Points/Off");
+		Assert.Equal(3, GameHost.FindObject("UI_Point(Clone)/Guild Rank/Scroll/Grid").GetComponentsInChildren<UI_Point_GuildItem>().Length);
+
+		host.Execute("tap UI_Point(Clone)/Button (Point Activity)");
+		host.Execute("wait 2");
+		Assert.Equal(OutGameManager.Scene.PointEvent, Singleton<OutGameManager>.I.GetCurrentScene());
+		string page = host.Execute("screen");
+		Assert.Contains("timesLabel  UILabel.text=\"Event quests left: 2\"", page);
+		Assert.Contains("m_LabelName  UILabel.text=\"The Serpent's Lair\"", page);
+		Assert.Contains("m_LabelName  UILabel.text=\"The Serpent Awakens\"", page);
+		host.Execute("tap UI_PointEvent(Clone)/Anchor (Location)/Window List/Window List BG/Panel Front/Button (btn_back) Location");
+		Assert.Equal(2, Count(host.Execute("screen"), "UI_EventLocationListItem(Clone)"));
+	}
+
+	// Job 4 and 5, a point event quest's result: the event page's quest started (as a guild event),
+	// cleared (the stage's clear, which the battle brings, is stood in for by its result state), its
+	// result counts up the points, a bonus card is chosen, then the rewards and the buildings, and
+	// the player is back on the area.
+	[Fact]
+	public void PointQuestResultCountsItsPointsAndItsBonusCard()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/guild/updateuserinfo", "{\"error\":0,\"result\":{\"id\":10,\"userId\":1,\"guildId\":1,\"position\":1}}");
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_Menu(Clone) OpenTopMenu");
+		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
+		host.Execute("wait 1");
+		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (quest)\"");
+		host.Execute("wait 2");
+		host.Execute("tap UI_PointEvent(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/Button BG");
+		host.Execute("call UI_PointEvent(Clone)/Anchor (Friend)/Window List/Friend List/UI_FriendListItemQuest(Clone) OnButton Button");
+		host.Execute("tap UI_PointEvent(Clone)/Anchor (Deck)/Window List/WindowListBG/Panel Front/Button (btn_challenge) Deck");
+		host.Execute("wait 2");
+		Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
+		Assert.True(Singleton<GlobalDataManager>.I.m_CommonSaveData.isLastPointQuestEvent);
+
+		Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateResult(Singleton<StageManager>.I));
+		host.Execute("wait 3");
+		Assert.Contains("m_LabelPoint  UILabel.text=\"1200\"", host.Execute("screen"));
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		host.Execute("tap UI_Result(Clone)/UI_ResultBonusExt(Clone)/Cards/Card 2/Sprite Card Back");
+		string bonus = host.Execute("screen");
+		Assert.Contains("Label Hint  UILabel.text=\"The bonus card doubles your points!\"", bonus);
+		Assert.Contains("Label Info  UILabel.text=\"Points x2\nfor this quest\"", bonus);
+		host.Execute("tap UI_Result(Clone)/UI_ResultBonusExt(Clone)/Button Result Next");
+		host.Execute("call UI_Result(Clone)/UI_ResultRewardDialog(Clone) OnButton \"Button OK\"");
+		host.Execute("call UI_Result(Clone)/UI_ResultOpenBuildingDialog(Clone) OnButton \"Button OK\"");
+		host.Execute("wait 3");
+
+		Assert.Equal(SceneManager.Scene.OutGame, SceneManager.CurrentScene);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	static int Count(string text, string part)
+	{
+		int n = 0;
+		for (int i = text.IndexOf(part); i >= 0; i = text.IndexOf(part, i + part.Length)) n++;
+		return n;
+	}
+}
