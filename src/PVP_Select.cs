@@ -20,6 +20,19 @@ public class PVP_Select : FeatureBase
 	void Start ()
 	{
 		m_Anchor.uiCamera = Singleton<UIManager>.I.UICamera.camera;
+		// Back from the arena's party or a fight, the challenges show again; back from the ranking's
+		// party, the ranking.
+		if(Challenge_List.isEnterPvpDeck || Challenge_List.isEnterPvpFight)
+		{
+			Challenge_List.isEnterPvpDeck = Challenge_List.isEnterPvpFight = false;
+			showChallengeList(UI_PvP.ui_area);
+			gameObject.SetActive(false);
+		}
+		else if(PVP_Charts.isEnterPvpchartsdeck)
+		{
+			showPvpCharts(UI_PvP.ui_area);
+			gameObject.SetActive(false);
+		}
 	}
 
 	void OnEnable()

@@ -282,6 +282,13 @@ public partial class UI_Area : UIController
 															//レジャーランドバナー表示
 															m_MapInfo.m_rechargeBanner.SetEnable(true);
 														}
+
+														// The arena asked for (its icon, or a return from its party or fight) opens on the map.
+														if (Singleton<GlobalDataManager>.I.m_Environment.autoOpenPvp || Challenge_List.isEnterPvpDeck || Challenge_List.isEnterPvpFight || PVP_Charts.isEnterPvpchartsdeck)
+														{
+															Singleton<GlobalDataManager>.I.m_Environment.autoOpenPvp = true;
+															PVPShow(true);
+														}
 													});
 												});
 											});
