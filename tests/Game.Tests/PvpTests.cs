@@ -1,0 +1,221 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// The arena from the Host's start: login, the map's top menu arena icon, then its screens, on the
+// stand-in server's player (rank 12, a PvP party of two, three battles left) and its three opponents,
+// four ranked players and three fights of history.
+public class PvpTests : IDisposable
+{
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "pvp-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		// Statics outlive the host in this process: the returns to the arena a later area would take.
+		Challenge_List.isEnterPvpDeck = Challenge_List.isEnterPvpFight = PVP_Charts.isEnterPvpchartsdeck = false;
+		Directory.Delete(data, true);
+	}
+
+	static PlayerModel.Param Player
+	{
+		get { return Singleton<GlobalDataManager>.I.m_Player; }
+	}
+
+	static string DialogText
+	{
+		get
+		{
+			UI_Dialog dialog = Singleton<UIManager>.I.CommonUI.CurrentDialog;
+			return dialog != null && dialog.gameObject.activeInHierarchy ? dialog.LabelBody.text : null;
+		}
+	}
+
+	static string Label(string path)
+	{
+		return GameHost.FindObject(path).GetComponent<UILabel>().text;
+	}
+
+	string Do(string command)
+	{
+		string output = host.Execute(command);
+		Assert.DoesNotContain("no object", output);
+		return output;
+	}
+
+	// The stand-in server's player as one who has been to the arena (whose arena icon is open): the login
+	// answers a PvP party of two (the leader and Ann) and its leader skill.
+	string ArenaServer()
+	{
+		string server = Path.Combine(data, "server");
+		if (!Directory.Exists(server)) TestServer.Copy(server);
+		string file = Path.Combine(server, "ajax", "regist", "checkregister.json");
+		File.WriteAllText(file, File.ReadAllText(file).Replace("\"pvp_deck\": []", "\"pvp_deck\": ["
+			+ "{\"ueid\": \"4001\", \"card_id\": \"1001\", \"weapon_id\": \"2001\", \"order_id\": 0},"
+			+ "{\"ueid\": \"4002\", \"card_id\": \"1002\", \"weapon_id\": \"2002\", \"order_id\": 1}],"
+			+ "\"pvp_extra_info\": {\"leadercard\": {\"ucId\": \"1001\", \"lsId\": 1, \"lsName\": \"Border Guard\", \"lsDesc\": \"The party's defence rises by 10%.\"}}"));
+		return server;
+	}
+
+	// Logs in, waits for the map and taps the arena icon of the map's top menu: the arena's menu.
+	void OpenArena(string server = null)
+	{
+		host.Start(data, server ?? ArenaServer());
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		Do("call UI_AreaTopMenu(Clone)/m_IconPanel/UI_AreaTopMenuIcon(Clone) OnButton x");
+		Do("wait 2");
+	}
+
+	void OpenChallenges(string server = null)
+	{
+		OpenArena(server);
+		Do("call PVP_Select(Clone) OnButton \"Button (Challenge)\"");
+		Do("wait 2");
+	}
+
+	// A server whose arena info answers the player's status with one number changed.
+	string ServerWithStatus(string field, int value)
+	{
+		string server = ArenaServer();
+		string file = Path.Combine(server, "ajax", "pvp", "getinfo.json");
+		File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"" + field + "\": \\d+", "\"" + field + "\": " + value));
+		return server;
+	}
+
+	// Job 1: the challenge list's deck button opens the PvP party in the inn; a third character is
+	// dragged into it and the party is sent (updatedeck); the inn's top shows again.
+	[Fact]
+	public void PvpPartyIsEditedAndSent()
+	{
+		OpenChallenges();
+		Assert.Equal("3", Label("Challenge_list(Clone)/challengeNum"));
+		Do("call Challenge_list(Clone) OnButton deckChange");
+		Do("wait 3");
+		Assert.Equal(OutGameManager.Scene.Pvpdeck, Singleton<OutGameManager>.I.GetCurrentScene());
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (Pvp CardEdit) Inn\"");
+		Do("wait 3");
+		Do("drag UI_UnitEditList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone) UI_UnitEditList(Clone)/Slots/Slot2/Empty2");
+		Do("call UI_UnitEditList(Clone) OnButtonEvent \"Button Decide\"");
+		Do("wait 3");
+
+		Assert.Equal(3, Player.pvp_deck.HandUnits.Count);
+		Assert.Equal(new[] { "1001", "1002" }, Player.pvp_deck.HandUnits.Take(2).Select(u => u.ucId));
+		Assert.Equal("Border Guard", Player.pvp_extra_info.leadercard.lsName);
+		Assert.Contains("m_PlaceInnTop", Do("screen"));
+		Assert.Equal(3, Player.decks[0].HandUnits.Count);
+
+		Do("call UI_Inn(Clone) OnButton backbutton");
+		Do("wait 5");
+		Assert.Equal("Kaito", Label("Challenge_list(Clone)/grid/Challenge_list_item(Clone)/name"));
+		Assert.Null(GameHost.FindObject("PVP_Select(Clone)"));
+	}
+
+	// Job 4: the ranking lists its players by rank (medals for the first three, the player's own row
+	// among them); a row opens its rank detail with the party's levels.
+	[Fact]
+	public void ChartsListTheRankingAndARowsDetail()
+	{
+		OpenArena();
+		Do("call PVP_Select(Clone) OnButton \"Button (Charts)\"");
+		Do("wait 2");
+		Transform grid = GameHost.FindObject("PVP_Charts(Clone)/grid").transform;
+		Assert.Equal(new[] { "Aurelia", "Dorian", "Falk", "Player" },
+			Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponent<PVP_Charts_Item>().name.text));
+		Assert.Equal("rank_2", grid.GetChild(1).GetComponent<PVP_Charts_Item>().priorityRanking.spriteName);
+		Assert.Equal("12", Label("PVP_Charts(Clone)/m_CurrrentRankingNum"));
+		Assert.Equal("Border Knight", Label("PVP_Charts(Clone)/selfWeaponType"));
+
+		Do("tap PVP_Charts(Clone)/grid/PVP_charts_item(Clone)#2");
+		Do("wait 2");
+		const string detail = "UI_PVP_RankDetail(Clone)/Item/";
+		Assert.Equal("Dorian", Label(detail + "PVP_charts_item/name"));
+		Assert.Equal("Archer", Label(detail + "PVP_charts_item/weapon"));
+		Assert.Equal("38", Label(detail + "deck/Lv0"));
+		Assert.Equal("30", Label(detail + "deck/Lv1"));
+		Assert.NotNull(GameHost.FindObject(detail + "deck/fake3"));
+		Assert.Null(GameHost.FindObject(detail + "deck/fake1"));
+	}
+
+	// Job 3: the ranking's reward button: the reward of the player's rank bracket (11 to 50) from the
+	// reward tables: gold, soul and arena points.
+	[Fact]
+	public void RewardAlertShowsTheRankBracketsReward()
+	{
+		OpenArena();
+		Do("call PVP_Select(Clone) OnButton \"Button (Charts)\"");
+		Do("wait 2");
+		Do("call PVP_Charts(Clone) OnButton reward");
+		Do("wait 1");
+
+		const string alert = "PVP_Reward_Alert(Clone)/rewardbg/";
+		Assert.Equal("Rank 12 reward", Label(alert + "title"));
+		Assert.Equal("10000", Label(alert + "glodNum"));
+		Assert.Equal("3000", Label(alert + "soulNum"));
+		Assert.Equal("x100", Label(alert + "reward/Reward 1/UI_PvpRewardNumLabel(Clone)"));
+		Assert.Equal("Rewards are sent daily at 22:00.", Label(alert + "ggLabel"));
+	}
+
+	// Job 4: the history: its fights by date (a rank won, a rank lost to a challenger, a lost
+	// challenge); the challenger's revenge button shows that player's party.
+	[Fact]
+	public void HistoryListsTheFightsAndAChallengersCharacter()
+	{
+		OpenArena();
+		Do("call PVP_Select(Clone) OnButton history");
+		Do("wait 2");
+		Assert.Equal("Rank up", Label("UI_PVP_History(Clone)/HistoryItem(Clone)/m_cResult"));
+		Assert.Equal("Rank down", Label("UI_PVP_History(Clone)/HistoryItem(Clone)#2/m_cResult"));
+		Assert.Equal("Rank kept", Label("UI_PVP_History(Clone)/HistoryItem(Clone)#3/m_cResult"));
+		Assert.Equal("Mir...", Label("UI_PVP_History(Clone)/HistoryItem(Clone)#2/m_cName"));
+		Assert.Null(GameHost.FindObject("UI_PVP_History(Clone)/HistoryItem(Clone)/btn"));
+
+		Do("call UI_PVP_History(Clone)/HistoryItem(Clone)#2 OnButton btn");
+		Do("wait 2");
+		Assert.Equal("Mireille", Label("UI_PVP_History(Clone)/UnitInfo/m_cName"));
+		Assert.Equal("25", Label("UI_PVP_History(Clone)/UnitInfo/m_cLv"));
+		Assert.Equal("11", Label("UI_PVP_History(Clone)/UnitInfo/m_cRank"));
+	}
+
+	// Job 3: during the cool-down the list counts it down; a challenge asks to buy it off (buyfight)
+	// and then shows the opponents.
+	[Fact]
+	public void CoolDownIsBoughtOffBeforeAChallenge()
+	{
+		OpenChallenges(ServerWithStatus("pvp_interval", 300));
+		TimeSpan shown = TimeSpan.Parse(Label("Challenge_list(Clone)/challengeTime"));
+		Do("wait 10");
+		Assert.Equal(shown - TimeSpan.FromSeconds(10), TimeSpan.Parse(Label("Challenge_list(Clone)/challengeTime")));
+		Assert.NotNull(GameHost.FindObject("Challenge_list(Clone)/reset_time_btn"));
+
+		Do("tap Challenge_list(Clone)/grid/Challenge_list_item(Clone)");
+		Assert.Equal("Buy more battles for 10 crystals?", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 2");
+
+		Assert.Equal(90, Player.status.crystal);
+		Assert.Equal("Kaito", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
+		Assert.Equal("Storm Call", Label("PVP_ShowStart(Clone)/opp_skillName"));
+	}
+
+	// Job 3: with no battles left, a challenge offers a recovery for crystals (recoverpoint).
+	[Fact]
+	public void NoBattlesLeftOffersARecovery()
+	{
+		OpenChallenges(ServerWithStatus("pvp_challenge_time", 0));
+		Assert.NotNull(GameHost.FindObject("Challenge_list(Clone)/by_pvp_btn"));
+
+		Do("tap Challenge_list(Clone)/grid/Challenge_list_item(Clone)#2");
+		Assert.Equal("Recover 1 battle for 20 crystals? (2 recoveries left today)", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 2");
+
+		Assert.Equal(1, PVP_Select.change_list.challenge_Time);
+		Assert.Equal(80, Player.status.crystal);
+		Assert.Equal("Mireille", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
+	}
+}
