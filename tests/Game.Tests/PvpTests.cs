@@ -218,4 +218,35 @@ public class PvpTests : IDisposable
 		Assert.Equal(80, Player.status.crystal);
 		Assert.Equal("Mireille", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
 	}
+
+	// The extra menu's arena icon opens the area again, whose map entry opens the arena's menu.
+	[Fact]
+	public void ExtraMenuArenaIconOpensTheArenaOnTheMap()
+	{
+		host.Start(data, ArenaServer());
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		Do("call UI_ExtraMenu(Clone) OnClickPvpIcon");
+		for (int i = 0; i < 30 && GameHost.FindObject("PVP_Select(Clone)") == null; i++)
+			Do("wait 1");
+
+		Assert.NotNull(GameHost.FindObject("PVP_Select(Clone)"));
+		Assert.False(Singleton<GlobalDataManager>.I.m_Environment.autoOpenPvp);
+	}
+
+	// A revenge whose time has passed: the server's error shows its notice and no party.
+	[Fact]
+	public void ExpiredRevengeShowsItsNoticeAndNoParty()
+	{
+		string server = ArenaServer();
+		TestServer.Answer(server, "ajax/pvp/getrevengeinfo", "{\"error\":6,\"result\":{}}");
+		OpenArena(server);
+		Do("call PVP_Select(Clone) OnButton history");
+		Do("wait 2");
+		Do("call UI_PVP_History(Clone)/HistoryItem(Clone)#2 OnButton btn");
+		Do("wait 1");
+
+		Assert.Equal("The time for revenge has passed.", DialogText);
+		Assert.Null(GameHost.FindObject("UI_PVP_History(Clone)/UnitInfo"));
+	}
 }
