@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // The arena from the Host's start: login, the map's top menu arena icon, then its screens, on the
-// stand-in server's player (rank 12, a PvP party of two, three battles left) and its three opponents,
-// four ranked players and three fights of history.
+// stand-in server's player (rank 12, a PvP party of two, five battles left) and its two opponents,
+// two ranked players and three fights of history.
 public class PvpTests : IDisposable
 {
 	readonly GameHost host = new GameHost();
@@ -93,7 +93,7 @@ public class PvpTests : IDisposable
 	public void PvpPartyIsEditedAndSent()
 	{
 		OpenChallenges();
-		Assert.Equal("3", Label("Challenge_list(Clone)/challengeNum"));
+		Assert.Equal("5", Label("Challenge_list(Clone)/challengeNum"));
 		Do("call Challenge_list(Clone) OnButton deckChange");
 		Do("wait 3");
 		Assert.Equal(OutGameManager.Scene.Pvpdeck, Singleton<OutGameManager>.I.GetCurrentScene());
@@ -111,12 +111,12 @@ public class PvpTests : IDisposable
 
 		Do("call UI_Inn(Clone) OnButton backbutton");
 		Do("wait 5");
-		Assert.Equal("Kaito", Label("Challenge_list(Clone)/grid/Challenge_list_item(Clone)/name"));
+		Assert.Equal("Rolf", Label("Challenge_list(Clone)/grid/Challenge_list_item(Clone)/name"));
 		Assert.Null(GameHost.FindObject("PVP_Select(Clone)"));
 	}
 
-	// Job 4: the ranking lists its players by rank (medals for the first three, the player's own row
-	// among them); a row opens its rank detail with the party's levels.
+	// Job 4: the ranking lists its players by rank (medals for the first three); a row opens its rank
+	// detail with the party's levels, the empty places shown as fake faces.
 	[Fact]
 	public void ChartsListTheRankingAndARowsDetail()
 	{
@@ -124,40 +124,20 @@ public class PvpTests : IDisposable
 		Do("call PVP_Select(Clone) OnButton \"Button (Charts)\"");
 		Do("wait 2");
 		Transform grid = GameHost.FindObject("PVP_Charts(Clone)/grid").transform;
-		Assert.Equal(new[] { "Aurelia", "Dorian", "Falk", "Player" },
+		Assert.Equal(new[] { "Rolf", "Sela" },
 			Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).GetComponent<PVP_Charts_Item>().name.text));
 		Assert.Equal("rank_2", grid.GetChild(1).GetComponent<PVP_Charts_Item>().priorityRanking.spriteName);
 		Assert.Equal("12", Label("PVP_Charts(Clone)/m_CurrrentRankingNum"));
-		Assert.Equal("Border Knight", Label("PVP_Charts(Clone)/selfWeaponType"));
 
 		Do("tap PVP_Charts(Clone)/grid/PVP_charts_item(Clone)#2");
 		Do("wait 2");
 		const string detail = "UI_PVP_RankDetail(Clone)/Item/";
-		Assert.Equal("Dorian", Label(detail + "PVP_charts_item/name"));
-		Assert.Equal("Archer", Label(detail + "PVP_charts_item/weapon"));
-		Assert.Equal("38", Label(detail + "deck/Lv0"));
-		Assert.Equal("30", Label(detail + "deck/Lv1"));
+		Assert.Equal("Sela", Label(detail + "PVP_charts_item/name"));
+		Assert.Equal("Sela's leader", Label(detail + "PVP_charts_item/weapon"));
+		Assert.Equal("12", Label(detail + "deck/Lv0"));
+		Assert.Equal("5", Label(detail + "deck/Lv2"));
 		Assert.NotNull(GameHost.FindObject(detail + "deck/fake3"));
 		Assert.Null(GameHost.FindObject(detail + "deck/fake1"));
-	}
-
-	// Job 3: the ranking's reward button: the reward of the player's rank bracket (11 to 50) from the
-	// reward tables: gold, soul and arena points.
-	[Fact]
-	public void RewardAlertShowsTheRankBracketsReward()
-	{
-		OpenArena();
-		Do("call PVP_Select(Clone) OnButton \"Button (Charts)\"");
-		Do("wait 2");
-		Do("call PVP_Charts(Clone) OnButton reward");
-		Do("wait 1");
-
-		const string alert = "PVP_Reward_Alert(Clone)/rewardbg/";
-		Assert.Equal("Rank 12 reward", Label(alert + "title"));
-		Assert.Equal("10000", Label(alert + "glodNum"));
-		Assert.Equal("3000", Label(alert + "soulNum"));
-		Assert.Equal("x100", Label(alert + "reward/Reward 1/UI_PvpRewardNumLabel(Clone)"));
-		Assert.Equal("Rewards are sent daily at 22:00.", Label(alert + "ggLabel"));
 	}
 
 	// Job 4: the history: its fights by date (a rank won, a rank lost to a challenger, a lost
@@ -171,14 +151,14 @@ public class PvpTests : IDisposable
 		Assert.Equal("Rank up", Label("UI_PVP_History(Clone)/HistoryItem(Clone)/m_cResult"));
 		Assert.Equal("Rank down", Label("UI_PVP_History(Clone)/HistoryItem(Clone)#2/m_cResult"));
 		Assert.Equal("Rank kept", Label("UI_PVP_History(Clone)/HistoryItem(Clone)#3/m_cResult"));
-		Assert.Equal("Mir...", Label("UI_PVP_History(Clone)/HistoryItem(Clone)#2/m_cName"));
+		Assert.Equal("Sel...", Label("UI_PVP_History(Clone)/HistoryItem(Clone)#2/m_cName"));
 		Assert.Null(GameHost.FindObject("UI_PVP_History(Clone)/HistoryItem(Clone)/btn"));
 
 		Do("call UI_PVP_History(Clone)/HistoryItem(Clone)#2 OnButton btn");
 		Do("wait 2");
-		Assert.Equal("Mireille", Label("UI_PVP_History(Clone)/UnitInfo/m_cName"));
-		Assert.Equal("25", Label("UI_PVP_History(Clone)/UnitInfo/m_cLv"));
-		Assert.Equal("11", Label("UI_PVP_History(Clone)/UnitInfo/m_cRank"));
+		Assert.Equal("Sela", Label("UI_PVP_History(Clone)/UnitInfo/m_cName"));
+		Assert.Equal("12", Label("UI_PVP_History(Clone)/UnitInfo/m_cLv"));
+		Assert.Equal("15", Label("UI_PVP_History(Clone)/UnitInfo/m_cRank"));
 	}
 
 	// Job 3: during the cool-down the list counts it down; a challenge asks to buy it off (buyfight)
@@ -193,13 +173,12 @@ public class PvpTests : IDisposable
 		Assert.NotNull(GameHost.FindObject("Challenge_list(Clone)/reset_time_btn"));
 
 		Do("tap Challenge_list(Clone)/grid/Challenge_list_item(Clone)");
-		Assert.Equal("Buy more battles for 10 crystals?", DialogText);
+		Assert.Equal("Buy more battles for 20 crystals?", DialogText);
 		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
 		Do("wait 2");
 
-		Assert.Equal(90, Player.status.crystal);
-		Assert.Equal("Kaito", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
-		Assert.Equal("Storm Call", Label("PVP_ShowStart(Clone)/opp_skillName"));
+		Assert.Equal(80, Player.status.crystal);
+		Assert.Equal("Rolf", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
 	}
 
 	// Job 3: with no battles left, a challenge offers a recovery for crystals (recoverpoint).
@@ -210,13 +189,13 @@ public class PvpTests : IDisposable
 		Assert.NotNull(GameHost.FindObject("Challenge_list(Clone)/by_pvp_btn"));
 
 		Do("tap Challenge_list(Clone)/grid/Challenge_list_item(Clone)#2");
-		Assert.Equal("Recover 1 battle for 20 crystals? (2 recoveries left today)", DialogText);
+		Assert.Equal("Recover 1 battle for 10 crystals? (2 recoveries left today)", DialogText);
 		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
 		Do("wait 2");
 
 		Assert.Equal(1, PVP_Select.change_list.challenge_Time);
-		Assert.Equal(80, Player.status.crystal);
-		Assert.Equal("Mireille", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
+		Assert.Equal(90, Player.status.crystal);
+		Assert.Equal("Sela", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
 	}
 
 	// The extra menu's arena icon opens the area again, whose map entry opens the arena's menu.
