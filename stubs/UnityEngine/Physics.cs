@@ -306,8 +306,7 @@ namespace UnityEngine
 			transform.position += motion;
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
 			collisionFlags = Physics.PushOut(this);
-			// Standing on what it was pushed up by, or not rising (as on a field with no collider).
-			isGrounded = (collisionFlags & CollisionFlags.Below) != 0 || motion.y <= 0f;
+			isGrounded = (collisionFlags & CollisionFlags.Below) != 0;
 			return collisionFlags;
 		}
 
