@@ -322,16 +322,17 @@ namespace UnityEngine.Internal
 		}
 
 		// Runs frames until no request is in flight, no script waits to Start, no Destroy is pending and no
-		// coroutine is due within `horizon` simulated seconds; at most `cap` simulated seconds. True if idle.
+		// coroutine is due within `horizon` simulated seconds; at most `cap` unscaled seconds. True if idle.
 		public static bool RunUntilIdle(float cap = 20f, float horizon = 3f)
 		{
-			float end = Time.s_Time + cap;
+			// Capped by unscaled time: while the game stops its time scale (a dialog's pause), it stands still.
+			float end = Time.s_UnscaledTime + cap;
 			do
 			{
 				Step();
 				if (IsIdle(horizon)) return true;
 			}
-			while (Time.s_Time < end);
+			while (Time.s_UnscaledTime < end);
 			return false;
 		}
 
