@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using AISystem;
 using AISystem.AI;
 using AISystem.Actions;
@@ -7,8 +9,64 @@ using Xunit;
 
 // The AI the stage's characters act by (AISystem): a state's actions run in turn, and a transition is
 // taken only once its conditions hold, evaluated each frame on the AI's own parameters.
-public class BattleTests
+public class BattleTests : IDisposable
 {
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "battle-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		if (Directory.Exists(data)) Directory.Delete(data, true);
+	}
+
+	// Job 5, the clear: a quest started from the area plays; the party (its AI members) beats the
+	// stage's monsters, the mission script (all enemies) clears the stage, the clear's logo and fade
+	// lead to the quest's result screen, and past it the player is back on the area.
+	[Fact]
+	public void QuestPlaysToItsClearAndTheResult()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+
+		for (int i = 0; i < 30 && !(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateResult); i++)
+			host.Execute("wait 1");
+		host.Execute("wait 2");
+		Assert.Contains("Label Exp  UILabel.text=\"120\"", host.Execute("screen"));
+
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		host.Execute("call UI_Result(Clone)/UI_ResultRewardDialog(Clone) OnButton \"Button OK\"");
+		host.Execute("call UI_Result(Clone)/UI_ResultOpenBuildingDialog(Clone) OnButton \"Button OK\"");
+		host.Execute("wait 3");
+		Assert.Equal(SceneManager.Scene.OutGame, SceneManager.CurrentScene);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// Job 5, the failure: against monsters too strong, the whole party falls; the stage offers a
+	// continue (time stopped under the dialog); refused, the stage fails, the quest is retired and the
+	// player is back on the area.
+	[Fact]
+	public void WipedPartyIsOfferedAContinueAndRefusedItRetires()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/quest/generate", File.ReadAllText(Path.Combine(server, "ajax/quest/generate.json")).Replace("\"atk\": 20", "\"atk\": 100000").Replace("\"hp\": 60", "\"hp\": 100000"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+
+		for (int i = 0; i < 20 && !(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateContinue); i++)
+			host.Execute("wait 1");
+		Assert.Equal("Your party has fallen. Continue?", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		Assert.Equal(0f, Time.timeScale);
+
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+		host.Execute("wait 2");
+		Assert.Equal(SceneManager.Scene.OutGame, SceneManager.CurrentScene);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	[Fact]
 	public void AiTakesItsTransitionOnlyOnceItsConditionHolds()
 	{
