@@ -47,7 +47,10 @@ public class Weapon
 		SetupModel(sourceParam.wId);
 	}
 
-	/// <summary>The weapon's model (and a second one for the other hand, where the kind holds two).</summary>
+	/// <summary>
+	/// The weapon's model and, where the kind is held in both hands, its second: a glove's is the
+	/// same model again (mirrored by its holder), a double sword's the sub model.
+	/// </summary>
 	public void SetupModel(int id)
 	{
 		CleanupModel();
@@ -64,8 +67,6 @@ public class Weapon
 		Refer.WeaponType kind = (Refer.WeaponType)(id / 10000 % 10);
 		if (kind == Refer.WeaponType.Glove || kind == Refer.WeaponType.DoubleSword)
 		{
-			// Only a double sword has a second model of its own ("_sub", the one the loaders fetch);
-			// a glove's left hand wears a second one of the same model.
 			model2 = LoadModel(WeaponModel.GetModelPath(id, kind == Refer.WeaponType.DoubleSword));
 			if (model2 != null)
 			{

@@ -106,7 +106,7 @@ namespace UnityEngine.Internal
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(go, c);
-			if (go.m_Placeholder) Placeholder.Fill(c, noLinks);
+			if (go.m_Placeholder) Placeholder.Fill(c, null, noLinks);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null && IsLive(go)) Activate(mb);
 			return c;

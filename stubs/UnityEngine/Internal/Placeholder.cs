@@ -71,19 +71,14 @@ namespace UnityEngine.Internal
 		}
 
 		// leave: fields the prefab holds empty (a view's null), which stay so.
-		internal static void Fill(Component c, ICollection<string> leave = null)
-		{
-			Fill(c, false, leave);
-		}
-
 		// noLinks: a script the game's code adds to a live object, whose links to other objects stay
 		// null as Unity's AddComponent leaves them (its other fields are filled).
-		internal static void Fill(Component c, bool noLinks, ICollection<string> leave = null)
+		internal static void Fill(Component c, ICollection<string> leave = null, bool noLinks = false)
 		{
 			GameObject go = c.m_GameObject;
 			bool standIn = c.GetType().Assembly == typeof(Object).Assembly;
 			if (go.m_FillDepth >= MaxFillDepth || standIn && !(c is MonoBehaviour)) return;
-			FillFields(c, c.GetType(), go, 0, standIn, noLinks, leave);
+			FillFields(c, c.GetType(), go, 0, standIn, leave, noLinks);
 		}
 
 		static bool IsLink(Type t)
@@ -93,14 +88,14 @@ namespace UnityEngine.Internal
 			return IsObjectType(t);
 		}
 
-		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly, bool noLinks = false, ICollection<string> leave = null)
+		static void FillFields(object target, Type type, GameObject owner, int depth, bool artOnly, ICollection<string> leave = null, bool noLinks = false)
 		{
 			foreach (FieldInfo f in Cloner.SerializedFields(type))
 			{
 				if (leave != null && leave.Contains(f.Name)) continue;
 				object current = f.GetValue(target);
 				if (current != null && !artOnly && depth < 7 && current.GetType().IsClass && !(current is Object || current is string || current is IList))
-					FillFields(current, current.GetType(), owner, depth + 1, false, noLinks);
+					FillFields(current, current.GetType(), owner, depth + 1, false, null, noLinks);
 				Array array = current as Array;
 				if (array != null && !artOnly && !noLinks && IsObjectType(array.GetType().GetElementType()))
 					for (int i = 0; i < array.Length; i++)
@@ -142,7 +137,7 @@ namespace UnityEngine.Internal
 			if (t.IsClass && depth < 7)
 			{
 				object instance = Cloner.Create(t);
-				FillFields(instance, t, owner, depth + 1, false, noLinks);
+				FillFields(instance, t, owner, depth + 1, false, null, noLinks);
 				return instance;
 			}
 			return null;
