@@ -201,10 +201,7 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
 			}
-			if (!typeof(Object).IsAssignableFrom(type)) return result.ToArray();
-			Object[] typed = (Object[])Array.CreateInstance(type, result.Count);
-			result.CopyTo(typed);
-			return typed;
+			return Object.TypedArray(result, type);
 		}
 	}
 }
