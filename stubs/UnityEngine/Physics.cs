@@ -424,9 +424,19 @@ namespace UnityEngine
 			Collider.s_All.RemoveAll(c => c.m_Destroyed);
 			s_Frame = new List<Entry>();
 			foreach (Collider c in Collider.s_All)
-				if (c.IsLive) s_Frame.Add(new Entry { collider = c, bounds = c.bounds, isBody = c.IsBody });
+				if (c.IsLive && !UnderCamera(c.transform)) s_Frame.Add(new Entry { collider = c, bounds = c.bounds, isBody = c.IsBody });
 			s_Frame.Sort((x, y) => x.bounds.min.x.CompareTo(y.bounds.min.x));
 			return s_Frame;
+		}
+
+		// A collider under a camera is a UI widget's (NGUI keeps its widgets under the UI camera, on a layer
+		// the project's collision matrix keeps apart from the world): it takes rays, not triggers or pushes.
+		static bool UnderCamera(Transform t)
+		{
+			for (; t != null; t = t.parent)
+				foreach (Component c in t.m_GameObject.m_Components)
+					if (c is Camera && !c.m_Destroyed) return true;
+			return false;
 		}
 
 		// Pushes the controller out of the static world: up onto a box whose top is below its middle,
