@@ -1,8 +1,8 @@
 // Stand-in for Unity's physics: colliders (box, sphere, capsule, character controller), rigidbodies,
 // layers and ray casts. Rays are tested against the enabled colliders of live objects (a capsule as its
-// bounding box). Bodies don't fall; a CharacterController moves as told and is then pushed out of the
-// static world (solid colliders of objects with no controller or body of their own), standing on what
-// it lands on. Triggers: each frame, a trigger and a collider of a body (a Rigidbody or a
+// bounding box). Bodies don't fall; a CharacterController moves as told (moving down, it stops on the
+// ground under it) and is then pushed out of the static world (solid colliders of objects with no
+// controller or body of their own), standing on what it lands on. Triggers: each frame, a trigger and a collider of a body (a Rigidbody or a
 // CharacterController) whose boxes meet get OnTriggerEnter, then OnTriggerStay, and OnTriggerExit when
 // they part (both sides, each told the other's collider). Layers set to ignore each other do neither.
 using System;
@@ -303,7 +303,21 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
-			transform.position += motion;
+			// Moving down, it first stops on the top of a solid collider under the feet (a thin ground is not
+			// passed through in one step), then is pushed out of what it still meets.
+			Vector3 from = transform.position;
+			Vector3 to = from + motion;
+			if (motion.y < 0f)
+			{
+				Ray down = new Ray(new Vector3(to.x, from.y + stepOffset, to.z), Vector3.down);
+				foreach (RaycastHit hit in Physics.RaycastAll(down, stepOffset - motion.y))
+				{
+					if (hit.collider.isTrigger || hit.collider is CharacterController || hit.collider.transform.IsChildOf(transform)) continue;
+					to.y = hit.point.y;
+					break;
+				}
+			}
+			transform.position = to;
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
 			collisionFlags = Physics.PushOut(this);
 			isGrounded = (collisionFlags & CollisionFlags.Below) != 0;

@@ -132,7 +132,7 @@ public class TownTests : IDisposable
 		Assert.Equal(10000, Player.status.gold);
 	}
 
-	[Fact(Skip = "Broken since the merge of battle's engine changes: the touch no longer reaches the building or citizen; to be found")]
+	[Fact]
 	public void RotatedBuildingIsSentWhenItsMenuClosesAndADraggedOneMoves()
 	{
 		TownManager town = EnterTown();
@@ -391,7 +391,7 @@ public class TownTests : IDisposable
 
 	// A citizen tapped for the first time today greets (love), the talk it has then plays, and at
 	// its end the citizen, fond enough, awakes for the runes it asks.
-	[Fact(Skip = "Broken since the merge of battle's engine changes: the touch no longer reaches the building or citizen; to be found")]
+	[Fact]
 	public void CitizenGreetsTalksAndAwakes()
 	{
 		TownManager town = EnterTown();
@@ -413,7 +413,7 @@ public class TownTests : IDisposable
 
 	// One short of the runes asked, a citizen is not awaked; greeted today, with no talk waiting, it
 	// is not greeted again (the greet's answer would set its love back to 30).
-	[Fact(Skip = "Broken since the merge of battle's engine changes: the touch no longer reaches the building or citizen; to be found")]
+	[Fact]
 	public void ShortRunesStopTheAwakingAndAGreetedCitizenIsNotGreetedAgain()
 	{
 		string server = Server();
