@@ -67,6 +67,37 @@ public class BattleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// Job 3, the hits: in the quest, a party member's attack row (the quest's first attack) struck at
+	// a monster takes off its HP the damage the game computes from the member's status and the row,
+	// shows that figure, and the monster whose HP reaches 0 dies.
+	[Fact]
+	public void PartyHitTakesTheComputedDamageShowsItAndKillsAtZero()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+
+		Character monster = Singleton<CharacterManager>.I.characters.Find(c => c != null && c.IsEnemy() && !c.IsDead());
+		Character member = Singleton<CharacterManager>.I.characters.Find(c => c is Player && !c.IsEnemy() && !c.IsDead());
+		AttackCollision ac = new GameObject("Party Hit").AddComponent<AttackCollision>();
+		ac.SetupAttacker(member);
+		ac.hit = AttackTable.Datas[101000].hitDatas[0];
+		ac.SetCollisionData(1f, member.GetAttackValue(ac.hit), member.Hit);
+
+		for (int i = 0; i < 20 && monster.Hp > 0; i++)
+		{
+			int hp = monster.Hp;
+			DamageData damage = ac.CreateDamageData(monster.defence, false);
+			int computed = monster.GetDamageDataValue(damage);
+			Assert.True(computed > 0);
+			monster.Damage(damage);
+			Assert.Equal(Math.Max(0, hp - computed), monster.Hp);
+			Assert.Contains(Singleton<InGameManager>.I.InGameUI.damageFontRoot.GetComponentsInChildren<DamageFont>(), f => f.gameObject.activeSelf && f.value == damage.DamageValue);
+		}
+		Assert.Equal(0, monster.Hp);
+		Assert.True(monster.IsDead());
+	}
+
 	[Fact]
 	public void AiTakesItsTransitionOnlyOnceItsConditionHolds()
 	{
