@@ -146,6 +146,15 @@ public class StageManager : Singleton<StageManager>
 
 	IEnumerator LoadAsyncStageData(Action onComplete)
 	{
+		if (Singleton<InGameManager>.I == null)
+		{
+			// The arena has no quest: PvpManager loads its stage itself.
+			if (onComplete != null)
+			{
+				onComplete();
+			}
+			yield break;
+		}
 		while (!Singleton<InGameManager>.I.IsReady)
 		{
 			yield return null;

@@ -95,10 +95,11 @@ public class StageManagerStatePlaying : StageManagerStateBase
 		//-----------------------dl end ------------------------------
 		
 		// ゲーム開始時のメッセージ
-		QuestGenerateModel.Param param = InGameManager.I.generate;
+		// (the arena has no quest and no messages)
+		QuestGenerateModel.Param param = InGameManager.IsValid() ? InGameManager.I.generate : null;
 		// Startup messages are shown once and cleared so a later return to Playing does not repeat
 		// them.
-		if (param.startingDialogs.Any()) {
+		if (param != null && param.startingDialogs.Any()) {
 			foreach (string msg in param.startingDialogs) {
 				InGameManager.I.ShowMessageDialog(msg);
 			}
