@@ -778,6 +778,7 @@ public class PvpManager : Singleton<PvpManager>
 		PreCacheCommonEffect();
 		yield return null;
 		yield return StartCoroutine(PreCacheActionEffect());
+		yield return StartCoroutine(LoadAsyncActions());
 		yield return null;
 		Singleton<SoundManager>.I.PreCacheCommonSE();
 		List<int> chips = StageManager.LoadStageMap(data.MapChipID);
@@ -964,6 +965,21 @@ public class PvpManager : Singleton<PvpManager>
 		{
 			string path = AssetModel.PlacementObject.GetPrefabAssetPath(id);
 			if (!paths.Contains(path))
+			{
+				paths.Add(path);
+			}
+		}
+		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(paths, this));
+	}
+
+	// The actions of the match's attacks, as the quest loads its own.
+	private IEnumerator LoadAsyncActions()
+	{
+		List<string> paths = new List<string>();
+		foreach (AttackTable.Data attack in AttackTable.Datas.Values)
+		{
+			string path = "Action/" + attack.actionId + ".asset";
+			if (!string.IsNullOrEmpty(attack.actionId) && !paths.Contains(path))
 			{
 				paths.Add(path);
 			}

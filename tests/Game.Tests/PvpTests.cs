@@ -16,8 +16,10 @@ public class PvpTests : IDisposable
 	public void Dispose()
 	{
 		host.Stop();
-		// Statics outlive the host in this process: the returns to the arena a later area would take.
+		// Statics outlive the host in this process: the returns to the arena a later area would take, the
+		// first screen after a match's return to the area.
 		Challenge_List.isEnterPvpDeck = Challenge_List.isEnterPvpFight = PVP_Charts.isEnterPvpchartsdeck = false;
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
 		Directory.Delete(data, true);
 	}
 
@@ -196,6 +198,85 @@ public class PvpTests : IDisposable
 		Assert.Equal(1, PVP_Select.change_list.challenge_Time);
 		Assert.Equal(90, Player.status.crystal);
 		Assert.Equal("Sela", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
+	}
+
+	// Challenges the first opponent (Rolf: the same two characters, unarmed) and starts the match; runs
+	// it until the result screen shows.
+	void FightFirstOpponent(string server = null)
+	{
+		OpenChallenges(server);
+		Do("tap Challenge_list(Clone)/grid/Challenge_list_item(Clone)");
+		Do("call PVP_ShowStart(Clone) OnButton startPvPBut");
+		for (int i = 0; i < 30 && GameHost.FindObject("UI_PvpResult(Clone)") == null; i++)
+			Do("wait 1");
+	}
+
+	// Job 2: the match (beginfight) loads the arena: both parties stand on their places, each
+	// character played by the AI; they fight until the opponent's party is wiped (its hits, chains and
+	// deaths counted) and the end is sent (endfight), whose answer brings the rewards.
+	[Fact]
+	public void MatchIsFoughtByTheAiToTheOpponentsWipe()
+	{
+		OpenChallenges();
+		Do("tap Challenge_list(Clone)/grid/Challenge_list_item(Clone)");
+		Do("call PVP_ShowStart(Clone) OnButton startPvPBut");
+		Do("wait 1");
+		PvpManager match = Singleton<PvpManager>.I;
+		Assert.Equal(new[] { 0, 0, 1, 1 }, match.m_vecSelfplayer.Concat(match.m_vecTargetplayer).Select(p => p.TeamID));
+		Assert.All(match.m_vecTargetplayer, p => Assert.IsType<PvpAIController>(p.controller));
+
+		for (int i = 0; i < 30 && GameHost.FindObject("UI_PvpResult(Clone)") == null; i++)
+			Do("wait 1");
+
+		Assert.All(match.m_vecTargetplayer, p => Assert.True(p.IsDead()));
+		Assert.Equal(2, (int)match.enemyResult.TotalDeadCount);
+		Assert.True(match.selfResult.TotalDamageCount > 0 && match.enemyResult.MaxChainNum > 0);
+		Assert.Equal(10300, Player.status.money);
+		Assert.Equal(9, Player.info.pvp_rank);
+	}
+
+	// Job 3: the result counts the rank up (12 to 9) and the rewards; the next button leads back to
+	// the challenges (the fight counted: four left), and the ranking's reward window shows the new
+	// rank's bracket.
+	[Fact]
+	public void ResultShowsTheRankUpAndTheArenaAgain()
+	{
+		string server = ArenaServer();
+		FightFirstOpponent(server);
+		const string result = "UI_PvpResult(Clone)/";
+		Assert.Equal("12", Label(result + "m_cLabelRankBefore"));
+		Assert.Equal("9", Label(result + "m_cLabelRankAfter"));
+		Assert.Equal(new[] { "300", "50", "20" }, new[] { "m_cLabelGold", "m_cLabelSoul", "m_cLabelArena" }.Select(l => Label(result + l)));
+
+		// The server's arena info after the fight: one battle less, the new rank.
+		string info = Path.Combine(server, "ajax", "pvp", "getinfo.json");
+		File.WriteAllText(info, File.ReadAllText(info).Replace("\"pvp_rank\": 12", "\"pvp_rank\": 9").Replace("\"pvp_challenge_time\": 5", "\"pvp_challenge_time\": 4"));
+		Do("call UI_PvpResult(Clone) OnButton \"Button Player Next\"");
+		Do("wait 5");
+		Assert.Equal("4", Label("Challenge_list(Clone)/challengeNum"));
+		Do("call Challenge_list(Clone) OnButton \"Button (btn_back) Location\"");
+		Do("wait 1");
+		Do("call PVP_Select(Clone) OnButton \"Button (Charts)\"");
+		Do("wait 2");
+		Do("call PVP_Charts(Clone) OnButton reward");
+		Do("wait 1");
+		Assert.Equal("Rank 9 reward", Label("PVP_Reward_Alert(Clone)/title"));
+		Assert.Equal("5000", Label("PVP_Reward_Alert(Clone)/glodNum"));
+	}
+
+	// A won match whose answer keeps the rank shows the rank alone, without the rank up.
+	[Fact]
+	public void ResultWithTheRankKeptShowsNoRankUp()
+	{
+		string server = ArenaServer();
+		string file = Path.Combine(server, "ajax", "pvp", "endfight.json");
+		File.WriteAllText(file, File.ReadAllText(file).Replace("\"pvp_rank\": 9", "\"pvp_rank\": 12"));
+		FightFirstOpponent(server);
+
+		Assert.Equal("12", Label("UI_PvpResult(Clone)/m_cLabelRankNow"));
+		string screen = Do("screen");
+		Assert.Contains("m_cRankNoneParent", screen);
+		Assert.DoesNotContain("m_cRankUpParent", screen);
 	}
 
 	// The extra menu's arena icon opens the area again, whose map entry opens the arena's menu.
