@@ -264,17 +264,23 @@ public class PvpTests : IDisposable
 		Assert.Equal("5000", Label("PVP_Reward_Alert(Clone)/glodNum"));
 	}
 
-	// A won match whose answer keeps the rank shows the rank alone, without the rank up.
+	// Against a far stronger party the own party is wiped: the match is lost, the result shows the
+	// lose banner and, the answer keeping the rank, the rank alone without the rank up.
 	[Fact]
-	public void ResultWithTheRankKeptShowsNoRankUp()
+	public void WipedPartyLosesAndKeepsItsRank()
 	{
 		string server = ArenaServer();
-		string file = Path.Combine(server, "ajax", "pvp", "endfight.json");
-		File.WriteAllText(file, File.ReadAllText(file).Replace("\"pvp_rank\": 9", "\"pvp_rank\": 12"));
+		string search = Path.Combine(server, "ajax", "pvp", "search.json");
+		File.WriteAllText(search, Regex.Replace(File.ReadAllText(search), "\"(hp|atk)\": \\d+", "\"$1\": 90000"));
+		string end = Path.Combine(server, "ajax", "pvp", "endfight.json");
+		File.WriteAllText(end, File.ReadAllText(end).Replace("\"pvp_rank\": 9", "\"pvp_rank\": 12"));
 		FightFirstOpponent(server);
 
-		Assert.Equal("12", Label("UI_PvpResult(Clone)/m_cLabelRankNow"));
+		Assert.All(Singleton<PvpManager>.I.m_vecSelfplayer, p => Assert.True(p.IsDead()));
 		string screen = Do("screen");
+		Assert.Contains("m_cLoseObj", screen);
+		Assert.DoesNotContain("m_cWinObj", screen);
+		Assert.Equal("12", Label("UI_PvpResult(Clone)/m_cLabelRankNow"));
 		Assert.Contains("m_cRankNoneParent", screen);
 		Assert.DoesNotContain("m_cRankUpParent", screen);
 	}
