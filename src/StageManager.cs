@@ -490,13 +490,15 @@ public class StageManager : Singleton<StageManager>
 		}
 	}
 
-	/// <summary>A co-op partner warped: the object moves where the other one stands.</summary>
+	/// <summary>A co-op partner took a warp inside this stage: its object moves to the event the warp leads to.</summary>
 	public void OnChangePosition(TouchWarpBox box, int anotherObjectId)
 	{
 		StageObject another = GetStageObject(anotherObjectId);
-		if (another != null)
+		QuestGenerateModel.Stage.Warp warp = GetWarpDataFromGenerate(box);
+		StageEvent dest = warp == null ? null : stageObjects.Find(so => so is StageEvent && ((StageEvent)so).EventID == warp.moveId) as StageEvent;
+		if (another != null && dest != null)
 		{
-			another.transform.position = box.transform.position;
+			another.transform.position = dest.transform.position;
 		}
 	}
 
