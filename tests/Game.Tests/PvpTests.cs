@@ -228,9 +228,10 @@ public class PvpTests : IDisposable
 		for (int i = 0; i < 30 && GameHost.FindObject("UI_PvpResult(Clone)") == null; i++)
 			Do("wait 1");
 
+		Assert.NotNull(GameHost.FindObject("UI_PvpResult(Clone)"));
 		Assert.All(match.m_vecTargetplayer, p => Assert.True(p.IsDead()));
 		Assert.Equal(2, (int)match.enemyResult.TotalDeadCount);
-		Assert.True(match.selfResult.TotalDamageCount > 0 && match.enemyResult.MaxChainNum > 0);
+		Assert.True(match.selfResult.MaxChainNum > 0 && match.enemyResult.MaxChainNum > 0);
 		Assert.Equal(10300, Player.status.money);
 		Assert.Equal(9, Player.info.pvp_rank);
 	}
