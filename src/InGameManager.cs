@@ -223,6 +223,15 @@ public class InGameManager : Singleton<InGameManager>
 				actions.Add(path);
 			}
 		}
+		// The rolls of the party's weapons, which the user's flick plays.
+		foreach (UnitModel.Param unit in Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits)
+		{
+			string path = ActionFolder + "/" + Motion.GetActionNameByType(Motion.RollingActionId, 0, (int)unit.Weapon.WeaponType, CardModel.Param.JobStyleScene.InGame) + ".asset";
+			if (!actions.Contains(path))
+			{
+				actions.Add(path);
+			}
+		}
 		yield return StartCoroutine(Singleton<ResourceManager>.I.LoadAsync(actions, this));
 
 		List<string> monsters = new List<string>();

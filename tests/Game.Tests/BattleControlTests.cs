@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The user's control of the quest's leader through the screen's touches and the skill icons.
+public class BattleControlTests : IDisposable
+{
+	readonly GameHost host = new GameHost();
+	readonly string data = Path.Combine(Path.GetTempPath(), "battle-control-tests-" + Path.GetRandomFileName());
+
+	public void Dispose()
+	{
+		host.Stop();
+		OutGameManager.m_DefaultScene = OutGameManager.Scene.Title;
+		if (Directory.Exists(data)) Directory.Delete(data, true);
+	}
+
+	// From the Host's start to the playing quest, its monsters too tough to fall (the stage goes on),
+	// the generated quest's text changed by the edit given; each command then returns at once, as the
+	// battle never rests. Returns the leader, the character the user drives.
+	Player StartQuest(Func<string, string> edit)
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string generate = File.ReadAllText(Path.Combine(server, "ajax/quest/generate.json")).Replace("\"hp\": 60", "\"hp\": 100000");
+		TestServer.Answer(server, "ajax/quest/generate", edit(generate));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+		host.IdleCap = 0f;
+		for (int i = 0; i < 20 && !(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStatePlaying); i++)
+			host.Execute("wait 0.5");
+		return (Player)Singleton<CharacterManager>.I.myChara;
+	}
+
+	// Job 2: the screen shows the skill icons (the first skill's 30 SP) and the SP gauge; a drag moves
+	// the leader, a tap attacks, a quick flick rolls it, and a tap on the skill icon plays the skill and
+	// spends its SP, which the gauge shows.
+	[Fact]
+	public void TouchesMoveAttackRollAndUseTheSkill()
+	{
+		Player leader = StartQuest(g => g);
+		string screen = host.Execute("screen");
+		Assert.Contains("skill1  UISprite.spriteName=\"btn_skill_nearattack\"", screen);
+		Assert.Contains("num2  UISprite.spriteName=\"battle_font_3\"", screen);
+		Assert.Matches(@"playerInfos0\s+spGauge  UISlider.value=1\s", screen);
+
+		Vector3 start = leader.transform.position;
+		host.Execute("drag 100 100 300 100 1");
+		Assert.True(Vector3.Distance(start, leader.transform.position) > 3f);
+
+		host.Execute("touch 400 300");
+		Assert.IsType<PlayerStateAction>(leader.StateContext.CurrentState);
+		host.Execute("wait 1");
+
+		host.Execute("drag 100 100 300 100 0.1");
+		Assert.True(leader.IsRolling());
+		host.Execute("wait 1");
+
+		host.Execute("tap UI_InGame(Clone)/skillIcon/skill1");
+		Assert.True(leader.IsSkillPlaying);
+		Assert.Equal(90, (int)leader.Sp);
+		Assert.Matches(@"playerInfos0\s+spGauge  UISlider.value=0.75\s", host.Execute("screen"));
+	}
+
+	// A skill that costs more SP than the leader has: its icon shows it short of SP, and a tap on it
+	// plays nothing and spends nothing.
+	[Fact]
+	public void SkillShortOfSpIsNotUsed()
+	{
+		Player leader = StartQuest(g => g.Replace("\"sp\": 30", "\"sp\": 200"));
+		Assert.Matches(@"skill1  UISprite.spriteName=""btn_skill_nearattack""\s+nosp\s", host.Execute("screen"));
+
+		host.Execute("tap UI_InGame(Clone)/skillIcon/skill1");
+		Assert.False(leader.IsSkillPlaying);
+		Assert.Equal(120, (int)leader.Sp);
+	}
+}
