@@ -481,6 +481,11 @@ public class InGameManager : Singleton<InGameManager>
 					member.gameObject.SetActive(true);
 					member.Hp = member.MaxHp;
 					member.Idle(false);
+					// Its death stopped its controller: it is driven again.
+					if (member.controller != null)
+					{
+						member.controller.enabled = true;
+					}
 				}
 			}
 			player.Hp = player.MaxHp;

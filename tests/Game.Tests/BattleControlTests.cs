@@ -75,4 +75,36 @@ public class BattleControlTests : IDisposable
 		Assert.False(leader.IsSkillPlaying);
 		Assert.Equal(120, (int)leader.Sp);
 	}
+
+	// Job 5, the continue: the whole party falls before monsters too strong; the continue offered is
+	// accepted and confirmed, the server sells it, and the party stands again at full strength, the
+	// leader under the user's control, time running and the stage playing on.
+	[Fact]
+	public void WipedPartyContinuesAndPlayResumes()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/quest/generate", File.ReadAllText(Path.Combine(server, "ajax/quest/generate.json")).Replace("\"atk\": 20", "\"atk\": 100000").Replace("\"hp\": 60", "\"hp\": 100000"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+		for (int i = 0; i < 20 && !(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateContinue); i++)
+			host.Execute("wait 1");
+
+		host.IdleCap = 0f;
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		for (int i = 0; i < 100 && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateContinue; i++)
+			host.Execute("wait 0.04");
+		Assert.IsType<StageManagerStatePlaying>(Singleton<StageManager>.I.StateContext.CurrentState);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(95, Singleton<GlobalDataManager>.I.m_Player.status.crystal);
+		foreach (Player member in Singleton<InGameManager>.I.partyMembers)
+		{
+			Assert.False(member.IsDead());
+			Assert.Equal(member.MaxHp, member.Hp);
+		}
+		Player leader = (Player)Singleton<CharacterManager>.I.myChara;
+		host.Execute("tap UI_InGame(Clone)/skillIcon/skill1");
+		Assert.True(leader.IsSkillPlaying);
+	}
 }
