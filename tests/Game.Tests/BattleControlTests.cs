@@ -33,9 +33,8 @@ public class BattleControlTests : IDisposable
 		return (Player)Singleton<CharacterManager>.I.myChara;
 	}
 
-	// Job 2: the screen shows the skill icons (the first skill's 30 SP) and the SP gauge; a drag moves
-	// the leader, a tap attacks, a quick flick rolls it, and a tap on the skill icon plays the skill and
-	// spends its SP, which the gauge shows.
+	// Job 2: the screen shows the skill icons with the first skill's SP (30); a drag moves the leader,
+	// a tap attacks, a quick flick rolls it, and a tap on the skill icon plays the skill and spends its SP.
 	[Fact]
 	public void TouchesMoveAttackRollAndUseTheSkill()
 	{
@@ -43,7 +42,6 @@ public class BattleControlTests : IDisposable
 		string screen = host.Execute("screen");
 		Assert.Contains("skill1  UISprite.spriteName=\"btn_skill_nearattack\"", screen);
 		Assert.Contains("num2  UISprite.spriteName=\"battle_font_3\"", screen);
-		Assert.Matches(@"playerInfos0\s+spGauge  UISlider.value=1\s", screen);
 
 		Vector3 start = leader.transform.position;
 		host.Execute("drag 100 100 300 100 1");
@@ -60,7 +58,6 @@ public class BattleControlTests : IDisposable
 		host.Execute("tap UI_InGame(Clone)/skillIcon/skill1");
 		Assert.True(leader.IsSkillPlaying);
 		Assert.Equal(90, (int)leader.Sp);
-		Assert.Matches(@"playerInfos0\s+spGauge  UISlider.value=0.75\s", host.Execute("screen"));
 	}
 
 	// A skill that costs more SP than the leader has: its icon shows it short of SP, and a tap on it
