@@ -162,7 +162,8 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			}
-			if (!m_Placeholder) return null;
+			// A screen is made from its prefab by the game, never as a missing part (as Transform.Find).
+			if (!m_Placeholder || Placeholder.IsScreen(type.Name)) return null;
 			// One the object holds, only inactive now, is not found (as in Unity); only a missing one is made.
 			foreach (Transform t in m_Transform.SelfAndDescendants())
 				foreach (Component c in t.m_GameObject.m_Components)

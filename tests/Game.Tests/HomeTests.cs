@@ -221,6 +221,8 @@ public class HomeTests : IDisposable
 		LogIn(server);
 		TapExtraIcon(3);
 		Assert.Equal(new[] { "Soul", "Gold" }, Goods("UI_BlackMarket(Clone)"));
+		// With no gacha screen open the market hides none: the UI stays where it was.
+		Assert.Equal(Vector3.zero, Singleton<UIManager>.I.transform.localPosition);
 		host.Execute("call UI_BlackMarket(Clone)/m_PanelItemList/UI_ProductItemButton(Clone) OnButton InfoBoard");
 		Assert.Equal("Buy Soul for 2000 Gold?", DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
