@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.Internal;
 using Xunit;
 
 // The arena from the Host's start: login, the map's top menu arena icon, then its screens, on the
@@ -225,6 +226,16 @@ public class PvpTests : IDisposable
 		Assert.Equal(new[] { 0, 0, 1, 1 }, match.m_vecSelfplayer.Concat(match.m_vecTargetplayer).Select(p => p.TeamID));
 		Assert.All(match.m_vecTargetplayer, p => Assert.IsType<PvpAIController>(p.controller));
 
+		// Rolf's passive regeneration heals him 20 HP each 5 seconds between the hits he takes.
+		Player rolf = match.m_vecTargetplayer[0];
+		int healed = 0;
+		for (int i = 0; i < 30 * 30 && !rolf.IsDead(); i++)
+		{
+			int hp = rolf.Hp;
+			Engine.Step();
+			if (rolf.Hp > hp) healed += rolf.Hp - hp;
+		}
+		Assert.True(healed > 0 && healed % 20 == 0);
 		for (int i = 0; i < 30 && GameHost.FindObject("UI_PvpResult(Clone)") == null; i++)
 			Do("wait 1");
 
