@@ -312,6 +312,26 @@ public class PvpTests : IDisposable
 		Assert.False(Singleton<GlobalDataManager>.I.m_Environment.autoOpenPvp);
 	}
 
+	// The revenge: the history's challenger (Sela) shows her party, whose fight button starts a match
+	// against her (beginfight) that runs to its result.
+	[Fact]
+	public void RevengeFightsTheHistorysChallenger()
+	{
+		OpenArena();
+		Do("call PVP_Select(Clone) OnButton history");
+		Do("wait 2");
+		Do("call UI_PVP_History(Clone)/HistoryItem(Clone)#2 OnButton btn");
+		Do("wait 2");
+		Do("call UI_PVP_History(Clone)/UnitInfo OnButton btn_sure");
+		for (int i = 0; i < 40 && GameHost.FindObject("UI_PvpResult(Clone)") == null; i++)
+			Do("wait 1");
+
+		PvpManager match = Singleton<PvpManager>.I;
+		Assert.Equal(new[] { "Gilbert", "Lyra", "Morris" }, match.m_vecTargetplayer.Select(p => p.unit.Card.name));
+		Assert.All(match.m_vecTargetplayer, p => Assert.True(p.IsDead()));
+		Assert.NotNull(GameHost.FindObject("UI_PvpResult(Clone)"));
+	}
+
 	// A revenge whose time has passed: the server's error shows its notice and no party.
 	[Fact]
 	public void ExpiredRevengeShowsItsNoticeAndNoParty()
