@@ -438,6 +438,11 @@ public class CharacterStatusPartyRegen : CharacterStatus
 		this.healData = healData;
 		IsAll = partyFlag;
 		SetupStatus(owner, hit, Refer.Status.PartyRegen);
+		// In PvP the manager ticks it, one a team.
+		if (Singleton<PvpManager>.IsValid())
+		{
+			Singleton<PvpManager>.I.SetupPartyRegenHeal(owner, healData, remainTime, 1.0f);
+		}
 	}
 
 	public void SimpleSetup(Character owner, HealData healData, AttackTable.HitData hit)
@@ -483,6 +488,11 @@ public class CharacterStatusSpPartyRegen : CharacterStatus
 		this.healData = healData;
 		IsAll = partyFlag;
 		SetupStatus(owner, hit, Refer.Status.PartySPRegen);
+		// In PvP the manager ticks it, one a team.
+		if (Singleton<PvpManager>.IsValid())
+		{
+			Singleton<PvpManager>.I.SetupPartySpRegenHeal(owner, healData, remainTime, 1.0f);
+		}
 	}
 
 	public void SimpleSetup(Character owner, SpHealData healData, AttackTable.HitData hit)
