@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.Internal;
 using Xunit;
 
 // The arena from the Host's start: login, the map's top menu arena icon, then its screens, on the
@@ -225,6 +226,16 @@ public class PvpTests : IDisposable
 		Assert.Equal(new[] { 0, 0, 1, 1 }, match.m_vecSelfplayer.Concat(match.m_vecTargetplayer).Select(p => p.TeamID));
 		Assert.All(match.m_vecTargetplayer, p => Assert.IsType<PvpAIController>(p.controller));
 
+		// Rolf's passive regeneration heals him 20 HP each 5 seconds between the hits he takes.
+		Player rolf = match.m_vecTargetplayer[0];
+		int healed = 0;
+		for (int i = 0; i < 30 * 30 && !rolf.IsDead(); i++)
+		{
+			int hp = rolf.Hp;
+			Engine.Step();
+			if (rolf.Hp > hp) healed += rolf.Hp - hp;
+		}
+		Assert.True(healed > 0 && healed % 20 == 0);
 		for (int i = 0; i < 30 && GameHost.FindObject("UI_PvpResult(Clone)") == null; i++)
 			Do("wait 1");
 
@@ -299,6 +310,26 @@ public class PvpTests : IDisposable
 
 		Assert.NotNull(GameHost.FindObject("PVP_Select(Clone)"));
 		Assert.False(Singleton<GlobalDataManager>.I.m_Environment.autoOpenPvp);
+	}
+
+	// The revenge: the history's challenger (Sela) shows her party, whose fight button starts a match
+	// against her (beginfight) that runs to its result.
+	[Fact]
+	public void RevengeFightsTheHistorysChallenger()
+	{
+		OpenArena();
+		Do("call PVP_Select(Clone) OnButton history");
+		Do("wait 2");
+		Do("call UI_PVP_History(Clone)/HistoryItem(Clone)#2 OnButton btn");
+		Do("wait 2");
+		Do("call UI_PVP_History(Clone)/UnitInfo OnButton btn_sure");
+		for (int i = 0; i < 40 && GameHost.FindObject("UI_PvpResult(Clone)") == null; i++)
+			Do("wait 1");
+
+		PvpManager match = Singleton<PvpManager>.I;
+		Assert.Equal(new[] { "Gilbert", "Lyra", "Morris" }, match.m_vecTargetplayer.Select(p => p.unit.Card.name));
+		Assert.All(match.m_vecTargetplayer, p => Assert.True(p.IsDead()));
+		Assert.NotNull(GameHost.FindObject("UI_PvpResult(Clone)"));
 	}
 
 	// A revenge whose time has passed: the server's error shows its notice and no party.
