@@ -165,6 +165,16 @@ public class InGameManager : Singleton<InGameManager>
 		SetupStages();
 	}
 
+	// The in-game UI hangs under the common UI camera: it goes with the in-game scene.
+	protected override void OnDestroy()
+	{
+		if (InGameUI != null)
+		{
+			Destroy(InGameUI.gameObject);
+		}
+		base.OnDestroy();
+	}
+
 	/// <summary>The stages of the generated quest, each with its enemies, boxes and doors.</summary>
 	void SetupStages()
 	{

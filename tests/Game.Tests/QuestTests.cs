@@ -396,6 +396,7 @@ public class QuestTests : IDisposable
 
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
 		Assert.Equal(15, Singleton<GlobalDataManager>.I.m_Player.status.exp);
+		Assert.Null(GameHost.FindObject("UI_InGame(Clone)"));
 	}
 
 	// Job 6, the explore: once explores are open the map offers its shortcut with the count of the
