@@ -42,6 +42,7 @@ public class BattleTests : IDisposable
 		host.Execute("wait 3");
 		Assert.Equal(SceneManager.Scene.OutGame, SceneManager.CurrentScene);
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Single(Singleton<UIManager>.I.SystemGUIParent.GetComponentsInChildren<UI_Menu>());
 	}
 
 	// Job 5, the failure: against monsters too strong, the whole party falls; the stage offers a

@@ -1,6 +1,6 @@
 // Part of the engine stand-in: prefab views. A prefab whose file is not here may be described by a view
 // that ships with the game, Assets/Resources/<path>.prefab.json: the objects of the prefab (each with its
-// name, whether it is active, its local position {"x":..,"y":..}, its components and children) and the values of the components' fields (or
+// name, its tag, whether it is active, its local position {"x":..,"y":..}, its components and children) and the values of the components' fields (or
 // public properties, such as enabled), as the prefab file would hold them. A value is a number, text (an
 // enum by name), an object {"x":..} for a struct, the path of an object in the prefab ("" the root,
 // "Anchor/Button OK") for a GameObject or Component field (a list of paths for an array or list of them;
@@ -74,6 +74,8 @@ namespace UnityEngine.Internal
 		{
 			JToken active = node["active"];
 			if (active != null) go.m_ActiveSelf = (bool)active;
+			JToken tag = node["tag"];
+			if (tag != null) go.tag = (string)tag;
 			JToken position = node["position"];
 			if (position != null) go.m_Transform.localPosition = (Vector3)Value(typeof(Vector3), position, go);
 			foreach (JObject c in Items(node["components"]))
