@@ -495,6 +495,9 @@ public partial class UI_Area : UIController
 
 		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
 		AreaLocationEventUpdate();
+		// The area shows the main menus, as every screen does on its opening.
+		Singleton<OutGameManager>.I.Menu.OpenTopMenu();
+		Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
 		ChangePlace(Place.Map);
 		if (onComplete != null)
 			onComplete(true);

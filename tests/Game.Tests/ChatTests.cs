@@ -43,11 +43,9 @@ public class ChatTests : IDisposable
 		return server;
 	}
 
-	// The message icon of the extra menu, which sits in the top menu. The top menu is opened as the
-	// area's map entry opens it (area quest: its entry does not reach that point yet).
+	// The message icon of the extra menu, which sits in the top menu the area opens.
 	void OpenBoard()
 	{
-		host.Execute("call UI_Menu(Clone) OpenTopMenu");
 		host.Execute("call UI_Menu(Clone)/m_TopMenu/UI_ExtraMenu(Clone) OnClickIMMessageIcon");
 		host.Execute("wait 6");
 	}

@@ -33,8 +33,6 @@ public class GuildTests : IDisposable
 		host.Start(data, server);
 		Play.LogIn(host);
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
-		host.Execute("call UI_Menu(Clone) OpenTopMenu");
-		host.Execute("call UI_Menu(Clone) OpenBottomMenu");
 		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
 		host.Execute("wait 1");
 	}

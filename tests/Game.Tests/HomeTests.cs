@@ -478,15 +478,12 @@ public class HomeTests : IDisposable
 		Assert.Equal("220", Label("m_TopMenu/m_LabelCrystal"));
 	}
 
-	// Logs in from the Host's start, answers the area's first question, and opens the top and bottom
-	// menus as the area does once it has landed.
+	// Logs in from the Host's start and answers the area's first question.
 	void LogIn(string server = null)
 	{
 		host.Start(data, server);
 		Play.LogIn(host);
 		if (Singleton<UIManager>.I.CommonUI.IsOpenDialog()) host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
-		if (!Singleton<OutGameManager>.I.Menu.IsActiveTopMenu()) host.Execute("call UI_Menu(Clone) OpenTopMenu");
-		if (!Singleton<OutGameManager>.I.Menu.IsActiveBottomMenu()) host.Execute("call UI_Menu(Clone) OpenBottomMenu");
 	}
 
 	// A tap on the top menu's menu button, then on the button of the common menu it opens.

@@ -253,7 +253,6 @@ public class QuestTests : IDisposable
 		host.Start(data, server);
 		Play.LogIn(host);
 		Play.ShowMap(host);
-		host.Execute("call UI_Menu(Clone) OpenTopMenu");
 		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
 		host.Execute("wait 1");
 		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
@@ -300,7 +299,6 @@ public class QuestTests : IDisposable
 		host.Start(data, server);
 		Play.LogIn(host);
 		Play.ShowMap(host);
-		host.Execute("call UI_Menu(Clone) OpenTopMenu");
 		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
 		host.Execute("wait 1");
 		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (quest)\"");
@@ -421,6 +419,8 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
 
 		host.Execute("call UI_Menu(Clone) OnButton \"Button (btn_bottom_quest)\"");
+		Play.ShowMap(host);
+		Assert.True(Singleton<OutGameManager>.I.Menu.IsActiveTopMenu() && Singleton<OutGameManager>.I.Menu.IsActiveBottomMenu());
 		Play.StartQuest(host);
 		Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateResult(Singleton<StageManager>.I));
 		host.Execute("wait 3");
