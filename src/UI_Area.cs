@@ -494,6 +494,12 @@ public partial class UI_Area : UIController
 		CreateDailyBonusUI();
 
 		m_LocationInfo.m_Quests = Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests;
+		// The deck's leader stands on the map, on its adjuster, and walks between the locations.
+		yield return StartCoroutine(Singleton<CharacterManager>.I.LoadLeaderUnitArea());
+		if (m_MapInfo.m_Character != null)
+			Destroy(m_MapInfo.m_Character.gameObject);
+		m_MapInfo.m_Character = Singleton<CharacterManager>.I.PopAreaCharacter(Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit, Vector3.zero, Quaternion.identity, m_MapInfo.m_CharacterAdjust.layer);
+		m_MapInfo.m_Character.transform.parent = m_MapInfo.m_CharacterAdjust.transform;
 		AreaLocationEventUpdate();
 		// The area shows the main menus, as every screen does on its opening.
 		Singleton<OutGameManager>.I.Menu.OpenTopMenu();

@@ -33,6 +33,22 @@ public class QuestTests : IDisposable
 		Assert.Equal("quest-token", Singleton<GlobalDataManager>.I.m_CurrentGeneratedQuest.qt);
 	}
 
+	// The map: the deck's leader stands on it and, another location touched, walks there.
+	[Fact]
+	public void LeaderWalksToTheTouchedLocation()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		UI_Area area = GameHost.FindObject("UI_Area(Clone)").GetComponent<UI_Area>();
+
+		host.Execute("call UI_AreaLocation(Clone)1 OnButton");
+		host.Execute("wait 3");
+
+		Assert.Same(Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit, area.m_MapInfo.m_Character.unit);
+		Assert.NotEqual(Vector3.zero, area.m_MapInfo.m_CharacterAdjust.transform.localPosition);
+	}
+
 	// Job 2, the helpers: the helper list holds each helper the quest list brought (name, rank and
 	// comment) and the choice of none; with none chosen the quest starts with no helper.
 	[Fact]
