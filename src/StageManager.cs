@@ -570,11 +570,15 @@ public class StageManager : Singleton<StageManager>
 		StateContext.SetState(new StageManagerStateContinue(this));
 	}
 
-	/// <summary>The quest starts over from its first stage.</summary>
+	/// <summary>
+	/// The quest starts over from its first stage: the result state ends (its screen goes) and the
+	/// in-game scene is loaded anew on the same generated quest, its enemies, party and result fresh.
+	/// </summary>
 	public void RetryMission()
 	{
 		IsFailed = false;
-		StateContext.SetState(new StageManagerStateFirstSetting(this));
+		StateContext.SetState(null);
+		SceneManager.ChangeScene(SceneManager.Scene.InGame);
 	}
 
 	/// <summary>The stage's objects go (and with them its field, when asked).</summary>

@@ -23,7 +23,8 @@ public class BattleTests : IDisposable
 
 	// Job 5, the clear: a quest started from the area plays; the party (its AI members) beats the
 	// stage's monsters, the mission script (all enemies) clears the stage, the clear's logo and fade
-	// lead to the quest's result screen, and past it the player is back on the area.
+	// lead to the quest's result screen; retried from there, the quest plays again from its start
+	// (its monsters and party anew) to another result, and past it the player is back on the area.
 	[Fact]
 	public void QuestPlaysToItsClearAndTheResult()
 	{
@@ -32,6 +33,14 @@ public class BattleTests : IDisposable
 		Play.StartQuest(host);
 
 		for (int i = 0; i < 30 && !(Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateResult); i++)
+			host.Execute("wait 1");
+		host.Execute("wait 2");
+		Assert.Contains("Label Exp  UILabel.text=\"120\"", host.Execute("screen"));
+
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Retry");
+		host.Execute("call UI_Result(Clone)/UI_ResultRewardDialog(Clone) OnButton \"Button OK\"");
+		host.Execute("call UI_Result(Clone)/UI_ResultOpenBuildingDialog(Clone) OnButton \"Button OK\"");
+		for (int i = 0; i < 30 && !(Singleton<StageManager>.IsValid() && Singleton<StageManager>.I.StateContext.CurrentState is StageManagerStateResult); i++)
 			host.Execute("wait 1");
 		host.Execute("wait 2");
 		Assert.Contains("Label Exp  UILabel.text=\"120\"", host.Execute("screen"));
