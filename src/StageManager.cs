@@ -572,12 +572,14 @@ public class StageManager : Singleton<StageManager>
 
 	/// <summary>
 	/// The quest starts over from its first stage: the result state ends (its screen goes) and the
-	/// in-game scene is loaded anew on the same generated quest, its enemies, party and result fresh.
+	/// in-game scene is loaded anew on the same generated quest (its assets too, as on leaving it),
+	/// its enemies, party and result fresh.
 	/// </summary>
 	public void RetryMission()
 	{
 		IsFailed = false;
 		StateContext.SetState(null);
+		Singleton<ResourceManager>.I.Unload(Singleton<InGameManager>.I);
 		SceneManager.ChangeScene(SceneManager.Scene.InGame);
 	}
 
