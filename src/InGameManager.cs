@@ -567,13 +567,35 @@ public class InGameManager : Singleton<InGameManager>
 		IsTimeAttack = false;
 	}
 
+	readonly Queue<string> messageDialogs = new Queue<string>();
+
+	/// <summary>A message in a dialog; while one is shown, the next waits until it is closed.</summary>
 	public void ShowMessageDialog(string msg)
 	{
-		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, msg, null, false);
+		messageDialogs.Enqueue(msg);
+		if (messageDialogs.Count == 1)
+		{
+			OpenMessageDialog();
+		}
+	}
+
+	void OpenMessageDialog()
+	{
+		Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, messageDialogs.Peek(), (Dialog.Result result) => {
+			if (messageDialogs.Count > 0)
+			{
+				messageDialogs.Dequeue();
+			}
+			if (messageDialogs.Count > 0)
+			{
+				OpenMessageDialog();
+			}
+		}, false);
 	}
 
 	public void ClearMessageDialog()
 	{
+		messageDialogs.Clear();
 		Singleton<UIManager>.I.CommonUI.CloseDialog(Dialog.Result.None);
 	}
 

@@ -77,6 +77,28 @@ public class BattleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// The quest's opening messages show one after another, each once the one before is closed.
+	[Fact]
+	public void OpeningMessagesShowOneAfterAnother()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/quest/generate", File.ReadAllText(Path.Combine(server, "ajax/quest/generate.json")).Replace("\"hp\": 60", "\"hp\": 100000").Replace("\"startingDialogs\": []", "\"startingDialogs\": [\"First\", \"Second\"]"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.StartQuest(host);
+		host.IdleCap = 0f;
+		for (int i = 0; i < 20 && !Singleton<UIManager>.I.CommonUI.IsOpenDialog(); i++)
+			host.Execute("wait 0.5");
+
+		Assert.Equal("First", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		host.Execute("wait 0.5");
+		Assert.Equal("Second", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		host.Execute("wait 0.5");
+		Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+	}
+
 	// Job 3, the hits: in the quest, a party member's attack row (the quest's first attack) struck at
 	// a monster takes off its HP the damage the game computes from the member's status and the row,
 	// shows that figure, and the monster whose HP reaches 0 dies.
