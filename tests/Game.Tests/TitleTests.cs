@@ -66,60 +66,51 @@ public class TitleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
-	// A new player (the login answers that the account has no player yet) is registered at the start;
-	// then the area's first talk asks for a name.
+	// A new player (the login answers that the account has no player yet) is registered at the start
+	// and lands on the area with the starter party; the first quest's talk asks for a name: the terms
+	// unagreed, an empty name and one on the server's NG-word list are refused, then the name is taken
+	// and shown on the menu, and the talk goes on.
 	[Fact]
 	public void NewPlayerRegistersAndNamesThemselves()
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
 		TestServer.Answer(server, "ajax/regist/login", "{\"error\":15,\"result\":{}}");
+		string named = File.ReadAllText(Path.Combine(server, "ajax/user/updatename.json"));
+		TestServer.Answer(server, "ajax/user/updatename", "{\"error\":67,\"result\":{}}");
 		host.Start(data, server);
 		Play.LogIn(host);
-		Assert.False(Singleton<GlobalDataManager>.I.m_Player.info.IsModiedName);
-
-		bool closed = false;
-		Open<UI_InputUserName>("UI/Prefabs/UI_InputUserName").m_OnClose = () => closed = true;
-		Assert.NotEqual("", InputValue("UI_InputUserName(Clone)/m_InputName"));
-		host.Execute("call UI_InputUserName(Clone) OnButton \"Toggle Agreement\"");
-		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldo");
-		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
-
-		Assert.True(closed);
-		Assert.Equal("Aldo", Singleton<GlobalDataManager>.I.m_Player.info.name);
-	}
-
-	[Fact]
-	public void NameIsCheckedForTermsAndLengthBeforeItIsSent()
-	{
-		host.Start(data);
-		Open<UI_InputUserName>("UI/Prefabs/UI_InputUserName");
+		Assert.Equal("Reichardt", Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Card.name);
+		Assert.Equal("???", Label("UI_Menu(Clone)/m_TopMenu/m_LabelName"));
 		MessageManager texts = Singleton<MessageManager>.I;
 
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListTalkItem(Clone)0/Button BG");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		Assert.NotEqual("", InputValue("UI_InputUserName(Clone)/m_InputName"));
 		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldo");
 		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
 		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_TERMS), DialogText());
-
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
 		host.Execute("call UI_InputUserName(Clone) OnButton \"Toggle Agreement\"");
-		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldobrandini");
+		host.Execute("input UI_InputUserName(Clone)/m_InputName \"\"");
 		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
 		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_OVER), DialogText());
-		Assert.Equal("", Singleton<GlobalDataManager>.I.m_Player.info.name);
-	}
-
-	[Fact]
-	public void NameTheServerFindsOnItsNgWordListIsCleared()
-	{
-		string server = TestServer.Copy(Path.Combine(data, "server"));
-		TestServer.Answer(server, "ajax/user/updatename", "{\"error\":67,\"result\":{}}");
-		host.Start(data, server);
-		Open<UI_InputUserName>("UI/Prefabs/UI_InputUserName");
-
-		host.Execute("call UI_InputUserName(Clone) OnButton \"Toggle Agreement\"");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
 		host.Execute("input UI_InputUserName(Clone)/m_InputName Badword");
 		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
-
-		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.ERR_NG_WORD), DialogText());
+		Assert.Equal(texts.GetMessage(Message.Common_msg.ERR_NG_WORD), DialogText());
 		Assert.Equal("", InputValue("UI_InputUserName(Clone)/m_InputName"));
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		TestServer.Answer(server, "ajax/user/updatename", named);
+		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldo");
+		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
+
+		Assert.Null(GameHost.FindObject("UI_InputUserName(Clone)"));
+		Assert.Equal("Aldo", Label("UI_Menu(Clone)/m_TopMenu/m_LabelName"));
+		Assert.Equal("Then let us go to the meadow together.", Label("UI_Talk_SD(Clone)/m_LabelText"));
 	}
 
 	// The birthday (the shop asks it before a purchase): the month stepped up from the selectors'
@@ -319,6 +310,7 @@ public class TitleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 		Assert.StartsWith("mailto:" + Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_BAN_MAIL_ADDRESS), url);
 		Assert.Contains(Uri.EscapeDataString(string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_BAN_MAIL_SUBJECT), 7)), url);
+		Assert.Contains("Name: Aldo\nLevel: 3\nDate: ", Uri.UnescapeDataString(url));
 	}
 
 	// A login the server fails, not retried: the fatal screen, whose dialog starts the game over.
@@ -348,11 +340,14 @@ public class TitleTests : IDisposable
 		Play.LogIn(host);
 
 		host.Execute("call UI_Menu(Clone) OnButton \"Button (DL) CommonMenu\"");
+		host.Execute("call UI_Download_all(Clone) OnButton btn_voice");
+		Assert.Equal("Download all voice data now (1 MB)?", DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
 		host.Execute("call UI_Download_all(Clone) OnButton btn");
-		Assert.Equal(string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.DL_SURE_DOWNLOAD), 3), DialogText());
+		Assert.Equal("Download all game data now (3 MB)?", DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
 		Assert.Equal(SceneManager.Scene.InGame, SceneManager.CurrentScene);
-		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.DL_GET_REWARD), DialogText());
+		Assert.Equal("The download is complete. Leave the download stage for the world?", DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
 
 		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
@@ -376,42 +371,37 @@ public class TitleTests : IDisposable
 		Assert.Equal(0, PlayerPrefs.GetInt("DL_START"));
 	}
 
-	// The name update: the player's name shown, a new one confirmed and sent.
+	// The status page from the menu: its name button opens the name update (a name over ten characters
+	// refused, a new one confirmed and sent), its comment button the comment update; the page and the
+	// menu show what was sent.
 	[Fact]
-	public void NameUpdateIsConfirmedAndSent()
+	public void StatusPageChangesTheNameAndTheComment()
 	{
 		host.Start(data);
 		Play.LogIn(host);
-		bool closed = false;
-		Open<UI_UpdateName>("UI/Prefabs/UI_UpdateName").Open(() => closed = true);
-		Assert.Equal("Player", InputValue("UI_UpdateName(Clone)/m_InputName"));
+		host.Execute("call UI_Menu(Clone) OnButton \"Button Status\"");
 
+		host.Execute("call UI_UserStatus(Clone) OnButton \"Button Name\"");
+		Assert.Equal("Player", InputValue("UI_UpdateName(Clone)/m_InputName"));
+		host.Execute("input UI_UpdateName(Clone)/m_InputName Aldobrandini");
+		host.Execute("tap UI_UpdateName(Clone)/Button OK");
+		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_NAME_WARNING_OVER), DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
 		host.Execute("input UI_UpdateName(Clone)/m_InputName Aldo");
-		host.Execute("call UI_UpdateName(Clone) OnButton \"Button OK\"");
+		host.Execute("tap UI_UpdateName(Clone)/Button OK");
 		Assert.Equal(string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_NAME_CONFIRM), "Aldo"), DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Null(GameHost.FindObject("UI_UpdateName(Clone)"));
+		Assert.Equal("Aldo", Label("UI_UserStatus(Clone)/m_LabelName"));
+		Assert.Equal("Aldo", Label("UI_Menu(Clone)/m_TopMenu/m_LabelName"));
 
-		Assert.True(closed);
-		Assert.Equal("Aldo", Singleton<GlobalDataManager>.I.m_Player.info.name);
-	}
-
-	// The comment update: the new comment sent; the player's info and the caller get the answer.
-	[Fact]
-	public void CommentUpdateIsSentAndHandedBack()
-	{
-		host.Start(data);
-		UserUpadateCommentModel.Param answer = null;
-		UI_UpdateComment screen = Open<UI_UpdateComment>("UI/Prefabs/UI_UpdateComment");
-		screen.Setup("Hi");
-		screen.m_OnClose = r => answer = r;
-
+		host.Execute("call UI_UserStatus(Clone) OnButton \"Button Comment\"");
 		host.Execute("input UI_UpdateComment(Clone)/m_InputComment Hello");
-		host.Execute("call UI_UpdateComment(Clone) OnButton \"Button OK\"");
+		host.Execute("tap UI_UpdateComment(Clone)/Button OK");
 		Assert.Equal(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_UPDATE_COMMENT), DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
-
-		Assert.Equal("Hello", answer.comment);
-		Assert.Equal("Hello", Singleton<GlobalDataManager>.I.m_Player.info.comment);
+		Assert.Null(GameHost.FindObject("UI_UpdateComment(Clone)"));
+		Assert.Equal("Hello", Label("UI_UserStatus(Clone)/m_LabelComment"));
 	}
 
 	// A screen that another screen (or the prefab of one) opens, opened as its caller does: made from
@@ -423,6 +413,11 @@ public class TitleTests : IDisposable
 		go.transform.localScale = Vector3.one;
 		host.Execute("wait 0.1");
 		return go.GetComponent<T>();
+	}
+
+	static string Label(string path)
+	{
+		return GameHost.FindObject(path).GetComponent<UILabel>().text;
 	}
 
 	static string InputValue(string path)
