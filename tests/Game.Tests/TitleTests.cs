@@ -88,14 +88,15 @@ public class TitleTests : IDisposable
 		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListTalkItem(Clone)0/Button BG");
 		host.Execute("tap UI_Talk_SD(Clone)");
 		host.Execute("tap UI_Talk_SD(Clone)");
+		// The suggested name passes the length check (it is checked before the terms); no warning yet.
 		Assert.NotEqual("", InputValue("UI_InputUserName(Clone)/m_InputName"));
-		host.Execute("input UI_InputUserName(Clone)/m_InputName Aldo");
-		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
+		Assert.Null(GameHost.FindObject("UI_InputUserName(Clone)/m_LabelWarning"));
+		host.Execute("tap UI_InputUserName(Clone)/Button OK");
 		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_TERMS), DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
-		host.Execute("call UI_InputUserName(Clone) OnButton \"Toggle Agreement\"");
+		host.Execute("tap UI_InputUserName(Clone)/Toggle Agreement");
 		host.Execute("input UI_InputUserName(Clone)/m_InputName \"\"");
-		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
+		host.Execute("tap UI_InputUserName(Clone)/Button OK");
 		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_OVER), DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
 		host.Execute("input UI_InputUserName(Clone)/m_InputName Badword");
