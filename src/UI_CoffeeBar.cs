@@ -1059,10 +1059,11 @@ public class UI_CoffeeBar : UIController
                     });
                     return;
                 }
-				// The units sit down: the café shows them drinking until their coffee is done.
+				// The units sit down: the café, its edit blur gone, shows them drinking until their
+				// coffee is done.
 				ExpireTime = TownManager.GetDateTimeFromString(response.result.cafeNextHavestTime);
 				CleanUINotCleanAssets();
-				Setup(m_StockUnits, (b) => {});
+				CloseEffect(() => Setup(m_StockUnits, (b) => {}));
 			});
 	}
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,11 +22,13 @@ public class PortalTests : IDisposable
 		Directory.Delete(data, true);
 	}
 
-	// Logs in, then the portal button of the bottom menu.
+	// Logs in, answers the area's graphics question No, then the portal button of the bottom menu.
 	void OpenPortal(string server = null)
 	{
 		host.Start(data, server);
 		Play.LogIn(host);
+		if (Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable())
+			host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
 		host.Execute("call UI_Menu(Clone) OnButton \"Button (btn_bottom_portal)\"");
 	}
 
@@ -136,9 +137,9 @@ public class PortalTests : IDisposable
 		Assert.True(GameHost.FindObject(Room + "/Button Decide").GetComponent<UIButton>().isEnabled);
 	}
 
-	// The co-op unit: the list of the deck's units opens on the room's unit; another unit dropped on
-	// its slot (the drag itself is the screen's) and decided is sent, and the room shows it. The talk
-	// button opens the co-op chat; the online dialog's toggle keeps the matching random.
+	// The co-op unit: the list of the deck's units opens on the room's unit; another unit dragged onto
+	// it and decided is sent, and the room shows it. The talk button opens the co-op chat; the online
+	// dialog's toggle keeps the matching random.
 	[Fact]
 	public void CoopUnitIsChangedAndSentTalkButtonAndOnlineDialog()
 	{
@@ -153,15 +154,20 @@ public class PortalTests : IDisposable
 		host.Execute("tap " + Room + "/Button Change");
 		UI_UnitCoopList list = GameHost.FindObject("UI_UnitCoopList(Clone)").GetComponent<UI_UnitCoopList>();
 		Assert.Equal("Reichardt", list.SelectUnitListItems[0].m_Unit.Card.name);
-		UI_UnitListItem ann = list.StockUnitListItems.First(item => item.m_Unit != null && item.m_Unit.ueId == "4002");
-		typeof(UI_UnitSelectList).GetMethod("OnDropItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { ann, new GameObject("Empty0") });
-		AnswerRoom(server, room => room["userLobby"]["slotInfos"][0]["userInfo"]["card"]["name"] = "Ann");
+		DragOntoTheRoomsUnit(list, "4002");
+		Assert.Equal("Ann", list.SelectUnitListItems[0].m_Unit.Card.name);
+		AnswerRoom(server, room =>
+		{
+			room["userLobby"]["slotInfos"][0]["userInfo"]["card"]["name"] = "Ann";
+			room["userLobby"]["slotInfos"][0]["userInfo"]["card"]["lv"] = 12;
+		});
 		host.Execute("call UI_UnitCoopList(Clone) OnButton \"Button Decide\"");
 		host.Execute("wait 1");
 
 		Assert.True(sent);
 		Assert.Null(GameHost.FindObject("UI_UnitCoopList(Clone)"));
 		Assert.Equal("Ann", Singleton<CoopManager>.I.GetLocalClientInfo().card.name);
+		Assert.Equal("Lv 12", Text(Slots + "1_Player/UI_PortalLobbyPlayerItem/lvLabel"));
 
 		host.Execute("tap " + Room + "/Info Header/Change/ChangeButtons/Coop4/ButtonOpenRoom");
 		host.Execute("call " + Room + "/m_OpenOnlineDialog OnButton ToggleButton");
@@ -176,6 +182,14 @@ public class PortalTests : IDisposable
 		host.Execute("call " + Portal + "/difficultMenu OnButton \"Button Back\"");
 		host.Execute("call UI_PortalTalkButton(Clone) OnButton");
 		Assert.Equal("Co-op", Text("UI_IMBoard(Clone)/m_TitleLabel"));
+	}
+
+	// Drags the unit's card of the stock onto the room's unit in the co-op unit list.
+	void DragOntoTheRoomsUnit(UI_UnitCoopList list, string ueId)
+	{
+		int card = list.StockUnitListItems.FindIndex(item => item.gameObject.activeSelf && item.m_Unit.ueId == ueId);
+		host.Execute("drag UI_UnitCoopList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone)#" + (card + 1)
+			+ " UI_UnitCoopList(Clone)/Slots/Slot0/Unit0/UI_UnitListItemMP(Clone)");
 	}
 
 	static string DialogText()
@@ -298,9 +312,7 @@ public class PortalTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Portal, Singleton<OutGameManager>.I.GetCurrentScene());
 
 		host.Execute("tap " + Room + "/Button Change");
-		UI_UnitCoopList list = GameHost.FindObject("UI_UnitCoopList(Clone)").GetComponent<UI_UnitCoopList>();
-		UI_UnitListItem ann = list.StockUnitListItems.First(item => item.m_Unit != null && item.m_Unit.ueId == "4002");
-		typeof(UI_UnitSelectList).GetMethod("OnDropItem", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { ann, new GameObject("Empty0") });
+		DragOntoTheRoomsUnit(GameHost.FindObject("UI_UnitCoopList(Clone)").GetComponent<UI_UnitCoopList>(), "4002");
 		host.Execute("call UI_UnitCoopList(Clone) OnButton \"Button Decide\"");
 		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
 	}

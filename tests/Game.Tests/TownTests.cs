@@ -247,8 +247,9 @@ public class TownTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_ShopList(Clone)/grid/Item 1"));
 	}
 
-	// The coffee bar from the building's menu: two of the deck's units are seated (a unit card
-	// dropped on an empty seat, as the café's drop resolves it) and sent for coffee.
+	// The coffee bar from the building's menu: two of the deck's units dragged onto the empty seats,
+	// a third dropped on a taken seat takes it; the start sends them and they sit drinking, their
+	// time counting down.
 	[Fact]
 	public void CoffeeBarSeatsTheChosenUnits()
 	{
@@ -260,22 +261,28 @@ public class TownTests : IDisposable
 		UI_CoffeeBar bar = GameHost.FindObject("UI_CoffeeBar(Clone)").GetComponent<UI_CoffeeBar>();
 		Assert.False(bar.m_ButtonOK.isEnabled);
 
-		Seat(bar, "1002", 0);
-		Seat(bar, "1003", 1);
+		Seat(bar, "1002", "Slot0/Empty0");
+		Seat(bar, "1003", "Slot1/Empty1");
+		Seat(bar, "1004", "Slot1/Full1");
+		Assert.Equal(new[] { "1002", "1004", null, null }, bar.SelectUnits.Select(u => u == null ? null : u.ucId));
 		Assert.True(bar.m_ButtonOK.isEnabled);
 		host.Execute("tap UI_CoffeeBar(Clone)/Footer/Button Decide");
+		host.Execute("wait 1");
 
 		Assert.Equal(UI_CoffeeBar.ShowModel.View, bar.m_ShowModel);
 		Assert.Equal(new DateTime(2099, 1, 1), bar.ExpireTime);
 		Assert.False(bar.m_ButtonOK.isEnabled);
 		Assert.Equal("Ann", Label("UI_CoffeeBar(Clone)/Slots/Slot0/Full0/m_LabelName"));
+		Assert.Equal("Lyra", Label("UI_CoffeeBar(Clone)/Slots/Slot1/Full1/m_LabelName"));
+		Assert.Equal("1004", GameHost.FindObject("coffeebar(Clone)/coffeebar/body_position/sit1/CharacterParent1").GetComponentInChildren<Player>().unit.ucId);
+		Assert.Matches("^[0-9]+ days$", Label("UI_CoffeeBar(Clone)/m_LeftTimeLabel"));
 	}
 
-	void Seat(UI_CoffeeBar bar, string ucId, int seat)
+	// Drags the unit's card of the stock onto the seat ("Slot0/Empty0").
+	void Seat(UI_CoffeeBar bar, string ucId, string seat)
 	{
-		UI_UnitListItem card = bar.StockUnitListItems.First(o => o.gameObject.activeSelf && o.m_Unit.ucId == ucId);
-		typeof(UI_CoffeeBar).GetMethod("OnDropItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-			.Invoke(bar, new object[] { card, GameHost.FindObject("UI_CoffeeBar(Clone)/Slots/Slot" + seat + "/Empty" + seat) });
+		int card = bar.StockUnitListItems.FindIndex(o => o.gameObject.activeSelf && o.m_Unit.ucId == ucId);
+		host.Execute("drag UI_CoffeeBar(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone)#" + (card + 1) + " UI_CoffeeBar(Clone)/Slots/" + seat);
 	}
 
 	// Units whose coffee is done: the café's icon in the town opens it, and the harvest shows the
