@@ -118,6 +118,8 @@ public class QuestListModel : BaseModel {
 			}
 		}
         public List<int> exLeftTime = new List<int>();
+        // The player's explores, each with its deck, status, rest time and quest (their rest times are exLeftTime).
+        public List<UserExploreModel.Param> userExplores = new List<UserExploreModel.Param>();
         public string recommendUpdateVersionName = string.Empty;
 
 		/// <summary>

@@ -414,37 +414,57 @@ public class QuestTests : IDisposable
 	}
 
 	// Job 6, the explore: once explores are open the map offers its shortcut with the count of the
-	// explores completed (the quest list's explores with no time left), and it leads to the explore;
-	// a quest played on an explore ends on the explore's result (its answer brings the explore's
-	// rewards), which closes onto the explore.
+	// explores completed (the quest list's explores with no time left); it opens the explore screen,
+	// the player's explores (they come with the quest list) with their status, rest time and deck's
+	// leader. One explore's deck takes the hand of the player's deck (a refused change shows its error);
+	// the other's quest is played on its own deck to the explore's result (its answer brings the
+	// explore's rewards), which shows the points, rewards and cards' bonds and closes onto the explore.
 	[Fact]
-	public void ExploreShortcutCountsTheCompletedAndAnExploreQuestEndsOnItsResult()
+	public void ExploreScreenChangesADeckAndPlaysAnExploreQuestToItsResult()
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
-		string register = File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json"));
-		TestServer.Answer(server, "ajax/regist/checkregister", register.Replace("\"userId\": 1,", "\"userId\": 1, \"isExploreOpen\": true,"));
 		string complete = File.ReadAllText(Path.Combine(server, "ajax/quest/complete.json"));
-		TestServer.Answer(server, "ajax/quest/complete", complete.Replace("\"retRewards\": {", "\"retRewards\": { \"exploreRewards\": { \"exploreId\": 7, \"explorePoint\": 40, \"rewards\": [] },"));
+		TestServer.Answer(server, "ajax/quest/complete", complete.Replace("\"retRewards\": {", "\"retRewards\": { \"exploreRewards\": { \"exploreId\": 2, \"explorePoint\": 40, \"rewards\": [ { \"name\": \"Crystal x10\", \"type\": 5, \"val\": \"10\" } ] },"));
 		host.Start(data, server);
 		Play.LogIn(host);
 		Play.ShowMap(host);
+		const string list = "UI_Explore(Clone)/m_ListRoot/UI_ExploreListItem(Clone)";
 
 		Assert.Contains("Label Num  UILabel.text=\"1\"", host.Execute("screen"));
 		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button Explore");
 		host.Execute("wait 2");
+		string screen = host.Execute("screen");
+		Assert.Equal(2, Count(screen, "UI_ExploreListItem(Clone)"));
+		Assert.Contains("Label Status  UILabel.text=\"Complete\"", screen);
+		Assert.Contains("Label Rest  UILabel.text=\"00:30:00\"", screen);
+		Assert.Contains("Label Deck  UILabel.text=\"Lyra\"", screen);
+
+		host.Execute("tap " + list + "/Button Deck");
+		Assert.Equal("Reichardt", GameHost.FindObject(list + "/Label Deck").GetComponent<UILabel>().text);
+		TestServer.Answer(server, "ajax/explore/updatedeck", "{\"error\":" + (int)App.Network.Error.ERR_DECK_NOT_UPDATE + "}");
+		host.Execute("tap " + list + "/Button Deck");
+		Assert.StartsWith("The party could not be saved.", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		host.Execute("tap " + list + "#2/Button Quest");
+		for (int i = 0; i < 10 && SceneManager.CurrentScene != SceneManager.Scene.InGame; i++)
+			host.Execute("wait 1");
+		Assert.Equal("1002", Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.ucId);
+		for (int i = 0; i < 40 && GameHost.FindObject("UI_ExploreResult(Clone)") == null; i++)
+			host.Execute("wait 1");
+		screen = host.Execute("screen");
+		Assert.Contains("Label Point  UILabel.text=\"40\"", screen);
+		Assert.Contains("m_LabelMessage  UILabel.text=\"Crystal x10\"", screen);
+		Assert.Contains("m_LabelLove  UILabel.text=\"15/100\"", screen);
+		host.Execute("tap UI_ExploreResult(Clone)/Button Close");
+		host.Execute("wait 3");
 		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
+		Assert.Null(GameHost.FindObject("UI_ExploreResult(Clone)"));
+		Assert.Equal(2, Count(host.Execute("screen"), "UI_ExploreListItem(Clone)"));
 
 		host.Execute("call UI_Menu(Clone) OnButton \"Button (btn_bottom_quest)\"");
 		Play.ShowMap(host);
 		Assert.True(Singleton<OutGameManager>.I.Menu.IsActiveTopMenu() && Singleton<OutGameManager>.I.Menu.IsActiveBottomMenu());
-		Play.StartQuest(host);
-		Singleton<StageManager>.I.StateContext.SetState(new StageManagerStateResult(Singleton<StageManager>.I));
-		host.Execute("wait 3");
-		UI_ExploreResult result = GameHost.FindObject("UI_ExploreResult(Clone)").GetComponent<UI_ExploreResult>();
-		Assert.Equal(40, result.rewards.explorePoint);
-		host.Execute("call UI_ExploreResult(Clone) OnClickClose");
-		host.Execute("wait 3");
-		Assert.Equal(OutGameManager.Scene.Explore, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
 	// The daily bonus: a day's login bonus in the answer asked on opening the area shows its window
