@@ -29,8 +29,8 @@ public class GameHost
 		{ "EmptyScene", new[] { "EmptyScene" } },
 	};
 
-	// Simulated seconds a command may run before it returns while the game is still busy.
-	public float IdleCap = 20f;
+	// Simulated seconds a command may run before it returns while the game is still busy (GAME_IDLE_CAP).
+	public float IdleCap = float.Parse(Setting("GAME_IDLE_CAP", "20"), CultureInfo.InvariantCulture);
 
 	Assembly m_Game;
 	object m_Server;

@@ -21,7 +21,7 @@ public class ShopBuildingList : MonoBehaviour
 		{
 			foreach (TownModel.KeepInfo keep in Singleton<GlobalDataManager>.I.m_Player.town.keepList)
 			{
-				BuildingModel.Param param = buildingParamList.Find(o => o.bId == keep.bId);
+				BuildingModel.Param param = Singleton<GlobalDataManager>.I.townMaster.cityBuildingMasterArr.Find(o => o.bId == keep.bId);
 				if (param == null)
 				{
 					continue;

@@ -493,12 +493,11 @@ public class HomeTests : IDisposable
 		host.Execute("tap UI_Menu(Clone)/CommonMenu/" + button);
 	}
 
-	// A tap on the icon of the extra menu (its button's handler), the menu expanded first.
+	// A tap on the extra menu's expand button, then on the button of its icon at the index.
 	void TapExtraIcon(int index)
 	{
-		host.Execute("call UI_ExtraMenu(Clone) ExpandExtraMenu");
-		UI_ExtraMenuIcon icon = Singleton<OutGameManager>.I.ExtraMenu.GetComponentsInChildren<UI_ExtraMenuIcon>()[index];
-		icon.SendMessage("OnButton", icon.gameObject);
+		host.Execute("tap UI_ExtraMenu(Clone)/m_ExpandButton");
+		host.Execute("tap UI_ExtraMenu(Clone)/m_PanelIconList/UI_ExtraMenuIcon(Clone)#" + (index + 1) + "/m_MenuButton");
 		host.Execute("wait 1");
 	}
 

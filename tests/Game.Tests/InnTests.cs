@@ -260,8 +260,8 @@ public class InnTests : IDisposable
 		return Stock().Select(i => i.m_Unit.Name).ToArray();
 	}
 
-	// Job 1: the unit list: sorted by level, a unit chosen (its menu), then its detail: parameters,
-	// skills and description.
+	// Job 1: the unit list: sorted by level and the fifth rarity filtered out (its button shows it
+	// off), a unit chosen (its menu), then its detail: parameters, skills and description.
 	[Fact]
 	public void UnitListSortsAndShowsAUnitsDetail()
 	{
@@ -271,11 +271,13 @@ public class InnTests : IDisposable
 		Do("call UI_UnitEditList(Clone) OnButton \"Button Rotation\"");
 		Do("call UI_UnitSortList(Clone) OnButton \"Button Sort Level\"");
 		Do("call UI_UnitSortList(Clone) OnButton \"Button Order Asc\"");
+		Do("tap UI_UnitSortList(Clone)/Filter Rarity/Button Filter Rarity5");
+		Assert.NotNull(GameHost.FindObject("UI_UnitSortList(Clone)/Filter Rarity/Button Filter Rarity5/Label OFF"));
 		Do("call UI_UnitSortList(Clone) OnButton \"Button OK\"");
 		Do("wait 1");
 		Assert.Equal("Level", Label("UI_UnitEditList(Clone)/m_LabelSort"));
-		Assert.Equal(new[] { "5", "10", "12", "15", "20" }, StockLevels());
-		Assert.Equal(new[] { "Morris", "Lyra", "Gilbert", "Ann", "Reichardt" }, StockNames());
+		Assert.Equal(new[] { "5", "12", "15", "20" }, StockLevels());
+		Assert.Equal(new[] { "Morris", "Gilbert", "Ann", "Reichardt" }, StockNames());
 
 		Do("tap UI_UnitEditList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone)");
 		Do("wait 1");

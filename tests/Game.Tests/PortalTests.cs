@@ -35,7 +35,7 @@ public class PortalTests : IDisposable
 	void SelectQuest()
 	{
 		host.Execute("tap " + Portal + "/topMenu/m_MissionList/UI_PortalMissionListItem(Clone)/buttonMessage");
-		host.Execute("call " + Portal + "/difficultMenu OnButton " + Portal + "/difficultMenu/m_DifficultyButtons0");
+		host.Execute("tap " + Portal + "/difficultMenu/Button Beginner");
 		host.Execute("call " + Portal + "/questMenu/m_QuestList/UI_QuestListItem(Clone) OnButton \"Button BG\"");
 	}
 
@@ -62,10 +62,10 @@ public class PortalTests : IDisposable
 
 		host.Execute("tap " + Portal + "/topMenu/m_MissionList/UI_PortalMissionListItem(Clone)/buttonMessage");
 		Assert.Equal("Forest Gate", Text(Portal + "/difficultMenu/m_LabelLocationName"));
-		Assert.Equal("Normal", Text(Portal + "/difficultMenu/m_DifficultyButtons1"));
-		Assert.Null(GameHost.FindObject(Portal + "/difficultMenu/m_DifficultyButtons2"));
+		Assert.Equal("Normal", Text(Portal + "/difficultMenu/Button Normal/Label"));
+		Assert.Null(GameHost.FindObject(Portal + "/difficultMenu/Button Expert"));
 
-		host.Execute("call " + Portal + "/difficultMenu OnButton " + Portal + "/difficultMenu/m_DifficultyButtons0");
+		host.Execute("tap " + Portal + "/difficultMenu/Button Beginner");
 		Assert.Equal(new[] { "Forest Wolves", "Forest Boars" }, Texts(Portal + "/questMenu/m_QuestList", "m_LabelName"));
 
 		host.Execute("call " + Portal + "/questMenu/m_QuestList/UI_QuestListItem(Clone) OnButton \"Button BG\"");
@@ -80,6 +80,18 @@ public class PortalTests : IDisposable
 		Assert.Equal("17002", Text(Room + "/m_LabelPartyNumber"));
 		Assert.Equal("Erin", Text(Slots + "1_Player/UI_PortalLobbyPlayerItem/nameLabel"));
 		Assert.Equal("Player", Text(Slots + "2_Player/UI_PortalLobbyPlayerItem/nameLabel"));
+	}
+
+	// The difficulty menu holds a button for each of the four difficulties: the fourth lists its quests.
+	[Fact]
+	public void FourthDifficultyListsItsQuests()
+	{
+		OpenPortal();
+		host.Execute("tap " + Portal + "/topMenu/m_MissionList/UI_PortalMissionListItem(Clone)/buttonMessage");
+		Assert.Equal("Ultimate", Text(Portal + "/difficultMenu/Button Ultimate/Label"));
+
+		host.Execute("tap " + Portal + "/difficultMenu/Button Ultimate");
+		Assert.Equal(new[] { "Forest Dragon" }, Texts(Portal + "/questMenu/m_QuestList", "m_LabelName"));
 	}
 
 	// The stand-in server's data, where the room refresh answers the room the player creates.

@@ -247,6 +247,20 @@ public class TownTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_ShopList(Clone)/grid/Item 1"));
 	}
 
+	// The storage tab lists what the player keeps, also a building the shop (its list open) does not sell.
+	[Fact]
+	public void StorageTabListsAStoredBuildingTheShopDoesNotSell()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/shoplist", "{\"error\":0,\"result\":{\"bIds\":[21]}}");
+		EnterTown(server);
+		host.Execute("call UI_TownPanel(Clone)/MainMenu OnClickShop");
+		host.Execute("call UI_TownPanel(Clone)/ShopMenu/UI_BuildingCategory OnButtonStorage");
+
+		Assert.Equal("Flower Bed", Label("UI_ShopList(Clone)/grid/Item 0/nameLabel"));
+		Assert.Equal("Lv1 x2", Label("UI_ShopList(Clone)/grid/Item 0/valueLabel"));
+	}
+
 	// The coffee bar from the building's menu: two of the deck's units are seated (a unit card
 	// dropped on an empty seat, as the café's drop resolves it) and sent for coffee.
 	[Fact]
