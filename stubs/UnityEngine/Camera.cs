@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Camera: nothing renders, but the projection between world, viewport and
 // screen points (orthographic or perspective) is computed from the camera's transform and settings.
-using System;
 using System.Collections.Generic;
 using UnityEngine.Internal;
 
@@ -20,47 +19,14 @@ namespace UnityEngine
 		public bool orthographic;
 		public float depth;
 		public int cullingMask = -1;
-		public int eventMask = -1;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
-		public bool useOcclusionCulling = true;
-		public bool hdr;
-		public float[] layerCullDistances = new float[32];
-		public bool layerCullSpherical;
-
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in All())
-					if (c.gameObject.tag == "MainCamera") return c;
-				return null;
-			}
-		}
-
-		public static Camera current
-		{
-			get { return null; }
-		}
 
 		public static Camera[] allCameras
 		{
 			get { return All().ToArray(); }
-		}
-
-		public static int allCamerasCount
-		{
-			get { return All().Count; }
-		}
-
-		public static int GetAllCameras(Camera[] cameras)
-		{
-			List<Camera> all = All();
-			int n = Math.Min(all.Count, cameras.Length);
-			for (int i = 0; i < n; i++) cameras[i] = all[i];
-			return n;
 		}
 
 		static List<Camera> All()
@@ -84,17 +50,11 @@ namespace UnityEngine
 			set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
-
 		public float aspect
 		{
 			get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; }
 			set { }
 		}
-
-		public void ResetAspect() { }
-		public void Render() { }
 
 		// Camera space: x right, y up, z forward, without the transform's scale.
 		Vector3 ToCamera(Vector3 world)

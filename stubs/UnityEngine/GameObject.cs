@@ -40,11 +40,6 @@ namespace UnityEngine
 			Engine.Register(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		public GameObject gameObject
 		{
 			get { return this; }
@@ -80,17 +75,6 @@ namespace UnityEngine
 		{
 			if (m_ActiveSelf == value) return;
 			Engine.ChangeHierarchy(this, delegate { m_ActiveSelf = value; });
-		}
-
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in m_Transform.SelfAndDescendants())
-				t.m_GameObject.SetActive(state);
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
 		}
 
 		public T AddComponent<T>() where T : Component
@@ -148,11 +132,6 @@ namespace UnityEngine
 			return Convert<T>(GetComponents(typeof(T)));
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
-		}
-
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			foreach (Transform t in m_Transform.SelfAndDescendants())
@@ -174,11 +153,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>()
 		{
 			return (T)(object)GetComponentInChildren(typeof(T), false);
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		}
 
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -204,12 +178,6 @@ namespace UnityEngine
 			return Convert<T>(GetComponentsInChildren(typeof(T), includeInactive));
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-		{
-			result.Clear();
-			result.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-
 		public Component GetComponentInParent(Type type)
 		{
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
@@ -226,38 +194,11 @@ namespace UnityEngine
 			return (T)(object)GetComponentInParent(typeof(T));
 		}
 
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-		{
-			List<Component> result = new List<Component>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				foreach (Component c in t.m_GameObject.m_Components)
-					if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
-			}
-			return result.ToArray();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			return Convert<T>(GetComponentsInParent(typeof(T), includeInactive));
-		}
-
 		static T[] Convert<T>(Component[] components)
 		{
 			T[] result = new T[components.Length];
 			for (int i = 0; i < components.Length; i++) result[i] = (T)(object)components[i];
 			return result;
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value)
@@ -276,54 +217,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Transform t in m_Transform.SelfAndDescendants())
-				if (t.m_GameObject.activeInHierarchy && Messages.Send(t.m_GameObject, methodName, parameter)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				if (Messages.Send(t.m_GameObject, methodName, value)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-		}
-
 		public static GameObject Find(string name)
 		{
 			if (string.IsNullOrEmpty(name)) return null;
@@ -339,18 +232,6 @@ namespace UnityEngine
 				Transform found = go.m_Transform.FindExisting(path.Substring(slash + 1));
 				if (found != null && found.m_GameObject.activeInHierarchy) return found.m_GameObject;
 			}
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.Objects())
-				if (go.tag == tag && go.activeInHierarchy) return go;
 			return null;
 		}
 

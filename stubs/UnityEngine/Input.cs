@@ -1,26 +1,9 @@
-// Stand-in for UnityEngine.Input, Touch, TouchPhase and KeyCode: one simulated pointer that the Host
+// Stand-in for UnityEngine.Input and KeyCode: one simulated pointer that the Host
 // presses, moves and releases (Engine.PointerDown/PointerMove/PointerUp). Input reports it as mouse
 // button 0 and as one touch, the way a touch screen does; a change shows from the next frame on.
 // There is no keyboard: no key is ever down.
-using System;
-
 namespace UnityEngine
 {
-	public enum TouchPhase
-	{
-		Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4
-	}
-
-	public struct Touch
-	{
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
-		public TouchPhase phase { get; set; }
-	}
-
 	public enum KeyCode
 	{
 		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
@@ -37,15 +20,13 @@ namespace UnityEngine
 		static bool s_Down;
 		static int s_DownFrame = -1;
 		static int s_UpFrame = -1;
-		static int s_MoveFrame = -1;
 		static Vector2 s_Position;
-		static Vector2 s_Delta;
 
 		internal static void Reset()
 		{
 			s_Down = false;
-			s_DownFrame = s_UpFrame = s_MoveFrame = -1;
-			s_Position = s_Delta = Vector2.zero;
+			s_DownFrame = s_UpFrame = -1;
+			s_Position = Vector2.zero;
 		}
 
 		internal static void PointerDown(Vector2 p)
@@ -53,14 +34,11 @@ namespace UnityEngine
 			s_Down = true;
 			s_DownFrame = Time.s_FrameCount + 1;
 			s_Position = p;
-			s_Delta = Vector2.zero;
 		}
 
 		internal static void PointerMove(Vector2 p)
 		{
-			s_Delta = p - s_Position;
 			s_Position = p;
-			s_MoveFrame = Time.s_FrameCount + 1;
 		}
 
 		internal static void PointerUp()
@@ -68,11 +46,6 @@ namespace UnityEngine
 			s_Down = false;
 			s_UpFrame = Time.s_FrameCount + 1;
 		}
-
-		public static bool multiTouchEnabled { get; set; }
-		public static bool simulateMouseWithTouches { get; set; }
-		public static bool touchSupported { get { return true; } }
-		public static bool mousePresent { get { return false; } }
 
 		public static Vector3 mousePosition
 		{
@@ -99,41 +72,6 @@ namespace UnityEngine
 			get { return GetMouseButton(0) || GetMouseButtonUp(0) ? 1 : 0; }
 		}
 
-		public static Touch GetTouch(int index)
-		{
-			if (index != 0 || touchCount == 0) throw new ArgumentException("Index out of bounds.");
-			Touch t = new Touch();
-			t.fingerId = 0;
-			t.position = s_Position;
-			t.tapCount = 1;
-			t.deltaTime = Time.s_DeltaTime;
-			if (s_UpFrame == Time.s_FrameCount) t.phase = TouchPhase.Ended;
-			else if (s_DownFrame == Time.s_FrameCount) t.phase = TouchPhase.Began;
-			else if (s_MoveFrame == Time.s_FrameCount) { t.phase = TouchPhase.Moved; t.deltaPosition = s_Delta; }
-			else t.phase = TouchPhase.Stationary;
-			return t;
-		}
-
-		public static Touch[] touches
-		{
-			get { return touchCount == 0 ? new Touch[0] : new Touch[] { GetTouch(0) }; }
-		}
-
-		public static bool anyKey { get { return GetMouseButton(0); } }
-		public static bool anyKeyDown { get { return GetMouseButtonDown(0); } }
-
-		public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 && GetMouseButton(0); }
-		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Mouse0 && GetMouseButtonDown(0); }
 		public static bool GetKeyUp(KeyCode key) { return key == KeyCode.Mouse0 && GetMouseButtonUp(0); }
-		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(string name) { return false; }
-		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetButtonUp(string buttonName) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static string inputString { get { return ""; } }
 	}
 }

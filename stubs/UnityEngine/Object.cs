@@ -6,12 +6,6 @@ using UnityEngine.Internal;
 
 namespace UnityEngine
 {
-	public enum HideFlags
-	{
-		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-		DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-	}
-
 	public class Object
 	{
 		static int s_NextId;
@@ -39,8 +33,6 @@ namespace UnityEngine
 				else m_Name = value;
 			}
 		}
-
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID()
 		{
@@ -96,21 +88,6 @@ namespace UnityEngine
 			return Cloner.Instantiate(original, null, false, position, rotation);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Instantiate(original, parent, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Cloner.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Cloner.Instantiate(original, null, false, null, null);
@@ -119,11 +96,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Cloner.Instantiate(original, null, false, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Cloner.Instantiate(original, parent, false, null, null);
 		}
 
 		public static void Destroy(Object obj)
@@ -146,16 +118,6 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
 			DestroyImmediate(obj);
-		}
-
-		public static void DestroyObject(Object obj)
-		{
-			Destroy(obj);
-		}
-
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
 		}
 
 		public static void DontDestroyOnLoad(Object target)
@@ -189,11 +151,6 @@ namespace UnityEngine
 			T[] result = new T[all.Length];
 			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
 			return result;
-		}
-
-		public static Object[] FindSceneObjectsOfType(Type type)
-		{
-			return FindObjectsOfType(type);
 		}
 
 		static Object[] FindObjectsOfType(Type type, bool firstOnly)

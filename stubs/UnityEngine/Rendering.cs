@@ -1,6 +1,5 @@
 // Stand-in for Unity's rendering types. Nothing is drawn here: renderers, meshes, materials, shaders,
 // textures, lights and particle systems only hold the state the game sets and reads.
-using System;
 using System.Collections.Generic;
 using UnityEngine.Internal;
 
@@ -9,16 +8,6 @@ namespace UnityEngine
 	public enum TextureFormat
 	{
 		Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13
-	}
-
-	public enum FilterMode
-	{
-		Point = 0, Bilinear = 1, Trilinear = 2
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0, Clamp = 1
 	}
 
 	public enum RenderTextureFormat
@@ -34,11 +23,6 @@ namespace UnityEngine
 	public enum LightmapsMode
 	{
 		NonDirectional = 0, CombinedDirectional = 1, SeparateDirectional = 2
-	}
-
-	public enum LightType
-	{
-		Spot = 0, Directional = 1, Point = 2, Area = 3
 	}
 
 	public class Shader : Object
@@ -57,14 +41,9 @@ namespace UnityEngine
 			return s;
 		}
 
-		public bool isSupported { get { return true; } }
-		public int renderQueue { get; set; }
-
-		public static int PropertyToID(string name) { return name.GetHashCode(); }
 		public static void SetGlobalColor(string propertyName, Color color) { }
 		public static void SetGlobalFloat(string propertyName, float value) { }
 		public static void SetGlobalVector(string propertyName, Vector4 vec) { }
-		public static void SetGlobalTexture(string propertyName, Texture tex) { }
 		public static void WarmupAllShaders() { }
 	}
 
@@ -78,30 +57,14 @@ namespace UnityEngine
 			m_Name = shader != null ? shader.name : "";
 		}
 
-		public Material(Material source)
-		{
-			if (source == null) return;
-			shader = source.shader;
-			renderQueue = source.renderQueue;
-			m_Name = source.name;
-			foreach (KeyValuePair<string, object> p in source.m_Properties) m_Properties[p.Key] = p.Value;
-		}
-
-		public Material(string contents)
-		{
-		}
-
 		internal Material()
 		{
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
 		T Get<T>(string name, T fallback)
 		{
@@ -114,20 +77,11 @@ namespace UnityEngine
 		public Color GetColor(string propertyName) { return Get(propertyName, Color.white); }
 		public void SetFloat(string propertyName, float value) { m_Properties[propertyName] = value; }
 		public float GetFloat(string propertyName) { return Get(propertyName, 0f); }
-		public void SetInt(string propertyName, int value) { m_Properties[propertyName] = (float)value; }
-		public int GetInt(string propertyName) { return (int)Get(propertyName, 0f); }
 		public void SetVector(string propertyName, Vector4 vector) { m_Properties[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { return Get(propertyName, Vector4.zero); }
 		public void SetTexture(string propertyName, Texture texture) { m_Properties[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName, null); }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { m_Properties[propertyName + "_ST.offset"] = offset; }
-		public Vector2 GetTextureOffset(string propertyName) { return Get(propertyName + "_ST.offset", Vector2.zero); }
 		public void SetTextureScale(string propertyName, Vector2 scale) { m_Properties[propertyName + "_ST.scale"] = scale; }
-		public Vector2 GetTextureScale(string propertyName) { return Get(propertyName + "_ST.scale", Vector2.one); }
-		public void CopyPropertiesFromMaterial(Material mat)
-		{
-			foreach (KeyValuePair<string, object> p in mat.m_Properties) m_Properties[p.Key] = p.Value;
-		}
 	}
 
 	public class Texture : Object
@@ -137,10 +91,6 @@ namespace UnityEngine
 
 		public virtual int width { get { return m_Width; } set { m_Width = value; } }
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
-		public float mipMapBias { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -163,7 +113,6 @@ namespace UnityEngine
 		}
 
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get { return 1; } }
 
 		Color[] Pixels
 		{
@@ -197,62 +146,7 @@ namespace UnityEngine
 			if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) Pixels[y * m_Width + x] = color;
 		}
 
-		public Color[] GetPixels()
-		{
-			return (Color[])Pixels.Clone();
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] result = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					result[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return result;
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++)
-					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-		}
-
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-		public bool Resize(int width, int height)
-		{
-			m_Width = width;
-			m_Height = height;
-			m_Pixels = null;
-			return true;
-		}
-
-		// Reads the size from a PNG header; the pixels of an image are not decoded here.
-		public bool LoadImage(byte[] data)
-		{
-			if (data == null || data.Length < 24) return false;
-			if (data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-			{
-				m_Width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
-				m_Height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
-				m_Pixels = null;
-			}
-			return true;
-		}
-
-		public void ReadPixels(Rect source, int destX, int destY) { }
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
-
-		public static Texture2D whiteTexture { get { return new Texture2D(4, 4); } }
-		public static Texture2D blackTexture { get { return new Texture2D(4, 4); } }
 	}
 
 	public class RenderTexture : Texture
@@ -273,23 +167,11 @@ namespace UnityEngine
 		{
 		}
 
-		public static RenderTexture active { get; set; }
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public int antiAliasing { get; set; }
 		public bool isCreated { get; private set; }
 
-		public bool Create() { isCreated = true; return true; }
 		public void Release() { isCreated = false; }
-		public bool IsCreated() { return isCreated; }
-		public void DiscardContents() { }
-
-		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
-		{
-			return new RenderTexture(width, height, depthBuffer);
-		}
-
-		public static void ReleaseTemporary(RenderTexture temp) { }
 	}
 
 	public class Cubemap : Texture
@@ -307,33 +189,9 @@ namespace UnityEngine
 		}
 
 		public Vector3[] vertices { get; set; }
-		public Vector3[] normals { get; set; }
 		public Vector2[] uv { get; set; }
-		public Vector2[] uv2 { get; set; }
 		public Color[] colors { get; set; }
-		public Color32[] colors32 { get; set; }
 		public int[] triangles { get; set; }
-		public Bounds bounds { get; set; }
-		public int vertexCount { get { return vertices.Length; } }
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			triangles = new int[0];
-			uv = new Vector2[0];
-			colors = new Color[0];
-		}
-
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
-
-		public void RecalculateNormals() { }
-		public void MarkDynamic() { }
 	}
 
 	public abstract class Renderer : Component
@@ -341,12 +199,6 @@ namespace UnityEngine
 		Material[] m_Materials = new Material[] { new Material(Shader.Find("Diffuse")) };
 
 		public bool enabled { get; set; }
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
-		public int lightmapIndex { get; set; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; }
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 
 		public Renderer()
 		{
@@ -376,11 +228,6 @@ namespace UnityEngine
 			get { return m_Materials; }
 			set { m_Materials = value ?? new Material[0]; }
 		}
-
-		public Bounds bounds
-		{
-			get { return new Bounds(transform.position, Vector3.zero); }
-		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -389,20 +236,7 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		public Mesh sharedMesh { get; set; }
-		public Transform[] bones { get; set; }
-		public Transform rootBone { get; set; }
-		public bool updateWhenOffscreen { get; set; }
 		public Bounds localBounds { get; set; }
-	}
-
-	public class LineRenderer : Renderer
-	{
-		public void SetVertexCount(int count) { }
-		public void SetPosition(int index, Vector3 position) { }
-		public void SetWidth(float start, float end) { }
-		public void SetColors(Color start, Color end) { }
-		public bool useWorldSpace { get; set; }
 	}
 
 	public sealed class ParticleSystemRenderer : Renderer
@@ -411,8 +245,6 @@ namespace UnityEngine
 
 	public sealed class LODGroup : Component
 	{
-		public bool enabled { get; set; }
-		public int lodCount { get { return 0; } }
 		public void ForceLOD(int index) { }
 	}
 
@@ -425,22 +257,6 @@ namespace UnityEngine
 			get { if (m_Mesh == null) m_Mesh = new Mesh(); return m_Mesh; }
 			set { m_Mesh = value; }
 		}
-
-		public Mesh sharedMesh
-		{
-			get { return m_Mesh; }
-			set { m_Mesh = value; }
-		}
-	}
-
-	public sealed class Light : Behaviour
-	{
-		public LightType type { get; set; }
-		public Color color { get; set; }
-		public float intensity { get; set; }
-		public float range { get; set; }
-		public float spotAngle { get; set; }
-		public int cullingMask { get; set; }
 	}
 
 	public sealed class ParticleSystem : Component
@@ -448,36 +264,7 @@ namespace UnityEngine
 		bool m_Playing;
 		float m_StartTime;
 
-		public ParticleSystem()
-		{
-			loop = true;
-			playOnAwake = true;
-			playbackSpeed = 1f;
-			enableEmission = true;
-			startColor = Color.white;
-			startSize = 1f;
-		}
-
-		public float duration { get; set; }
-		public bool loop { get; set; }
-		public bool playOnAwake { get; set; }
-		public float playbackSpeed { get; set; }
-		public bool enableEmission { get; set; }
-		public float emissionRate { get; set; }
-		public Color startColor { get; set; }
-		public float startSize { get; set; }
-		public float startSpeed { get; set; }
-		public float startLifetime { get; set; }
-		public float startDelay { get; set; }
-		public float startRotation { get; set; }
-		public float gravityModifier { get; set; }
-		public int maxParticles { get; set; }
-		public int particleCount { get { return 0; } }
 		public float time { get { return m_Playing ? Time.s_Time - m_StartTime : 0f; } set { } }
-
-		public bool isPlaying { get { return m_Playing && (loop || Time.s_Time - m_StartTime < duration); } }
-		public bool isStopped { get { return !isPlaying; } }
-		public bool isPaused { get { return false; } }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren)
@@ -492,16 +279,6 @@ namespace UnityEngine
 			m_Playing = false;
 			if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false);
 		}
-		public void Pause() { m_Playing = false; }
-		public void Pause(bool withChildren) { Stop(withChildren); }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public void Simulate(float t) { }
-		public void Simulate(float t, bool withChildren) { }
-		public void Simulate(float t, bool withChildren, bool restart) { }
-		public bool IsAlive() { return isPlaying; }
-		public bool IsAlive(bool withChildren) { return isPlaying; }
-		public void Emit(int count) { }
 
 		IEnumerable<ParticleSystem> Children()
 		{
@@ -513,12 +290,6 @@ namespace UnityEngine
 	public sealed class RenderSettings
 	{
 		public static bool fog { get; set; }
-		public static Color fogColor { get; set; }
-		public static float fogDensity { get; set; }
-		public static float fogStartDistance { get; set; }
-		public static float fogEndDistance { get; set; }
-		public static Color ambientLight { get; set; }
-		public static Material skybox { get; set; }
 	}
 
 	public sealed class LightmapData
@@ -534,35 +305,9 @@ namespace UnityEngine
 		public static ColorSpace bakedColorSpace { get; set; }
 	}
 
-	public sealed class QualitySettings
-	{
-		static int s_Level = 2;
-
-		public static string[] names { get { return new string[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-		public static int GetQualityLevel() { return s_Level; }
-		public static void SetQualityLevel(int index) { s_Level = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
-		public static int antiAliasing { get; set; }
-		public static int vSyncCount { get; set; }
-		public static int pixelLightCount { get; set; }
-		public static float shadowDistance { get; set; }
-	}
-
 	public sealed class Gizmos
 	{
 		public static Color color { get; set; }
-		public static Matrix4x4 matrix { get; set; }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawIcon(Vector3 center, string name) { }
-	}
-
-	public class Font : Object
-	{
-		public Material material { get; set; }
 	}
 }

@@ -21,11 +21,6 @@ namespace UnityEngine
 		{
 		}
 
-		public TextAsset(string text)
-		{
-			m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
-		}
-
 		public string text
 		{
 			get
@@ -143,44 +138,8 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
-		}
-
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			List<T> result = new List<T>();
-			foreach (Object o in LoadAll(path, typeof(T))) result.Add((T)o);
-			return result.ToArray();
-		}
-
-		// The data files of the folder (and below) as TextAssets.
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			List<Object> result = new List<Object>();
-			string dir = Path.Combine(Engine.ResourcesFolder, path);
-			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return result.ToArray();
-			string[] files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
-			Array.Sort(files, StringComparer.Ordinal);
-			foreach (string f in files)
-			{
-				if (f.EndsWith(".meta")) continue;
-				string rel = Path.GetRelativePath(Engine.ResourcesFolder, f).Replace('\\', '/');
-				result.Add(Load(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length), typeof(TextAsset)));
-			}
-			return result.ToArray();
-		}
-
 		public static void UnloadAsset(Object assetToUnload)
 		{
-		}
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.Complete();
-			return op;
 		}
 
 		// Every object of that type: the loaded assets, and the components of the world's objects, inactive ones too.

@@ -6,12 +6,6 @@ namespace UnityEngine
 {
 	public class ScriptableObject : Object
 	{
-		public static ScriptableObject CreateInstance(string className)
-		{
-			Type t = TypeIndex.Find(className, typeof(ScriptableObject));
-			return t == null ? null : CreateInstance(t);
-		}
-
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject o = (ScriptableObject)Cloner.Create(type);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity 4 shortcut properties of GameObject and Component (renderer, collider,
-// animation, camera, rigidbody, audio, light, particleSystem): the first component of that kind.
+// animation, camera): the first component of that kind.
 namespace UnityEngine
 {
 	public sealed partial class GameObject
@@ -8,10 +8,6 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
 
 	public partial class Component
@@ -20,9 +16,5 @@ namespace UnityEngine
 		public Collider collider { get { return m_GameObject.collider; } }
 		public Animation animation { get { return m_GameObject.animation; } }
 		public Camera camera { get { return m_GameObject.camera; } }
-		public Rigidbody rigidbody { get { return m_GameObject.rigidbody; } }
-		public AudioSource audio { get { return m_GameObject.audio; } }
-		public Light light { get { return m_GameObject.light; } }
-		public ParticleSystem particleSystem { get { return m_GameObject.particleSystem; } }
 	}
 }

@@ -8,14 +8,13 @@ namespace UnityEngine
 		internal static float s_DeltaTime;
 		internal static float s_UnscaledTime;
 		internal static float s_UnscaledDeltaTime;
-		internal static float s_LevelLoadTime;
 		internal static int s_FrameCount;
 		internal static float s_TimeScale = 1f;
 		internal static float s_FixedDeltaTime = 0.02f;
 
 		internal static void Reset()
 		{
-			s_Time = s_DeltaTime = s_UnscaledTime = s_UnscaledDeltaTime = s_LevelLoadTime = 0f;
+			s_Time = s_DeltaTime = s_UnscaledTime = s_UnscaledDeltaTime = 0f;
 			s_FrameCount = 0;
 			s_TimeScale = 1f;
 			s_FixedDeltaTime = 0.02f;
@@ -23,15 +22,9 @@ namespace UnityEngine
 
 		public static float time { get { return s_Time; } }
 		public static float deltaTime { get { return s_DeltaTime; } }
-		public static float smoothDeltaTime { get { return s_DeltaTime; } }
-		public static float unscaledTime { get { return s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return s_UnscaledTime; } }
-		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
-		public static float fixedTime { get { return s_Time; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static int renderedFrameCount { get { return s_FrameCount; } }
-		public static float maximumDeltaTime { get; set; }
 
 		public static float timeScale
 		{

@@ -188,11 +188,6 @@ namespace UnityEngine.Internal
 			s_Entries.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_Entries.Exists(e => e.Owner == (object)owner && (method == null || e.Method == method));
-		}
-
 		internal static void Run()
 		{
 			foreach (Entry e in s_Entries.ToArray())

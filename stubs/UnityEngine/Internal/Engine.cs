@@ -41,11 +41,6 @@ namespace UnityEngine.Internal
 			s_Roots.Remove(go);
 		}
 
-		internal static int RootIndex(GameObject go)
-		{
-			return s_Roots.IndexOf(go);
-		}
-
 		// Makes an object an asset (a loaded prefab): out of the world, its scripts never run.
 		internal static void MakeAsset(GameObject go)
 		{
@@ -101,8 +96,8 @@ namespace UnityEngine.Internal
 			}
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (t != null && !t.IsAbstract && go.GetComponents(t).Length == 0) AddComponent(go, t);
+				Type t = req.m_Type0;
+				if (t != null && !t.IsAbstract && go.GetComponents(t).Length == 0) AddComponent(go, t);
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(go, c);

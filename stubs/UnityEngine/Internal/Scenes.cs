@@ -15,8 +15,6 @@ namespace UnityEngine.Internal
 		static readonly List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
 		internal static string LoadedName = "";
 
-		internal static int Count { get { return s_Names.Count; } }
-		internal static bool Loading { get { return s_Pending.Count > 0; } }
 		internal static bool HasPending { get { return s_Pending.Count > 0; } }
 
 		internal static void Reset()
@@ -37,11 +35,6 @@ namespace UnityEngine.Internal
 		internal static int IndexOf(string name)
 		{
 			return s_Names.IndexOf(name);
-		}
-
-		internal static string NameOf(int index)
-		{
-			return index >= 0 && index < s_Names.Count ? s_Names[index] : null;
 		}
 
 		internal static AsyncOperation Request(string name, bool additive)
@@ -79,7 +72,6 @@ namespace UnityEngine.Internal
 				foreach (GameObject go in Engine.RootObjects())
 					if (!go.m_DontDestroy) Engine.DestroyNow(go);
 				LoadedName = name;
-				Time.s_LevelLoadTime = Time.s_Time;
 			}
 			s_Builders[name]();
 			int index = IndexOf(name);
@@ -94,12 +86,6 @@ namespace UnityEngine.Internal
 		public static void RegisterScene(string name, Action build)
 		{
 			Scenes.Register(name, build);
-		}
-
-		// Registers a level holding one object per script type (see BuildScene).
-		public static void RegisterScene(string name, params Type[] scripts)
-		{
-			Scenes.Register(name, delegate { BuildScene(name, scripts); });
 		}
 
 		// Builds a level's objects as a scene file would hold them: a root named after the level with one
