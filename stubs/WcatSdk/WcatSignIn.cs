@@ -2,7 +2,7 @@
 // jp.brarovik.wcat.TS, driven by WcatSdkObject). No account service is here: "TsLogin" signs in, at once,
 // the account that the setting GAME_ACCOUNT names (environment variable; "local" when unset) and answers
 // through the login callback that "init" named; "TsAccountCenter" (switch account) signs it out through the
-// logout callback; "TsSubmitData" takes the player's data and keeps the last one.
+// logout callback.
 using System;
 using UnityEngine;
 
@@ -17,9 +17,6 @@ namespace WcatSdk
 		static string s_Receiver;
 		static string s_LoginCallback;
 		static string s_LogoutCallback;
-
-		/// <summary>The last player data the game submitted (JSON).</summary>
-		public static string SubmittedData { get; private set; }
 
 		public static string Account
 		{
@@ -39,16 +36,12 @@ namespace WcatSdk
 				s_Receiver = (string)args[0];
 				s_LoginCallback = (string)args[1];
 				s_LogoutCallback = (string)args[2];
-				SubmittedData = null;
 				break;
 			case "TsLogin":
 				Send(s_LoginCallback, "{\"errorCode\":0,\"37UserID\":\"" + Account + "\",\"Platformid\":\"" + PlatformId + "\"}");
 				break;
 			case "TsAccountCenter":
 				Send(s_LogoutCallback, null);
-				break;
-			case "TsSubmitData":
-				SubmittedData = (string)args[0];
 				break;
 			}
 			return null;
