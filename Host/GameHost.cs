@@ -15,7 +15,7 @@ using UnityEngine.Internal;
 
 public class GameHost
 {
-	// The managers each level holds, by class name; a class the game does not have (yet) is left out.
+	// The managers each level holds, by class name.
 	static readonly Dictionary<string, string[]> SceneManagers = new Dictionary<string, string[]>
 	{
 		{ "Common", new[] { "GlobalDataManager", "ResourceManager", "NetworkManager", "MessageManager", "SoundManager",
@@ -33,8 +33,6 @@ public class GameHost
 	public float IdleCap = 20f;
 
 	Assembly m_Game;
-	object m_Server;
-	MethodInfo m_ServerStop;
 
 	public string Root { get; private set; }
 	public string ServerUrl { get; private set; }
@@ -69,8 +67,8 @@ public class GameHost
 		m_Game = Assembly.Load("Game");
 		Quit = false;
 
-		StartServer(serverDataFolder ?? Setting("GAME_SERVER_DATA", Path.Combine(Root, "stubs", "GameServer", "data")));
-		if (ServerUrl != null) Environment.SetEnvironmentVariable("GAME_SERVER_URL", ServerUrl);
+		ServerUrl = GameServer.StubServer.Start(serverDataFolder ?? Setting("GAME_SERVER_DATA", Path.Combine(Root, "stubs", "GameServer", "data")));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", ServerUrl);
 
 		foreach (string scene in SceneNames())
 		{
@@ -89,28 +87,8 @@ public class GameHost
 	{
 		PlayerPrefs.Save();
 		Engine.Reset();
-		if (m_Server != null)
-		{
-			m_ServerStop.Invoke(m_ServerStop.IsStatic ? null : m_Server, null);
-			m_Server = null;
-		}
+		GameServer.StubServer.Stop();
 		ServerUrl = null;
-	}
-
-	// The stand-in game server (GameServer.StubServer), found by name: Start(dataFolder) gives its URL.
-	void StartServer(string serverData)
-	{
-		Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("GameServer.StubServer", false)).FirstOrDefault(x => x != null)
-			?? Type.GetType("GameServer.StubServer, Stubs", false);
-		if (t == null)
-		{
-			Console.Error.WriteLine("GameServer.StubServer not found: no game server");
-			return;
-		}
-		MethodInfo start = t.GetMethod("Start", new[] { typeof(string) });
-		m_ServerStop = t.GetMethod("Stop", Type.EmptyTypes);
-		m_Server = start.IsStatic ? (object)t : Activator.CreateInstance(t);
-		ServerUrl = (string)start.Invoke(start.IsStatic ? null : m_Server, new object[] { serverData });
 	}
 
 	IEnumerable<string> SceneNames()
@@ -124,7 +102,7 @@ public class GameHost
 	{
 		string[] names;
 		if (!SceneManagers.TryGetValue(scene, out names)) return new Type[0];
-		return names.Select(n => m_Game.GetType(n, false)).Where(t => t != null && typeof(MonoBehaviour).IsAssignableFrom(t)).ToArray();
+		return names.Select(n => m_Game.GetType(n, true)).ToArray();
 	}
 
 	// Runs one command line and returns what it printed.
