@@ -5,10 +5,10 @@ public class GachaInfoModel : BaseModel
 {
 	public static new string URL = "ajax/gacha/info";
 
-	public enum GOD_GACHA_ENABLE
+	// The god draw's state in the user's status (UserStatusModel.VIP_SHOW_TYPE) when it is enabled.
+	public static class GOD_GACHA_ENABLE
 	{
-		DISABLE = 0,
-		ENABLE = 1,
+		public const UserStatusModel.VIP_SHOW_TYPE ENABLE = UserStatusModel.VIP_SHOW_TYPE.SHOW;
 	}
 
 	/// <summary>Whether the user is in a gacha event (1) or not (0).</summary>

@@ -1374,7 +1374,7 @@ public class PvpManager : Singleton<PvpManager>
 			ActionObjectTable aot = (ActionObjectTable)Singleton<CharacterManager>.I.LoadAction(pair.Value.actionId);
 			if (aot != null)
 			{
-				foreach (ActionObject actionObject in aot.actionObjects)
+				foreach (ActionObject actionObject in aot.ActionObjects)
 				{
 					foreach (ActionObject.Event actionEvent in actionObject.events)
 					{

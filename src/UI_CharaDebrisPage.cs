@@ -139,7 +139,7 @@ public class UI_CharaDebrisPage : UI_SelectPageList
 		var sortFunc = getSortFunc.Invoke(SortType);
 		// The filter runs before sorting, so m_DisplayCount and paging only count fragments that
 		// pass the weapon type and rarity filter.
-		var cardList = SortOrder == ConfigModel.Param.SortOrder.Asc
+		var cardList = SortOrder == ConfigModel.Param.SortOrder.Ascend
 			? m_CardDebris.Where(u => FilterUnit(u.m_Card.WeaponType, u.rarity)).OrderBy(u => sortFunc.Invoke(u))
 			: m_CardDebris.Where(u => FilterUnit(u.m_Card.WeaponType, u.rarity)).OrderByDescending(u => sortFunc.Invoke(u));
 		

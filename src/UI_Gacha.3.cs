@@ -24,7 +24,7 @@ public partial class UI_Gacha : UIController
         m_ObjGachaWeaponBG.SetActive(false);  // 武器ガチャから戻ってきた場合に、CommonBGを上書きしてしまうため.
 
         // When the god draw is not enabled, the weapon button label is shifted to x = 30.
-        if (UserStatusModel.VIP_SHOW_TYPE.SHOW != Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable)
+        if (GachaInfoModel.GOD_GACHA_ENABLE.ENABLE != Singleton<GlobalDataManager>.I.m_Player.status.GodGachaEnable)
         {
             Vector3 vVectGachaWeaponText = m_ButtonGachaWeapon.gameObject.transform.FindChild("Label").localPosition;
             vVectGachaWeaponText.x = 30.0f;

@@ -735,7 +735,7 @@ public class UI_UnitSelectList : MonoBehaviour
 
 		Func<UnitModel.Param, int> sortFunc = f(SortType);
 
-		var sortedUnits = SortOrder == ConfigModel.Param.SortOrder.Asc ? 
+		var sortedUnits = SortOrder == ConfigModel.Param.SortOrder.Up ? 
 		  m_StockUnits.Where(u => FilterUnit(u)).OrderBy(u => sortFunc(u)) :
 		  m_StockUnits.Where(u => FilterUnit(u)).OrderByDescending(u => sortFunc(u));
 

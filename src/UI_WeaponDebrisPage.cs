@@ -159,7 +159,7 @@ public class UI_WeaponDebrisPage : UI_SelectPageList
             var sortFunc = sortToFunc.Invoke(this.SortType);
             // Filtering by weapon type and rarity runs before sorting, so the display count only
             // includes the fragments that passed the filter.
-            var q = SortOrder == Param.SortOrder.Asc ?
+            var q = SortOrder == Param.SortOrder.ASC ?
                 m_WeaponDebris.Where(u => FilterUnit(u.m_Weapon.WeaponType, u.rarity)).OrderBy(u => sortFunc(u)) :
                 m_WeaponDebris.Where(u => FilterUnit(u.m_Weapon.WeaponType, u.rarity)).OrderByDescending(u => sortFunc(u));
             var weaponList = q.ToList<DebrisWeaponModel>();
