@@ -501,10 +501,10 @@ public partial class TownManager : Singleton<TownManager>
                             if (0 < target.Level)
                             {
                                 int buildingIndex = GlobalDataManager.I.m_Player.town.userCityBuildingArr.FindIndex(o => o.ubId == target.Info.ubId);
-                                // The player list entry is lowered too when it is a record of its
-                                // own (a building placed from the town's data holds the entry itself).
-                                if (-1 != buildingIndex && GlobalDataManager.I.m_Player.town.userCityBuildingArr[buildingIndex] != target.Info)
+                                if (-1 != buildingIndex)
                                 {
+                                    // The player list entry and target.Info are lowered
+                                    // separately, so both stay at the same level.
                                     GlobalDataManager.I.m_Player.town.userCityBuildingArr[buildingIndex].bLevel--;
                                 }
                                 target.Info.bLevel--;

@@ -42,7 +42,8 @@ public partial class TownManager : Singleton<TownManager>
 		foreach (TownModel.BuiltBuildingInfo info in builtInfos)
 		{
 			Building building = built[info.ubId];
-			SetInfoToBuilding(building, info);
+			// The building keeps a record of its own, apart from the player's list entry.
+			SetInfoToBuilding(building, JSONSerializer.Deserialize<TownModel.BuiltBuildingInfo>(JSONSerializer.Serialize(info)));
 			result.Add(building);
 		}
 		if (onComplete != null)
