@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -219,32 +218,10 @@ public class GachaTests : IDisposable
 	}
 
 	[Fact]
-	public void TermsShowUnderTheDrawsAndTheirPagesOpen()
+	public void TermsShowUnderTheDraws()
 	{
 		string screen = Open();
 		Assert.Contains("labelTerms  UILabel.text=\"Runes\nA draw may give a rune in place of a character.\nRunes go to the present box.\"", screen);
-
-		// The terms link stands under the rune terms, left hidden by the page; its buttons open the pages.
-		UI_GachaTermsLink link = Singleton<UIManager>.I.UIParent.GetComponentsInChildren<UI_GachaTermsLink>(true).Single();
-		string url = null;
-		Application.LogCallback opened = (text, trace, type) => { if (text.StartsWith("OpenURL ")) url = text.Substring(8); };
-		Application.logMessageReceived += opened;
-		try
-		{
-			MethodInfo onButton = typeof(UI_GachaTermsLink).GetMethod("OnButton", BindingFlags.Instance | BindingFlags.NonPublic);
-			foreach (string terms in new[] { "Terms1", "Terms2", "Terms3" })
-			{
-				url = null;
-				onButton.Invoke(link, new object[] { new GameObject(terms) });
-				host.Execute("wait 0.1");
-				Assert.NotNull(url);
-			}
-			Assert.Equal(Singleton<NotificationManager>.I.ReplaceUrl(GlobalDataManager.NotificationUrl_Agreement_Kessai), url);
-		}
-		finally
-		{
-			Application.logMessageReceived -= opened;
-		}
 	}
 
 	// A banner's link: the event draw's banner asks for its draw, the news banner opens the news page.

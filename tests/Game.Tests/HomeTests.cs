@@ -20,15 +20,8 @@ public class HomeTests : IDisposable
 	// Job 1: the top menu shows the player's status and the badge of his presents and unread
 	// messages, the bottom menu its tabs, the common menu the badges of its friend and present
 	// buttons; each icon of the extra menu opens its screen.
-	[Theory]
-	[InlineData(0, "Debris", "UI_Debris(Clone)")]
-	[InlineData(1, "Inn", "UI_Inn(Clone)")]
-	[InlineData(3, "Area", "UI_BlackMarket(Clone)")]
-	[InlineData(4, "Area", "UI_IMBoard(Clone)")]
-	[InlineData(5, "Area", "UI_Task(Clone)")]
-	[InlineData(6, "Guild", "UI_Guild(Clone)")]
-	[InlineData(7, "Area", "UI_GrowthFoundation(Clone)")]
-	public void MainMenuShowsTheStatusAndEachExtraIconOpensItsScreen(int icon, string scene, string screen)
+	[Fact]
+	public void MainMenuShowsTheStatusAndEachExtraIconOpensItsScreen()
 	{
 		LogIn();
 		Assert.Equal("Player", Label("m_TopMenu/m_LabelName"));
@@ -43,10 +36,22 @@ public class HomeTests : IDisposable
 		Assert.Equal("3", Label("CommonMenu/Button (Present) CommonMenu/Badge/Num"));
 		host.Execute("tap UI_Menu(Clone)/CommonMenu/Button (Back) CommonMenu");
 
-		TapExtraIcon(icon);
-
-		Assert.Equal(scene, Singleton<OutGameManager>.I.GetCurrentScene().ToString());
-		Assert.NotNull(GameHost.FindObject(screen));
+		// The area's own screens open over it and are closed again; the others change the scene.
+		foreach (var (icon, screen, close) in new[] { (3, "UI_BlackMarket(Clone)", "OnButton BackButton"),
+			(4, "UI_IMBoard(Clone)", "OnButton CloseButton"), (5, "UI_Task(Clone)", "OnClose UI_Task(Clone)"),
+			(7, "UI_GrowthFoundation(Clone)", "OnButton \"Button Close\"") })
+		{
+			TapExtraIcon(icon);
+			Assert.Equal("Area", Singleton<OutGameManager>.I.GetCurrentScene().ToString());
+			Assert.NotNull(GameHost.FindObject(screen));
+			host.Execute("call " + screen + " " + close);
+		}
+		foreach (var (icon, scene, screen) in new[] { (0, "Debris", "UI_Debris(Clone)"), (1, "Inn", "UI_Inn(Clone)"), (6, "Guild", "UI_Guild(Clone)") })
+		{
+			TapExtraIcon(icon);
+			Assert.Equal(scene, Singleton<OutGameManager>.I.GetCurrentScene().ToString());
+			Assert.NotNull(GameHost.FindObject(screen));
+		}
 	}
 
 	// Job 2: the present box lists the presents; one is received, then all that are left.
