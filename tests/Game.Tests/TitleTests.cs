@@ -68,8 +68,9 @@ public class TitleTests : IDisposable
 
 	// A new player (the login answers that the account has no player yet) is registered at the start
 	// and lands on the area with the starter party; the first quest's talk asks for a name: the terms
-	// unagreed, an empty name and one on the server's NG-word list are refused, then the name is taken
-	// and shown on the menu, and the talk goes on.
+	// unagreed, an empty name (the dialog asks for 1 to 10 characters, as the hint says) and one on the
+	// server's NG-word list are refused, then the name is taken and shown on the menu, and the talk
+	// goes on.
 	[Fact]
 	public void NewPlayerRegistersAndNamesThemselves()
 	{
@@ -90,6 +91,7 @@ public class TitleTests : IDisposable
 		host.Execute("tap UI_Talk_SD(Clone)");
 		// The suggested name passes the length check (it is checked before the terms); no warning yet.
 		Assert.NotEqual("", InputValue("UI_InputUserName(Clone)/m_InputName"));
+		Assert.Equal("Up to 10 characters", Label("UI_InputUserName(Clone)/m_InputName/Label"));
 		Assert.Null(GameHost.FindObject("UI_InputUserName(Clone)/m_LabelWarning"));
 		host.Execute("tap UI_InputUserName(Clone)/Button OK");
 		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_TERMS), DialogText());
@@ -97,7 +99,7 @@ public class TitleTests : IDisposable
 		host.Execute("tap UI_InputUserName(Clone)/Toggle Agreement");
 		host.Execute("input UI_InputUserName(Clone)/m_InputName \"\"");
 		host.Execute("tap UI_InputUserName(Clone)/Button OK");
-		Assert.Equal(texts.GetMessage(Message.Common_msg.SYS_NAME_WARNING_OVER), DialogText());
+		Assert.Equal("Please enter a name of 1 to 10 characters.", DialogText());
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
 		host.Execute("input UI_InputUserName(Clone)/m_InputName Badword");
 		host.Execute("call UI_InputUserName(Clone) OnButton \"Button OK\"");
