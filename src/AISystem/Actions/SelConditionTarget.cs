@@ -318,14 +318,14 @@ namespace AISystem.Actions
 		{
 			List<Character> resultList = new List<Character>();
 
-			// The subtraction puts the lowest attack first, so ties with the smallest attack
+			// The subtraction puts the highest attack first, so ties with the largest attack
 			// survive this filter; a nonzero currentAtkVal takes precedence over AttackValue.
 			lst.Sort(
 				delegate(Character v1, Character v2)
 				{
 					int v1Hp = (v1.currentAtkVal != 0) ? v1.currentAtkVal : v1.AttackValue;
 					int v2Hp = (v2.currentAtkVal != 0) ? v2.currentAtkVal : v2.AttackValue;
-					return v1Hp-v2Hp;
+					return v2Hp-v1Hp;
 				}
 			);
 
