@@ -20,6 +20,7 @@ namespace AISystem.Actions
 			foreach(Character chara in CharacterManager.I.characters)
 			{
 				// プレイヤーから見てみたらダメだった
+				if(chara == null) continue;
 				int currentAtkVal = (chara.currentAtkVal != 0) ? chara.currentAtkVal : chara.AttackValue;
 				// highest starts at 0, so characters with attack 0 or below are never chosen, and
 				// with no candidate the current target is left unchanged.
