@@ -15,7 +15,7 @@ namespace AISystem
         {
             // Empty or "Owner" means the owner itself; other names are read as parameters.
             GameObject obj = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject : ((GameObjectParameter)owner.GetParameter(who)).Value;
-            mTarget = obj.GetComponent<Character>();
+            mTarget = (obj != null) ? obj.GetComponent<Character>() : null;
         }
 
         public override bool Validate()
