@@ -149,8 +149,8 @@ public class AddTimeScore : CachedObject
 			}
 		}
 
-		Vector4 pos = this.transform.parent.worldToLocalMatrix * Get2DStartPosition();
-		Vector4 getPos = this.transform.parent.worldToLocalMatrix * parentLabel.transform.position;
+		Vector4 pos = this.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(Get2DStartPosition());
+		Vector4 getPos = this.transform.parent.worldToLocalMatrix.MultiplyPoint3x4(parentLabel.transform.position);
 		pos.x = getPos.x * rateGetMove + pos.x * (1f - rateGetMove);
 		// The rise, timeDirection*100, is blended out as rateGetMove goes to 1.
 		pos.y = getPos.y * rateGetMove + (pos.y + timeDirection * 100f) * (1f - rateGetMove);
