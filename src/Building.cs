@@ -1052,7 +1052,7 @@ public class Building : StageObject
 		// 下に出てるから移動.
 		if (posMin > refPosZ)
 		{
-			refPosZ = posMin - info.gridZ;
+			refPosZ = posMin;
 		}
 		
 		// 上に出てるから移動.
