@@ -164,8 +164,8 @@ public class BuildingMenu : MonoBehaviour
 		else if (target.Data.category == 99)
 		{
 			this.buildingNameLabel.text = target.Data.name;
-			// Unlike the other branches, this one never touches exploreButton, so it keeps
-			// whatever state the previous Show left.
+			// exploreButton is hidden here for both construction states.
+			this.exploreButton.gameObject.SetActive(false);
 			if (target.isStartup)
 			{
 				this.actionButton.gameObject.SetActive(false);
