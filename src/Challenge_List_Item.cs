@@ -113,6 +113,10 @@ public class Challenge_List_Item : FeatureBase
             {
                 faceIcon = m_CacheFaceIconList[i];
                 faceIconGObj = faceIcon.gameObject;
+                if (faceIconGObj.transform.parent != transform)
+                {
+                    deckNo++;
+                }
             }
 
             // The icon is shown only once display invokes its callback. Until then it stays hidden
