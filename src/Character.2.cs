@@ -153,7 +153,7 @@ public partial class Character : StageObject
 		Vector3 color = (Vector3)args[3];
 		if (null != effectArea)
 		{
-			UnityEngine.Object.Destroy(effectArea);
+			UnityEngine.Object.Destroy(effectArea.gameObject);
 		}
 		effectArea = CreateAngleArea(degree, radius, time, new Color(color.x, color.y, color.z));
 		// In game or PvP the area is hidden but still exists, so AttackInsideArea can test against
@@ -174,7 +174,7 @@ public partial class Character : StageObject
 		Vector3 offset = (Vector3)args[4];
 		if (null != effectArea)
 		{
-			UnityEngine.Object.Destroy(effectArea);
+			UnityEngine.Object.Destroy(effectArea.gameObject);
 		}
 		effectArea = CreateAngleAreaWithOffset(degree, radius, time, new Color(color.x, color.y, color.z), offset);
 		if (Singleton<InGameManager>.IsValid())
