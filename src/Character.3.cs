@@ -148,8 +148,8 @@ public partial class Character : StageObject
 	}
 	protected virtual string GetMotionName( int id )
 	{
-		// The format "{0,00000000}" is read as an alignment width, not as zero padding.
-		return string.Format( "anm_{0,00000000}", id );
+		// The id is zero-padded to eight digits.
+		return string.Format( "anm_{0:00000000}", id );
 	}
 	//--------------------------------------------------------------------//
 
@@ -1172,8 +1172,7 @@ public partial class Character : StageObject
 				}
 				else
 				{
-					// Neither coop mode applies here. A non-Character attacker makes character
-					// null, and both branches below call it.
+					// Neither coop mode applies here.
 					Character character = attacker as Character; //自動値のキャラ
 					// 攻撃したキャラがヘルパーの場合
 					if( Singleton<CharacterManager>.I.IsHelper( character ) )
@@ -1189,7 +1188,10 @@ public partial class Character : StageObject
 					else
 					{
 						// 攻撃したキャラにSP回復
-						character.SpHeal( healData );
+						if( character != null )
+						{
+							character.SpHeal( healData );
+						}
 						// 味方が生きていればSP回復
 						Character helper = Singleton<CharacterManager>.I.helper;
 						if( helper != null && ! helper.IsDead() )
