@@ -578,7 +578,7 @@ public partial class Character : StageObject
 			for (int i = 0; i < absorbArray.Length; i++) {
 				CharacterStatusAbsorption absorb = absorbArray[i];
 				if (absorb != null) {
-					if (IsActionSkill(damage.SkillId)) {
+					if (attacker.IsActionSkill(damage.SkillId)) {
 						absorbHPRate += absorb.GetActionSkillAbsorptionRate();
 					} else {
 						absorbHPRate += absorb.GetNormalAttackAbsorptionRate();
