@@ -511,7 +511,7 @@ public partial class Character : StageObject
 			// Returned negated with the same scaling, e.g. a scoreVal1_2 of 2000 gives -2.0.
 			return -(int)stageEnemyData.param.scoreVal1_2 * 0.001f;
 		}
-		return base.GetTimeAttackScoreValue();
+		return base.GetTimeAttackMinusScoreValue();
 	}
 
 	public virtual bool IsEnablePush()
@@ -686,7 +686,6 @@ public partial class Character : StageObject
 		int e = (int)args[0];
 		string pn = (string)args[1];
 		EffectController ef = PlayEffect(e, pn, Vector3.zero);
-		playingEffects.Add(ef);
 	}
 
 	/// <summary>
