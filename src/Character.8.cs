@@ -747,6 +747,7 @@ public partial class Character : StageObject
 		if (characterStatusSpeedDown == null)
 		{
 			characterStatusSpeedDown = base.gameObject.AddComponent<CharacterStatusSpeedDown>();
+			characterStatusSpeedDown.Setup(this, hit);
 		}
 		if (characterStatusSpeedDown != null)
 		{
