@@ -682,7 +682,7 @@ public partial class Character : StageObject
 
 	public CharacterStatusAbnormalAcumulationEnchant SetupAbnormalAcumulationEnchant(AttackTable.HitData hit)
 	{
-		CharacterStatusAbnormalAcumulationEnchant characterStatusAbnormalAcumulationEnchant = this.GetStatus(Refer.Status.NogateAttackBarrier) as CharacterStatusAbnormalAcumulationEnchant;
+		CharacterStatusAbnormalAcumulationEnchant characterStatusAbnormalAcumulationEnchant = this.GetStatus(Refer.Status.AbnormalAcumulationGrant) as CharacterStatusAbnormalAcumulationEnchant;
 
 		if (null == characterStatusAbnormalAcumulationEnchant)
 		{
@@ -788,7 +788,7 @@ public partial class Character : StageObject
 			return;
 		}
 
-		Component component = base.gameObject.GetComponent(statusList[(int)statusId].GetType());
+		Component component = statusList[(int)statusId];
 		if (component != null)
 		{
 			Destroy(component);
