@@ -3675,10 +3675,9 @@ public class CharacterManager : Singleton<CharacterManager>
 		if ((int)enemy.param.ai >= 0){
 			string aiPath = string.Empty;
 			var aiController = player.gameObject.AddComponent<EnemyAIController>();
-			// This builds the weapon-specific path for every ai of 0 or more. It does not branch
-			// through GetAIPath, so an ai of 100 or more also goes into this format. For ai 105
-			// and weapon type 3 the result is "EnemyAI_0003105".
-			aiPath = "AISystem/Player/EnemyAI_" + ((int)player.EquipWeapon.type).ToString("0000") + enemy.param.ai.ToString("00");
+			// GetAIPath picks the common script for an ai of 100 or more and the weapon-specific
+			// script otherwise.
+			aiPath = GetAIPath(player, (int)enemy.param.ai);
 			aiController.SetupAIController(aiPath);
 		}
 		
