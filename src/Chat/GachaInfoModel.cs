@@ -1031,9 +1031,12 @@ public class PlayerModel : BaseModel
 					return null;
 				}
 
-				// deckNo is used here without a range check, unlike in the setter. A value outside
-				// 0..decks.Count-1 throws ArgumentOutOfRangeException.
+				// A deckNo outside 0..decks.Count-1 reads the first deck, matching the setter.
 				int deckNo = Singleton<GlobalDataManager>.I.m_Player.status.deckNo;
+				if(deckNo < 0 || deckNo >= decks.Count)
+				{
+					deckNo = 0;
+				}
 
 				return decks[deckNo];
 			}
