@@ -501,7 +501,7 @@ public class DamageData {
                 }
 
                 //味方判定だったら固定でも回復させない
-                if (attack.TeamId == defense.defencer.TeamID) {
+                if (defense.defencer != null && attack.TeamId == defense.defencer.TeamID) {
                     return value;
                 }
             } else if (damageValueType == Refer.ValueType.NowHpRateFix) {
@@ -515,7 +515,7 @@ public class DamageData {
                 }
 
                 //味方判定だったら固定でも回復させない
-                if (attack.TeamId == defense.defencer.TeamID) {
+                if (defense.defencer != null && attack.TeamId == defense.defencer.TeamID) {
                     return value;
                 }
             }
