@@ -57,7 +57,7 @@ public class DarknessScreenEffect : MonoBehaviour {
             
 			scrRelPos = Singleton<CameraManager>.I.root2D.ScreenToWorldPoint( Singleton<CameraManager>.I.root3D.WorldToScreenPoint( lineFrom ) );
 	        // The centre is scaled by half the panel size while the edge point below is scaled by
-	        // the full size, so both are mapped differently before measuring.
+	        // the full size, so the centre is brought to the full scale when measuring.
 	        scrRelPos.x *= (panelWidth  / 2.0f);
 	        scrRelPos.y *= (panelHeight / 2.0f);
 	
@@ -69,7 +69,7 @@ public class DarknessScreenEffect : MonoBehaviour {
 			
 	        // Without an owner, circleSize keeps its last or inspector value and the hole sits at
 	        // the panel centre.
-	        circleSize = Vector3.Distance( scrRelPos, linePoint2 );			// キャラクターのスクロール座標から上部の位置までの距離
+	        circleSize = Vector3.Distance( new Vector3( scrRelPos.x * 2.0f, scrRelPos.y * 2.0f, scrRelPos.z ), linePoint2 );			// キャラクターのスクロール座標から上部の位置までの距離
 		}
 
         // 整数丸めだけしてるのは、安定するので
