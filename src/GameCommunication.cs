@@ -1035,7 +1035,7 @@ public class GameCommunication : Singleton<GameCommunication> {
     }
 
     public void LeaveRoom(GotyeRoom room) {
-        if (room == null) {
+        if (room == null || m_GotyeAPI == null) {
             return;
         }
         DebugGotyeLog("Operate LeaveRoom : " + room.ID.ToString());
