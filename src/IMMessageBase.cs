@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 /// <summary>
 /// 消息
@@ -38,7 +39,7 @@ public class IMMessageBase
         guid = Guid.NewGuid().ToString();
         gotyeUserName = Singleton<GameCommunication>.I.GetUserName();
         name = Singleton<GlobalDataManager>.I.m_Player.info.name;
-        sendTime = DateTime.UtcNow.ToString();
+        sendTime = DateTime.UtcNow.ToString( CultureInfo.InvariantCulture );
         card = new CardInfo();
         card.cardId = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Card.cardId;
         card.rarity = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Card.rarity;
@@ -52,8 +53,8 @@ public class IMMessageBase
     /// </summary>
     public DateTime SendTime
     {
-        get { return DateTime.SpecifyKind( Convert.ToDateTime( sendTime ), DateTimeKind.Utc ).ToLocalTime(); }
-        set { sendTime = value.ToString(); }
+        get { return DateTime.SpecifyKind( Convert.ToDateTime( sendTime, CultureInfo.InvariantCulture ), DateTimeKind.Utc ).ToLocalTime(); }
+        set { sendTime = value.ToString( CultureInfo.InvariantCulture ); }
     }
 
     /// <summary>
