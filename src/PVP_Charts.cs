@@ -88,6 +88,7 @@ public class PVP_Charts : FeatureBase {
 				},false);
 			}else{
 				pvpChartsModel = res;
+				showMaxItemNum = 8;
 				if(pvpChartsModel.result.pvp_rank_list.list.Count > showMaxItemNum){
 				}else{
 					showMaxItemNum = pvpChartsModel.result.pvp_rank_list.list.Count;
@@ -171,6 +172,7 @@ public class PVP_Charts : FeatureBase {
 				Singleton<GlobalDataManager>.I.m_Player.info.pvp_rank = cm.result.pvp_user_status.pvp_rank;
 				m_CurrrentRankingNum.text = cm.result.pvp_user_status.pvp_rank.ToString();
 				cacheRanking = cm.result.pvp_user_status.pvp_rank;
+				CancelInvoke("RequestPvpInfo");
 				InvokeRepeating("RequestPvpInfo",Challenge_List.refreshPvpInfoTime * 60,Challenge_List.refreshPvpInfoTime * 60);
 			}else{
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo,"RefreshSelfData erro" + cm.Error,( r ) =>{
@@ -237,7 +239,7 @@ public class PVP_Charts : FeatureBase {
 		pci.setVipLogo(pvpChartsModel.result.pvp_rank_list.list[i].user_info.vipLevel);
 		pci.setName = pvpChartsModel.result.pvp_rank_list.list[i].user_info.name;
 		pci.setRanking = pvpChartsModel.result.pvp_rank_list.list[i].user_info.pvp_rank;
-		pci.title.text = card.preName;
+		if(card != null) pci.title.text = card.preName;
 		pci.fightValue.text = pvpChartsModel.result.pvp_rank_list.list[i].getPvpFightValue().ToString();
 		if(card != null) pci.SetFaceIcon(card);
 		// When the bound row is the local player, the self panel uses that row's data.
