@@ -59,7 +59,7 @@ public class PVP_Reward_Alert : FeatureBase {
 			// ArenaPoint reward draws into the current slot without advancing it.
 			int iNum = 0;
 			for (int i = 0; i < rewardTexList.Count; i++) {
-				if (i < rankItem.rewardList.Count) {
+				if (rankItem != null && i < rankItem.rewardList.Count) {
 					if (rankItem.rewardList[i].rewardid!=0) {
 						setValue(rankItem.rewardList[i].rewardtype,rankItem.rewardList[i].rewardid,rankItem.rewardList[i].amount,rewardTexList[iNum],rankItem.rewardList[i].param);
 						iNum++;
