@@ -1163,9 +1163,9 @@ public partial class Player : Character
 		
 		if (Singleton<PvpManager>.IsValid())
 		{
-			// In PvP the heal rate is cast to int before multiplying, so a rate of 1.5 multiplies
-			// by 1 and a rate below 1 zeroes the heal.
-			healValue *= (int)PvpCardPropertyManager.GetHealRate((int)this.EquipWeapon.type);
+			// In PvP the heal is scaled by the weapon's heal rate, so a rate of 1.5 multiplies
+			// by 1.5 and a rate below 1 reduces the heal.
+			healValue = Util.Ftoi((float)healValue * (float)PvpCardPropertyManager.GetHealRate((int)this.EquipWeapon.type));
 		}
 
 		base.EvaluateHeal(healValue, isDrawFont);
