@@ -466,8 +466,7 @@ public partial class Player : Character
 		// AIセット
 		if(CoopMode == CoopModeType.STANDALONE || CoopMode == CoopModeType.OFFLINE)
 		{
-			// Saved so ClearPuppet can restore it. This path must run before ClearPuppet is called
-			// for myChara, or prevPlayerController is null there.
+			// Saved so ClearPuppet can restore it.
 			prevPlayerController = controller;
 			prevPlayerController.enabled = false;
 			EnemyAIController ai = gameObject.GetComponent<EnemyAIController>();
@@ -533,9 +532,12 @@ public partial class Player : Character
 			Util.SetLayerInChildren(transform, "Player");
 			
 			// MyChara用のコントローラを戻す
-			prevPlayerController.enabled = true;
-			controller = prevPlayerController;
-			prevPlayerController = null;
+			if(null != prevPlayerController)
+			{
+				prevPlayerController.enabled = true;
+				controller = prevPlayerController;
+				prevPlayerController = null;
+			}
 		}
 		else
 		{
