@@ -45,9 +45,9 @@ public partial class Player : Character
 
 	public bool IsJustDodgeAttack(int skillId)
 	{
-		// This indexes justDodgeSkillIds by weapon type with no null check, so it needs
-		// EquipWeapon to be set.
-		return skillId == justDodgeSkillIds[(int)EquipWeapon.type];
+		// This indexes justDodgeSkillIds by weapon type, so with no EquipWeapon it returns
+		// false.
+		return EquipWeapon != null && skillId == justDodgeSkillIds[(int)EquipWeapon.type];
 	}
 
 	public void SetChargeAttackMode(bool isEnable, int mode = 0, bool isSync = true)
