@@ -138,6 +138,7 @@ public partial class Player : Character
             if (OnTapOnMiss())
             {
                 IsSkipMissAction = true;
+                IsStartMissAction = false;
                 return;
             }
             IsStartMissAction = false;
