@@ -159,7 +159,7 @@ public class PresentModel : BaseModel
 						','
 					});
 					int result;
-					if (int.TryParse(array[1], out result))
+					if (array.Length > 1 && int.TryParse(array[1], out result))
 					{
 						return result;
 					}
@@ -172,7 +172,7 @@ public class PresentModel : BaseModel
 						','
 					});
 					int result2;
-					if (int.TryParse(array2[3], out result2))
+					if (array2.Length > 3 && int.TryParse(array2[3], out result2))
 					{
 						return result2;
 					}
