@@ -54,6 +54,7 @@ public class PvpCardPropertyManager
 			vec_HP[i] = 1.0f;
 			vec_Damage[i] = 1.0f;
 			vec_Reduce[i] = 1.0f;
+			vec_Heal[i] = 1.0f;
 		}
 	}
 
