@@ -103,8 +103,9 @@ public class ResourceManager : Singleton<ResourceManager>
         yield return StartCoroutine(LoadAsync(paths, owner,
             (assets) =>
             {
-                // On preload the results dictionary is not read and the callback receives null.
-                asset = isPreload ? null : assets.results[path];
+                // On preload, or when a load already running refused this one, the callback
+                // receives null.
+                asset = (isPreload || !assets.results.ContainsKey(path)) ? null : assets.results[path];
                 if (onComplete != null) onComplete(asset);
             }, isAssetLoad, isPreload, isRetry));
 
