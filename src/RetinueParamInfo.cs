@@ -418,7 +418,7 @@ public class RetinueParamInfo
 			}
 		}
 		
-		retinues.AddRange(retinueSlots); 
+		if (retinueSlots != null) retinues.AddRange(retinueSlots); 
 		
 		IsFollowOthers = isFollower;
 		// Both skill caches are rebuilt here, since clear() leaves them untouched.
