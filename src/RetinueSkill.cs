@@ -274,11 +274,11 @@ public class RetinueSkill
 		// weaponType is treated as a bit mask. Weapon types without a case above keep
 		// RetinueSkillTargetType.None.
 		var bit = (int)rTarget;
-		return ( ( bit & mSkillInfo.weaponType ) > 0 );
+		return ( mSkillInfo != null && ( bit & mSkillInfo.weaponType ) > 0 );
 	}
 
 	/** 技能是否有效 */
-	public bool IsSkillEfficient() { return ( mSkillInfo.prop1 == 99 ) ? false : true; }
+	public bool IsSkillEfficient() { return ( mSkillInfo == null || mSkillInfo.prop1 == 99 ) ? false : true; }
 
 	/** 子技能 資料 */
 	public class SubRetinueSkill
