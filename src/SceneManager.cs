@@ -300,7 +300,7 @@ public class SceneManager : Singleton<SceneManager>
                 }
             }
 
-            // exSprites keep their atlas reference; only the atlas texture is destroyed later, not
+            // exSprites keep their atlas reference; only the atlas texture is unloaded later, not
             // the sprite's link to it.
             exSprite[] spriteExCache = Singleton<UIManager>.I.transform.GetComponentsInChildren<exSprite>(true);
             foreach (exSprite sprite in spriteExCache)
@@ -364,7 +364,7 @@ public class SceneManager : Singleton<SceneManager>
                     Resources.UnloadAsset(pair.Value.material);
                 }
 
-                DestroyImmediate(pair.Value.texture, true);
+                Resources.UnloadAsset(pair.Value.texture);
             }
 
             atlasExCache.Clear();
