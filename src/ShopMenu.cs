@@ -86,12 +86,12 @@ public class ShopMenu : MonoBehaviour {
             continue;
           shopBuildingParamList.Add( per );
         }
+        this.autoOpen = autoOpen;
         SetupCategoryMenu();
       } );
     }
 
-    // If the request completes later, autoOpen is already None here, so the category menu opens
-    // instead of the requested list.
+    // If the request completes later, its reply restores autoOpen before building the menu.
     this.autoOpen = Category.None;
   }
 
