@@ -97,6 +97,8 @@ public class SoundManager : Singleton<SoundManager>
 	private bool m_LastBgmLoop				= false;	// 前回再生BGMのループOutか
 
 	private bool m_isOneShotBgm				= false;
+	private bool m_isOneShotBgmLoading		= false;
+	private bool m_isBgmStopRequested		= false;
 	public BGM m_LastBgmIndex{ get; private set; }		// 前回再生BGMのインデックス
 	private string currentBGMFile = string.Empty;
 	private string currentJingleFile = string.Empty;
@@ -125,7 +127,7 @@ public class SoundManager : Singleton<SoundManager>
 		// often a sound starts within one frame, not how many copies are still audible.
 		m_PlaySE.Clear();
 
-		if (m_isOneShotBgm && !m_AudioSourceBGM.isPlaying)
+		if (m_isOneShotBgm && !m_isOneShotBgmLoading && !m_AudioSourceBGM.isPlaying)
 		{
 			ResumeBGM();
 		}
@@ -156,6 +158,7 @@ public class SoundManager : Singleton<SoundManager>
 		StopCoroutine("FadeOutBGM");
 		if (index == BGM.None)
 		{
+			m_isBgmStopRequested = true;
 			StopBGM();
 			if(onPlay != null) 
 				onPlay();
@@ -205,8 +208,8 @@ public class SoundManager : Singleton<SoundManager>
 		float waitTime = 0.02f;
 		float firstVol = m_AudioSourceBGM.volume;
 		// Time advances by the fixed timestep on each wait of about 0.02 s. The fade therefore
-		// tracks real time only when those two are close. The volume ends near 0 but the source is
-		// never stopped.
+		// tracks real time only when those two are close. The volume ends near 0, then the source
+		// is stopped and its volume restored.
 		while (duration > currentTime)
 		{
 			currentTime += Time.fixedDeltaTime;
@@ -215,6 +218,8 @@ public class SoundManager : Singleton<SoundManager>
 			m_AudioSourceBGM.volume = Mathf.Clamp01(firstVol * (duration - currentTime) / duration);
 			yield return new WaitForSeconds(waitTime);
 		}
+		m_AudioSourceBGM.Stop();
+		m_AudioSourceBGM.volume = firstVol;
 	}
 
 	/// <summary>BGM再生</summary>
@@ -222,6 +227,7 @@ public class SoundManager : Singleton<SoundManager>
 	{
 		if (m_AudioSourceBGM == null)
 			return;
+		m_isBgmStopRequested = false;
 
 		// A repeated request for the current looping track only resumes it if it is stopped. A new
 		// clip is not loaded, and the loop flag and callback are not updated.
@@ -240,6 +246,7 @@ public class SoundManager : Singleton<SoundManager>
 		{
 			isLoop = false;
 			m_isOneShotBgm = true;
+			m_isOneShotBgmLoading = true;
 		}
 		else
 		{
@@ -251,10 +258,15 @@ public class SoundManager : Singleton<SoundManager>
 			m_LastBgmLoop = isLoop;
 			m_LastBgmOnAction = onPlay;
 			m_isOneShotBgm = false;
+			m_isOneShotBgmLoading = false;
 		}
 
 		System.Action<string, AudioClip> play = (path, source) =>
 		{
+			if (isOneShot)
+				m_isOneShotBgmLoading = false;
+			if (m_isBgmStopRequested)
+				return;
 			// 最後に要求されたBGMでなければ再生しない
 			if (!m_isOneShotBgm && !GetAssetPathBGM(m_LastBgmIndex).Equals(path))
 				return;
