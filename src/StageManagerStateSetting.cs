@@ -11,6 +11,7 @@ public class StageManagerStateSetting : StageManagerStateBase
     /// </summary>
     private const float COOP_SETTING_TIME_OUT = 90f;
     private float elapsedTimer;
+    private bool isStoppingMatch;
 
     public StageManagerStateSetting(StageManager sm) : base(sm)
     {
@@ -60,8 +61,9 @@ public class StageManagerStateSetting : StageManagerStateBase
             {
                 owner.StateContext.SetState(new StageManagerStateStageIn(owner));
             }
-            else if (COOP_SETTING_TIME_OUT <= elapsedTimer)
+            else if (!isStoppingMatch && COOP_SETTING_TIME_OUT <= elapsedTimer)
             {
+                isStoppingMatch = true;
                 // On time-out a room-leave packet for the local player is handled locally, so the
                 // game goes on as if this player left the room, then StageIn.
                 Singleton<CoopManager>.I.StopMatch(() =>
