@@ -1844,6 +1844,11 @@ public class StageObject : MonoBehaviour {
 				}
 			}
 		}
+		if( bulletController == null ) {
+			bullets.Remove(projObj);
+			Destroy(projObj);
+			return null;
+		}
 		// 直近のスキルIDを登録する
 		bulletController.SkillId = GetCurrentSkillId();
 		bulletController.AttackId = hitData.attackId;
