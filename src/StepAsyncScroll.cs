@@ -44,7 +44,11 @@ public class StepAsyncScroll : MonoBehaviour
 		Action openComplete) where T1 : MonoBehaviour
 	{
 		// Each Open builds a new wrapper and adds its handlers to the scroll events. The old
-		// wrapper's handlers are not removed, so repeated opens stack them.
+		// wrapper's handlers are removed first, so repeated opens do not stack them.
+		if (m_Wrapper != null)
+		{
+			m_Wrapper.Unbind(m_ScrollView);
+		}
 		var wrapper = new StepAsyncScrollWrapper<T1, T2>();
 		m_Wrapper = wrapper;
 
@@ -118,6 +122,11 @@ public class StepAsyncScroll : MonoBehaviour
 		{
 
 		}
+
+		public virtual void Unbind(UIScrollView scrollView)
+		{
+
+		}
 	}
 
 	// 包裝逐段捲動顯示 - 用於面向手機
@@ -131,6 +140,13 @@ public class StepAsyncScroll : MonoBehaviour
 		public float m_ItemSize = 150f;
 		public int m_ItemGroupNum = 5;
 		private bool m_IsEnableStepAsync = true;
+		private bool m_IsFetching = false;
+
+		public override void Unbind(UIScrollView scrollView)
+		{
+			scrollView.onScrollToBegin -= OnScrollToBegin;
+			scrollView.onScrollToEnd -= OnScrollToEnd;
+		}
 
 		private int m_NextStartIndexOnShow
 		{
@@ -162,8 +178,10 @@ public class StepAsyncScroll : MonoBehaviour
 
 			if (m_AsyncFunc != null)
 			{
+				m_IsFetching = true;
 				m_AsyncFunc((result) =>
 				{
+					m_IsFetching = false;
 					if (result != null && result.Count > 0)
 					{
 						m_CacheAsyncData.AddRange(result);
@@ -199,10 +217,12 @@ public class StepAsyncScroll : MonoBehaviour
 			// 資料不足, 撈取後續資料
 			if (m_CacheAsyncData.Count <= 0 || m_NextStartIndexOnShow >= m_CacheAsyncData.Count)
 			{
-				if (m_AsyncFunc != null)
+				if (m_AsyncFunc != null && !m_IsFetching)
 				{
+					m_IsFetching = true;
 					m_AsyncFunc((result) =>
 					{
+						m_IsFetching = false;
 						if (result != null && result.Count > 0)
 						{
 							m_CacheAsyncData.AddRange(result);
