@@ -26,8 +26,8 @@ public partial class TownManager : Singleton<TownManager>
         BuildingModel.BuildingInfo info =
             target.Data.cityBuildlingLevelMasterArr.Find(o => o.bLevel == target.Level);
 
-        // The level is raised locally before any request is sent, and the failure paths here do
-        // not lower it again.
+        // The level is raised locally before any request is sent, and the failure paths here
+        // lower it again.
         target.Level += 1;
 
         target.UpdateBuildingActionInfo();
@@ -67,6 +67,7 @@ public partial class TownManager : Singleton<TownManager>
                         }
                     default:
                         // A failure offers a retry; declining it leaves for the fatal scene.
+                        target.Level -= 1;
                         UIManager.I.CommonUI.OpenDialog(Dialog.Type.YesNo, result.Error,
                             delegate(Dialog.Result sel)
                             {
@@ -124,6 +125,7 @@ public partial class TownManager : Singleton<TownManager>
                             break;
 
                         default:
+                            target.Level -= 1;
                             UIManager.I.CommonUI.OpenDialog(Dialog.Type.YesNo, result.Error,
                                 delegate(Dialog.Result sel)
                                 {
@@ -279,6 +281,7 @@ public partial class TownManager : Singleton<TownManager>
                         // applied, so changes can be detected further down.
                         int prevLevel = GlobalDataManager.I.m_Player.status.level;
                         int prevTownRegionID = GlobalDataManager.I.m_Player.town.regionId;
+                        bool isDestroy = target.Info.status == (int)Refer.TownBuildingStatus.Destroy;
                         target.Info.buildRestTime = TimeSpan.Zero.ToString();
                         target.Info.status = (int)Refer.TownBuildingStatus.Complete;
                         target.ProductionValue = 0;
@@ -291,7 +294,7 @@ public partial class TownManager : Singleton<TownManager>
                         {
                             SyncCardInfo(item);
                         }
-                        if (target.Info.status == (int)Refer.TownBuildingStatus.Destroy)
+                        if (isDestroy)
                         {
                             // 撤去
                             DestroyObstructBuilding(target);
