@@ -168,7 +168,7 @@ public partial class TownManager : Singleton<TownManager>
 		SoundManager.BGM bgm = GetNextBGM();
 
 		//プレイリストにかけんかっただめかえし
-		if( bgm == SoundManager.BGM.None ) yield break;
+		if( bgm == SoundManager.BGM.None ) { isRunningJukeBox = false; yield break; }
 
 		//ほかのBGMとめる
 
