@@ -231,8 +231,9 @@ public class TownModel : BaseModel
             updatedTime         = info.updatedTime;
             stoneCollectExpectedDate = info.stoneCollectExpectedDate;
             
-            // Events are appended as new objects to this list without clearing it first. Copying
-            // twice into the same target therefore leaves duplicate events.
+            // The list is cleared first, then events are appended as new objects. Copying
+            // twice into the same target therefore leaves no duplicate events.
+            this.eventList.Clear();
             foreach (var eventInfo in info.eventList)
             {
                 var newInfo = new CoinFountainData();
