@@ -226,9 +226,8 @@ public partial class UI_Area :  UIController
 			onComplete(noBonus);
 			yield break;
 		}
-		// The clock is stamped before the request, so a failed or abandoned request still counts
-		// as checked for this period.
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.UpdateCheckLoginBonusClock();
+		// The clock is stamped only after a successful request, so a failed request can still be
+		// retried in this period.
 		
 		//--- モデル読み込み ---
 		DailyBonusModel ret = null;
@@ -247,6 +246,7 @@ public partial class UI_Area :  UIController
 		{
 			case Error.None:
 				// 成功ならデータ返却
+				Singleton<GlobalDataManager>.I.m_CommonSaveData.UpdateCheckLoginBonusClock();
 				if(onComplete != null)
 				{
 					onComplete(ret.result);
@@ -254,20 +254,26 @@ public partial class UI_Area :  UIController
 				yield break;
 			default:
 				// 失敗ならリトライ
+				bool retry = false;
 				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo,
 				                                        ret.Error,
 				                                        (sel) => {
 					if(sel == Dialog.Result.Yes)
 					{
-					    // Retry restarts the whole coroutine, which re-tests the clock just
-					    // updated above.
-					    StartCoroutine(RequestDailyBonus(onComplete));
+					    // Retry runs the whole coroutine again, which re-tests the clock, left
+					    // unstamped by the failure; the caller waits for its answer.
+					    retry = true;
 					}
 					else
 					{
 					    SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
 					}
 				});
+				while(!retry)
+				{
+					yield return null;
+				}
+				yield return StartCoroutine(RequestDailyBonus(onComplete));
 				yield break;
 		}
 	}
@@ -805,8 +811,8 @@ public partial class UI_Area :  UIController
 		{
 			if(Singleton<GlobalDataManager>.I.m_CurrentArea.questList.areaClear != null)
 			{	
-				// The clear reward screen appears only if the clear talk played in this pass; then
-				// onComplete is never called and the scene switches to World instead.
+				// The clear reward screen appears only if the clear talk played in this pass and a
+				// card is set; then onComplete is never called and the scene switches to World instead.
 				if(m_isClearActing == true)
 				{
 					if(Singleton<GlobalDataManager>.I.m_CurrentArea.questList.areaClear.card != null)
@@ -830,6 +836,10 @@ public partial class UI_Area :  UIController
 								Singleton<GlobalDataManager>.I.urlLastLoadedDatetime.Remove(TownModel.path);
 									
 							});
+					}
+					else if(onComplete != null)
+					{
+						onComplete();
 					}
 				}
 				else
