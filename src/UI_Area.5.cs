@@ -661,7 +661,7 @@ public partial class UI_Area : UIController
         int startScanIndex = 0;
         int startIndexResult = SNsideLocationNoList.Count - 1;
         int endScanIndex = 0;
-        int endIndexResult = NESsideLocationNoList.Count - 1;
+        int endIndexResult = 0;
 
         // 自分がまともな共通部分に分岐あるところにいないかもしれないので
         // 必ず合流を探さなくてはならない
@@ -678,7 +678,7 @@ public partial class UI_Area : UIController
         // Distinct drops the junction, which appears in both ranges. For example, with links
         // 0<-1<-2 and no shared index, SN [2,1,0] and reversed NES [5,4] give [2,1,0,5,4].
         return SNsideLocationNoList.GetRange(startScanIndex, startIndexResult - startScanIndex + 1)
-            .Concat(NESsideLocationNoList.GetRange(endScanIndex, endIndexResult - endScanIndex + 1))
+            .Concat(NESsideLocationNoList.GetRange(endIndexResult, NESsideLocationNoList.Count - endIndexResult))
             .Distinct()
             .ToList();
     }
