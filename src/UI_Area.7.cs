@@ -373,9 +373,10 @@ public partial class UI_Area : UIController
 			var defaultOnComplete = new Action(() =>
 			                                   {
 			});
-			// Same capped index as the slide-in. With an empty list no tween is started and
-			// onComplete is never called.
+			// Same capped index as the slide-in. With an empty list no item tween is started, so
+			// lastOnComplete is called at once.
 			var emptyIndex = m_EventLocationListItems.Count >= EventLocationListItemTweenCount ? EventLocationListItemTweenCount - 1 : m_EventLocationListItems.Count - 1;
+			if (m_EventLocationListItems.Count == 0) lastOnComplete();
 			foreach (var item in m_EventLocationListItems.Select((v, i) => new { v, i }))
 			{
 				// The target is relative to the current x. A second call before the items are
