@@ -211,9 +211,10 @@ public partial class UI_Area : UIController {
                 };
                 System.Action onCompleteListItemEmpty = () => {
                 };
+                // With no items no tween would call onComplete, so it is called here directly.
+                if (m_FriendListItems.Count == 0) onCompleteListItemy();
                 foreach (var v in m_FriendListItems.Select((v, i) => new { v, i })) {
-                    // Only the last item's tween calls onComplete, so an empty friend list never
-                    // completes.
+                    // Only the last item's tween calls onComplete.
                     iTween.MoveTo(v.v.gameObject, iTween.Hash("x", 0, "islocal", true, "time", m_EaseTimeListItemIn * timescale, "delay", m_DelayTimeListItem * v.i * timescale, "easetype", m_EaseTypeListItemIn, "oncomplete", v.i >= m_FriendListItems.Count - 1 ? onCompleteListItemy : onCompleteListItemEmpty));
                 }
                 iTween.MoveTo(m_BtnBack, iTween.Hash("position", m_BtnBackPos, "islocal", true, "time", m_EaseTimeButtonIn * timescale));
@@ -261,9 +262,11 @@ public partial class UI_Area : UIController {
             };
             System.Action onCompleteListItemy = () => {
             };
+            // With no items no tween would start the background tween, so it is started here directly.
+            if (m_FriendListItems.Count == 0) onCompleteListItem();
             foreach (var v in m_FriendListItems.Select((v, i) => new { v, i })) {
                 float jx = v.v.gameObject.transform.localPosition.x + dify.x;
-                // Only the last item triggers the background tween. An empty list never completes.
+                // Only the last item triggers the background tween.
                 iTween.MoveTo(v.v.gameObject, iTween.Hash("x", jx, "islocal", true, "time", m_EaseTimeListItemOut * timescale, "delay", m_DelayTimeListItem * v.i * timescale, "easetype", m_EaseTypeListItemOut, "oncomplete", v.i >= m_FriendListItems.Count - 1 ? onCompleteListItem : onCompleteListItemy));
             }
 
