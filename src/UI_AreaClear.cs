@@ -136,6 +136,7 @@ public class UI_AreaClear : MonoBehaviour
             return;
         }
 
+        isOpen = false;
         this.Close();
     }
 }
