@@ -110,6 +110,7 @@ public class UI_AreaDifficultSelector : MonoBehaviour
                 ChangeDifficult(AreaModel.Param.Difficulty.Hard);
                 break;
             case "Button Nightmare":
+                ChangeDifficult(AreaModel.Param.Difficulty.Nightmare);
                 break;
         }
     }
