@@ -74,6 +74,7 @@ public class UI_CoffeeBarDialog : FeatureBase
         Action<Dialog.Result> onOpen = delegate(Dialog.Result ret)
         {
             m_CompleteHandle = onComplete;
+            m_Closing = false;
             m_LabelBody.text = body;
             m_LabelTitle.text = title;
             gameObject.SetActive(true);
@@ -112,10 +113,13 @@ public class UI_CoffeeBarDialog : FeatureBase
         //打开时检测是否正在关闭，不允许中途打断关闭
         if (IsEnable())
         {
-            // Reopening while open: the current caller gets No first, any iTween named "dialog" is
-            // jumped to its end, and onOpen is chained onto the old handler so the new content
-            // opens only after the close finishes.
-            Close(Dialog.Result.No);
+            // Reopening while open: the current caller gets No first unless a close is already
+            // running, any iTween named "dialog" is jumped to its end, and onOpen is chained onto
+            // the old handler so the new content opens only after the close finishes.
+            if (!m_Closing)
+            {
+                Close(Dialog.Result.No);
+            }
             iTween.StopAndCompleteByName(m_AnchorObject.gameObject, "dialog");
             m_CompleteHandle += onOpen;
         }
@@ -151,11 +155,13 @@ public class UI_CoffeeBarDialog : FeatureBase
     }
 
     private Dialog.Result m_Result;
+    private bool m_Closing;
     public Action<Dialog.Result> m_CompleteHandle;
  
     public void Close(Dialog.Result result)
     {
         m_Result = result;
+        m_Closing = true;
 
         // Buttons stay disabled through the close animation so a second click cannot call Close
         // again. Open turns them back on.
