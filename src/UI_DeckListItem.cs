@@ -72,7 +72,7 @@ public class UI_DeckListItem : MonoBehaviour
 				while (enumerator.MoveNext())
 				{
 					UI_UnitListItem current = enumerator.Current;
-					current.m_EnableClick = false;
+					current.m_EnableClick = !this._m_ClickToEditDeck;
 				}
 			}
 		}
@@ -158,7 +158,10 @@ public class UI_DeckListItem : MonoBehaviour
 				this.m_HandUnitSpriteRestrictIcons[current2.i].color = this.m_RestrictIconColor;
 				this.m_HandUnitSpriteRestrictIcons[current2.i].gameObject.SetActive(flag);
 				// Greyed out when restricted so the icon and the mark agree.
-				uI_UnitListItem.SetColorEnable(!flag);
+				if (uI_UnitListItem != null)
+				{
+					uI_UnitListItem.SetColorEnable(!flag);
+				}
 			}
 		}
 	}
