@@ -192,7 +192,7 @@ public class UI_EmotionMenu : MonoBehaviour
             this.endX = 425;
 
             this.menuButton.transform.localPosition = new Vector3(27.5f, 156f, 0f);
-            this.menuButton.transform.localScale = new Vector3(-1f, 1f, 1f);
+            this.menuButton.transform.localScale = Vector3.one;
             if (this.useEx2d)
             {
                 this.menuButtonSprite.scale = new Vector2(-1f, 1f);
