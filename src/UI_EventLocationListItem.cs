@@ -128,9 +128,10 @@ public class UI_EventLocationListItem : MonoBehaviour
 				{
 					m_TextureHeader.gameObject.SetActive(true);
 				}
-				// Once the banner has loaded, the callback turns on the date label even if the
-				// code above hid it.
-				if(m_LabelDate != null)
+				// Once the banner has loaded, the callback turns on the date label unless the
+				// code above hid it for a membership tier.
+				if(m_LabelDate != null && (m_EventLocation.openedVipLevel == 0 ||
+					(m_EventLocation.dailyBattleTimes == 0 && !(m_EventLocation.openedVipLevel > 0 && m_EventLocation.vipLocked))))
 				{
 					m_LabelDate.gameObject.SetActive(true);
 				}
