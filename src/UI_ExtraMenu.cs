@@ -660,6 +660,12 @@ public class UI_ExtraMenu : UIController
         m_ListIconsData.Add(growthFoundationdata);
         // 8.PvpIcon
         m_ListIconsData.Add(new MenuIconData("menu_sidebar_8", OnClickPvpIcon, CheckPvpIconEnabled, null, IsPvpIconAlert));
+
+        // Rebuild the icons from the new data when the menu was already built once
+        if (m_ExtraMenuInitialized)
+        {
+            InitializeIcons();
+        }
     }
 	
     // check Particle
