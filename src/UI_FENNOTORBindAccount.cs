@@ -115,11 +115,11 @@ public class UI_FENNOTORBindAccount : MonoBehaviour
                 break;
                 
             case "Button Mail":
-                // The login prefab is parented under this object, and Close destroys this object
-                // right after, which also destroys the new child at frame end.
+                // The login prefab is parented under this object's parent, so it survives Close
+                // destroying this object right after.
                 GameObject loginUI = (GameObject)Instantiate(Resources.Load("UI/Prefabs/UI_AccountLogin"));
 
-                loginUI.transform.parent = this.transform;
+                loginUI.transform.parent = this.transform.parent;
                 loginUI.transform.localScale = Vector3.one;
                 loginUI.transform.position = Vector3.zero;
                 this.Close();
