@@ -330,9 +330,13 @@ public class UI_FriendList : MonoBehaviour
         case DispType.SEARCH_BY_LEVEL:
         case DispType.SEARCH_BY_NAME:
             {
-                // Every non-message list, followers and search results included, wires the row
-                // button to follow. ExecUnfollow and ExecDeleteFollow are not attached here.
+                // The follow list wires the row button to unfollow, the follower list to delete
+                // the follower, and search results to follow.
                 friendListItem.m_OnButton = this.ExecFollow;
+                if (this.m_DispType == DispType.FOLLOW)
+                    friendListItem.m_OnButton = this.ExecUnfollow;
+                else if (this.m_DispType == DispType.FOLLOWER)
+                    friendListItem.m_OnButton = this.ExecDeleteFollow;
 
                 // The lambda captures the friendInfo passed to this setup call, so the item must
                 // be set up again whenever it is reused for another entry.
@@ -597,9 +601,10 @@ public class UI_FriendList : MonoBehaviour
                 break;
             case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
                 {
-                    // On this error the front collider is not cleared on this path, so input stays
-                    // blocked after the dialog.
-                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+                    // On this error the front collider is cleared once the dialog is closed.
+                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (Dialog.Result res) => {
+                        Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+                    });
                 }
                 break;
             default:
@@ -648,7 +653,9 @@ public class UI_FriendList : MonoBehaviour
                 break;
             case App.Network.Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR:
                 {
-                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+                    Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (Dialog.Result res) => {
+                        Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+                    });
                 }
                 break;
             default:

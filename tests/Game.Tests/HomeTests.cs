@@ -272,7 +272,7 @@ public class HomeTests : IDisposable
 	}
 
 	// Job 7: the friend screen lists the players followed; a player's detail unfollows and follows
-	// him again; the followers' list follows one back from his row. Then the account switch of the
+	// him again; the followers' list deletes one from his row. Then the account switch of the
 	// options goes through the reset screen back to the title, signed out.
 	[Fact]
 	public void FriendsAreListedFollowedAndTheResetLeadsToTheTitle()
@@ -294,9 +294,10 @@ public class HomeTests : IDisposable
 		host.Execute("call UI_Friend(Clone) OnButton \"Button Follower\"");
 		UI_FriendListItem carol = Friends("m_FollowerList")[1];
 		Assert.Equal("Carol", carol.m_FriendInfo.userInfo.name);
-		carol.SendMessage("OnButton", new GameObject("Button"));
+		host.Execute("call UI_Friend(Clone)/m_FollowerList/UI_FriendListItem(Clone)(Clone)#2 OnButton Button");
 		host.Execute("wait 1");
-		Assert.True(carol.m_FriendInfo.following);
+		Assert.False(carol.m_FriendInfo.follower);
+		Assert.False(carol.m_FriendInfo.following);
 
 		TapCommonMenu("Button (Option) CommonMenu");
 		host.Execute("call UI_Option(Clone) OnButton \"Button Account\"");
