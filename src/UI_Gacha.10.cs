@@ -54,7 +54,7 @@ public partial class UI_Gacha : UIController
 				if (obj != null)	GameObject.Destroy(obj);	
 			}
 			m_ObjGachaWeaponEffectRarities.Clear();
-			m_ObjGachaWeaponEffectRarities = null;
+			m_ObjGachaWeaponEffectRarities = new List<GameObject>();
 		}
 		else
 		{
