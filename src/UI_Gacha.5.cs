@@ -31,7 +31,7 @@ public partial class UI_Gacha : UIController
             {
                 foreach (var deck in Singleton<GlobalDataManager>.I.m_Player.decks)
                 {
-                    unit = deck.units.Find(o => o.Card.cId == order.cId);
+                    unit = deck.units.Find(o => o.Card.cId == order.cId) ?? unit;
                 }
             }
             else
