@@ -823,11 +823,11 @@ public partial class UI_Gacha : UIController
 			m_GachaWeaponResult.weapons[ 4 ].WeaponType != Refer.WeaponType.DoubleSword ? string.Empty : m_GachaWeaponResult.weapons[ 4 ].GetModelPath( true ),
 			m_GachaWeaponResult.weapons[ 5 ].WeaponType != Refer.WeaponType.DoubleSword ? string.Empty : m_GachaWeaponResult.weapons[ 5 ].GetModelPath( true )
 		};
-		// Duplicate model paths collapse into one entry, so the index i into this list is not the
-		// index into the result weapons once two draws share a model.
+		// Duplicate model paths collapse into one entry, so a model two draws share is loaded once;
+		// the models are made below from the per-draw arrays.
 		var pathWeaponModel = new HashSet<string>( arrPathWeaponModel ).ToList();
-		// All non twin-sword draws add an empty string; the set keeps one, so this list can be
-		// shorter than six and its order no longer matches the draws.
+		// All non twin-sword draws add an empty string; the set keeps one, so this list only names
+		// what to load.
 		var pathWeaponModelSub = new HashSet<string>( arrPathWeaponModelSub ).ToList();
 
 		// --------------------------------- //
@@ -879,8 +879,8 @@ public partial class UI_Gacha : UIController
 		// 武器関連を先に生成
 		for (int i=0;i<2;i++ ) {
 			GameObject objWeapon
-			= ( i < pathWeaponModel.Count )?
-				( Instantiate( assets.results[ pathWeaponModel[ i ] ].asset ) as GameObject ): null;
+			= ( i < arrPathWeaponModel.Length )?
+				( Instantiate( assets.results[ arrPathWeaponModel[ i ] ].asset ) as GameObject ): null;
 			if (null != objWeapon)
 			{
 				// シェーダ.
@@ -901,7 +901,7 @@ public partial class UI_Gacha : UIController
 				}
 			}
 
-			var pathModelSub = ( i < pathWeaponModelSub.Count ) ? pathWeaponModelSub[ i ] : null;
+			var pathModelSub = ( i < arrPathWeaponModelSub.Length ) ? arrPathWeaponModelSub[ i ] : null;
 			if (!string.IsNullOrEmpty(pathModelSub))
 			{ 
 				GameObject objSub = (Instantiate(assets.results[pathModelSub].asset) as GameObject);
@@ -921,8 +921,8 @@ public partial class UI_Gacha : UIController
 						}
 					}
 				}
-				// If the main model index ran past the de-duplicated list, objWeapon is null here
-				// and parenting the sub model to it throws.
+				// The sub model is parented to objWeapon, so the main model must have been created
+				// above.
 				objSub.transform.parent = objWeapon.transform;
 				m_SubWeapons.Add(objSub);
 				weaponGacha.AttachWeapon(objSub,
@@ -953,7 +953,7 @@ public partial class UI_Gacha : UIController
 
 		// 同時に生成
 		int maxIterate = 4; 
-		if (pathWeaponModel.Count <= 1)
+		if (arrPathWeaponModel.Length <= 1)
 			maxIterate = 2;
 
 		// SE / BGMを鳴らす.
@@ -977,8 +977,8 @@ public partial class UI_Gacha : UIController
 			// so the two lists stay the same length.
 			for( int i=2; i<maxIterate; i++ ) {
 				GameObject objWeapon
-				= ( i < pathWeaponModel.Count ) ?
-					( Instantiate( assets.results[ pathWeaponModel[ i ] ].asset ) as GameObject ) : null;
+				= ( i < arrPathWeaponModel.Length ) ?
+					( Instantiate( assets.results[ arrPathWeaponModel[ i ] ].asset ) as GameObject ) : null;
 				if( null != objWeapon )
 				{
 					// シェーダ.
@@ -999,7 +999,7 @@ public partial class UI_Gacha : UIController
 					}
 				}
 
-				var pathModelSub = ( i < pathWeaponModelSub.Count ) ? pathWeaponModelSub[ i ] : null;
+				var pathModelSub = ( i < arrPathWeaponModelSub.Length ) ? arrPathWeaponModelSub[ i ] : null;
 				if (!string.IsNullOrEmpty(pathModelSub))
 				{
 					GameObject objSub = (Instantiate(assets.results[pathModelSub].asset) as GameObject);
