@@ -297,7 +297,8 @@ public partial class UI_Gacha : UIController
         // Rarities 1 to 4 choose the back light and the badge by draw kind: a card gets stars with
         // new and get, a plain item gets a rainbow rune, and a fragment gets the daily or weekly
         // mark. Rarity 1 uses the star2 light. Any other rarity, including 0 and values above 4,
-        // gets the star4 light and only the daily or weekly mark.
+        // gets the star4 light; a card then gets star5 with new and get, anything else only the
+        // daily or weekly mark.
         switch (rarity) {
         case 1:
             {
@@ -375,7 +376,12 @@ public partial class UI_Gacha : UIController
             {
                 event3.ObjBackLight = objLightBack03Star4;
             
-                if (IsWeekCard()) { objRarityWeekly.SetActive(true); objRarityGetWeekly.SetActive(true); }
+                if (0 < m_GodGachaResult.cards.Count) {
+                    objRearityStar5.SetActive(true);
+                    objRearityNew.SetActive(true);
+                    objRearityGet.SetActive(true);
+                }
+                else if (IsWeekCard()) { objRarityWeekly.SetActive(true); objRarityGetWeekly.SetActive(true); }
                 else { objRarityDaily.SetActive(true); objRarityGetDaily.SetActive(true); }                        
             }
             break;
