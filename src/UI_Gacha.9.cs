@@ -157,9 +157,9 @@ public partial class UI_Gacha : UIController {
 				{
 					foreach( DeckModel.Param deckTemp in Singleton<GlobalDataManager>.I.m_Player.decks )
 					{
-						// Each deck's Find overwrites deckItem, so only the last deck's match is
-						// kept, and a miss there yields null even if an earlier deck matched.
-						deckItem = deckTemp.units.Find( o => (o.Card.cId == items_temp.cId) );
+						// A later deck's match replaces an earlier one, and a miss in a later deck
+						// keeps the match already found.
+						deckItem = deckTemp.units.Find( o => (o.Card.cId == items_temp.cId) ) ?? deckItem;
 					}
 				}
 				else
@@ -222,7 +222,7 @@ public partial class UI_Gacha : UIController {
 					{
 						foreach( DeckModel.Param deckTemp in Singleton<GlobalDataManager>.I.m_Player.decks )
 						{
-							deckItem = deckTemp.units.Find( o => (o.Card.cId == orderItem.cId) );
+							deckItem = deckTemp.units.Find( o => (o.Card.cId == orderItem.cId) ) ?? deckItem;
 						}
 					}
 					else
@@ -299,7 +299,7 @@ public partial class UI_Gacha : UIController {
 					{
 						foreach( DeckModel.Param deckTemp in Singleton<GlobalDataManager>.I.m_Player.decks )
 						{
-							deckItem = deckTemp.units.Find( o => (o.Card.cId == orderItem.cId) );
+							deckItem = deckTemp.units.Find( o => (o.Card.cId == orderItem.cId) ) ?? deckItem;
 						}
 					}
 					else
