@@ -215,9 +215,8 @@ public partial class UI_Gacha : UIController
                 {
                     if (sel == Dialog.Result.Yes)
                     {
-                        // A Yes retries through LoadResources and not this method. That path also
-                        // fetches gacha info and opens a page.
-                        LoadResources(paths, onComplete);
+                        // A Yes retries this same background reload.
+                        LoadResourcesAfterGachaAnim(paths, onComplete);
                     }
                     else
                     {
