@@ -20,6 +20,8 @@ public class UI_GachaBaseButtons : FeatureBase
         public string Posfix;
         int num;
         bool enable;
+        bool hasBasePos;
+        Vector3 basePos;
         public int Num
         {
             get
@@ -60,13 +62,18 @@ public class UI_GachaBaseButtons : FeatureBase
                     if (offsetScale > 0 && offsetScale < digitNum)
                     {
                         Transform containerTransform = digitList[0].m_Sprite.gameObject.transform.parent.transform;
-                        Vector3 lPos = containerTransform.localPosition;
+                        if (!hasBasePos) { basePos = containerTransform.localPosition; hasBasePos = true; }
+                        Vector3 lPos = basePos;
                         // Shifts the digit container left by 0.7 of half a digit width per hidden
                         // digit to re-centre the shorter number; with 4 slots, 2 hidden and width
-                        // 40 that is 40*2/2*0.7 = 28. Applied to the current position each time,
-                        // so repeated sets keep adding to the shift.
+                        // 40 that is 40*2/2*0.7 = 28. Applied to the original position, so
+                        // repeated sets do not add to the shift.
                         float fl_PosX = lPos.x - digitWidth * offsetScale / 2.0f * 0.7f; 
                         containerTransform.localPosition = new Vector3(fl_PosX, lPos.y, lPos.z);
+                    }
+                    else if (hasBasePos)
+                    {
+                        digitList[0].m_Sprite.gameObject.transform.parent.transform.localPosition = basePos;
                     }
                 }
             }
@@ -154,8 +161,8 @@ public class UI_GachaBaseButtons : FeatureBase
         Texture2D mainTex = atlas.spriteMaterial.mainTexture as Texture2D;
         for (int y = spriteY; y < spriteY + height; ++y){
             for (int x = spriteX; x < spriteX + width; ++x){
-                pixel = mainTex.GetPixel(x, mainTex.height - y);
-                subTex.SetPixel(x - spriteX, height - (y - spriteY), pixel);
+                pixel = mainTex.GetPixel(x, mainTex.height - 1 - y);
+                subTex.SetPixel(x - spriteX, height - 1 - (y - spriteY), pixel);
             }
         }
         subTex.Apply();
