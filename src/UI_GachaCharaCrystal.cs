@@ -276,8 +276,8 @@ public class UI_GachaCharaCrystal : MonoBehaviour {
 			information.Hide();
 
 			step = Step.Loading;
-			// With no card at this index nothing is requested and the step stays at Loading, so
-			// the cycle stops here.
+			// With no card at this index nothing is requested and the step moves straight to
+			// Start, which sets up the simple layout.
 			if (m_GachaMaster.cardAds.Count > dispCharaInfoId) {
 				Singleton<CharacterManager>.I.RequestLoadGachaChara(
 					m_GachaMaster.cardAds[dispCharaInfoId].cId, 
@@ -286,6 +286,8 @@ public class UI_GachaCharaCrystal : MonoBehaviour {
 						step = Step.Start;
 					}
 				);
+			} else {
+				step = Step.Start;
 			}
 			break;
 
