@@ -114,6 +114,7 @@ public class UI_GachaEventBanner : MonoBehaviour
 		m_OnButton					= onButton;
 
 		// 取得開始
+		gameObject.SetActive( true);
 		StartCoroutine( StartSetupProc());
 	}
 
