@@ -62,11 +62,11 @@ public class UI_GachaFragmentInformation : MonoBehaviour
 		this.modelView.gameObject.SetActive(false);
 		this.modelBasePlate.gameObject.SetActive(false);
 		this.groupRoot.SetActive(false);
-		// Simple mode keeps only the buttons, moved to local y -84, and narrows the background to
-		// 220.
+		// Simple mode keeps only the buttons, moved to local y -84, and sets the background height
+		// to 220.
 		this.buttonRoot.transform.localPosition = new Vector3(0f, -84f, 0f);
 		this.isSimple = true;
-		this.bg.width = 220;
+		this.bg.height = 220;
 	}
 
 	public void ChangeDispMode()
