@@ -418,6 +418,14 @@ public class UI_GachaWeaponCrystal : MonoBehaviour
 			weapon.CleanupModel();
 			weapon = null;
 		}
+		if (m_RenderTexWeaponModel != null)
+		{
+			modelCamera.targetTexture = null;
+			information.modelView.mainTexture = null;
+			m_RenderTexWeaponModel.Release();
+			Destroy(m_RenderTexWeaponModel);
+			m_RenderTexWeaponModel = null;
+		}
 	}
 
 	//------------------------------------------------------------------------------.
