@@ -44,8 +44,8 @@ public class UI_GachaWeaponInformation : MonoBehaviour
 		// The UV height starts just above zero instead of zero, so the texture is never sampled
 		// with an empty rect.
 		modelView.uvRect = new Rect(0.0f, 0.0f, 1.0f, Mathf.Lerp(0.00001f, 1.0f, value));
-		// Fades from transparent white to opaque black as the tint.
-		modelView.color = Color.Lerp(new Color(1.0f, 1.0f, 1.0f, 0.0f), new Color(0.0f, 0.0f, 0.0f, 1.0f), value);
+		// Fades from transparent white to opaque white as the tint.
+		modelView.color = Color.Lerp(new Color(1.0f, 1.0f, 1.0f, 0.0f), new Color(1.0f, 1.0f, 1.0f, 1.0f), value);
 	}
 
 	//------------------------------------------------------------------------------.
