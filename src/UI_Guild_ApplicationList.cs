@@ -99,10 +99,11 @@ public class UI_Guild_ApplicationList : MonoBehaviour
     {
         m_HomePageParent = parent;
 
-        // m_Offset and m_DragDownOffset keep their values from the last open; only these two
-        // reset.
+        // Scroll state is reset on every open.
         m_ItemOffset = 0;
         m_ScrollOffset = 0;
+        m_Offset = 0;
+        m_DragDownOffset.Clear();
         gameObject.SetActive(true);
         m_EmptyLabel.gameObject.SetActive(false);//申請の個数0の場合の文言
         // The request is sent only after the open tween ends, so rows are never laid out at scale
@@ -237,7 +238,7 @@ public class UI_Guild_ApplicationList : MonoBehaviour
             return;
         }
 
-        int offset = itemOffset - m_Offset;
+        int offset = realOffset - m_Offset;
 
         m_ItemOffset += offset;
         if (offset >= 0)
@@ -596,7 +597,7 @@ public class UI_Guild_ApplicationList : MonoBehaviour
             if (dataIndex < m_ApplicatitonList.Count - 1)
             {
                 item.Open(m_ApplicatitonList[dataIndex + 1], true, OnClickItem,OnShowUnitDetail,OnShowUnitDetailComplete);
-                PostPlaceItem(item, m_PreLoadItem[GetAvailableItemCount() - 1]);
+                PostPlaceItem(item, m_PreLoadItem[m_PreLoadItem.IndexOf(item) - 1]);
                 item.gameObject.SetActive(true);
             }
             else
