@@ -82,9 +82,10 @@ public class UI_Guild_HomePage : FeatureBase
 		m_GuildParent	= uiGuild;
 		m_SystemGUICollider.SetActive( false );
 
-		yield return StartCoroutine( RequestGuildInfo( OpenComplete ) );
-
-		UpdatePointQuestMenu();
+		yield return StartCoroutine( RequestGuildInfo( (GuildInfoModel info) => {
+			OpenComplete(info);
+			UpdatePointQuestMenu();
+		} ) );
 	}
 	#endregion
 
