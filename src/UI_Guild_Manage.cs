@@ -129,6 +129,12 @@ public class UI_Guild_Manage : FeatureBase
 	public void OnCloseComplete()
 	{
 		base.gameObject.SetActive(false);
+		System.Action handle = m_CompleteHandle;
+		m_CompleteHandle = null;
+		if (handle != null)
+		{
+			handle();
+		}
 	}
 
 	public void Close()
