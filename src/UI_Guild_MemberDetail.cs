@@ -537,7 +537,12 @@ public class UI_Guild_MemberDetail : FeatureBase
 			// I released 、 when it failed to get friends list that follow.
 			if (ret.Error == Error.ERR_FRIEND_UNFOLLOW_SET_DB_ERROR)
 			{
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, null);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, ret.Error, (Dialog.Result res) =>
+				{
+					Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
+					friendInfo.following = false;
+					onComplete(friendInfo);
+				});
 				return;
 			}
 
