@@ -171,7 +171,7 @@ public class UI_Guild_MemberList : MonoBehaviour
 
 	private void PreLoadItem()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int i = m_PreLoadItem.Count; i < 7; i++)
 		{
 			GameObject gameObject = CNFeatureManager.I.InstantiateWithParent("Resources_CN/UI/Prefabs/Guild/UI_Guild_MemberItem", m_ListGrid.transform);
 			gameObject.SetActive(false);
@@ -228,9 +228,8 @@ public class UI_Guild_MemberList : MonoBehaviour
 		{
 			return;
 		}
-		// The shift is taken from the requested offset, not the clamped one, so rows recycled here
-		// can differ from num - m_Offset.
-		int num3 = itemOffset - m_Offset;
+		// The shift is taken from the clamped offset, so rows recycled here match num - m_Offset.
+		int num3 = num - m_Offset;
 		if (num3 >= 0)
 		{
 			if (itemOffset > 1)
