@@ -223,6 +223,7 @@ public class UI_IMEmotionList : MonoBehaviour
 		// The end position is reset here as well, so a touch-up that is never recorded leaves a
 		// zero swipe distance.
 		m_SwipStartPos = m_SwipEndPos = pos;
+		m_StartDraggingObject = null;
 		Ray ray = Singleton<UIManager>.I.SystemGUICamera.camera.ScreenPointToRay (m_SwipStartPos);
 
 		// Limits the raycast to layers both drawn by the GUI camera and accepted as event
@@ -277,7 +278,7 @@ public class UI_IMEmotionList : MonoBehaviour
 		foreach (var h in hits)
 		{
 			// A swipe counts only when both the press and the release land on the list body.
-			if (h.collider.gameObject.name.Contains("UI_IMEmotionList") && m_StartDraggingObject.name.Contains("UI_IMEmotionList"))
+			if (h.collider.gameObject.name.Contains("UI_IMEmotionList") && m_StartDraggingObject != null && m_StartDraggingObject.name.Contains("UI_IMEmotionList"))
 			{
 				m_StartDraggingObject = h.collider.gameObject;
 				
