@@ -49,6 +49,7 @@ public partial class UI_Inn : UIController
             if (owner.m_TradeUnit == null)
             {
                 owner.m_StateContext.ChangeState(State.InnTop);
+                return;
             }
 
             owner.StartCoroutine(OpenImp());
