@@ -353,8 +353,7 @@ public partial class UI_Inn : UIController
         // cached copy. Double swords need both model paths.
         Singleton<ResourceManager>.I.Unload(weaponPaths, this );
         StartCoroutine (Singleton<ResourceManager>.I.LoadAsync (weaponPaths, this, (AssetsModel assets) => {
-            // The retry dialog does not return here, so on an error the weapon setup below still
-            // runs before the retry starts.
+            // On an error the weapon setup below is skipped and only the retry dialog continues.
             if( assets.Error != App.Network.Error.NONE ) {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo,assets.Error, (sel) => {
                     if (sel == Dialog.Result.Yes) {
@@ -363,6 +362,7 @@ public partial class UI_Inn : UIController
                         SceneManager.ChangeOutGame( OutGameManager.Scene.Fatal );
                     }
                 });
+                return;
             }
             // info is null when the unit is not among the displayed characters. The model is then
             // left alone but onClose still fires.
