@@ -148,6 +148,7 @@ public partial class UI_Inn : UIController {
           Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (Dialog.Result sel) => {
             // Yes leaves the trade for the smithy top, and No goes to the fatal scene.
             if( sel == Dialog.Result.Yes ) {
+              Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
               this.Close( State.WeaponTop, () => { } );
             }else{
               Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
@@ -160,7 +161,7 @@ public partial class UI_Inn : UIController {
         // Prizes are numbered in server order from 1, so three entries get UwId 1, 2 and 3.
         ulong uid = 1;
         foreach (WeaponModel.Param weapon in ret.result.tradeList) {
-          weapon.UwId = uid;
+          if (weapon != null) weapon.UwId = uid;
           uid++;
           // Skips null entries and entries already in the list.
           if (weapon != null && !m_WeaponTradePrizeList.Contains(weapon)) {
