@@ -435,9 +435,8 @@ public class UI_LoginStamp : FeatureBase
         //終了.
         if (m_OnClose != null)
         {
-            // This reads the button's component enabled flag, not NGUI's isEnabled, which is what
-            // the check-in code sets.
-            m_OnClose(!m_LoginTimeBtn.enabled);
+            // This reads NGUI's isEnabled, which is what the check-in code sets.
+            m_OnClose(!m_LoginTimeBtn.isEnabled);
 
             m_OnClose = null;
         }
