@@ -298,8 +298,8 @@ public class UI_PointEvent : UI_Area
     }
 
     /// <summary>
-    /// The quest list is fetched before the screen opens. On an error, Yes starts the request again
-    /// as a new coroutine, and No goes to the Fatal scene.
+    /// The quest list is fetched before the screen opens. On an error, Yes requests it again and
+    /// waits for that result, and No goes to the Fatal scene.
     /// </summary>
     private IEnumerator RequestPointEventQuestList()
     {
@@ -311,11 +311,12 @@ public class UI_PointEvent : UI_Area
         App.Network.Error err = ret.Error;
         if (err != 0)
         {
+            bool retry = false;
             Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, delegate(Dialog.Result sel)
             {
                 if (sel == Dialog.Result.Yes)
                 {
-                    StartCoroutine(RequestPointEventQuestList());
+                    retry = true;
                 }
                 else
                 {
@@ -323,6 +324,11 @@ public class UI_PointEvent : UI_Area
                     SceneManager.ChangeOutGame(OutGameManager.Scene.Fatal);
                 }
             });
+            while (!retry)
+            {
+                yield return null;
+            }
+            yield return StartCoroutine(RequestPointEventQuestList());
             yield break;
         }
         // An empty event list keeps the existing m_CurrentEvent instead of replacing it.
