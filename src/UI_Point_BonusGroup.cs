@@ -86,6 +86,11 @@ public class UI_Point_BonusGroup : MonoBehaviour
 
     private void SetupBonusTable()
     {
+        foreach (Transform child in m_BonusRoot.transform)
+        {
+            Destroy(child.gameObject);
+        }
+
         if (m_BonusGroupModel == null)
         {
             return;
