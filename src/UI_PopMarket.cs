@@ -98,6 +98,7 @@ public class UI_PopMarket : UIController
 
         // The panels stay hidden until the market data arrives. initialize runs only after a
         // successful response.
+        this.gameObject.SetActive(true);
         StartCoroutine(RequestMarketImp(this.initialize));
 	}
 
