@@ -354,35 +354,35 @@ public class UI_Portal : UIController
 			System.Action delegateComplete = () => { remainTweenCount--; if(remainTweenCount == 0) onComplete(); };
 
 			iTween.MoveTo(m_QuestInfo, iTween.Hash(
-				"x", Vector3.left * m_EaseLocationOffset, "islocal", true, "time", m_EaseTimeLocationOut, "easetype", m_EaseTypeLocationOut,
+				"x", (Vector3.left * m_EaseLocationOffset).x, "islocal", true, "time", m_EaseTimeLocationOut, "easetype", m_EaseTypeLocationOut,
 				"oncomplete", delegateComplete
 			));
 
 			iTween.MoveTo(m_CreateButton, iTween.Hash(
-				"x", Vector3.right * m_EaseButtonOffset, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
+				"x", (Vector3.right * m_EaseButtonOffset).x, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
 				"oncomplete", delegateComplete
 			));
 
 			iTween.MoveTo(m_JoinButton, iTween.Hash(
-				"x", Vector3.right * m_EaseButtonOffset, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
+				"x", (Vector3.right * m_EaseButtonOffset).x, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
 				"oncomplete", delegateComplete
 			));
 
 			iTween.MoveTo(m_RandomJoinButton, iTween.Hash(
-				"x", Vector3.right * m_EaseButtonOffset, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
+				"x", (Vector3.right * m_EaseButtonOffset).x, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
 				"oncomplete", delegateComplete
 			));
 
 			if(null != m_FollowJoinButton)
 			{
 				iTween.MoveTo(m_FollowJoinButton, iTween.Hash(
-					"x", Vector3.right * m_EaseButtonOffset, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
+					"x", (Vector3.right * m_EaseButtonOffset).x, "islocal", true, "time", m_EaseTimeButtonOut, "easetype", m_EaseTimeButtonOut,
 					"oncomplete", delegateComplete
 				));
 			}
 
 			iTween.MoveTo(m_BackButton, iTween.Hash(
-				"y", Vector3.down * m_EaseClaseButtonOffset, "islocal", true, "time", m_EaseTimeBackButtonOut, "easetype", m_EaseTypeBackButtonOut,
+				"y", (Vector3.down * m_EaseClaseButtonOffset).y, "islocal", true, "time", m_EaseTimeBackButtonOut, "easetype", m_EaseTypeBackButtonOut,
 				"oncomplete", delegateComplete
 			));
 		}
@@ -448,17 +448,17 @@ public class UI_Portal : UIController
 			System.Action delegateComplete = () => { remainTweenCount--; if(remainTweenCount == 0) onComplete(); };
 
 			iTween.MoveTo(m_HeaderInfo, iTween.Hash(
-				"x", Vector3.left * m_EaseHeaderOffset, "islocal", true, "time", m_EaseTimePanelOut, "easetype", m_EaseTypeHeaderOut,
+				"x", (Vector3.left * m_EaseHeaderOffset).x, "islocal", true, "time", m_EaseTimeHeaderOut, "easetype", m_EaseTypeHeaderOut,
 				"oncomplete", delegateComplete
 			));
 
 			iTween.MoveTo(m_NumPanel, iTween.Hash(
-				"x", Vector3.left * m_EasePanelOffset, "islocal", true, "time", m_EaseTimePanelOut, "easetype", m_EaseTypePanelOut,
+				"x", (Vector3.left * m_EasePanelOffset).x, "islocal", true, "time", m_EaseTimePanelOut, "easetype", m_EaseTypePanelOut,
 				"oncomplete", delegateComplete
 			));
 
 			iTween.MoveTo(m_FooterInfo, iTween.Hash(
-				"y", Vector3.down * m_EaseFooterOffset, "islocal", true, "time", m_EaseTypeFooterOut, "easetype", m_EaseTypeFooterOut,
+				"y", (Vector3.down * m_EaseFooterOffset).y, "islocal", true, "time", m_EaseTimeFooterOut, "easetype", m_EaseTypeFooterOut,
 				"oncomplete", delegateComplete
 			));
 		}
