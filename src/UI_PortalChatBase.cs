@@ -272,6 +272,7 @@ public class UI_PortalChatBase : MonoBehaviour {
 		try {
 			Singleton<GameCommunication>.I.GetCooperateRoom();
 			Singleton<GameCommunication>.I.ClearCoopMessageList();
+			m_MessageTotalCount = 0;
 		}
 		catch (Exception ex) {
 			ex.ToString();
