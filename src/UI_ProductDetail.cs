@@ -86,6 +86,8 @@ public class UI_ProductDetail : UnityEngine.MonoBehaviour {
 
 		// 購入時の条件
 		costLabel.text = item.cost.ToString();
+		costLabel.transform.parent.gameObject.SetActive (true);
+		obtainMoneyIcon.transform.parent.gameObject.SetActive (true);
 
 		// 購入後のアイテム取得数
 		purchaseItemNum.text = "x" + item.entityNum.ToString();
@@ -313,6 +315,7 @@ public class UI_ProductDetail : UnityEngine.MonoBehaviour {
 		if (itemPaths.Count > 0) {
 			// Reloads only when the first model path changes; reopening the same product keeps the
 			// current models.
+			dispModelCamera.gameObject.SetActive( true );
 			if (m_LastLoadedItemPath != itemPaths [0]) {
 				if(itemObject != null) {
 					Destroy(itemObject);
@@ -437,6 +440,15 @@ public class UI_ProductDetail : UnityEngine.MonoBehaviour {
 			} else if (currentItem.GetItemCategoryGroup () == ItemModel.Param.CategoryGroup.Debris_Character) {
 				// キャラ欠片
 				fragmentObj.SetActive(true);
+				if (itemObject != null) {
+					Destroy (itemObject);
+					itemObject = null;
+				}
+				if (itemObjectSub != null) {
+					Destroy (itemObjectSub);
+					itemObjectSub = null;
+				}
+				m_LastLoadedItemPath = string.Empty;
 				// Fragment previews need server data before the character can be built.
 				RequestCardInfo( ()=>ShowCardSynthesis() );
 			} else if (currentItem.GetItemCategoryGroup () == ItemModel.Param.CategoryGroup.Debris_Weapon) {
