@@ -100,6 +100,16 @@ public class UI_ProductItemButton : MonoBehaviour
 				}
 			}
 		}
+		else
+		{
+			foreach (UIButton uIButton in GetComponentsInChildren<UIButton>())
+			{
+				if (uIButton != null && uIButton.collider != null)
+				{
+					uIButton.collider.enabled = true;
+				}
+			}
+		}
 		int productRarity = item.getProductRarity();
 		// With rarity zero or below the stars are left untouched, so a reused tile keeps its
 		// previous stars.
