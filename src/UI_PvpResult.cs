@@ -142,9 +142,9 @@ public class UI_PvpResult : MonoBehaviour
 		{
 			var c = result.user_card[i];
 			var	selected_list = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where( _c => _c.ucId == c.before.ucId );
-			// First() throws when no stock card matches, so the null check on the next line never
-			// sees a missing card.
-			var card = selected_list.First();
+			// FirstOrDefault() gives null when no stock card matches, which the null check on the
+			// next line skips.
+			var card = selected_list.FirstOrDefault();
 			if( (card == null) || card.isMajorCharacter() )	continue;
 			Only_broken = false;
 			break;
@@ -298,7 +298,7 @@ public class UI_PvpResult : MonoBehaviour
 			{
 				var	c = result.user_card[i];
 				var	selected_list = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where( _c => _c.ucId == c.before.ucId );
-				var	card = selected_list.First();
+				var	card = selected_list.FirstOrDefault();
 				// These two cId values are skipped; any other card, minor ones included, takes the
 				// next list slot.
 				if( (card == null) || (card.cId == 10100000) || (card.cId == 20600000) )	continue;	// ボスは無視（モブキャラは表示する）
