@@ -156,6 +156,7 @@ public class UI_ResultBonusExt : FeatureBase
 
 	public void GoNext()
 	{
+		m_ButtonDisableMask.SetActive(true);
 		TweenClose(
 			() => {
 				if (m_OnComplete != null)
