@@ -23,6 +23,7 @@ public class UI_ResultOpenBuildingDialog : MonoBehaviour
 	{
 		if(messageInfos ==  null)
 		{
+			m_OnClose = onClose;
 			if(m_OnClose != null)
 				m_OnClose();
 			return;
