@@ -273,6 +273,9 @@ public class UI_ResultRewardDialog : MonoBehaviour
             ++count;
         }
 
+        m_ButtonOK.collider.enabled = m_ButtonOK.isEnabled = false;
+        m_ButtonOKRetry.collider.enabled = m_ButtonOKRetry.isEnabled = false;
+        m_ButtonRetry.collider.enabled = m_ButtonRetry.isEnabled = false;
         StartCoroutine(SlideOutItems(oldItemList, false));
         // The new page waits 0.5 s while the old page leaves; the first page does not wait.
         yield return new WaitForSeconds(oldItemList.Count <= 0 ? 0.0f : 0.5f);
