@@ -182,9 +182,11 @@ public class UI_Reward : FeatureBase
 		// deactivate panels
 		m_DetailPanel.SetActive( false );
 		m_SimplePanel.SetActive( false );
-		// Only the first star is hidden here; the others keep whatever state the last weapon
-		// reward left them in.
-		m_Stars[0].SetActive ( false );
+		// All stars are hidden here; a weapon reward shows the ones it needs.
+		foreach( GameObject star in m_Stars )
+		{
+			star.SetActive ( false );
+		}
 
 		// reset
 		m_PlaceHolder.transform.localPosition = iconVector;
@@ -194,6 +196,7 @@ public class UI_Reward : FeatureBase
 		m_TextBelow.transform.localPosition = m_TextBelowVector;
 		m_TextBelow.GetComponent<UILabel> ().fontSize = m_TextBelowFontSize;
 		m_Line.gameObject.SetActive( true );
+		m_TextAbove.gameObject.SetActive( true );
 		m_TextAbove.pivot = pivotAbove;
 		m_TextBelow.pivot = pivotBelow;
 
@@ -216,6 +219,7 @@ public class UI_Reward : FeatureBase
 			// placeholder is shown.
 			m_DetailPanel.SetActive( false );
 			m_SimplePanel.SetActive( false );
+			m_Icon.Set( entry, null );
 		}
 
 		else if ( entry.Type == VipRewardTemplate.TypeIndex.Gold || 
