@@ -44,7 +44,7 @@ public class UI_RewardIcon : FeatureBase
 			this.m_Text.GetComponent<UILabel>().depth = this._depth + 1;
 			if (this.m_Card != null)
 			{
-				UI_Common.RecursivelyDepth(base.gameObject, this._depth + 1);
+				UI_Common.RecursivelyDepth(this.m_Card.gameObject, this._depth + 1);
 			}
 			// The lowest depth found in each fragment subtree is used as an offset, so the whole
 			// subtree shifts until its lowest widget lands at depth + 1 while keeping its inner
@@ -206,6 +206,7 @@ public class UI_RewardIcon : FeatureBase
 		this.m_Icon.GetComponent<UISprite>().spriteName = name;
 		this.m_Icon.SetActive(true);
 		component.enabled = true;
+		this.m_Icon.GetComponent<UITexture>().enabled = false;
 		component.width = sprite.width;
 		component.height = sprite.height;
 		if (name == "item_gold_mid")
