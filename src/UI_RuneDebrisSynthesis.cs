@@ -92,14 +92,14 @@ public class UI_RuneDebrisSynthesis : UI_SelectPageList
                 m_SynthesisItems.Add(new DebrisCardModelEx(synthesisItems[idx]));
             }
             
-            // Sorts ascending by owned count, then by id; equal ids return -1 rather than 0, so
-            // the comparer never reports two items as equal.
+            // Sorts ascending by owned count, then by id; equal ids return 0, so an item compares
+            // equal to itself.
             m_SynthesisItems.Sort(delegate(DebrisCardModelEx x, DebrisCardModelEx y)
             {
                 if (x.num > y.num)
                     return 1;
                 else if (x.num == y.num)
-                    return x.id > y.id ? 1 : -1;
+                    return x.id > y.id ? 1 : (x.id < y.id ? -1 : 0);
 
                 return -1;
             });
