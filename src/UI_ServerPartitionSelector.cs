@@ -205,8 +205,8 @@ public class UI_ServerPartitionSelector : FeatureBase
         }
 
         partitionContainer.Reposition();
-        // A remembered id that is not in the list leaves the current zone and hosts unchanged.
-        if (GAME_GLOBAL.I.lastServerid >= 0)
+        // A remembered id that is not in the list falls back to the default zone choice below.
+        if (GAME_GLOBAL.I.lastServerid >= 0 && partitionsInfo.result.gamezones.Exists(res => { return res.id == GAME_GLOBAL.I.lastServerid; }))
         {
             ServerPartitionInfo foundInfo = partitionsInfo.result.gamezones.Find(res => { return res.id == GAME_GLOBAL.I.lastServerid; });
             if (foundInfo != null)
