@@ -298,6 +298,10 @@ public class UI_SweepResult : FeatureBase
 	List<T> LerpDropList<T>(List<T> srcList, int factor)
 	{
 		// Takes the first floor(count * factor / total) entries: 5 drops at step 2 of 3 shows 3.
+		if (srcList == null)
+		{
+			return srcList;
+		}
 		return srcList.GetRange(0, Mathf.FloorToInt(srcList.Count * ((float)factor / m_StepTotal)));
 	}
 
