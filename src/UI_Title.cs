@@ -611,6 +611,7 @@ public class UI_Title : UIController
 			// 維持管理中チェック
 			if (GAME_GLOBAL.I.currPartition.status == 3)
 			{
+				m_IsAlreadyButtonDown = false;
 				string addis = "[443005]您选择的[-]" + "[dc2d00]" + GAME_GLOBAL.I.currPartition.name + "[-]" + "\n" +
 					"[443005]正在维护中！[-]" + "\n" +
 					"[443005]亲爱的冒险家，建议您选择[-]" + "[1c8400]" + "\n<推荐>" + "[-]" + "[443005]服务器进行游戏哦~[-]";
@@ -678,6 +679,7 @@ public class UI_Title : UIController
 					// m_bCanStart is set back to true on maintenance and full-server results so
 					// the player can choose another server and press start again.
 					m_bCanStart = true;
+					m_IsAlreadyButtonDown = false;
 					
 					// サーバーが[メンテナンス中]の場合
 					string msg = "[443005]您选择的[-]" + "[dc2d00]" + GAME_GLOBAL.I.currPartition.name + "[-]" + "\n" +
@@ -703,6 +705,7 @@ public class UI_Title : UIController
 					{
 						// サーバーが[満員]の場合
 						m_bCanStart = true;
+						m_IsAlreadyButtonDown = false;
 						string msg = "[443005]您选择的[-]" + "[dc2d00]" + GAME_GLOBAL.I.currPartition.name + "[-]" + "\n" +
 							"[443005]已经人满为患啦！[-]" + "\n" +
 							"[443005]亲爱的冒险家，建议您选择[-]" + "\n" +
