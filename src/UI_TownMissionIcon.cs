@@ -256,9 +256,15 @@ public class UI_TownMissionIcon : MonoBehaviour {
 	public void SetTownMission(IconInfo info, TownMissionModel.Param town_mission)
 	{
 		// Every visual is hidden first so a reused icon keeps nothing from its last reward type.
-		// The accessory texture, weapon element and rarity sprites are not in this list and are
+		// The weapon element and rarity sprites are not in this list and are
 		// set only in their own cases.
 		m_SpriteIconCrystal.gameObject.SetActive(false);
+		m_TextureAccessoryIcon.gameObject.SetActive(false);
+		foreach(Transform child in m_PlaceUnitListItem.transform){
+			if(child.GetComponent<UI_UnitListItem>() != null){
+				Destroy(child.gameObject);
+			}
+		}
 		m_SpriteIconGold.gameObject.SetActive(false);
 		m_SpriteIconSoul.gameObject.SetActive(false);
 		m_TextureIcon.gameObject.SetActive(false);
