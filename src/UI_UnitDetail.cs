@@ -126,6 +126,11 @@ public class UI_UnitDetail : MonoBehaviour
 	/// </summary>
 	private bool m_IsActiveBottomMenuOnOpen;
 
+	/// <summary>
+	/// 再試行による再度のOpenかどうか
+	/// </summary>
+	private bool m_IsRetryOpen;
+
 	private GameObject lastCenterdObject;
 
 	//パラメータ類を表示するウインドウ
@@ -274,8 +279,12 @@ public class UI_UnitDetail : MonoBehaviour
 		// detail view.
 		unit.TownParam = null;
 
-		m_IsActiveTopMenuOnOpen = Singleton<OutGameManager>.I.Menu.IsActiveTopMenu();
-		m_IsActiveBottomMenuOnOpen = Singleton<OutGameManager>.I.Menu.IsActiveBottomMenu();
+		if (!m_IsRetryOpen)
+		{
+			m_IsActiveTopMenuOnOpen = Singleton<OutGameManager>.I.Menu.IsActiveTopMenu();
+			m_IsActiveBottomMenuOnOpen = Singleton<OutGameManager>.I.Menu.IsActiveBottomMenu();
+		}
+		m_IsRetryOpen = false;
 		Singleton<OutGameManager>.I.Menu.CloseTopMenu();
 		Singleton<OutGameManager>.I.Menu.CloseBottomMenu();
 
@@ -362,7 +371,7 @@ public class UI_UnitDetail : MonoBehaviour
 					}
 				}
 				//last talk is evolve
-				m_isEvolved = (talkEvents[m_EvolvedTalkIndex].status == CardModel.Param.TalkEventStatus.EventEnd);
+				m_isEvolved = talkEventsCount > m_EvolvedTalkIndex && (talkEvents[m_EvolvedTalkIndex].status == CardModel.Param.TalkEventStatus.EventEnd);
 			}
 		}
 		else
@@ -453,8 +462,8 @@ public class UI_UnitDetail : MonoBehaviour
             if (err != App.Network.Error.None)
             {
                 // On a failed request the player chooses between retrying, which reruns the whole
-                // Open including the HUD capture and a new request, and leaving for the fatal
-                // scene.
+                // Open with a new request while keeping the HUD state captured first, and leaving
+                // for the fatal scene.
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, (sel) =>
                 {
                     //再試行
@@ -462,6 +471,7 @@ public class UI_UnitDetail : MonoBehaviour
                     {
                         // Retry passes the possibly deck-substituted unit, not the original
                         // argument; Open resolves the deck copy again anyway.
+                        m_IsRetryOpen = true;
                         Open(unit, type, onButton);
                     }
                     else
@@ -504,6 +514,7 @@ public class UI_UnitDetail : MonoBehaviour
                     //再試行
                     if (sel == Dialog.Result.Yes)
                     {
+                        m_IsRetryOpen = true;
                         Open(unit, type, onButton);
                     }
                     else
@@ -607,8 +618,8 @@ public class UI_UnitDetail : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Weapon name and level are read before the null check on weapon, so a unit without a weapon
-	/// throws here. The skill detail button shows when the weapon has a skill or an equipped
+	/// Weapon name and level are left empty for a unit without a weapon. The skill detail button
+	/// shows when the weapon has a skill or an equipped
 	/// accessory exists with accessories enabled; an accessory with uaId "0" means none equipped.
 	/// </summary>
 	public void SetupWeapon()
@@ -622,8 +633,8 @@ public class UI_UnitDetail : MonoBehaviour
 		string noWeapon = Singleton<MessageManager>.I.GetMessage(Common_msg.HUD_NOSKILL_L);
         string strPassiveSkill = Singleton<MessageManager>.I.GetMessage(Common_msg.CMN_PASSIVE_SKILL);
 
-		m_LabelWeapomName.text		= weapon.name;
-		m_LabelWeapomLevel.text		= string.Format("Lv.{0}", weapon.level);
+		m_LabelWeapomName.text		= weapon != null ? weapon.name : string.Empty;
+		m_LabelWeapomLevel.text		= weapon != null ? string.Format("Lv.{0}", weapon.level) : string.Empty;
 		m_LabelWeapomDescription.text	= "-";
 
 		var hasSkill = false;
