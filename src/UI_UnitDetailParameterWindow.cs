@@ -135,7 +135,10 @@ public class UI_UnitDetailParameterWindow : MonoBehaviour {
 		m_LabelName.text		= UserInfoModel.GetMaskedName(unit.Name);
 		m_LabelNickName.text	= UserInfoModel.GetMaskedName(unit.Card.nickName);
 
-        SetupTribe(unit, m_LabelTribe);
+        if (m_LabelTribe != null)
+        {
+            SetupTribe(unit, m_LabelTribe);
+        }
 
         if (isMine)
 		{
