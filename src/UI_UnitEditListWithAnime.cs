@@ -34,7 +34,7 @@ public class UI_UnitEditListWithAnime : MonoBehaviour
         {
             go.transform.localScale = Vector3.one;
             go.transform.localPosition = Vector3.zero;
-            go.transform.parent = m_PlaceHolder.transform;
+            go.transform.SetParent(m_PlaceHolder.transform, false);
 
             m_UnitEditList = go.GetComponent<UI_UnitEditList>();
 
@@ -56,6 +56,13 @@ public class UI_UnitEditListWithAnime : MonoBehaviour
             m_UnitEditList.EnableChangeDeck = false;
             m_UnitEditList.EnableClickUnitMenu = false;
         }
+    }
+
+    void OnDestroy()
+    {
+        // Each editor makes its own render texture in Open; it is released with the editor.
+        if (m_CharTexture != null)
+            m_CharTexture.Release();
     }
 
     public void Open(List<UnitModel.Param> unitsEditing, List<UnitModel.Param> _units, Action<UnitModel.Param, UnitModel.Param[]> onClose)
