@@ -522,13 +522,14 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 										Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Color.white, message3, null);
 									}
 								});
-								// The frontal collider is cleared only on success. The error
-								// branches leave it set.
+								// The frontal collider is cleared on success and on the time-over
+								// error. Other error branches leave it set.
 								Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 								break;
 							}
 							case App.Network.Error.ERR_SKILL_LIMIT_BREAK_TIME_OVER:
 							{
+								Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
 								string message3 = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SOULBOARD_LIMIT_BREAK_TIME_OVER);
 								Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message3, delegate
 								{
