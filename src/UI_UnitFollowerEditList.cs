@@ -1067,7 +1067,9 @@ public class UI_UnitFollowerEditList : UI_UnitSelectList
 	{
 		if( !retinue.CanUpgrade() )	return;
 
-		System.Action<RetinueUpgradeModel> RequestUpgradeResult = ret =>
+		RetinueUpgradeSendParam lastSend = null;
+		System.Action<RetinueUpgradeModel> RequestUpgradeResult = null;
+		RequestUpgradeResult = ret =>
 		{
 			App.Network.Error error = ret.Error;
 			if (error == App.Network.Error.None)
@@ -1097,7 +1099,7 @@ public class UI_UnitFollowerEditList : UI_UnitSelectList
 			}
 			else
 			{
-				Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, error, s => { if( s == Dialog.Result.Yes) this.RequestRetinueTutorial(); else SceneManager.ChangeOutGame( OutGameManager.Scene.Fatal ); } );
+				Singleton<UIManager>.I.CommonUI.OpenDialog( Dialog.Type.YesNo, error, s => { if( s == Dialog.Result.Yes) Singleton<NetworkManager>.I.Request<RetinueUpgradeSendParam, RetinueUpgradeModel>( RetinueUpgradeModel.URL, lastSend, RequestUpgradeResult, string.Empty, 0 ); else SceneManager.ChangeOutGame( OutGameManager.Scene.Fatal ); } );
 			}
 		};
 
@@ -1122,6 +1124,7 @@ public class UI_UnitFollowerEditList : UI_UnitSelectList
 				// Pays with crystal and sends the client's current crystal count with the request.
 				send.useCrystal						= 1;
 				send.nowCrystal						= Singleton<GlobalDataManager>.I.m_Player.status.crystal;
+				lastSend							= send;
 				
 				// 成長
 				Singleton<NetworkManager>.I.Request<RetinueUpgradeSendParam, RetinueUpgradeModel>(
@@ -1149,6 +1152,7 @@ public class UI_UnitFollowerEditList : UI_UnitSelectList
 					RetinueUpgradeSendParam send = new RetinueUpgradeSendParam();
 					send.cardid							= this.m_BaseUnit.ucId;
 					send.orderid						= retinue.orderId;
+					lastSend							= send;
 					
 					// 成長
 					Singleton<NetworkManager>.I.Request<RetinueUpgradeSendParam, RetinueUpgradeModel>(
