@@ -564,6 +564,7 @@ public class UI_UnitListItem : MonoBehaviour
 		// paths are replaced.
 		if(! IsUnloaded){
 			Unload();
+			m_iconCardId = 0;
 		}
 		
 		m_Paths.Clear();
