@@ -92,11 +92,13 @@ public class UI_UnitListItem_Valet : UI_UnitListItem
 		}
 		else if (valetSlotFlag == 1)	//	Empty
 		{
+			InitFollowerUI();
 			m_Root.SetActive(false);
 			m_EmptySlotRoot.SetActive(true);
 		}
 		else if (valetSlotFlag == 2)	//	Locked
 		{
+			InitFollowerUI();
 			m_Root.SetActive(false);
 			m_LockedSlotRoot.SetActive(true);
 		}
