@@ -597,6 +597,9 @@ public class UI_VipIconDetail : FeatureBase
 				case WeaponType.Glove:
 					m_PlaceItemObject.transform.localPosition = new Vector3 (5000, -200, 1800);
 					break;
+				case WeaponType.DoubleSword:
+					m_PlaceItemObject.transform.localPosition = new Vector3 (4996, -93, 1410);
+					break;
 				case WeaponType.Axe:
 					m_PlaceItemObject.transform.localPosition = new Vector3 (5000, -200, 2500);
 					break;
