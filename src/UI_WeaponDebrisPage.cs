@@ -464,8 +464,13 @@ public class UI_WeaponDebrisPage : UI_SelectPageList
         }
         // The detail view takes the preview models. The callback runs when the detail view closes
         // and gives the models back to this page.
-        m_WeaponSynthesisDetail.Open(weaponDebris, m_WeaponModel.gameObject, m_WeaponSubModel == null ? null : m_WeaponSubModel.gameObject, PlaceDebrisSynthesis, () =>
+        m_WeaponSynthesisDetail.Open(weaponDebris, m_WeaponModel == null ? null : m_WeaponModel.gameObject, m_WeaponSubModel == null ? null : m_WeaponSubModel.gameObject, PlaceDebrisSynthesis, () =>
         {
+            // With no model loaded (none, or its load still running) there is none to give back.
+            if (m_WeaponModel == null)
+            {
+                return;
+            }
             Vector3 posFrom;
             // Setting the parent keeps the world position, so posFrom is where the model currently
             // sits in the detail view.
