@@ -30,6 +30,10 @@ public class UI_WeaponDebrisSynthesis : MonoBehaviour
 		{
 			m_WeaponSubModel = weaponSubModel.transform;
 		}
+		else
+		{
+			m_WeaponSubModel = null;
+		}
 		m_OnClose = onClose;
 		m_OnDebrisSynthesis = onDebrisSysthesis;
 
