@@ -77,6 +77,7 @@ public class UI_WeaponDebrisSynthesisResult : MonoBehaviour
 		{
 			m_LabelElm.text = weapon.elemAtk.ToString();
 			m_SpriteElmName.spriteName= weapon.GetSpriteElementName();
+			m_SpriteElmName.gameObject.SetActive( true );
 			m_SpriteElm.gameObject.SetActive( true );
 		}
 		else
@@ -92,6 +93,7 @@ public class UI_WeaponDebrisSynthesisResult : MonoBehaviour
 			m_LabelBad.text = string.Format( "{0}{1}", Singleton<MessageManager>.I.GetMessage( Message.Common_msg.CMN_LV ),
 				weapon.statLv );
 			m_SpriteBadName.spriteName= weapon.GetSpriteBadStatusName();
+			m_SpriteBadName.gameObject.SetActive( true );
 			m_SpriteBad.gameObject.SetActive( true );
 		}
 		else
