@@ -146,9 +146,9 @@ public class UserStatusModel : BaseModel
 		{
 			get
 			{
-				// This only checks for at least one entry, but it reads index 1, so an array of
-				// length 1 throws IndexOutOfRangeException.
-				if(this.moreAutoBattleTimesVipLevel == null || this.moreAutoBattleTimesVipLevel.Length < 1)
+				// Returns 0 unless at least two entries are listed, since the add count is read
+				// from index 1.
+				if(this.moreAutoBattleTimesVipLevel == null || this.moreAutoBattleTimesVipLevel.Length < 2)
 				{
 					return 0;
 				}
