@@ -638,9 +638,9 @@ public class WeaponModel : BaseModel
                             {
                                 for (int i = 0; i < actionSkill.TouchActionLength; i++)
                                 {
-                                    // Tap variant names are added as bare names without the folder
-                                    // or extension, indexed from 0 to TouchActionLength - 1.
-                                    string path = actionObject.animeName + "_tap_" + i;
+                                    // Tap variant paths use the same folder and extension,
+                                    // indexed from 0 to TouchActionLength - 1.
+                                    string path = motionPath + actionObject.animeName + "_tap_" + i + motionExtention;
                                     list.Add(path);
                                 }
                             }
