@@ -68,13 +68,15 @@ public class WeaponTable
                 string[] linesValue = line.Split(',');
                 Data data = new Data();
                 // Rows whose first cell contains '#' are skipped as comments.
-                if (linesValue[0].Contains("#"))
+                if (line.Length == 0 || linesValue[0].Contains("#"))
                     continue;
                 // A row with more cells than the header throws ArgumentOutOfRangeException on
                 // keys[i]; unknown headers are ignored and missing cells leave fields at zero.
                 for (int i = 0; i < linesValue.Length; i++)
                 {
                     string key = keys[i];
+                    if (linesValue[i].Length == 0)
+                        continue;
                     switch (key)
                     {
                         case "id":
