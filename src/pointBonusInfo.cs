@@ -40,7 +40,7 @@ public class UI_PointQuestTimes : FeatureBase
             timesBlock.SetActive(false);
             buyLabel.text =
                 string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.POINT_QUEST_TIMES),
-                    param.dailyBattleTimes - param.userUsedBattleTimes);
+                    buytimes);
         }
         else
         {
