@@ -25,6 +25,7 @@ namespace AISystem.Actions
 			// wins.
 			foreach(Character chara in CharacterManager.I.characters)
 			{
+				if(chara == null) continue;
 				switch (player.EquipWeapon.type)
 				{
 					case Refer.WeaponType.Sword:
