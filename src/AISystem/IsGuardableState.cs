@@ -18,11 +18,17 @@ namespace AISystem
         {
             // Empty or "Owner" reads the owner's Character; otherwise the named
             // GameObjectParameter's object is used.
-            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+            GameObject obj = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject : ((GameObjectParameter)owner.GetParameter(who)).Value;
+            mTarget = (obj != null) ? obj.GetComponent<Character>() : null;
         }
 
         public override bool Validate()
         {
+            if (null == mTarget)
+            {
+                return false;
+            }
+
             if (equals)
             {
                 // These five states count as guardable: idle, moving to a target or position,
