@@ -19,11 +19,17 @@ namespace AISystem
 
         public override void OnEnter()
         {
-            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+            GameObject obj = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject : ((GameObjectParameter)owner.GetParameter(who)).Value;
+            mTarget = (obj != null) ? obj.GetComponent<Character>() : null;
         }
 
         public override bool Validate()
         {
+            if (null == mTarget)
+            {
+                return false;
+            }
+
             bool result = false;
 
             // The checks are ORed, so any one matching state makes the result true.
