@@ -16,7 +16,8 @@ namespace AISystem
 
         public override void OnEnter()
         {
-            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+            GameObject obj = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject : ((GameObjectParameter)owner.GetParameter(who)).Value;
+            mTarget = (obj != null) ? obj.GetComponent<Character>() : null;
         }
 
         public override bool Validate()
