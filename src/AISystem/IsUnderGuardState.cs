@@ -16,11 +16,17 @@ namespace AISystem
 
         public override void OnEnter()
         {
-            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+            GameObject obj = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject : ((GameObjectParameter)owner.GetParameter(who)).Value;
+            mTarget = (obj != null) ? obj.GetComponent<Character>() : null;
         }
 
         public override bool Validate()
         {
+            if (null == mTarget)
+            {
+                return false;
+            }
+
             // equals picks the polarity: true selects the guard state, and false selects every
             // other state.
             if (equals)
