@@ -17,11 +17,17 @@ namespace AISystem
 
         public override void OnEnter()
         {
-            mTarget = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject.GetComponent<Character>() : ((GameObjectParameter)owner.GetParameter(who)).Value.GetComponent<Character>();
+            GameObject obj = (who == "Owner" || string.IsNullOrEmpty(who)) ? owner.gameObject : ((GameObjectParameter)owner.GetParameter(who)).Value;
+            mTarget = (obj != null) ? obj.GetComponent<Character>() : null;
         }
 
         public override bool Validate()
         {
+            if (null == mTarget)
+            {
+                return false;
+            }
+
             // With the default equals false, this is true whenever the character is not warping.
             return (mTarget.StateContext.CurrentState is MonsterStateWarp == equals);
         }
