@@ -69,7 +69,7 @@ public abstract class DebrisTableLoader <T1, T2> where T2 : new()
                 line = line.Replace(" ", string.Empty);
                 tmp = line.Split(',');
 
-                if (tmp.Length < 1)
+                if (line.Length == 0)
                 {
                     continue;
                 }
