@@ -91,6 +91,25 @@ public class CombatTests : IDisposable
 		Assert.Equal(hp - 3 * tick, me.Hp);
 	}
 
+	// A monster's row that slows (num1 seconds; num2 tenths of a second of think delay) strikes the
+	// user's character: it is slowed, and after its 2 seconds the slow ends.
+	[Fact]
+	public void SlowFromAMonsterRowLastsItsTimeAndEnds()
+	{
+		StartQuest(q =>
+		{
+			StillMonsters(q);
+			AddAttack(q, 905000, new JObject { ["type"] = 1, ["value"] = 0, ["effect"] = (int)Refer.Status.SpeedDown, ["num0"] = 50, ["num1"] = 2, ["num2"] = 5 });
+		});
+		Character monster = Singleton<CharacterManager>.I.characters.Find(c => c != null && c.IsEnemy());
+		Character me = Singleton<CharacterManager>.I.myChara;
+
+		Strike(monster, 905000, me);
+		Assert.IsType<CharacterStatusSpeedDown>(me.GetStatus(Refer.Status.SpeedDown));
+		Engine.RunFor(2.5f);
+		Assert.Null(me.GetStatus(Refer.Status.SpeedDown));
+	}
+
 	// A party member's support rows struck at the user's character: the heal row restores 30% of
 	// the healer's attack, shown as a heal figure; the attack-up row raises the character's attack
 	// by half for 2 seconds, so its strikes take more HP, and then ends.
