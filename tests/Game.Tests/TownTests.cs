@@ -455,6 +455,44 @@ public class TownTests : IDisposable
 		Assert.Equal(100, (int)Player.stockCards.Find(c => c.ucId == "1002").love);
 	}
 
+	// A level-up the server refuses asks to retry; the retry that goes through raises the building
+	// one level, to the level it was asked for.
+	[Fact]
+	public void RetriedLevelUpRaisesTheBuildingOneLevel()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/levelup", "{\"error\":75,\"result\":{}}");
+		TownManager town = EnterTown(server);
+		Building mine = Find(town, 102);
+		// The first touch collects the mine's gold, the second selects it.
+		Touch(host, mine);
+		Touch(host, mine);
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickLevelUp");
+		host.Execute("tap UI_TownPanel(Clone)/UI_BuildingConfirm/okButton");
+		Assert.True(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
+
+		TestServer.Answer(server, "ajax/city/levelup", File.ReadAllText(Path.Combine(server, "ajax/city/build.json"))
+			.Replace("\"ubId\": 110", "\"ubId\": 102").Replace("\"bLevel\": 1", "\"bLevel\": 2"));
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Assert.Equal(2, mine.Level);
+	}
+
+	// A demolition whose time is skipped takes the building off the field.
+	[Fact]
+	public void SkippedDemolitionTakesTheBuildingAway()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/info", File.ReadAllText(Path.Combine(server, "ajax/city/info.json")).Replace("\"status\": 1,", "\"status\": 2,"));
+		TownManager town = EnterTown(server);
+		Touch(host, Find(town, 109));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickComplete");
+		host.Execute("tap UI_TownPanel(Clone)/BuildingSkipMenu/okButton");
+		host.Execute("wait 3");
+
+		Assert.Null(Find(town, 109));
+		Assert.DoesNotContain(Player.town.userCityBuildingArr, o => o.ubId == 109);
+	}
+
 	// A friend's town from the main menu's list: the friend's buildings and walkers, nothing of it
 	// to select; back home, the player's own town again.
 	[Fact]
