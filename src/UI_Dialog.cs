@@ -30,6 +30,7 @@ public class UI_Dialog : MonoBehaviour
 	private UITweener m_TweenClose;
 	public Action<Dialog.Result> m_CompleteHandle;
 	private Dialog.Result m_Result;
+	private bool m_Closing;
 	private EventDelegate onCompleteOpen;
 	private Color defaultColor;
 	private int defaultSize;
@@ -90,6 +91,7 @@ public class UI_Dialog : MonoBehaviour
 		Action<Dialog.Result> action = delegate(Dialog.Result ret)
 		{
 			this.m_CompleteHandle = onComplete;
+			this.m_Closing = false;
 			if (!isEncoding)
 			{
 				this.m_LabelBody.text = body;
@@ -141,11 +143,14 @@ public class UI_Dialog : MonoBehaviour
 				this.m_TweenOpen.onFinished.Add(this.onCompleteOpen);
 			}
 		};
-		// An open dialog is first closed with No; the new content is chained after the old
-		// callback and runs when the close tween ends.
+		// An open dialog is first closed with No, unless a close is already running; the new
+		// content is chained after the old callback and runs when the close tween ends.
 		if (this.IsEnable())
 		{
-			this.Close(Dialog.Result.No);
+			if (!this.m_Closing)
+			{
+				this.Close(Dialog.Result.No);
+			}
 			iTween.StopAndCompleteByName(this.m_AnchorObject.gameObject, "dialog");
 			this.m_CompleteHandle = (Action<Dialog.Result>)Delegate.Combine(this.m_CompleteHandle, action);
 			return;
@@ -216,6 +221,7 @@ public class UI_Dialog : MonoBehaviour
 	public void Close(Dialog.Result result)
 	{
 		this.m_Result = result;
+		this.m_Closing = true;
 		// Buttons are disabled at once so a second press during the close tween cannot overwrite
 		// m_Result.
 		this.m_ButtonOK.collider.enabled = (this.m_ButtonOK.isEnabled = false);
