@@ -34,6 +34,7 @@ public class UI_DialogEvent : MonoBehaviour
 	private UITweener m_TweenClose;
 	public Action<Dialog.Result> m_CompleteHandle;
 	private Dialog.Result m_Result;
+	private bool m_Closing;
 	private EventDelegate onCompleteOpen;
 	public UILabel LabelBody
 	{
@@ -75,6 +76,7 @@ public class UI_DialogEvent : MonoBehaviour
 		Action<Dialog.Result> action = delegate(Dialog.Result ret)
 		{
 			this.m_CompleteHandle = onComplete;
+			this.m_Closing = false;
 			this.m_LabelBody.text = body;
 			// The colour is reset on every open because window type 2 changes it and nothing else
 			// restores it.
@@ -134,11 +136,14 @@ public class UI_DialogEvent : MonoBehaviour
 				this.m_TweenOpen.onFinished.Add(this.onCompleteOpen);
 			}
 		};
-		// When a dialog is already visible it is closed with No, and this open runs in that
-		// close's callback chain.
+		// When a dialog is already visible it is closed with No, unless a close is already
+		// running, and this open runs in that close's callback chain.
 		if (this.IsEnable())
 		{
-			this.Close(Dialog.Result.No);
+			if (!this.m_Closing)
+			{
+				this.Close(Dialog.Result.No);
+			}
 			iTween.StopAndCompleteByName(this.m_AnchorObject.gameObject, "dialog");
 			this.m_CompleteHandle = (Action<Dialog.Result>)Delegate.Combine(this.m_CompleteHandle, action);
 			return;
@@ -184,6 +189,7 @@ public class UI_DialogEvent : MonoBehaviour
 	public void Close(Dialog.Result result)
 	{
 		this.m_Result = result;
+		this.m_Closing = true;
 		// Buttons are disabled right away so no second result can be recorded during the close
 		// tween.
 		this.m_ButtonOK.collider.enabled = (this.m_ButtonOK.isEnabled = false);
