@@ -21,6 +21,7 @@ public class UI_Guild_Dialog : FeatureBase
 	private UITweener m_TweenClose;
 	public Action<Dialog.Result> m_CompleteHandle;
 	private Dialog.Result m_Result;
+	private bool m_Closing;
 	public UILabel LabelTitle
 	{
 		get { return m_LabelTitle; }
@@ -96,6 +97,7 @@ public class UI_Guild_Dialog : FeatureBase
 		Action<Dialog.Result> openProcess = delegate (Dialog.Result ret)
 		{
 			this.m_CompleteHandle = onComplete;
+			m_Closing = false;
 			this.m_LabelBody.text = body;
 			this.m_LabelTitle.text = title;
 
@@ -147,11 +149,14 @@ public class UI_Guild_Dialog : FeatureBase
 
 		if (IsEnable())
 		{
-			Close(Dialog.Result.No);
+			if (!m_Closing)
+			{
+				Close(Dialog.Result.No);
+			}
 			iTween.StopAndCompleteByName(m_AnchorObject.gameObject, "dialog");
 			// Reopening while visible chains the new open onto the current handler, so the
-			// previous caller gets No first and the new dialog only appears after the close
-			// finishes.
+			// previous caller gets No first, unless a close is already running, and the new
+			// dialog only appears after the close finishes.
 			m_CompleteHandle += openProcess;
 		}
 		else
@@ -198,6 +203,7 @@ public class UI_Guild_Dialog : FeatureBase
 	{
 		// Kept until the close tween ends, when OnCloseComplete reports it.
 		this.m_Result = result;
+		m_Closing = true;
 		m_ButtonOK.collider.enabled =
 			m_ButtonOK.isEnabled = false;
 		m_ButtonYes.collider.enabled =
