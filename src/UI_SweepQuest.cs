@@ -427,8 +427,9 @@ public class UI_SweepQuest : FeatureBase
 	bool CheckQuestRestrict()
 	{
 		bool isRestrict = false;
-		// The deck index comes from saved data and is not bounds-checked here.
-		DeckModel.Param currentDeck = GlobalDataManager.I.m_Player.decks[GlobalDataManager.I.m_CommonSaveData.deckNo];
+		// The deck index comes from saved data; one outside the decks reads the first deck.
+		int deckNo = GlobalDataManager.I.m_CommonSaveData.deckNo;
+		DeckModel.Param currentDeck = GlobalDataManager.I.m_Player.decks[(deckNo < 0 || deckNo >= GlobalDataManager.I.m_Player.decks.Count) ? 0 : deckNo];
 		QuestModel.Param quest = m_QuestItem.m_Quest;
 		if (quest.restrict != null && quest.restrict.IsDeckRestricted(currentDeck))
 		{
