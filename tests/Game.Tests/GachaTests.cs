@@ -346,4 +346,15 @@ public class GachaTests : IDisposable
 		Assert.Equal("no object: UI_Gacha(Clone)/Page Acting", host.Execute("tap UI_Gacha(Clone)/Page Acting").Trim());
 		Assert.Contains("UI_GachaFragmentPage(Clone)", host.Execute("screen"));
 	}
+
+	// A draw with no featured characters takes the simple layout with its description.
+	[Fact]
+	public void DrawWithNoFeaturedCharactersShowsItsDescription()
+	{
+		Newtonsoft.Json.Linq.JObject info = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(GameHost.FindRoot(), "stubs", "GameServer", "data", "ajax", "gacha", "info.json")));
+		info["result"]["gachaMasterList"][1]["cardAds"] = new Newtonsoft.Json.Linq.JArray();
+		string screen = Open(Server("ajax/gacha/info", info.ToString()));
+
+		Assert.Contains("m_LabelDescription  UILabel.text=\"Ten characters at once, one of four stars or more.\"", screen);
+	}
 }
