@@ -37,6 +37,20 @@ public class TitleTests : IDisposable
 		Assert.Equal(1, PlayerPrefs.GetInt("last_server_id", -1));
 	}
 
+	// A deck number past the player's decks (a deck since removed) reads the first deck, and the
+	// start still lands on the area's map.
+	[Fact]
+	public void DeckNumberPastTheDecksStillLandsOnTheArea()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/regist/checkregister", File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json")).Replace("\"deckNo\": 0", "\"deckNo\": 1"));
+		host.Start(data, server);
+
+		Play.LogIn(host);
+
+		Assert.Equal(UI_Area.Place.Map, GameHost.FindObject("UI_Area(Clone)").GetComponent<UI_Area>().CurrentPlace);
+	}
+
 	[Fact]
 	public void ZoneUnderMaintenanceShowsItsDialogInsteadOfTheLogin()
 	{
