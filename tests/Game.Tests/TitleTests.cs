@@ -65,6 +65,24 @@ public class TitleTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// A login answered "under maintenance": after its dialog the player chooses a zone and starts again.
+	[Fact]
+	public void LoginUnderMaintenanceLetsTheStartBePressedAgain()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string login = File.ReadAllText(Path.Combine(server, "ajax/regist/login.json"));
+		TestServer.Answer(server, "ajax/regist/login", "{\"error\":" + (int)App.Network.Error.ERR_MAINTENANCE + "}");
+		host.Start(data, server);
+
+		host.Execute("call UI_Title(Clone) OnClick UI_Title(Clone)/m_SpriteButtonStart");
+		Assert.Contains("Local", DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		TestServer.Answer(server, "ajax/regist/login", login);
+
+		Play.LogIn(host);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	// The account switch signs the SDK out and starts the game over; the new title signs in again
 	// (the SDK stand-in signs the account in at once) and loads the zones before it logs in.
 	[Fact]
