@@ -276,6 +276,19 @@ public class PvpTests : IDisposable
 		Assert.Equal("5000", Label("PVP_Reward_Alert(Clone)/glodNum"));
 	}
 
+	// A result card no longer in the stock (no stock card has its before-id): the result still runs to
+	// its next button.
+	[Fact]
+	public void ResultWithACardNoLongerInStockReachesTheNextButton()
+	{
+		string server = ArenaServer();
+		string end = Path.Combine(server, "ajax", "pvp", "endfight.json");
+		File.WriteAllText(end, new Regex("\"ucId\": \"1002\"").Replace(File.ReadAllText(end), "\"ucId\": \"1009\"", 1));
+		FightFirstOpponent(server);
+
+		Assert.NotNull(GameHost.FindObject("UI_PvpResult(Clone)/m_cButton"));
+	}
+
 	// Against a far stronger party the own party is wiped: the match is lost, the result shows the
 	// lose banner and, the answer keeping the rank, the rank alone without the rank up.
 	[Fact]
