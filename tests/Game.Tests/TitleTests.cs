@@ -306,6 +306,19 @@ public class TitleTests : IDisposable
 		Assert.False(newPlayer);
 	}
 
+	// The bind screen's mail button leaves it for the account login.
+	[Fact]
+	public void BindScreenMailButtonOpensTheAccountLogin()
+	{
+		host.Start(data);
+		Open<UI_FENNOTORBindAccount>("UI/Prefabs/UI_FENNOTORBindAccount").Open(() => { }, true, WcatSdk.WcatSignIn.Account);
+
+		host.Execute("call UI_FENNOTORBindAccount(Clone) OnButton \"Button Mail\"");
+
+		Assert.Null(GameHost.FindObject("UI_FENNOTORBindAccount(Clone)"));
+		Assert.NotNull(GameHost.FindObject("UI_AccountLogin(Clone)/m_PlaceMenu"));
+	}
+
 	[Fact]
 	public void CacheClearAskedAndAnsweredYesStartsTheGameOver()
 	{
