@@ -490,6 +490,23 @@ public class QuestTests : IDisposable
 		Assert.True(Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable());
 	}
 
+	// The daily bonus asked again: its request failed, Yes asks again, and the day's bonus of that
+	// answer shows its window as the map is entered.
+	[Fact]
+	public void DailyBonusAskedAgainShowsItsWindow()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		File.Delete(Path.Combine(server, "ajax/user/dailybonus.json"));
+		host.Start(data, server);
+		Play.LogIn(host);
+
+		TestServer.Answer(server, "ajax/user/dailybonus", "{ \"error\": 0, \"result\": { \"presentNum\": 4, \"loginBonus\": { \"dayNumber\": 3, \"getLoginBonus\": { \"name\": \"Crystal x5\" } } } }");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("wait 2");
+
+		Assert.Contains("m_LabelBonus  UILabel.text=\"Crystal x5\"", host.Execute("screen"));
+	}
+
 	static int Count(string text, string part)
 	{
 		int n = 0;
