@@ -257,6 +257,28 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
+	// Job 5, an area clear that gives no character: its clear talk played, the map opens as after any
+	// talk, and its world button goes to the world.
+	[Fact]
+	public void AreaClearTalkWithNoCharacterOpensTheMap()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string list = File.ReadAllText(Path.Combine(server, "ajax/quest/list.json"))
+			.Replace("\"questStatus\": 2", "\"questStatus\": 4").Replace("\"questStatus\": 0", "\"questStatus\": 4")
+			.Replace("\"areaStatus\": 6,", "\"areaStatus\": 6, \"areaClear\": { \"areaTalkEventName\": \"talk_area_1_clear\" },");
+		TestServer.Answer(server, "ajax/quest/list", list);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("wait 2");
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button (btn_back) Map");
+
+		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	// Job 4: the point event's ranking from the guild's rank button: the total points ranking (each
 	// player's points and rank, the player's own row), the single rankings the server makes
 	// available, the guild ranking, the bonus groups of the total ranking; its activity button opens
