@@ -49,6 +49,21 @@ public class QuestTests : IDisposable
 		Assert.NotEqual(Vector3.zero, area.m_MapInfo.m_CharacterAdjust.transform.localPosition);
 	}
 
+	// The map: another location further along the path touched, the leader walks there and stops on it.
+	[Fact]
+	public void LeaderStopsOnTheLocationFurtherAlong()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		UI_Area area = GameHost.FindObject("UI_Area(Clone)").GetComponent<UI_Area>();
+
+		host.Execute("call UI_AreaLocation(Clone)1 OnButton");
+		host.Execute("wait 3");
+
+		Assert.Equal(GameHost.FindObject("UI_AreaLocation(Clone)1").transform.localPosition + area.m_MapInfo.m_TestCharaPosAdjust, area.m_MapInfo.m_CharacterAdjust.transform.localPosition);
+	}
+
 	// Job 2, the helpers: the helper list holds each helper the quest list brought (name, rank and
 	// comment) and the choice of none; with none chosen the quest starts with no helper.
 	[Fact]
