@@ -131,14 +131,14 @@ public class UI_Result : MonoBehaviour
 			Destroy(old.gameObject);
 		m_DropItems.Clear();
 		List<UI_ResultDropItem.DropItemInfo> infos = new List<UI_ResultDropItem.DropItemInfo>();
-		foreach (IGrouping<int, int> item in drops.getItems.GroupBy(id => id))
+		foreach (IGrouping<int, int> item in (drops.getItems ?? new List<int>()).GroupBy(id => id))
 			infos.Add(NewDropItemInfo(UI_ResultDropItem.DropItemInfo.Type.Item, item.Key, item.Count(), ItemModel.GetImagePath(item.Key)));
-		foreach (string ucId in drops.getCards)
+		foreach (string ucId in drops.getCards ?? new List<string>())
 		{
 			CardModel.Param card = Singleton<GlobalDataManager>.I.m_Player.stockCards.FirstOrDefault(c => c.ucId == ucId);
 			infos.Add(NewDropItemInfo(UI_ResultDropItem.DropItemInfo.Type.Card, card == null ? 0 : card.cId, 1, card == null ? string.Empty : card.GetImagePath(CardModel.Param.ImageKind.Icon)));
 		}
-		foreach (string uwId in drops.getWeapons)
+		foreach (string uwId in drops.getWeapons ?? new List<string>())
 		{
 			WeaponModel.Param weapon = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.FirstOrDefault(w => w.uwId == uwId);
 			infos.Add(NewDropItemInfo(UI_ResultDropItem.DropItemInfo.Type.Weapon, weapon == null ? 0 : weapon.wId, 1, weapon == null ? string.Empty : weapon.GetImagePath()));
