@@ -463,7 +463,7 @@ public partial class UI_Result_Point : FeatureBase
     void SumupItemDrop()
     {
         // The same item dropped several times makes one entry with its count.
-        foreach (IGrouping<int, int> item in m_Result.retRewards.drops.getItems.GroupBy(id => id))
+        foreach (IGrouping<int, int> item in (m_Result.retRewards.drops.getItems ?? new List<int>()).GroupBy(id => id))
         {
             UI_ResultDropItem.DropItemInfo i = new UI_ResultDropItem.DropItemInfo();
             i.texturePath = ItemModel.GetImagePath(item.Key);
@@ -478,7 +478,7 @@ public partial class UI_Result_Point : FeatureBase
     // 獲得したカードを集計
     void SumupCardDrop()
     {
-        foreach (string card in m_Result.retRewards.drops.getCards)
+        foreach (string card in m_Result.retRewards.drops.getCards ?? new List<string>())
         {
             // カードデータを取得
             IEnumerable<CardModel.Param> enumerable = Singleton<GlobalDataManager>.I.m_Player.stockCards.Where(c => c.ucId == card);
@@ -499,7 +499,7 @@ public partial class UI_Result_Point : FeatureBase
     // 獲得した武器を集計
     void SumupWeaponDrop()
     {
-        foreach (var weapon in m_Result.retRewards.drops.getWeapons)
+        foreach (var weapon in m_Result.retRewards.drops.getWeapons ?? new List<string>())
         {
             // 武器データを取得
             IEnumerable<WeaponModel.Param> enumerable = Singleton<GlobalDataManager>.I.m_Player.stockWeapons.Where(w => w.uwId == weapon);
