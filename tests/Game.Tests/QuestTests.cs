@@ -200,6 +200,26 @@ public class QuestTests : IDisposable
 		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
 	}
 
+	// Job 3, a sweep whose answer leaves a drop list out (null): its result steps in the drops it has
+	// and closes on Next.
+	[Fact]
+	public void SweepWithANullDropListShowsItsResult()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/quest/auto", File.ReadAllText(Path.Combine(server, "ajax/quest/auto.json")).Replace("\"getCards\": [],", "\"getCards\": null,"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/UI_SweepQuest(Clone)/Button Sweep");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+
+		Assert.Contains("m_LabelNum  UILabel.text=\"x2\"", host.Execute("screen"));
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
+	}
+
 	// Job 3, the rule of the sweep button: a quest offers it from its second sub-mission cleared on,
 	// a sub-mission cleared completely counting as cleared (the second quest: one cleared halfway,
 	// one completely).
