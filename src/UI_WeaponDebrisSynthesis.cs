@@ -22,8 +22,8 @@ public class UI_WeaponDebrisSynthesis : MonoBehaviour
 	)
 	{
 		m_WeaponDebris = weaponDebris;
-		// weaponModel must be non-null, because its transform is read without a check.
-		m_WeaponModel = weaponModel.transform;
+		// weaponModel is null while the page has no model loaded; ShowWeaponModel then moves none.
+		m_WeaponModel = weaponModel != null ? weaponModel.transform : null;
 
 		// The sub-model is optional and is only repositioned when one is given.
 		if( weaponSubModel != null )
