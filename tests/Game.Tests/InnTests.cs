@@ -221,6 +221,26 @@ public class InnTests : IDisposable
 		Assert.DoesNotContain("UI_UnitEnhanceLimitBreakDetail(Clone)", Do("screen"));
 	}
 
+	// A limit break the server turns down as timed out: its message, then the screen takes input again.
+	[Fact]
+	public void LimitBreakTimeOverLeavesTheScreenUsable()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/deck/exceed", "{\"error\":93,\"result\":{}}");
+		OpenInn(server);
+		Do("call UI_UnitBar(Clone) OnButton \"Button Show Enhance Tree\"");
+		Do("wait 3");
+		Do("tap UI_UnitEnhanceTree(Clone)/Menu/limitBreakButton");
+		Do("wait 2");
+		Do("tap UI_UnitEnhanceLimitBreakDetail(Clone)/m_Grid/Rune 0");
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 3");
+		Assert.Equal("The limit break time is over.", DialogText);
+		Do("tap UI_Dialog(Clone)/Anchor/Button OK");
+
+		Assert.False(Singleton<UIManager>.I.CommonUI.FrontalCollider);
+	}
+
 	// Job 4: the blacksmith's back button leaves the shop for the inn's top.
 	[Fact]
 	public void BlacksmithIsLeft()
@@ -291,6 +311,29 @@ public class InnTests : IDisposable
 		Assert.Equal("Border Guard", Label(pages + "Page Skill/Skill Window/leaderSkillName"));
 		Assert.Equal("Power Strike", Label(pages + "Page Skill/Skill Window/actionSkillName1"));
 		Assert.Equal("A knight of the border guard.", Label(pages + "Page Description/Description Window/m_LabelDescription"));
+	}
+
+	// The detail of a character with four talk events (six at most) fills in as one with six does.
+	[Fact]
+	public void DetailOfACharacterWithFourTalkEventsFillsIn()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string register = Path.Combine(server, "ajax", "regist", "checkregister.json");
+		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(register));
+		Newtonsoft.Json.Linq.JToken morris = answer["result"]["cards"].First(c => (string)c["name"] == "Morris");
+		morris["talkEventName4"] = "";
+		morris["talkEventName5"] = "";
+		File.WriteAllText(register, answer.ToString());
+		OpenInn(server);
+		Do("call UI_InnTopMenu(Clone) OnButton \"Button (CardEdit) Inn\"");
+		Do("wait 3");
+		Assert.Equal("Morris", StockNames()[0]);
+		Do("tap UI_UnitEditList(Clone)/Stock/Units/UI_UnitListItem_Valet(Clone)");
+		Do("wait 1");
+		Do("tap UI_UnitMenu(Clone)/m_ParentUnitListItem/UI_UnitListItem_Valet(Clone)");
+		Do("wait 2");
+
+		Assert.Equal("400", Label("UI_UnitDetail_China(Clone)/Scroll View/Pages/Page Param/Parameter Window/HP/baseValue"));
 	}
 
 	// The sort list's Back hands back the sort it opened with: the stock keeps its order.
@@ -428,6 +471,31 @@ public class InnTests : IDisposable
 
 		Assert.Equal(3, Player.retinues.First(r => r.id == "5002").rarity);
 		Assert.Null(GameHost.FindObject(button));
+	}
+
+	// A slot upgrade whose request fails is sent again when the retry is chosen.
+	[Fact]
+	public void FollowerSlotUpgradeIsSentAgainOnTheRetry()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string register = Path.Combine(server, "ajax", "regist", "checkregister.json");
+		Newtonsoft.Json.Linq.JObject answer = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(register));
+		answer["result"]["userStatus"]["crystal"] = 600;
+		File.WriteAllText(register, answer.ToString());
+		string upgrade = Path.Combine(server, "ajax", "retinue", "upgrade.json");
+		string upgraded = File.ReadAllText(upgrade);
+		File.Delete(upgrade);
+		OpenFollowersOfReichardt(server);
+		Do("call UI_UnitFollowerEditList(Clone) OnButton FollowerSoltUpgradeButton1");
+		Do("wait 1");
+		Do("call UI_FollowerUpgradeSlotDialog(Clone) OnYes");
+		Do("wait 3");
+		Assert.NotNull(DialogText);
+		File.WriteAllText(upgrade, upgraded);
+		Do("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		Do("wait 6");
+
+		Assert.Equal(3, Player.retinues.First(r => r.id == "5002").rarity);
 	}
 
 	// The fragment screen, from the extra menu beside the inn's bottom menu, on one of its three pages.
