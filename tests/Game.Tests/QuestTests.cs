@@ -49,6 +49,21 @@ public class QuestTests : IDisposable
 		Assert.NotEqual(Vector3.zero, area.m_MapInfo.m_CharacterAdjust.transform.localPosition);
 	}
 
+	// The map: another location further along the path touched, the leader walks there and stops on it.
+	[Fact]
+	public void LeaderStopsOnTheLocationFurtherAlong()
+	{
+		host.Start(data);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		UI_Area area = GameHost.FindObject("UI_Area(Clone)").GetComponent<UI_Area>();
+
+		host.Execute("call UI_AreaLocation(Clone)1 OnButton");
+		host.Execute("wait 3");
+
+		Assert.Equal(GameHost.FindObject("UI_AreaLocation(Clone)1").transform.localPosition + area.m_MapInfo.m_TestCharaPosAdjust, area.m_MapInfo.m_CharacterAdjust.transform.localPosition);
+	}
+
 	// Job 2, the helpers: the helper list holds each helper the quest list brought (name, rank and
 	// comment) and the choice of none; with none chosen the quest starts with no helper.
 	[Fact]
@@ -185,6 +200,26 @@ public class QuestTests : IDisposable
 		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
 	}
 
+	// Job 3, a sweep whose answer leaves a drop list out (null): its result steps in the drops it has
+	// and closes on Next.
+	[Fact]
+	public void SweepWithANullDropListShowsItsResult()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/quest/auto", File.ReadAllText(Path.Combine(server, "ajax/quest/auto.json")).Replace("\"getCards\": [],", "\"getCards\": null,"));
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_AreaLocation(Clone)0 OnButton");
+		host.Execute("tap UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)0/UI_SweepQuest(Clone)/Button Sweep");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Sprite BG/UI_SweepDialog(Clone)/Button Yes");
+		host.Execute("wait 4");
+
+		Assert.Contains("m_LabelNum  UILabel.text=\"x2\"", host.Execute("screen"));
+		host.Execute("tap UI_Result(Clone)/Buttons/Button Next");
+		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
+	}
+
 	// Job 3, the rule of the sweep button: a quest offers it from its second sub-mission cleared on,
 	// a sub-mission cleared completely counting as cleared (the second quest: one cleared halfway,
 	// one completely).
@@ -254,6 +289,28 @@ public class QuestTests : IDisposable
 
 		host.Execute("call UI_AreaClear(Clone) OnButton");
 		host.Execute("wait 2");
+		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// Job 5, an area clear that gives no character: its clear talk played, the map opens as after any
+	// talk, and its world button goes to the world.
+	[Fact]
+	public void AreaClearTalkWithNoCharacterOpensTheMap()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string list = File.ReadAllText(Path.Combine(server, "ajax/quest/list.json"))
+			.Replace("\"questStatus\": 2", "\"questStatus\": 4").Replace("\"questStatus\": 0", "\"questStatus\": 4")
+			.Replace("\"areaStatus\": 6,", "\"areaStatus\": 6, \"areaClear\": { \"areaTalkEventName\": \"talk_area_1_clear\" },");
+		TestServer.Answer(server, "ajax/quest/list", list);
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("tap UI_Talk_SD(Clone)");
+		host.Execute("wait 2");
+		host.Execute("tap UI_Area(Clone)/Anchor (Map)/Buttons/Button (btn_back) Map");
+
 		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
@@ -488,6 +545,23 @@ public class QuestTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_DailyBonus(Clone)"));
 		Assert.Equal(4, Singleton<GlobalDataManager>.I.m_Player.status.presentNum);
 		Assert.True(Singleton<UIManager>.I.CommonUI.CurrentDialog.IsEnable());
+	}
+
+	// The daily bonus asked again: its request failed, Yes asks again, and the day's bonus of that
+	// answer shows its window as the map is entered.
+	[Fact]
+	public void DailyBonusAskedAgainShowsItsWindow()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		File.Delete(Path.Combine(server, "ajax/user/dailybonus.json"));
+		host.Start(data, server);
+		Play.LogIn(host);
+
+		TestServer.Answer(server, "ajax/user/dailybonus", "{ \"error\": 0, \"result\": { \"presentNum\": 4, \"loginBonus\": { \"dayNumber\": 3, \"getLoginBonus\": { \"name\": \"Crystal x5\" } } } }");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("wait 2");
+
+		Assert.Contains("m_LabelBonus  UILabel.text=\"Crystal x5\"", host.Execute("screen"));
 	}
 
 	static int Count(string text, string part)

@@ -37,6 +37,20 @@ public class TitleTests : IDisposable
 		Assert.Equal(1, PlayerPrefs.GetInt("last_server_id", -1));
 	}
 
+	// A deck number past the player's decks (a deck since removed) reads the first deck, and the
+	// start still lands on the area's map.
+	[Fact]
+	public void DeckNumberPastTheDecksStillLandsOnTheArea()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/regist/checkregister", File.ReadAllText(Path.Combine(server, "ajax/regist/checkregister.json")).Replace("\"deckNo\": 0", "\"deckNo\": 1"));
+		host.Start(data, server);
+
+		Play.LogIn(host);
+
+		Assert.Equal(UI_Area.Place.Map, GameHost.FindObject("UI_Area(Clone)").GetComponent<UI_Area>().CurrentPlace);
+	}
+
 	[Fact]
 	public void ZoneUnderMaintenanceShowsItsDialogInsteadOfTheLogin()
 	{
@@ -49,6 +63,24 @@ public class TitleTests : IDisposable
 		Assert.Contains("Harbour", Singleton<UIManager>.I.CommonUI.CurrentDialog.LabelBody.text);
 		Assert.True(string.IsNullOrEmpty(Singleton<GlobalDataManager>.I.m_Account.token));
 		Assert.Equal(OutGameManager.Scene.Title, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// A login answered "under maintenance": after its dialog the player chooses a zone and starts again.
+	[Fact]
+	public void LoginUnderMaintenanceLetsTheStartBePressedAgain()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		string login = File.ReadAllText(Path.Combine(server, "ajax/regist/login.json"));
+		TestServer.Answer(server, "ajax/regist/login", "{\"error\":" + (int)App.Network.Error.ERR_MAINTENANCE + "}");
+		host.Start(data, server);
+
+		host.Execute("call UI_Title(Clone) OnClick UI_Title(Clone)/m_SpriteButtonStart");
+		Assert.Contains("Local", DialogText());
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button OK");
+		TestServer.Answer(server, "ajax/regist/login", login);
+
+		Play.LogIn(host);
+		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
 	// The account switch signs the SDK out and starts the game over; the new title signs in again
@@ -272,6 +304,19 @@ public class TitleTests : IDisposable
 		Assert.Equal("角色已成功绑定", DialogText());
 		Assert.Null(GameHost.FindObject("UI_FENNOTORBindAccount(Clone)"));
 		Assert.False(newPlayer);
+	}
+
+	// The bind screen's mail button leaves it for the account login.
+	[Fact]
+	public void BindScreenMailButtonOpensTheAccountLogin()
+	{
+		host.Start(data);
+		Open<UI_FENNOTORBindAccount>("UI/Prefabs/UI_FENNOTORBindAccount").Open(() => { }, true, WcatSdk.WcatSignIn.Account);
+
+		host.Execute("call UI_FENNOTORBindAccount(Clone) OnButton \"Button Mail\"");
+
+		Assert.Null(GameHost.FindObject("UI_FENNOTORBindAccount(Clone)"));
+		Assert.NotNull(GameHost.FindObject("UI_AccountLogin(Clone)/m_PlaceMenu"));
 	}
 
 	[Fact]
