@@ -239,7 +239,7 @@ public class BuildingMenu : MonoBehaviour
 		// added for every active child except child index 0. It depends on the index, not on being
 		// the first active one, so it is skipped only when child 0 is active.
 		this.buttonList.Clear();
-		float num = 0f;
+		float totalWidth = 0f;
 		for (int i = 0; i < this.baseObject.transform.childCount; i++)
 		{
 			Transform child = this.baseObject.transform.GetChild(i);
@@ -251,37 +251,37 @@ public class BuildingMenu : MonoBehaviour
 			BoxCollider collider = child.GetComponent<BoxCollider>();
 			// Every child under baseObject is assumed to carry a BoxCollider; a child without one
 			// would throw here.
-			num += collider.size.x;
+			totalWidth += collider.size.x;
 			if (0 != i)
 			{
-				num += 10f;
+				totalWidth += 10f;
 			}
 		}
 		// Shifting the parent left by half the total width centres the row. For example, three
 		// 100-wide buttons after child 0 give 300 + 20 = 320, so the parent moves to x = -160.
-		this.baseObject.transform.localPosition = new Vector3(-(num * 0.5f), 200f);
+		this.baseObject.transform.localPosition = new Vector3(-(totalWidth * 0.5f), 200f);
 		this.buttonList.Sort(new Comparison<Transform>(SortByName));
-		float num2 = 0f;
+		float x = 0f;
 		// Placement packs the buttons edge to edge without the 10-unit gap used in the width sum,
 		// so the row sits slightly left of centre.
 		foreach (Transform button in this.buttonList)
 		{
-			button.localPosition = new Vector3(num2, 0f);
-			num2 += button.GetComponent<BoxCollider>().size.x;
+			button.localPosition = new Vector3(x, 0f);
+			x += button.GetComponent<BoxCollider>().size.x;
 		}
 		// The destroy button shows the money value from the level entry matching the current
 		// level. If there is no entry for that level, buildingInfo is null and this throws.
 		if (target.Data.category == 5)
 		{
-			Transform transform = this.destroyButton.transform.FindChild("ValueItem");
-			UILabel component = transform.FindChild("ValueLabel").GetComponent<UILabel>();
+			Transform valueItem = this.destroyButton.transform.FindChild("ValueItem");
+			UILabel valueLabel = valueItem.FindChild("ValueLabel").GetComponent<UILabel>();
 			BuildingModel.BuildingInfo buildingInfo = target.Data.cityBuildlingLevelMasterArr.Find((BuildingModel.BuildingInfo o) => o.bLevel == target.Level);
-			component.text = buildingInfo.money.ToString();
+			valueLabel.text = buildingInfo.money.ToString();
 		}
 		// Stops any tween still running from a previous Show before the new one starts.
-		foreach (Transform button2 in this.buttonList)
+		foreach (Transform button in this.buttonList)
 		{
-			iTween.StopByName(button2.transform.gameObject, "ShowMenu");
+			iTween.StopByName(button.transform.gameObject, "ShowMenu");
 		}
 		base.StartCoroutine(this.ShowMenuTween());
 	}
