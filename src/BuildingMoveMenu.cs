@@ -44,19 +44,18 @@ public class BuildingMoveMenu : MonoBehaviour
 		// the enabled state without touching the button every frame.
 		if (this.decisionButton.isEnabled != Singleton<TownManager>.I.IsEnablePlacement(this.targetBuilding))
 		{
-			UIButton button = this.decisionButton;
-			bool flag = Singleton<TownManager>.I.IsEnablePlacement(this.targetBuilding);
-			this.decisionButton.collider.enabled = flag;
-			button.isEnabled = flag;
+			bool isEnablePlacement = Singleton<TownManager>.I.IsEnablePlacement(this.targetBuilding);
+			this.decisionButton.collider.enabled = isEnablePlacement;
+			this.decisionButton.isEnabled = isEnablePlacement;
 		}
-		TownCamera component = Singleton<CameraManager>.I.root3D.GetComponent<TownCamera>();
-		Polar currentModePolar = component.GetCurrentModePolar();
+		TownCamera townCamera = Singleton<CameraManager>.I.root3D.GetComponent<TownCamera>();
+		Polar currentModePolar = townCamera.GetCurrentModePolar();
 		// Beyond half the maximum camera distance the buttons shrink in proportion. For example,
 		// at 0.8 of the maximum the scale is 0.5 / 0.8 = 0.625.
 		if (TownCamera.kMaxDistance / 2f < currentModePolar.d)
 		{
-			float num = TownCamera.kMaxDistance / 2f / currentModePolar.d;
-			this.buttons.transform.localScale = new Vector3(num, num);
+			float scale = TownCamera.kMaxDistance / 2f / currentModePolar.d;
+			this.buttons.transform.localScale = new Vector3(scale, scale);
 		}
 		else
 		{
@@ -65,16 +64,16 @@ public class BuildingMoveMenu : MonoBehaviour
 		Vector3 position = this.targetBuilding.transform.position;
 		// Both offsets use GridX, so the anchor sits GridX units along x and z and 4 units up,
 		// then is projected from the 3D camera to the 2D UI camera.
-		float num2 = (float)(this.targetBuilding.GridX * 2) * 0.5f;
-		float num3 = (float)(this.targetBuilding.GridX * 2) * 0.5f;
-		Vector3 vector = position;
-		vector.x += num2;
-		vector.y += 4f;
-		vector.z += num3;
-		Vector3 position2 = Singleton<CameraManager>.I.root3D.camera.WorldToViewportPoint(vector);
-		position2 = Singleton<CameraManager>.I.root2D.camera.ViewportToWorldPoint(position2);
-		position2.z = 0f;
-		this.buttons.transform.position = position2;
+		float offsetX = (float)(this.targetBuilding.GridX * 2) * 0.5f;
+		float offsetZ = (float)(this.targetBuilding.GridX * 2) * 0.5f;
+		Vector3 anchor = position;
+		anchor.x += offsetX;
+		anchor.y += 4f;
+		anchor.z += offsetZ;
+		Vector3 uiPosition = Singleton<CameraManager>.I.root3D.camera.WorldToViewportPoint(anchor);
+		uiPosition = Singleton<CameraManager>.I.root2D.camera.ViewportToWorldPoint(uiPosition);
+		uiPosition.z = 0f;
+		this.buttons.transform.position = uiPosition;
 	}
 
 	public void Open(Building build)
