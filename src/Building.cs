@@ -910,7 +910,7 @@ public class Building : StageObject
 		// 建築中のときはサーバーに投げる
 		if( this.isStartup && (State)this.StateContext.CurrentState.GetID() == State.Idle)
 		{
-			if((int)TownManager.I.MoveMenu.selectType == (int)BuildingMoveMenu.SelectType.Decide)
+			if(TownManager.I.MoveMenu.selectType == BuildingMoveMenu.SelectType.Decide)
 			{
 				TownManager.I.ClearConstructBuilding();
 				if (this.moveStateMode == MoveMode.StorageMove)
@@ -938,7 +938,7 @@ public class Building : StageObject
 		}
 		else
 		{
-			if((int)TownManager.I.MoveMenu.selectType == (int)BuildingMoveMenu.SelectType.Decide)
+			if(TownManager.I.MoveMenu.selectType == BuildingMoveMenu.SelectType.Decide)
 			{
 				TownManager.I.RequestServerMoveBuilding(this, false);
 			}
@@ -1963,12 +1963,12 @@ public class Building : StageObject
 			Singleton<SoundManager>.I.Play(SoundManager.SE.sell, false, 0.0f);
 			this.townAddValue.Show(this.ModelObject, this.ProductionValue, new Color(0.21f, 1f, 1f), 4f);
 			this.soulProductionValueIcon.Show(false);
-			EffectController effect2 = EffectManager.I.Create(100000, this.transform);
-			if (null != effect2)
+			EffectController effect = EffectManager.I.Create(100000, this.transform);
+			if (null != effect)
 			{
-				effect2.Parent = this.ModelObject.transform;
-				effect2.Position = this.ModelObject.transform.position + new Vector3(-3.87f, 4, -2.3f);
-				effect2.PlayDefault();
+				effect.Parent = this.ModelObject.transform;
+				effect.Position = this.ModelObject.transform.position + new Vector3(-3.87f, 4, -2.3f);
+				effect.PlayDefault();
 			}
 
 			this.Info.spendTime = string.Empty;
@@ -2015,12 +2015,12 @@ public class Building : StageObject
 		Singleton<SoundManager>.I.Play(SoundManager.SE.sell, false, 0.0f);
 
 		// エフェクト
-		var effect2 = EffectManager.I.Create(100100, this.transform);
-		if (null != effect2)
+		var effect = EffectManager.I.Create(100100, this.transform);
+		if (null != effect)
 		{
-			effect2.Parent = this.ModelObject.transform;
-			effect2.Position = this.ModelObject.transform.position;
-			effect2.PlayDefault();
+			effect.Parent = this.ModelObject.transform;
+			effect.Position = this.ModelObject.transform.position;
+			effect.PlayDefault();
 		}
 	}
 
