@@ -676,7 +676,7 @@ public partial class Character : StageObject
 		if (Singleton<StageManager>.I.StateContext == null) {
 			return;
 		}
-		if ((int)Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StageManagerStateID.Playing) {
+		if (Singleton<StageManager>.I.StateContext.CurrentState.GetID() != (int)StageManager.StageManagerStateID.Playing) {
 			return;
 		}
 
@@ -911,7 +911,7 @@ public partial class Character : StageObject
 		}
 
 		// A target still in the Move state returns to idle when no knockback state replaced it.
-		if (state == null && (int)StateContext.CurrentState.GetID() == (int)Character.StateID.Move) {	// Moveはステータスで上書きされたら正常化させる vol.10115
+		if (state == null && StateContext.CurrentState.GetID() == (int)Character.StateID.Move) {	// Moveはステータスで上書きされたら正常化させる vol.10115
 			Idle(false);
 		}
 	}
