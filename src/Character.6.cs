@@ -1171,8 +1171,8 @@ public partial class Character : StageObject
 		break;
 		case PACKET_TYPE.ACTION_SKILL_MOVE:
 		{
-			Coop_Model_ActionSkillMove model2 = (Coop_Model_ActionSkillMove)model;
-			model2.ConvertToActionSkillMoveData( this );
+			Coop_Model_ActionSkillMove model_ef = (Coop_Model_ActionSkillMove)model;
+			model_ef.ConvertToActionSkillMoveData( this );
 		}
 		break;
 		default:
