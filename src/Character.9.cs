@@ -211,10 +211,10 @@ public partial class Character : StageObject
 			Refer.Status status = Character.relatedBarrierStatuses[i];
 			if (status != exclusionStatus)
 			{
-				CharacterStatus status2 = this.GetStatus(status);
-				if (!(null == status2))
+				CharacterStatus characterStatus = this.GetStatus(status);
+				if (!(null == characterStatus))
 				{
-					status2.End();
+					characterStatus.End();
 					this.RemoveStatus(status);
 				}
 			}
@@ -820,7 +820,7 @@ public partial class Character : StageObject
 	/// </summary>
 	public void ReflectStatusRecovery(int val)
 	{
-		if (val >= 0 && val < 105)
+		if (val >= 0 && val < (int)Refer.Status.Num)
 		{
 			Refer.Status status = (Refer.Status)val;
 			this.RemoveStatus(status);
@@ -831,22 +831,21 @@ public partial class Character : StageObject
 		}
 		else
 		{
-			// 105 must stay equal to the bound in the single-id branch above, or ids past it would
+			// The bound must stay equal to the one in the single-id branch above, or ids past it would
 			// be reachable one way but not the other.
-			for (int i = 0; i < 105; i++)
+			for (int i = 0; i < (int)Refer.Status.Num; i++)
 			{
 				Refer.Status status = (Refer.Status)i;
-				CharacterStatus status2 = this.GetStatus((Refer.Status)i);
-				bool flag = false;
-				bool flag2 = false;
+				CharacterStatus characterStatus = this.GetStatus((Refer.Status)i);
+				bool isRemove = false;
+				bool isResetHarding = false;
 				// StatusRecovery survives every sweep, so the status doing the recovery is never
 				// removed by it.
 				if (status == Refer.Status.StatusRecovery)
 				{
 					continue;
 				}
-				int num = val;
-				switch (num)
+				switch (val)
 				{
 				case -5:
 					switch (status)
@@ -860,42 +859,42 @@ public partial class Character : StageObject
 					case Refer.Status.Stun:
 					case Refer.Status.SpeedDown:
 					case Refer.Status.DevilFreeze:
-						if (status2 != null && status2.IsBad())
+						if (characterStatus != null && characterStatus.IsBad())
 						{
-							flag = true;
+							isRemove = true;
 						}
 						break;
 					}
 					// This is set for every status, not only the listed ones, so a -5 sweep resets
 					// the hardening of all ids even where nothing was removed.
-					flag2 = true;
+					isResetHarding = true;
 					break;
 				case -4:
-					if (status2 != null && !status2.IsBad())
+					if (characterStatus != null && !characterStatus.IsBad())
 					{
-						flag = true;
+						isRemove = true;
 					}
 					// -4 leaves hardening alone, so only statuses that are not bad are dropped.
 					break;
 				case -3:
-					if (status2 != null && status2.IsBad())
+					if (characterStatus != null && characterStatus.IsBad())
 					{
-						flag = true;
+						isRemove = true;
 					}
-					flag2 = true;
+					isResetHarding = true;
 					break;
 				case -2:
 					// RemoveStatus does nothing for an empty slot, so removing every id
 					// unconditionally here is harmless.
-					flag = true;
-					flag2 = true;
+					isRemove = true;
+					isResetHarding = true;
 					break;
 				}
-				if (flag)
+				if (isRemove)
 				{
 					this.RemoveStatus(status);
 				}
-				if (flag2 && this.statusAilments != null)
+				if (isResetHarding && this.statusAilments != null)
 				{
 					this.statusAilments.ResetHarding(status);
 				}
@@ -909,18 +908,17 @@ public partial class Character : StageObject
 	/// </summary>
 	public virtual bool IsDisableThinkingByBadStatus()
 	{
-		// The casts make these checks use Unity's null comparison, so a destroyed status counts as
-		// absent.
-		if ((UnityEngine.Object)this.GetStatus(Refer.Status.Stun) != (UnityEngine.Object)null ||
-			(UnityEngine.Object)this.GetStatus(Refer.Status.Freeze) != (UnityEngine.Object)null ||
-			(UnityEngine.Object)this.GetStatus(Refer.Status.DevilFreeze) != (UnityEngine.Object)null ||
-			(UnityEngine.Object)this.GetStatus(Refer.Status.Shock) != (UnityEngine.Object)null ||
-			(UnityEngine.Object)this.GetStatus(Refer.Status.Sleep) != (UnityEngine.Object)null ||
-			(UnityEngine.Object)this.GetStatus(Refer.Status.Stickiness) != (UnityEngine.Object)null)
+		// These checks use Unity's null comparison, so a destroyed status counts as absent.
+		if (this.GetStatus(Refer.Status.Stun) != null ||
+			this.GetStatus(Refer.Status.Freeze) != null ||
+			this.GetStatus(Refer.Status.DevilFreeze) != null ||
+			this.GetStatus(Refer.Status.Shock) != null ||
+			this.GetStatus(Refer.Status.Sleep) != null ||
+			this.GetStatus(Refer.Status.Stickiness) != null)
 		{
 			return true;
 		}
-		if ((UnityEngine.Object)this.GetStatus(Refer.Status.SpeedDown) != (UnityEngine.Object)null &&
+		if (this.GetStatus(Refer.Status.SpeedDown) != null &&
 			this.IsThinkDelayActive())
 		{
 			return true;
