@@ -232,8 +232,8 @@ public partial class Character : StageObject
 			// The sum of both speed rates is floored at 0.1 so stacked slows never stop or reverse
 			// movement. For example, rates of -0.8 and -0.5 give 1 - 1.3 = -0.3, which becomes
 			// 0.1. Rates of 0.2 and 0.1 give 1.3.
-			var num = Math.Max(0.1f, 1f + AddSpeedRate + AddHpEnoughSpeedRate);
-			return m_MoveSpeedCoefficient * num;
+			var speedRate = Math.Max(0.1f, 1f + AddSpeedRate + AddHpEnoughSpeedRate);
+			return m_MoveSpeedCoefficient * speedRate;
 		}
 		set
 		{
@@ -265,10 +265,10 @@ public partial class Character : StageObject
 	public void RemoveFromHateMap(StageObject key)
 	{
 		// Only the first entry for the key is removed.
-		int num = this.hates.FindIndex(h => h.Key == key);
-		if (num >= 0)
+		int index = this.hates.FindIndex(h => h.Key == key);
+		if (index >= 0)
 		{
-			this.hates.RemoveAt(num);
+			this.hates.RemoveAt(index);
 		}
 	}
 
@@ -309,24 +309,24 @@ public partial class Character : StageObject
 
 	public virtual float GetHealUpRate()
 	{
-		float num = 0f;
+		float statusUpRate = 0f;
 		if (IsStatusUpRate(Refer.Status.HealUp))
 		{
-			num += GetStatusUpRate(Refer.Status.HealUp);
+			statusUpRate += GetStatusUpRate(Refer.Status.HealUp);
 		}
-		return this.HealUpRate + num;
+		return this.HealUpRate + statusUpRate;
 	}
 
 	public int GetHealUpValue()
 	{
-		int num = 0;
+		int statusUpValue = 0;
 		// This is the reverse of the test in GetHealUpRate. A HealUp status adds to the rate when
 		// it is rate-typed and to the flat value otherwise, never to both.
 		if (!IsStatusUpRate(Refer.Status.HealUp))
 		{
-			num += GetStatusUpValue(this.AttackValue, Refer.Status.HealUp);
+			statusUpValue += GetStatusUpValue(this.AttackValue, Refer.Status.HealUp);
 		}
-		return this.HealUpValue + num;
+		return this.HealUpValue + statusUpValue;
 	}
 
 	public override bool HasBadStatusKiller
