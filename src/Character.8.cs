@@ -177,20 +177,20 @@ public partial class Character : StageObject
 		{
 			// The regen amount comes from the attacker's CreateHealData scaled by upRate. A
 			// non-Character attacker falls through to the final null.
-			Character character3 = attacker as Character;
-			if (character3 != null)
+			Character character = attacker as Character;
+			if (character != null)
 			{
-				HealData healData2 = character3.CreateHealData(hitData, upRate, true);
-				return SetupRegen(healData2, hitData);
+				HealData healData = character.CreateHealData(hitData, upRate, true);
+				return SetupRegen(healData, hitData);
 			}
 			break;
 		}
 		case Refer.Status.PartyRegen:
 		{
-			Character character2 = attacker as Character;
-			if (character2 != null)
+			Character character = attacker as Character;
+			if (character != null)
 			{
-				HealData healData = character2.CreateHealData(hitData, upRate, true);
+				HealData healData = character.CreateHealData(hitData, upRate, true);
 				return SetupPartyRegen(healData, hitData, true);
 			}
 			break;
@@ -226,10 +226,10 @@ public partial class Character : StageObject
 			return SetupRuleNoRun(hitData, 0, true);
 		case Refer.Status.PartySPRegen:
 		{
-			Character character4 = attacker as Character;
-			if (character4 != null)
+			Character character = attacker as Character;
+			if (character != null)
 			{
-				SpHealData spHealData = character4.CreateSpHealData(hitData, upRate, true, attacker);
+				SpHealData spHealData = character.CreateSpHealData(hitData, upRate, true, attacker);
 				return SetupPartySpRegen(spHealData, hitData, true);
 			}
 			break;
@@ -256,21 +256,21 @@ public partial class Character : StageObject
 			break;
 		case Refer.Status.SimpleRegen:
 		{
-			Character character6 = attacker as Character;
-			if (character6 != null)
+			Character character = attacker as Character;
+			if (character != null)
 			{
-				HealData healData4 = character6.CreateHealData(hitData, upRate, true);
-				return SetupSimpleRegen(healData4, hitData);
+				HealData healData = character.CreateHealData(hitData, upRate, true);
+				return SetupSimpleRegen(healData, hitData);
 			}
 			break;
 		}
 		case Refer.Status.SimpleSPRegen:
 		{
-			Character character5 = attacker as Character;
-			if (character5 != null)
+			Character character = attacker as Character;
+			if (character != null)
 			{
-				SpHealData healData3 = character5.CreateSpHealData(hitData, upRate, true, attacker);
-				return SetupSimpleSpRegen(healData3, hitData);
+				SpHealData spHealData = character.CreateSpHealData(hitData, upRate, true, attacker);
+				return SetupSimpleSpRegen(spHealData, hitData);
 			}
 			break;
 		}
@@ -281,7 +281,7 @@ public partial class Character : StageObject
 		case Refer.Status.StatusBarrier:
 		{
 			// A hit target value of 2 selects the multi-target barrier.
-			bool multi = hitData.target == 2;
+			bool multi = hitData.target == (int)Refer.AttackTarget.Friend;
 			return SetupStatusBarrier(hitData, multi);
 		}
 		case Refer.Status.Transform:
