@@ -930,18 +930,18 @@ public partial class Character : StageObject
 		// 0.02 step each half is 5 iterations. The colours are reset afterwards.
 		for (int cnt = 0; cnt < 4; cnt++)
 		{
-			float time2 = 0f;
-			while (0.1f > time2)
+			float time = 0f;
+			while (0.1f > time)
 			{
-				time2 += Time.fixedDeltaTime;
-				SetMulColor(Color.Lerp(Color.white, alwaysHitAttackFlashMulColor, 0.1f / time2));
+				time += Time.fixedDeltaTime;
+				SetMulColor(Color.Lerp(Color.white, alwaysHitAttackFlashMulColor, 0.1f / time));
 				yield return new WaitForSeconds(1f / 50f);
 			}
-			time2 = 0f;
-			while (0.1f > time2)
+			time = 0f;
+			while (0.1f > time)
 			{
-				time2 += Time.fixedDeltaTime;
-				SetMulColor(Color.Lerp(alwaysHitAttackFlashMulColor, Color.white, 0.1f / time2));
+				time += Time.fixedDeltaTime;
+				SetMulColor(Color.Lerp(alwaysHitAttackFlashMulColor, Color.white, 0.1f / time));
 				yield return new WaitForSeconds(1f / 50f);
 			}
 		}
