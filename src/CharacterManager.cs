@@ -3376,8 +3376,8 @@ public class CharacterManager : Singleton<CharacterManager>
 			return;
 		}
 		int modelId = MonsterTable.Datas[monsterId].modelId;
-		string prefab = AssetModel.Monster.GetAssetPath(modelId);
-		Object orgFile = Singleton<ResourceManager>.I.Load(prefab);
+		string modelPath = AssetModel.Monster.GetAssetPath(modelId);
+		Object orgFile = Singleton<ResourceManager>.I.Load(modelPath);
 		if (orgFile == null) {
 			return;
 		}
@@ -3404,8 +3404,8 @@ public class CharacterManager : Singleton<CharacterManager>
 	{
 		int monsterId = (int)enemy.param.monsterId;
 		int modelId = MonsterTable.Datas[monsterId].modelId;
-		var prefab1 = CardModel.Param.GetModelPath(modelId, CardModel.Param.JobStyleScene.InGame);
-		Object orgFile = Singleton<ResourceManager>.I.Load(prefab1);
+		var modelPath = CardModel.Param.GetModelPath(modelId, CardModel.Param.JobStyleScene.InGame);
+		Object orgFile = Singleton<ResourceManager>.I.Load(modelPath);
 		if (orgFile == null) {
 			return;
 		}
