@@ -907,7 +907,7 @@ public class CharacterManager : Singleton<CharacterManager>
 
 
 		// 旗専用モーション
-		int attackActionId = HumanMonsterCommonAiThreshold; // 攻撃アニメの開始Id
+		int attackActionId = 100; // 攻撃アニメの開始Id
 		// With the rod special action, attack clips start at id 130 instead of 100. With comboNum
 		// 3 the ids loaded are 130, 131 and 132; otherwise they are 100, 101 and 102.
 		if (player.EquipWeapon.type == Refer.WeaponType.Rod && Singleton<GlobalDataManager>.I.m_Player.info.isRodSpecialAction) {
@@ -1099,7 +1099,7 @@ public class CharacterManager : Singleton<CharacterManager>
 		// issue 25098: AddPlayerAdvencureSkill	
 		AttachPlayerAdventureSkillAnime(player);
 
-		int attackActionId = HumanMonsterCommonAiThreshold;// 攻撃アニメの開始Id
+		int attackActionId = 100;// 攻撃アニメの開始Id
 		if (player.EquipWeapon.type == Refer.WeaponType.Rod && Singleton<GlobalDataManager>.I.m_Player.info.isRodSpecialAction) {
 			attackActionId = 130;
 		}
@@ -1296,7 +1296,7 @@ public class CharacterManager : Singleton<CharacterManager>
 		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(0, player.motionType, wt, player.jobStyleScene))); // Anime:Stand
 		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(1, player.motionType, wt, player.jobStyleScene)));//Anim:Walk
 		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(2, player.motionType, wt, player.jobStyleScene)));//Anim:Run
-		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(HumanMonsterCommonAiThreshold, 0, wt, player.jobStyleScene)));//Anim
+		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(100, 0, wt, player.jobStyleScene)));//Anim
 		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(0, player.motionType, 0, player.jobStyleScene)));//Anim:Stand
 		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(1, player.motionType, 0, player.jobStyleScene)));//Anim:Walk
 		player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByType(2, player.motionType, 0, player.jobStyleScene)));//Anim:Run
@@ -3636,8 +3636,8 @@ public class CharacterManager : Singleton<CharacterManager>
 		// that is 2.
 		player.unit.Card.motionType = player.unit.Card.cardId / 10000000 % 10;
 		
-		// Sp starts full at the common AI threshold value of 100.
-		player.MaxSp = player.Sp = HumanMonsterCommonAiThreshold;
+		// Sp starts full at 100.
+		player.MaxSp = player.Sp = 100;
 		player.motionType = player.unit.Card.motionType;
 		
 		// Up to four enemy skills fill the card skill slots in order. Extra skills are ignored.
