@@ -248,16 +248,16 @@ public class DamageData {
         }
 
         //基礎ダメージ＝（攻撃側基礎攻撃力－防御側基礎防御力）／２
-        float a = (attackerBaseAttack - FinalDefnece) / 2;
+        float baseDamage = (attackerBaseAttack - FinalDefnece) / 2;
         // The PvP weapon matchup rate scales base damage before the floor of 1, so a disadvantaged
         // hit can still never go below 1.
         if (Singleton<PvpManager>.IsValid()) {
-            a *= OppositeRate;
+            baseDamage *= OppositeRate;
         }
 
         // The result is always at least 1.0, even when effective defence exceeds attack or the PvP
         // rate is zero.
-        float FinalAttack = Mathf.Max(1.0f, a);
+        float FinalAttack = Mathf.Max(1.0f, baseDamage);
 
         return FinalAttack;
     }
@@ -725,18 +725,18 @@ public class DamageData {
                     damageValue = hitData.value;
                 }
                     
-                Player player1 = attacker as Player;
-                if (player1 != null) {
+                Player player = attacker as Player;
+                if (player != null) {
                     //即死持ち
-                    if (player1.HasInstantDeath) {
+                    if (player.HasInstantDeath) {
                         float ratio = UnityEngine.Random.Range(0.0f, 1.0f);
                         // Rolled once per hit, independent of the critical roll.
-                        if (ratio < player1.InstantDeathRate) {
+                        if (ratio < player.InstantDeathRate) {
                             IsInstantDeath = true;
                         }
                     }
                     //種族キラー
-                    var raceKillerAdd = player1.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
+                    var raceKillerAdd = player.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
                     if (raceKillerAdd != null) {
                         RaceKillerGroupId = raceKillerAdd.GroupId;
                     }
