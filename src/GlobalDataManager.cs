@@ -2113,9 +2113,9 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
                     // scene.
                     while (pos < length)
                     {
-                        int key = (int)reader.ReadInt32();
+                        int key = reader.ReadInt32();
                         pos += 4;
-                        int index = (int)reader.ReadInt32();
+                        int index = reader.ReadInt32();
                         pos += 4;
 
                         int count = reader.ReadInt32();
@@ -2161,17 +2161,17 @@ public class GlobalDataManager : Singleton<GlobalDataManager>
                             continue;
                         }
                         Dictionary<int, PlacementObjectData> data = placementObjectData[i];
-                        int value = 0;
+                        int maxIndex = 0;
                         foreach (int key in data.Keys)
                         {
-                            if (value < key)
+                            if (maxIndex < key)
                             {
-                                value = key;
+                                maxIndex = key;
                             }
                         }
                         // Each row is sized to its largest inner index plus one. Gaps stay null,
                         // so a lookup can return null even when it is inside the range.
-                        placementObjectDatas[i] = new PlacementObjectData[value+1];
+                        placementObjectDatas[i] = new PlacementObjectData[maxIndex+1];
                         foreach (KeyValuePair<int, PlacementObjectData> p in data)
                         {
                             placementObjectDatas[i][p.Key] = p.Value;
