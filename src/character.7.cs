@@ -195,7 +195,7 @@ public partial class Character : StageObject
 		
 		// The caller's rate is added to this character's own heal rate, for example 0.2 own plus
 		// 0.1 passed gives 0.3.
-		float resolvedUpRate = (attacker as Character).GetHealUpRate() + upRate;
+		float resolvedUpRate = attacker.GetHealUpRate() + upRate;
 		int resolvedUpValue = attacker.GetHealUpValue();
 		
 		return new HealData(this.AttackValue, hit, 0, isDrawFont, resolvedUpRate, resolvedUpValue);
