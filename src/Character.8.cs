@@ -803,10 +803,10 @@ public partial class Character : StageObject
 			Refer.Status status = relatedSpeedStatuses[i];
 			if (status != exclusionStatus)
 			{
-				CharacterStatus status2 = GetStatus(status);
-				if (!(status2 == null))
+				CharacterStatus characterStatus = GetStatus(status);
+				if (!(characterStatus == null))
 				{
-					status2.End();
+					characterStatus.End();
 				}
 			}
 		}
