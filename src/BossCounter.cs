@@ -11,7 +11,7 @@ public class BossCounter : MonoBehaviour {
 	
 	void Update()
 	{
-		int num = 0;
+		int bossCount = 0;
 
 		// A null list leaves the label showing its last value.
 		List<Character> list = Singleton<CharacterManager>.I.GetEnemies();
@@ -23,9 +23,9 @@ public class BossCounter : MonoBehaviour {
 			if (!character.stageEnemyData.data.IsBoss()) continue;
 			if (character.IsDead()) continue;
 
-			++num;
+			++bossCount;
 		}
 
-		label.text = num.ToString();
+		label.text = bossCount.ToString();
 	}
 }
