@@ -2046,8 +2046,7 @@ public class CardModel : BaseModel
         /// </summary>
         public static string GetActionTypeExtension(Refer.WeaponType weaponType, JobStyleScene scene)
         {
-            string retVal = string.Empty;
-            return retVal;
+            return string.Empty;
         }
         public static string GetAnimationCommonExtension(Refer.WeaponType weaponType, JobStyleScene scene)
         {
