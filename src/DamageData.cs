@@ -548,8 +548,7 @@ public class DamageData {
 
         // ElementAttack and Element are only set when hit data came from a character; otherwise
         // they keep their constructor defaults of 0 and None, which give 0 here.
-        int value = Util.Ftoi(ElementAttack * GetDefenseElementAttributeCorrection(Element));
-        return value;
+        return Util.Ftoi(ElementAttack * GetDefenseElementAttributeCorrection(Element));
     }
 
     /// <summary>
