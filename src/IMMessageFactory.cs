@@ -20,8 +20,7 @@ public class IMMessageFactory
     /// <returns></returns>
     public static T createMessage<T>() where T : IMMessageBase, new()
     {
-        var obj = new T();
-        return obj;
+        return new T();
     }
 
     /// <summary>
