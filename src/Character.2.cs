@@ -783,7 +783,7 @@ public partial class Character : StageObject
 		}
 		// When the current state reports ID 3 and path finding is asked for, that state is
 		// returned as is. The new forcedRun and stop distance are then not applied.
-		if (this.StateContext.CurrentState.GetID() == 3)
+		if (this.StateContext.CurrentState.GetID() == (int)Character.StateID.MoveToTarget)
 		{
 			if (use_path_find)
 			{
@@ -803,7 +803,7 @@ public partial class Character : StageObject
 		{
 			return null;
 		}
-		if (this.StateContext.CurrentState.GetID() == 3)
+		if (this.StateContext.CurrentState.GetID() == (int)Character.StateID.MoveToTarget)
 		{
 			if (use_path_find)
 			{
