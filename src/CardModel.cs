@@ -1224,7 +1224,7 @@ public class CardModel : BaseModel
             // Weapon type 6 here and Refer.WeaponType.Rod at the normal-attack block are both
             // tested against the same player flag. The two checks must keep meaning the same
             // weapon, or the special tail motion and the 130-based attacks will get out of step.
-            bool isRodSpecialAction = Singleton<GlobalDataManager>.I.m_Player.info.isRodSpecialAction && weaponType == 6;
+            bool isRodSpecialAction = Singleton<GlobalDataManager>.I.m_Player.info.isRodSpecialAction && weaponType == (int)Refer.WeaponType.Rod;
             if (isRodSpecialAction)
             {
                 retVal.Add(directoryPath + Motion.GetAnimationNameByType(6, 0, weaponType, JobStyleScene.InGame) + extention);
