@@ -769,7 +769,7 @@ public partial class Character : StageObject
 	{
 		CharacterStatus characterStatus = GetStatus(status);
 		// Hit types 1 and 5 are the rate-based kinds. GetStatusUpValue uses the same pair.
-		return characterStatus != null && (characterStatus.hit.type == 1 || characterStatus.hit.type == 5);
+		return characterStatus != null && (characterStatus.hit.type == (int)Refer.ValueType.Rate || characterStatus.hit.type == (int)Refer.ValueType.MaxHpRateFix);
 	}
 
 	public int GetStatusUpValue(int baseValue, Refer.Status status)
@@ -781,7 +781,7 @@ public partial class Character : StageObject
 		}
 		// Type 0 is a flat amount. When the status is boostable, BuffBoostRate multiplies it, so
 		// Num0 50 with boost 0.1 gives 55.
-		if (characterStatus.hit.type == 0)
+		if (characterStatus.hit.type == (int)Refer.ValueType.Value)
 		{
 			if (IsBuffBoostableStatus(status))
 			{
@@ -791,7 +791,7 @@ public partial class Character : StageObject
 		}
 		else
 		{
-			if (characterStatus.hit.type == 1 || characterStatus.hit.type == 5)
+			if (characterStatus.hit.type == (int)Refer.ValueType.Rate || characterStatus.hit.type == (int)Refer.ValueType.MaxHpRateFix)
 			{
 				if (IsBuffBoostableStatus(status))
 				{
