@@ -404,7 +404,7 @@ public partial class Character : StageObject
 			return 0;
 		}
 		// Support hits, and hits with target 1 and effect 33, get no AtkUpTimes bonus.
-		if (hit.target == 1 && hit.effect == 33)
+		if (hit.target == (int)Refer.AttackTarget.Myself && hit.effect == 33)
 		{
 			return 0;
 		}
@@ -433,7 +433,7 @@ public partial class Character : StageObject
 		{
 			return 0;
 		}
-		if (hit.target == 1 && hit.effect == 33)
+		if (hit.target == (int)Refer.AttackTarget.Myself && hit.effect == 33)
 		{
 			return 0;
 		}
@@ -533,7 +533,7 @@ public partial class Character : StageObject
 			}
 			// Targets 3 and 4 collect with the area's FilterOwner filter. Other targets collect
 			// without a filter.
-			bool includeAlly = ac.hit.target == 4 || ac.hit.target == 3;
+			bool includeAlly = ac.hit.target == (int)Refer.AttackTarget.FriendAndReservesWithoutMyself || ac.hit.target == (int)Refer.AttackTarget.FriendWithoutMyself;
 			cacheCharaList.Clear();
 			if (!includeAlly)
 			{
