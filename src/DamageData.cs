@@ -692,8 +692,8 @@ public class DamageData {
                         AttackerWeaponAttribute = GetActionWeaponAttribute(hitData.attribute, character.EquipWeapon.WeaponAttribute);
                         // When hitData.elem is 0, the element and element attack come from the
                         // weapon rather than from the hit data.
-                        Element = attackerPlayer.GetElement(hitData, hitData.elem == 0 ? false : true);
-                        int tmpTargetElementAttack = attackerPlayer.GetElementAttack(hitData, hitData.elem == 0 ? false : true);
+                        Element = attackerPlayer.GetElement(hitData, hitData.elem == (int)Refer.ElementType.None ? false : true);
+                        int tmpTargetElementAttack = attackerPlayer.GetElementAttack(hitData, hitData.elem == (int)Refer.ElementType.None ? false : true);
                         ElementAttack = CalcElementAttackForNormal(elementAttack: tmpTargetElementAttack, element: (int)Element, attackerPlayer : attackerPlayer);
                         damageValue = hitData.value;
                         actionSkillDamageUpRate += attackerPlayer.AttackDamageUpRate;
@@ -801,7 +801,7 @@ public class DamageData {
     private Refer.WeaponAttribute GetActionWeaponAttribute(int attribute, Refer.WeaponAttribute attackerEquipWeaponAttribute) {
         Refer.WeaponAttribute tmpAttribute = Refer.WeaponAttribute.None;
         //0ならば武器の属性を使用
-        if (attribute != 0) {
+        if (attribute != (int)Refer.WeaponAttribute.None) {
             tmpAttribute = (Refer.WeaponAttribute)attribute;
         } else {
             tmpAttribute = attackerEquipWeaponAttribute;
