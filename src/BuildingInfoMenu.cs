@@ -482,7 +482,7 @@ public class BuildingInfoMenu : MonoBehaviour {
 
 	private void UpdateProductionInfo() {
 		// Resource type 0 means no production, so the status stays as set up.
-		if (this.targetBuilding.Data.resourceType == 0) {
+		if (this.targetBuilding.Data.resourceType == (int)Refer.BuildingResourceType.None) {
 			return;
 		}
 
