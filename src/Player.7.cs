@@ -9,26 +9,26 @@ public partial class Player : Character
 	{
 		if (EquipWeapon != null)
 		{
-			int num = 100;
+			int actionBaseNo = 100;
 			CharacterStatusChangeNormalAttack characterStatusChangeNormalAttack = GetStatus(Refer.Status.ChangeNormalAttack) as CharacterStatusChangeNormalAttack;
 			CharacterStatusTransform characterStatusTransform = GetStatus(Refer.Status.Transform) as CharacterStatusTransform;
 			// Precedence runs from changed normal attack, to transform, to the rod special action,
 			// to the default base of 100.
 			if (characterStatusChangeNormalAttack != null)
 			{
-				num = characterStatusChangeNormalAttack.NormalAttackActionBaseNo;
+				actionBaseNo = characterStatusChangeNormalAttack.NormalAttackActionBaseNo;
 			}
 			else if (characterStatusTransform != null)
 			{
-				num = 160;
+				actionBaseNo = 160;
 			}
 			else if (EquipWeapon.type == Refer.WeaponType.Rod && Singleton<GlobalDataManager>.I.m_Player.info.isRodSpecialAction)
 			{
-				num = 130;
+				actionBaseNo = 130;
 			}
 			// The skill id is the weapon type times 10000, plus a base number, plus the index. For
 			// example, a type of 3 with the default base of 100 and index 2 gives 30102.
-			return (int)EquipWeapon.type * 10000 + num + index;
+			return (int)EquipWeapon.type * 10000 + actionBaseNo + index;
 		}
 		return base.GetNormalAttackSkillId(index);
 	}
@@ -63,10 +63,10 @@ public partial class Player : Character
 			PlayMotionIdleCharge();
 			CreateChargeEffect(mode);
 		}
-		bool flag = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
+		bool isCoop = Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop;
 		// Setting isSync to false stops the change being re-broadcast, for example when the change
 		// came from a received packet.
-		if (flag && isSync)
+		if (isCoop && isSync)
 		{
 			Coop_Model_Charge senddata = new Coop_Model_Charge
 			{
@@ -88,43 +88,43 @@ public partial class Player : Character
 			Singleton<EffectManager>.I.Destroy(m_ChargeEffect, true);
 			m_ChargeEffect = null;
 		}
-		SoundManager.SE sE = SoundManager.SE.se_as_00050180_0;
+		SoundManager.SE se = SoundManager.SE.se_as_00050180_0;
 		EffectManager.Effect key = EffectManager.Effect.ChargePhase0;
 		if (EquipWeapon != null && EquipWeapon.type == Refer.WeaponType.Sword)
 		{
-			sE = SoundManager.SE.se_as_00010180_0;
+			se = SoundManager.SE.se_as_00010180_0;
 			key = EffectManager.Effect.ChargePhase2;
 		}
 		else if (EquipWeapon != null && EquipWeapon.type == Refer.WeaponType.Glove)
 		{
-			sE = SoundManager.SE.se_as_00020180_0;
+			se = SoundManager.SE.se_as_00020180_0;
 			key = EffectManager.Effect.ChargePhase0;
 		}
 		else if (EquipWeapon != null && EquipWeapon.type == Refer.WeaponType.Rod)
 		{
-			sE = SoundManager.SE.se_as_00060180_0;
+			se = SoundManager.SE.se_as_00060180_0;
 			key = EffectManager.Effect.ChargePhase2;
 		}
 		else
 		{
 			// The charge mode picks the sound and effect only for weapons not listed above. Modes
 			// other than 1 and 2 keep the phase 0 defaults.
-			int num = mode;
-			if (num != 1)
+			int phase = mode;
+			if (phase != 1)
 			{
-				if (num == 2)
+				if (phase == 2)
 				{
-					sE = SoundManager.SE.se_as_00050180_2;
+					se = SoundManager.SE.se_as_00050180_2;
 					key = EffectManager.Effect.ChargePhase2;
 				}
 			}
 			else
 			{
-				sE = SoundManager.SE.se_as_00050180_1;
+				se = SoundManager.SE.se_as_00050180_1;
 				key = EffectManager.Effect.ChargePhase1;
 			}
 		}
-		Singleton<SoundManager>.I.Play(sE, false, 0f);
+		Singleton<SoundManager>.I.Play(se, false, 0f);
 		m_ChargeEffect = Singleton<EffectManager>.I.Create(key, myTransform);
 		m_ChargeEffect.Parent = myTransform;
 		m_ChargeEffect.LocalPosition = Vector3.zero;
@@ -243,42 +243,42 @@ public partial class Player : Character
 		{
 			inGameLeaderSkill = new InGameLeaderSkill();
 		}
-		float num = 1f + atkUpRate;
-		float num2 = 1f + defUpRate;
-		float num3 = 1f + hitUpRate;
+		float totalAtkRate = 1f + atkUpRate;
+		float totalDefRate = 1f + defUpRate;
+		float totalHitRate = 1f + hitUpRate;
 		if (EquipWeapon != null && unit != null)
 		{
-			num3 += inGameLeaderSkill.GetHitUpRate(EquipWeapon.type, unit.Card.TribeTypes);
+			totalHitRate += inGameLeaderSkill.GetHitUpRate(EquipWeapon.type, unit.Card.TribeTypes);
 		}
-		float num4 = 0f;
-		float num5 = 0f;
-		float num6 = 0f;
-		float num7 = atkUpValue;
-		float num8 = defUpValue;
-		float num9 = hitUpValue;
-		int num10 = sprUpValue;
-		int num11 = sprMaxUpValue;
-		float num12 = 0f;
-		float num13 = 0f;
-		float num14 = 0f;
-		float num15 = 0f;
-		float num16 = 0f;
-		float num17 = 0f;
+		float totalAtkSpeedRate = 0f;
+		float totalMoveSpeedRate = 0f;
+		float totalDamageCutRate = 0f;
+		float totalAtkValue = atkUpValue;
+		float totalDefValue = defUpValue;
+		float totalHitValue = hitUpValue;
+		int totalSprUp = sprUpValue;
+		int totalSprMaxUp = sprMaxUpValue;
+		float totalSpRate = 0f;
+		float totalAttackDamageRate = 0f;
+		float totalActionRate = 0f;
+		float totalKillHealRate = 0f;
+		float totalKillDamageCutRate = 0f;
+		float totalActionSkillDamageRate = 0f;
 		if (IsGainBuffValid())
 		{
-			num += OnKillBuff.addAtkRate;
-			num2 += OnKillBuff.addDefRate;
-			num3 += OnKillBuff.addHitRate;
-			num7 += OnKillBuff.addAtkValue;
-			num8 += OnKillBuff.addDefValue;
-			num9 += OnKillBuff.addHitValue;
-			num5 += OnKillBuff.addMoveSpeedRate;
-			num4 += OnKillBuff.addAtkSpeedRate;
-			num17 += OnKillBuff.addActionSkillDamageRate;
-			num14 += OnKillBuff.addActionSkillRate;
-			num12 += OnKillBuff.addSpOffRate;
-			num15 += OnKillBuff.addHealUpRate;
-			num16 += OnKillBuff.addDamageCutRate;
+			totalAtkRate += OnKillBuff.addAtkRate;
+			totalDefRate += OnKillBuff.addDefRate;
+			totalHitRate += OnKillBuff.addHitRate;
+			totalAtkValue += OnKillBuff.addAtkValue;
+			totalDefValue += OnKillBuff.addDefValue;
+			totalHitValue += OnKillBuff.addHitValue;
+			totalMoveSpeedRate += OnKillBuff.addMoveSpeedRate;
+			totalAtkSpeedRate += OnKillBuff.addAtkSpeedRate;
+			totalActionSkillDamageRate += OnKillBuff.addActionSkillDamageRate;
+			totalActionRate += OnKillBuff.addActionSkillRate;
+			totalSpRate += OnKillBuff.addSpOffRate;
+			totalKillHealRate += OnKillBuff.addHealUpRate;
+			totalKillDamageCutRate += OnKillBuff.addDamageCutRate;
 		}
 		if (0 < hpPinchConditions.Count())
 		{
@@ -286,9 +286,9 @@ public partial class Player : Character
 			{
 				if (Hp <= hpPinchCondition.invokeHp)
 				{
-					num += hpPinchCondition.boostRate;
-					num2 += hpPinchCondition.boostRate;
-					num3 += hpPinchCondition.boostRate;
+					totalAtkRate += hpPinchCondition.boostRate;
+					totalDefRate += hpPinchCondition.boostRate;
+					totalHitRate += hpPinchCondition.boostRate;
 				}
 			}
 		}
@@ -298,9 +298,9 @@ public partial class Player : Character
 			{
 				if (Hp >= hpEnoughCondition.invokeHp)
 				{
-					num += hpEnoughCondition.boostRate;
-					num2 += hpEnoughCondition.boostRate;
-					num3 += hpEnoughCondition.boostRate;
+					totalAtkRate += hpEnoughCondition.boostRate;
+					totalDefRate += hpEnoughCondition.boostRate;
+					totalHitRate += hpEnoughCondition.boostRate;
 				}
 			}
 		}
@@ -310,12 +310,12 @@ public partial class Player : Character
 			{
 				if (Hp <= multiHpPinchCondition.invokeHp)
 				{
-					num += multiHpPinchCondition.atkBoostRate;
-					num2 += multiHpPinchCondition.defBoostRate;
-					num3 += multiHpPinchCondition.hitBoostRate;
-					num4 += multiHpPinchCondition.atkSpeedBoostRate;
-					num5 += multiHpPinchCondition.moveSpeedBoostRate;
-					num12 += multiHpPinchCondition.spBoostRate;
+					totalAtkRate += multiHpPinchCondition.atkBoostRate;
+					totalDefRate += multiHpPinchCondition.defBoostRate;
+					totalHitRate += multiHpPinchCondition.hitBoostRate;
+					totalAtkSpeedRate += multiHpPinchCondition.atkSpeedBoostRate;
+					totalMoveSpeedRate += multiHpPinchCondition.moveSpeedBoostRate;
+					totalSpRate += multiHpPinchCondition.spBoostRate;
 				}
 			}
 		}
@@ -325,12 +325,12 @@ public partial class Player : Character
 			{
 				if (Hp >= multiHpEnoughCondition.invokeHp)
 				{
-					num += multiHpEnoughCondition.atkBoostRate;
-					num2 += multiHpEnoughCondition.defBoostRate;
-					num3 += multiHpEnoughCondition.hitBoostRate;
-					num4 += multiHpEnoughCondition.atkSpeedBoostRate;
-					num5 += multiHpEnoughCondition.moveSpeedBoostRate;
-					num12 += multiHpEnoughCondition.spBoostRate;
+					totalAtkRate += multiHpEnoughCondition.atkBoostRate;
+					totalDefRate += multiHpEnoughCondition.defBoostRate;
+					totalHitRate += multiHpEnoughCondition.hitBoostRate;
+					totalAtkSpeedRate += multiHpEnoughCondition.atkSpeedBoostRate;
+					totalMoveSpeedRate += multiHpEnoughCondition.moveSpeedBoostRate;
+					totalSpRate += multiHpEnoughCondition.spBoostRate;
 				}
 			}
 		}
@@ -340,8 +340,8 @@ public partial class Player : Character
 			{
 				if ((int)Sp <= multiSpPinchCondition.invokeSp)
 				{
-					num13 += multiSpPinchCondition.attackBoostRate;
-					num14 += multiSpPinchCondition.actionBoostRate;
+					totalAttackDamageRate += multiSpPinchCondition.attackBoostRate;
+					totalActionRate += multiSpPinchCondition.actionBoostRate;
 				}
 			}
 		}
@@ -351,36 +351,36 @@ public partial class Player : Character
 			{
 				if ((int)Sp >= multiSpEnoughCondition.invokeSp)
 				{
-					num13 += multiSpEnoughCondition.attackBoostRate;
-					num14 += multiSpEnoughCondition.actionBoostRate;
+					totalAttackDamageRate += multiSpEnoughCondition.attackBoostRate;
+					totalActionRate += multiSpEnoughCondition.actionBoostRate;
 				}
 			}
 		}
 		if (0 < hpSpRatioUpConditions.Count())
 		{
-			float num18 = 0f;
+			float ratio = 0f;
 			// The ratio divisors are at least 1, so a max HP or max SP of zero cannot divide by
 			// zero.
-			float num19 = (float)(int)Sp / (float)Mathf.Max(1, (int)MaxSp);
-			float num20 = (float)Hp / (float)Mathf.Max(1, MaxHp);
+			float spRatio = (float)(int)Sp / (float)Mathf.Max(1, (int)MaxSp);
+			float hpRatio = (float)Hp / (float)Mathf.Max(1, MaxHp);
 			foreach (PassiveSkill.HpSpRatioUpParam hpSpRatioUpCondition in hpSpRatioUpConditions)
 			{
 				if (hpSpRatioUpCondition.IsSpRate)
 				{
 					// IsRunShort flips the ratio, so the boost grows as the resource runs low. For
 					// example, 30% SP gives a factor of 0.7.
-					num18 = ((!hpSpRatioUpCondition.IsRunShort) ? num19 : (1f - num19));
+					ratio = ((!hpSpRatioUpCondition.IsRunShort) ? spRatio : (1f - spRatio));
 				}
 				else
 				{
-					num18 = ((!hpSpRatioUpCondition.IsRunShort) ? num20 : (1f - num20));
+					ratio = ((!hpSpRatioUpCondition.IsRunShort) ? hpRatio : (1f - hpRatio));
 				}
-				num += hpSpRatioUpCondition.atkRate * num18;
-				num2 += hpSpRatioUpCondition.defRate * num18;
-				num3 += hpSpRatioUpCondition.hitRate * num18;
-				num4 += hpSpRatioUpCondition.atkSpdRate * num18;
-				num5 += hpSpRatioUpCondition.spdRate * num18;
-				num17 += hpSpRatioUpCondition.actionSkillDamageRate * num18;
+				totalAtkRate += hpSpRatioUpCondition.atkRate * ratio;
+				totalDefRate += hpSpRatioUpCondition.defRate * ratio;
+				totalHitRate += hpSpRatioUpCondition.hitRate * ratio;
+				totalAtkSpeedRate += hpSpRatioUpCondition.atkSpdRate * ratio;
+				totalMoveSpeedRate += hpSpRatioUpCondition.spdRate * ratio;
+				totalActionSkillDamageRate += hpSpRatioUpCondition.actionSkillDamageRate * ratio;
 			}
 		}
 		if (statusAilmentCondtions.Any())
@@ -390,15 +390,15 @@ public partial class Player : Character
 				CharacterStatus status = GetStatus(statusAilmentCondtion.targetStatus);
 				if ((bool)status)
 				{
-					num += statusAilmentCondtion.atkUpRate;
-					num2 += statusAilmentCondtion.defUpRate;
-					num3 += statusAilmentCondtion.hitUpRate;
-					num4 += statusAilmentCondtion.atkSpdRate;
-					num5 += statusAilmentCondtion.moveSpdRate;
-					num14 += statusAilmentCondtion.actionSkillUpRate;
-					num7 += statusAilmentCondtion.atkUpValue;
-					num8 += statusAilmentCondtion.defUpValue;
-					num9 += statusAilmentCondtion.hitUpValue;
+					totalAtkRate += statusAilmentCondtion.atkUpRate;
+					totalDefRate += statusAilmentCondtion.defUpRate;
+					totalHitRate += statusAilmentCondtion.hitUpRate;
+					totalAtkSpeedRate += statusAilmentCondtion.atkSpdRate;
+					totalMoveSpeedRate += statusAilmentCondtion.moveSpdRate;
+					totalActionRate += statusAilmentCondtion.actionSkillUpRate;
+					totalAtkValue += statusAilmentCondtion.atkUpValue;
+					totalDefValue += statusAilmentCondtion.defUpValue;
+					totalHitValue += statusAilmentCondtion.hitUpValue;
 				}
 			}
 		}
@@ -406,122 +406,122 @@ public partial class Player : Character
 		{
 			foreach (StatusAilmentConditionDown item in statusAilmentCondtionsDown)
 			{
-				bool flag = false;
+				bool hasAilment = false;
 				// A targetStatus of 0 means any bad status triggers the penalty.
 				if (item.targetStatus != 0)
 				{
-					CharacterStatus status2 = GetStatus(item.targetStatus);
-					if ((bool)status2)
+					CharacterStatus status = GetStatus(item.targetStatus);
+					if ((bool)status)
 					{
-						flag = true;
+						hasAilment = true;
 					}
 				}
 				else if (HaveBadStatus())
 				{
-					flag = true;
+					hasAilment = true;
 				}
-				if (flag)
+				if (hasAilment)
 				{
-					num -= item.atkDownRate;
-					num2 -= item.defDownRate;
-					num3 -= item.hitDownRate;
-					num7 -= item.atkDownValue;
-					num8 -= item.defDownValue;
-					num9 -= item.hitDownValue;
+					totalAtkRate -= item.atkDownRate;
+					totalDefRate -= item.defDownRate;
+					totalHitRate -= item.hitDownRate;
+					totalAtkValue -= item.atkDownValue;
+					totalDefValue -= item.defDownValue;
+					totalHitValue -= item.hitDownValue;
 				}
 			}
 		}
 		CharacterStatusOrchestraBuff characterStatusOrchestraBuff = GetStatus(Refer.Status.OrchestraBuff) as CharacterStatusOrchestraBuff;
 		if (characterStatusOrchestraBuff != null)
 		{
-			num += characterStatusOrchestraBuff.parameter.AtkUpRate;
-			num2 += characterStatusOrchestraBuff.parameter.DefUpRate;
-			num5 += characterStatusOrchestraBuff.parameter.SpeedUpRate;
-			num4 += characterStatusOrchestraBuff.parameter.AtkSpeedUpRate;
-			num6 += characterStatusOrchestraBuff.parameter.DamageCutRate;
+			totalAtkRate += characterStatusOrchestraBuff.parameter.AtkUpRate;
+			totalDefRate += characterStatusOrchestraBuff.parameter.DefUpRate;
+			totalMoveSpeedRate += characterStatusOrchestraBuff.parameter.SpeedUpRate;
+			totalAtkSpeedRate += characterStatusOrchestraBuff.parameter.AtkSpeedUpRate;
+			totalDamageCutRate += characterStatusOrchestraBuff.parameter.DamageCutRate;
 		}
 		CharacterStatusTransform characterStatusTransform = GetStatus(Refer.Status.Transform) as CharacterStatusTransform;
 		if (characterStatusTransform != null)
 		{
-			num += characterStatusTransform.GetRate(2);
-			num2 += characterStatusTransform.GetRate(3);
-			num3 += characterStatusTransform.GetRate(4);
-			num5 += characterStatusTransform.GetRate(35);
-			num4 += characterStatusTransform.GetRate(24);
-			num6 += characterStatusTransform.GetRate(7);
+			totalAtkRate += characterStatusTransform.GetRate(2);
+			totalDefRate += characterStatusTransform.GetRate(3);
+			totalHitRate += characterStatusTransform.GetRate(4);
+			totalMoveSpeedRate += characterStatusTransform.GetRate(35);
+			totalAtkSpeedRate += characterStatusTransform.GetRate(24);
+			totalDamageCutRate += characterStatusTransform.GetRate(7);
 		}
 		CharacterStatusMentalConcentration characterStatusMentalConcentration = GetStatus(Refer.Status.MentalConcentration) as CharacterStatusMentalConcentration;
 		if (characterStatusMentalConcentration != null)
 		{
-			num10 += characterStatusMentalConcentration.GetSprUp();
-			num11 += characterStatusMentalConcentration.GetSprUp();
+			totalSprUp += characterStatusMentalConcentration.GetSprUp();
+			totalSprMaxUp += characterStatusMentalConcentration.GetSprUp();
 		}
 		CharacterStatusShieldLevelBuff characterStatusShieldLevelBuff = GetStatus(Refer.Status.ShieldLevelBuff) as CharacterStatusShieldLevelBuff;
 		if (characterStatusShieldLevelBuff != null)
 		{
-			num6 += characterStatusShieldLevelBuff.GetDamageCutRatio();
-			num5 += characterStatusShieldLevelBuff.GetMoveUpRatio();
-			num4 += characterStatusShieldLevelBuff.GetAtkSpeedUpRatio();
+			totalDamageCutRate += characterStatusShieldLevelBuff.GetDamageCutRatio();
+			totalMoveSpeedRate += characterStatusShieldLevelBuff.GetMoveUpRatio();
+			totalAtkSpeedRate += characterStatusShieldLevelBuff.GetAtkSpeedUpRatio();
 		}
 		if (IsFlying())
 		{
-			num6 += damageTakenOffFlyingRate;
+			totalDamageCutRate += damageTakenOffFlyingRate;
 		}
 		if (hasParameterUpBuffNumBoost)
 		{
-			OnParameterUpBuffNumBoost.CalcParameter(this, ref num, ref num2, ref num3, ref num5, ref num4);
+			OnParameterUpBuffNumBoost.CalcParameter(this, ref totalAtkRate, ref totalDefRate, ref totalHitRate, ref totalMoveSpeedRate, ref totalAtkSpeedRate);
 		}
 		// Each stat is base times the summed rate, plus flat values, plus status and follower
 		// bonuses. For example, 100 * 1.25 + 10 = 135.
-		AttackValue = Util.Ftoi((float)(int)baseAttackValue * num + num7);
+		AttackValue = Util.Ftoi((float)(int)baseAttackValue * totalAtkRate + totalAtkValue);
 		AttackValue += GetStatusUpValue((int)baseAttackValue, Refer.Status.AtkUp);
 		AttackValue += GetStatusUpValue((int)baseAttackValue, Refer.Status.AtkDown);
 		AttackValue += FollowerSkillAtkUp;
-		defence.DefenseValue = Util.Ftoi((float)(int)baseDefenseValue * num2 + num8);
+		defence.DefenseValue = Util.Ftoi((float)(int)baseDefenseValue * totalDefRate + totalDefValue);
 		defence.DefenseValue += GetStatusUpValue((int)baseDefenseValue, Refer.Status.DefUp);
 		defence.DefenseValue += GetStatusUpValue((int)baseDefenseValue, Refer.Status.DefDown);
 		defence.DefenseValue += FollowerSkillDefUp;
-		Hit = Util.Ftoi((float)(int)baseHit * num3 + num9);
+		Hit = Util.Ftoi((float)(int)baseHit * totalHitRate + totalHitValue);
 		Hit += GetStatusUpValue((int)baseHit, Refer.Status.HitUp);
 		Hit += FollowerSkillHitUp;
 		Agi = (int)baseAgi;
 		// The attack speed rate is only recomputed when the summed attack speed bonus changes.
-		if (num4 != tmpAttackSpeedUp)
+		if (totalAtkSpeedRate != tmpAttackSpeedUp)
 		{
-			SetHpEnoughAttackSpeedRate(num4);
+			SetHpEnoughAttackSpeedRate(totalAtkSpeedRate);
 		}
-		AddHpEnoughSpeedRate = num5;
-		spConditionRate = num12;
-		sprUp = num10;
-		sprMaxUp = num11;
-		attackDamageUpRate = num13;
-		actionUpRateTmp = num14;
-		ActionSkillDamageRate = num17;
-		damageCutRateTmp = num6;
-		killHealUpRate = num15;
-		killDamageCutRate = num16;
+		AddHpEnoughSpeedRate = totalMoveSpeedRate;
+		spConditionRate = totalSpRate;
+		sprUp = totalSprUp;
+		sprMaxUp = totalSprMaxUp;
+		attackDamageUpRate = totalAttackDamageRate;
+		actionUpRateTmp = totalActionRate;
+		ActionSkillDamageRate = totalActionSkillDamageRate;
+		damageCutRateTmp = totalDamageCutRate;
+		killHealUpRate = totalKillHealRate;
+		killDamageCutRate = totalKillDamageCutRate;
 		// This dereferences unit without the null check used earlier in the method.
 		defence.AttributeBlock.FireBlock = (int)unit.Card.fireBlock + FollowerSkillFireBlock;
 		defence.AttributeBlock.WaterBlock = (int)unit.Card.waterBlock + FollowerSkillWaterBlock;
 		defence.AttributeBlock.ThunderBlock = (int)unit.Card.thunderBlock + FollowerSkillThunderBlock;
-		bool flag2 = false;
-		bool flag3 = false;
-		bool flag4 = false;
-		bool flag5 = false;
-		bool flag6 = false;
-		bool flag7 = false;
-		bool flag8 = false;
+		bool isBurningInvalid = false;
+		bool isSlowInvalid = false;
+		bool isShockInvalid = false;
+		bool isPoisonInvalid = false;
+		bool isDarkInvalid = false;
+		bool isFreezeInvalid = false;
+		bool isStunInvalid = false;
 		foreach (PassiveSkill passiveSkill in PassiveSkills)
 		{
-			flag2 |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsBurningInvalid);
-			flag3 |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsSlowInvalid);
-			flag4 |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsShockInvalid);
-			flag5 |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsPoisonInvalid);
-			flag6 |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsDarkInvalid);
-			flag7 |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsFreezeInvalid);
-			flag8 |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsStunInvalid);
+			isBurningInvalid |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsBurningInvalid);
+			isSlowInvalid |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsSlowInvalid);
+			isShockInvalid |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsShockInvalid);
+			isPoisonInvalid |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsPoisonInvalid);
+			isDarkInvalid |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsDarkInvalid);
+			isFreezeInvalid |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsFreezeInvalid);
+			isStunInvalid |= (passiveSkill.IsPreventStatusAilments || passiveSkill.IsStunInvalid);
 		}
-		if (flag2 || FollowerSkillIsBurningInvalid)
+		if (isBurningInvalid || FollowerSkillIsBurningInvalid)
 		{
 			defence.StatusAilmentsBlock.flame = 0;
 		}
@@ -531,7 +531,7 @@ public partial class Player : Character
 			// 20 gives 120, plus the follower bonus. Immunity forces 0.
 			defence.StatusAilmentsBlock.flame = (int)(100f * (1f + (float)(int)unit.Card.flameBlock / 100f)) + FollowerSkillFlameBlock;
 		}
-		if (flag3 || FollowerSkillIsSlowInvalid)
+		if (isSlowInvalid || FollowerSkillIsSlowInvalid)
 		{
 			defence.StatusAilmentsBlock.slow = 0;
 		}
@@ -539,7 +539,7 @@ public partial class Player : Character
 		{
 			defence.StatusAilmentsBlock.slow = (int)(100f * (1f + (float)(int)unit.Card.slowBlock / 100f)) + FollowerSkillSlowBlock;
 		}
-		if (flag4 || FollowerSkillIsShockInvalid)
+		if (isShockInvalid || FollowerSkillIsShockInvalid)
 		{
 			defence.StatusAilmentsBlock.shock = 0;
 		}
@@ -547,7 +547,7 @@ public partial class Player : Character
 		{
 			defence.StatusAilmentsBlock.shock = (int)(100f * (1f + (float)(int)unit.Card.shockBlock / 100f)) + FollowerSkillShockBlock;
 		}
-		if (flag5 || FollowerSkillIsPoisonInvalid)
+		if (isPoisonInvalid || FollowerSkillIsPoisonInvalid)
 		{
 			defence.StatusAilmentsBlock.poison = 0;
 		}
@@ -555,7 +555,7 @@ public partial class Player : Character
 		{
 			defence.StatusAilmentsBlock.poison = (int)(100f * (1f + (float)(int)unit.Card.poisonBlock / 100f)) + FollowerSkillPoisonBlock;
 		}
-		if (flag6 || FollowerSkillIsDarkInvalid)
+		if (isDarkInvalid || FollowerSkillIsDarkInvalid)
 		{
 			defence.StatusAilmentsBlock.dark = 0;
 		}
@@ -563,7 +563,7 @@ public partial class Player : Character
 		{
 			defence.StatusAilmentsBlock.dark = (int)(100f * (1f + (float)(int)unit.Card.darkBlock / 100f)) + FollowerSkillDarkBlock;
 		}
-		if (flag7 || FollowerSkillIsFreezeInvalid)
+		if (isFreezeInvalid || FollowerSkillIsFreezeInvalid)
 		{
 			defence.StatusAilmentsBlock.freeze = 0;
 		}
@@ -571,7 +571,7 @@ public partial class Player : Character
 		{
 			defence.StatusAilmentsBlock.freeze = (int)(100f * (1f + (float)(int)unit.Card.freezeBlock / 100f)) + FollowerSkillFreezeBlock;
 		}
-		if (flag8 || FollowerSkillIsStunInvalid)
+		if (isStunInvalid || FollowerSkillIsStunInvalid)
 		{
 			defence.StatusAilmentsBlock.faint = 0;
 		}
@@ -593,12 +593,12 @@ public partial class Player : Character
 		tmpAttackSpeedUp = atkSpeedRate;
 		CharacterStatusAttackSpeedDown characterStatusAttackSpeedDown = GetStatus(Refer.Status.AttackSpeedDown) as CharacterStatusAttackSpeedDown;
 		float statusUpRate = GetStatusUpRate(Refer.Status.AttackSpeedUp);
-		float num = 0f;
+		float attackSpeedDownRate = 0f;
 		if (characterStatusAttackSpeedDown != null)
 		{
-			num = characterStatusAttackSpeedDown.GetRate();
+			attackSpeedDownRate = characterStatusAttackSpeedDown.GetRate();
 		}
-		AttackSpeedRate = DefaultAttackSpeedRate + atkSpeedRate + statusUpRate + num;
+		AttackSpeedRate = DefaultAttackSpeedRate + atkSpeedRate + statusUpRate + attackSpeedDownRate;
 	}
 
 	private void AddSp(int addSp, bool handicapFlag = true, bool drawFontFlag = false)
@@ -610,8 +610,7 @@ public partial class Player : Character
 			addSp += handicapSpr;
 			addSp = Mathf.Max(addSp, 0);
 		}
-		int num = (int)Sp + addSp;
-		Sp = (XorInt)Mathf.Clamp(num, 0, (int)MaxSp);
+		Sp = (XorInt)Mathf.Clamp((int)Sp + addSp, 0, (int)MaxSp);
 		if (drawFontFlag)
 		{
 			DrawSpHealText(addSp);
@@ -626,10 +625,10 @@ public partial class Player : Character
 			return;
 		}
 		int addSpValue = GetAddSpValue(damage.SkillId);
-		bool flag = CanUseSkill();
+		bool couldUseSkill = CanUseSkill();
 		AddSp(addSpValue);
 		// The ready effect plays only on the transition from unable to able to use the skill.
-		if (!flag && CanUseSkill())
+		if (!couldUseSkill && CanUseSkill())
 		{
 			PlayCanUseSkillEffect();
 		}
@@ -637,20 +636,20 @@ public partial class Player : Character
 
 	protected override int EvaluateDamageData(DamageData damage)
 	{
-		int num = base.EvaluateDamageData(damage);
+		int damageValue = base.EvaluateDamageData(damage);
 		// The counter is evaluated on the damage before PvP scaling, so the reflected damage and
 		// SP recovery use the unscaled value.
-		EvaluateCounter(num, damage);
+		EvaluateCounter(damageValue, damage);
 		if (!damage.IsSlipDamage && (!damage.IsShield || damage.IsShieldBreak) && !damage.IsBarrier)
 		{
 			PlayDamageVoice();
 		}
 		if (Singleton<PvpManager>.IsValid())
 		{
-			float num2 = 1f;
-			num2 *= PvpCardPropertyManager.GetDamageRate(damage.PvpAttackerWeaponType);
-			num2 *= PvpCardPropertyManager.GetReduceRate(damage.PvpDefencerWeaponType);
-			num = (int)(num * num2);
+			float pvpRate = 1f;
+			pvpRate *= PvpCardPropertyManager.GetDamageRate(damage.PvpAttackerWeaponType);
+			pvpRate *= PvpCardPropertyManager.GetReduceRate(damage.PvpDefencerWeaponType);
+			damageValue = (int)(damageValue * pvpRate);
 		}
 		if (damage.IsShield)
 		{
@@ -658,8 +657,8 @@ public partial class Player : Character
 		}
 		if (damage.IsShield && !damage.IsJustGurd)
 		{
-			bool flag = CanUseSkill();
-			int num3 = 1;
+			bool couldUseSkill = CanUseSkill();
+			int spGain = 1;
 			bool drawFontFlag = false;
 			if (LancerImproveEnable)
 			{
@@ -668,18 +667,17 @@ public partial class Player : Character
 				// shieldSPRUpValue.
 				if (damage.Attacker is Character)
 				{
-					num3 = GetAddSpValue(GetNormalAttackSkillId(0));
+					spGain = GetAddSpValue(GetNormalAttackSkillId(0));
 					drawFontFlag = true;
 				}
 				else
 				{
-					num3 = 0;
+					spGain = 0;
 				}
 			}
-			int num4 = num3 + (int)shieldSPRUpValue;
-			AddSp(num4, true, drawFontFlag);
+			AddSp(spGain + (int)shieldSPRUpValue, true, drawFontFlag);
 			UpdatePunicon();
-			if (!flag && CanUseSkill())
+			if (!couldUseSkill && CanUseSkill())
 			{
 				PlayCanUseSkillEffect();
 			}
@@ -696,10 +694,10 @@ public partial class Player : Character
 			{
 				gurdNum++;
 			}
-			int num5 = (int)Singleton<GlobalDataManager>.I.m_Player.info.shieldLvUpGurdNum;
+			int shieldLvUpGurdNum = (int)Singleton<GlobalDataManager>.I.m_Player.info.shieldLvUpGurdNum;
 			// Reaching the guard count only levels the shield when the configured threshold is
 			// above zero. A just guard levels it regardless of the count.
-			if (num5 > 0 && gurdNum >= num5 || damage.IsJustGurd)
+			if (shieldLvUpGurdNum > 0 && gurdNum >= shieldLvUpGurdNum || damage.IsJustGurd)
 			{
 				SetShieldLevelBuff();
 			}
@@ -716,12 +714,12 @@ public partial class Player : Character
 		}
 		if ((IsOriginal || IsStandalone) && damage.IsShieldBreak)
 		{
-			Vector3 vector = myTransform.position - damage.AttackerPosition;
-			vector.y = 0f;
-			vector.Normalize();
-			KnockBack(StatusAilments.KnockBackType.KnockBack, vector);
+			Vector3 knockBackDirection = myTransform.position - damage.AttackerPosition;
+			knockBackDirection.y = 0f;
+			knockBackDirection.Normalize();
+			KnockBack(StatusAilments.KnockBackType.KnockBack, knockBackDirection);
 		}
-		return num;
+		return damageValue;
 	}
 
 	private void UpdatePunicon()
@@ -735,67 +733,67 @@ public partial class Player : Character
 
 	private int GetAddSpValue(int skillId)
 	{
-		int num = 0;
-		int num2 = 1;
-		int num3 = int.MaxValue;
+		int spValue = 0;
+		int minSp = 1;
+		int maxSp = int.MaxValue;
 		if (Singleton<GlobalDataManager>.I.m_Player.info.sprCap != null && EquipWeapon != null)
 		{
 			int type = (int)EquipWeapon.type;
 			if (type < Singleton<GlobalDataManager>.I.m_Player.info.sprCap.Count)
 			{
-				num3 = (int)Singleton<GlobalDataManager>.I.m_Player.info.sprCap[type] + sprMaxUp;
+				maxSp = (int)Singleton<GlobalDataManager>.I.m_Player.info.sprCap[type] + sprMaxUp;
 			}
 		}
 		// Base gain is 3% of max SP, truncated by Ftoi. For example, a max SP of 1000 gives 30.
-		num = Util.Ftoi((float)(int)MaxSp * 0.03f);
+		spValue = Util.Ftoi((float)(int)MaxSp * 0.03f);
 		if (Singleton<GlobalDataManager>.I.m_Player.info.additionalSPR != null && EquipWeapon != null)
 		{
-			int type2 = (int)EquipWeapon.type;
-			if (type2 < Singleton<GlobalDataManager>.I.m_Player.info.additionalSPR.Count)
+			int type = (int)EquipWeapon.type;
+			if (type < Singleton<GlobalDataManager>.I.m_Player.info.additionalSPR.Count)
 			{
-				num += (int)Singleton<GlobalDataManager>.I.m_Player.info.additionalSPR[type2];
+				spValue += (int)Singleton<GlobalDataManager>.I.m_Player.info.additionalSPR[type];
 			}
 			if (Singleton<GlobalDataManager>.I.m_Player.info.additionalSPRAttack != null)
 			{
 				// The index into additionalSPRAttack is the weapon type minus one, while sprCap
 				// and additionalSPR are indexed by the type itself.
-				type2--;
-				if (type2 < Singleton<GlobalDataManager>.I.m_Player.info.additionalSPRAttack.Count)
+				type--;
+				if (type < Singleton<GlobalDataManager>.I.m_Player.info.additionalSPRAttack.Count)
 				{
 					int normalAttackSkillIndex = GetNormalAttackSkillIndex(skillId);
 					// Skill ids whose normal attack index is negative or out of range get no
 					// per-attack bonus.
-					if (0 <= normalAttackSkillIndex && normalAttackSkillIndex < Singleton<GlobalDataManager>.I.m_Player.info.additionalSPRAttack[type2].spr.Count)
+					if (0 <= normalAttackSkillIndex && normalAttackSkillIndex < Singleton<GlobalDataManager>.I.m_Player.info.additionalSPRAttack[type].spr.Count)
 					{
-						num += (int)Singleton<GlobalDataManager>.I.m_Player.info.additionalSPRAttack[type2].spr[normalAttackSkillIndex];
+						spValue += (int)Singleton<GlobalDataManager>.I.m_Player.info.additionalSPRAttack[type].spr[normalAttackSkillIndex];
 					}
 				}
 			}
 		}
-		num += sprUp;
+		spValue += sprUp;
 		// The result is clamped between 1 and the weapon's cap plus sprMaxUp. With no cap data the
 		// upper bound is int.MaxValue.
-		num = Mathf.Clamp(num, num2, num3);
+		spValue = Mathf.Clamp(spValue, minSp, maxSp);
 		// Counter SPR bonuses, just dodge bonuses and shield level bonuses are added after the
 		// clamp, so they can push the gain past the per-weapon cap.
 		if (counterSPRUpValue.ContainsKey(skillId))
 		{
-			num += (int)counterSPRUpValue[skillId];
+			spValue += (int)counterSPRUpValue[skillId];
 		}
 		if (IsJustDodgeAttack(skillId))
 		{
 			CharacterStatusCounterAttackBuff characterStatusCounterAttackBuff = GetStatus(Refer.Status.CounterAttackBuff) as CharacterStatusCounterAttackBuff;
 			if (characterStatusCounterAttackBuff != null)
 			{
-				num += characterStatusCounterAttackBuff.GetSprUpValue();
+				spValue += characterStatusCounterAttackBuff.GetSprUpValue();
 			}
 		}
 		CharacterStatusShieldLevelBuff characterStatusShieldLevelBuff = GetStatus(Refer.Status.ShieldLevelBuff) as CharacterStatusShieldLevelBuff;
 		if (characterStatusShieldLevelBuff != null)
 		{
-			num += characterStatusShieldLevelBuff.GetSprByShieldLevelBuff();
+			spValue += characterStatusShieldLevelBuff.GetSprByShieldLevelBuff();
 		}
-		return num;
+		return spValue;
 	}
 
 	private void EvaluateCounter(int damageValue, DamageData damage)
@@ -814,9 +812,9 @@ public partial class Player : Character
 			}
 			if (CounterSpRecoverValue > 0f && !damage.IsForcedCutSpAdd)
 			{
-				bool flag = CanUseSkill();
+				bool couldUseSkill = CanUseSkill();
 				AddSp(Util.Ftoi(CounterSpRecoverValue));
-				if (!flag && CanUseSkill())
+				if (!couldUseSkill && CanUseSkill())
 				{
 					PlayCanUseSkillEffect();
 				}
@@ -837,12 +835,12 @@ public partial class Player : Character
 	{
 		// Each of the three voices is chosen with about a one in three chance, at cut points 33
 		// and 66.
-		int num = UnityEngine.Random.Range(0, 100);
-		if (num < 33)
+		int roll = UnityEngine.Random.Range(0, 100);
+		if (roll < 33)
 		{
 			PlayVoice(SoundManager.VoiceType.Damage1);
 		}
-		else if (num < 66)
+		else if (roll < 66)
 		{
 			PlayVoice(SoundManager.VoiceType.Damage2);
 		}
@@ -860,10 +858,10 @@ public partial class Player : Character
 		if (hpRegenerationRateTimer > 5f)
 		{
 			hpRegenerationRateTimer = 0f;
-			int num = hpRegenerationValue + Util.Ftoi((float)MaxHp * (hpRegenerationRate + FollowerSkillHpRegenerationRate));
-			if (num > 0)
+			int healValue = hpRegenerationValue + Util.Ftoi((float)MaxHp * (hpRegenerationRate + FollowerSkillHpRegenerationRate));
+			if (healValue > 0)
 			{
-				HealData healData = new HealData(num);
+				HealData healData = new HealData(healValue);
 				Heal(healData);
 			}
 		}
