@@ -257,8 +257,8 @@ public partial class Player : Character
         {
             // Outside coop and PvP, the bonus needs this unit's card to be in the current hand and
             // the hand to hold a single unit.
-            bool flg = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count(x => x.UcId == unit.Card.UcId) == 0;
-            if( !flg)
+            bool notInHand = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count(x => x.UcId == unit.Card.UcId) == 0;
+            if( !notInHand)
             {
                 isLoneWolfUp = ( Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits.Count == 1 );
             }
@@ -363,7 +363,7 @@ public partial class Player : Character
 
         SetupShadow( 0.2f );
 
-        this.ShieldRecoverRate = (float)Singleton<GlobalDataManager>.I.m_Player.info.shieldRecoverRate;
+        this.ShieldRecoverRate = Singleton<GlobalDataManager>.I.m_Player.info.shieldRecoverRate;
 
         if ( Singleton<CoopManager>.I.IsCoop == true && this.controller == null )
         {
