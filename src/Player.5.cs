@@ -124,13 +124,13 @@ public partial class Player : Character
 
 	protected override bool IsDuringSuperArmorAction()
 	{
-		bool flag = base.IsDuringSuperArmorAction();
+		bool isSuperArmor = base.IsDuringSuperArmorAction();
 		// An active shield counts as super armor.
-		if (!flag && this.IsShieldActive())
+		if (!isSuperArmor && this.IsShieldActive())
 		{
-			flag = true;
+			isSuperArmor = true;
 		}
-		return flag;
+		return isSuperArmor;
 	}
 	
 	public override int Damage(DamageData damage)
@@ -332,7 +332,7 @@ public partial class Player : Character
 		int specialAttackSkillId = GetSpecialAttackSkillId(0);
 		int attackId = ActionSkillTable.Datas[specialAttackSkillId].attackIds[0];
 		
-		CharacterStatusShieldLevelBuff shieldLevelBuff = SetupShieldLevelBuff(AttackTable.Datas[attackId].hitDatas[1]) as CharacterStatusShieldLevelBuff;
+		CharacterStatusShieldLevelBuff shieldLevelBuff = SetupShieldLevelBuff(AttackTable.Datas[attackId].hitDatas[1]);
 		
 		SetStatusList(shieldLevelBuff);
 		
