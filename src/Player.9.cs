@@ -218,8 +218,8 @@ public partial class Player : Character
         bool updated = OnKillBuff.StackBuff();
         if (updated)
         {
-            int num = 0x5d9;
-            EffectController controller = Singleton<EffectManager>.I.Create(num, this.myTransform);
+            int effectId = 0x5d9;
+            EffectController controller = Singleton<EffectManager>.I.Create(effectId, this.myTransform);
             if (controller != null)
             {
                 // The effect is parented at zero offset so it follows the player.
@@ -235,15 +235,15 @@ public partial class Player : Character
     {
         // Rate and flat value can be negative, and a negative total damages the player instead.
         // With MaxHp 1000, rate 0.05 and value 10, the heal is 60. A total of 0 does nothing.
-        int num = Util.Ftoi((((float) MaxHp) * hpKillGainRate) + hpKillGainValue);
-        if (num > 0)
+        int hpGain = Util.Ftoi((((float) MaxHp) * hpKillGainRate) + hpKillGainValue);
+        if (hpGain > 0)
         {
-            HealData healData = new HealData(num, true, Refer.AttackTarget.Myself);
+            HealData healData = new HealData(hpGain, true, Refer.AttackTarget.Myself);
             Heal(healData);
         }
-        else if (num <= -1)
+        else if (hpGain <= -1)
         {
-            int damage = Mathf.Abs(num);
+            int damage = Mathf.Abs(hpGain);
             AttackCollision.Attack info = new AttackCollision.Attack();
             info.AttackValue = damage;
             DamageData damageData = new DamageData();
@@ -259,16 +259,16 @@ public partial class Player : Character
     {
         // Same rule as HP: a positive total restores SP, a negative one drains it, and zero does
         // nothing.
-        int num = Util.Ftoi((((int) MaxSp) * spKillGainRate) + spKillGainValue);
-        if (num > 0)
+        int spGain = Util.Ftoi((((int) MaxSp) * spKillGainRate) + spKillGainValue);
+        if (spGain > 0)
         {
             Refer.AttackTarget target = Refer.AttackTarget.Myself;
-            SpHealData healData = new SpHealData(num, true, target, this);
+            SpHealData healData = new SpHealData(spGain, true, target, this);
             this.SpHeal(healData, false, true, false);
         }
-        else if (num <= -1)
+        else if (spGain <= -1)
         {
-            SpDamageData damageData = new SpDamageData(Mathf.Abs(num), true, Refer.AttackTarget.Myself, default(Vector3));
+            SpDamageData damageData = new SpDamageData(Mathf.Abs(spGain), true, Refer.AttackTarget.Myself, default(Vector3));
             this.SpDamage(damageData);
         }
     }
