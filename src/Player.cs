@@ -495,22 +495,22 @@ public partial class Player : Character
     /// </summary>
     bool IsDebuffInvalid(Refer.RetinueSkillCategory categoty)
     {
-        bool b = false;
+        bool isInvalid = false;
         if( hpConditionBuff != null ){
-            b = b || hpConditionBuff.IsDebuffInvalid( categoty , Hp );
+            isInvalid = isInvalid || hpConditionBuff.IsDebuffInvalid( categoty , Hp );
         }
         if( spConditionBuff != null ){
-            b = b || spConditionBuff.IsDebuffInvalid( categoty , (int)Sp );
+            isInvalid = isInvalid || spConditionBuff.IsDebuffInvalid( categoty , (int)Sp );
         }
         if( comboConditionBuff != null ){
             UserController uc = gameObject.GetComponent<UserController>();
             int comboCount = uc!=null?uc.NormalAttackIndex:1;
-            b = b || comboConditionBuff.IsDebuffInvalid( categoty , comboCount );
+            isInvalid = isInvalid || comboConditionBuff.IsDebuffInvalid( categoty , comboCount );
         }
         if( chanceConditionBuff != null ){
-            b = b || chanceConditionBuff.IsDebuffInvalid( categoty , randomValue );
+            isInvalid = isInvalid || chanceConditionBuff.IsDebuffInvalid( categoty , randomValue );
         }
-        return b;
+        return isInvalid;
     }
 
     private float killHealUpRate = 0f;
