@@ -88,27 +88,27 @@ public class PresentModel : BaseModel
 					break;
 				case PresentModel.Param.TypeIndex.Weapon:
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (array.Length > 2 && int.TryParse(array[2], out result))
+					int parsed;
+					if (fields.Length > 2 && int.TryParse(fields[2], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 					break;
 				}
 				case PresentModel.Param.TypeIndex.Building:
 				{
-					string[] array2 = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result2;
-					if (array2.Length > 1 && int.TryParse(array2[1], out result2))
+					int parsed;
+					if (fields.Length > 1 && int.TryParse(fields[1], out parsed))
 					{
-						return result2;
+						return parsed;
 					}
 					break;
 				}
@@ -117,23 +117,23 @@ public class PresentModel : BaseModel
 				case PresentModel.Param.TypeIndex.Item:
 				case PresentModel.Param.TypeIndex.Package:
 				{
-					string[] array3 = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result3;
-					if (array3.Length > 1 && int.TryParse(array3[1], out result3))
+					int parsed;
+					if (fields.Length > 1 && int.TryParse(fields[1], out parsed))
 					{
-						return result3;
+						return parsed;
 					}
 					break;
 				}
 				default:
 				{
-					int result4;
-					if (int.TryParse(this.val, out result4))
+					int parsed;
+					if (int.TryParse(this.val, out parsed))
 					{
-						return result4;
+						return parsed;
 					}
 					break;
 				}
@@ -154,27 +154,27 @@ public class PresentModel : BaseModel
 				{
 				case PresentModel.Param.TypeIndex.Card:
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (array.Length > 1 && int.TryParse(array[1], out result))
+					int parsed;
+					if (fields.Length > 1 && int.TryParse(fields[1], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 					break;
 				}
 				case PresentModel.Param.TypeIndex.Weapon:
 				{
-					string[] array2 = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result2;
-					if (array2.Length > 3 && int.TryParse(array2[3], out result2))
+					int parsed;
+					if (fields.Length > 3 && int.TryParse(fields[3], out parsed))
 					{
-						return result2;
+						return parsed;
 					}
 					break;
 				}
@@ -191,14 +191,14 @@ public class PresentModel : BaseModel
 			{
 				if (this.PresentType == PresentModel.Param.TypeIndex.Card)
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (int.TryParse(array[0], out result))
+					int parsed;
+					if (int.TryParse(fields[0], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 				}
 				return -1;
@@ -214,14 +214,14 @@ public class PresentModel : BaseModel
 			{
 				if (this.PresentType == PresentModel.Param.TypeIndex.Weapon)
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (int.TryParse(array[0], out result))
+					int parsed;
+					if (int.TryParse(fields[0], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 				}
 				return -1;
@@ -234,14 +234,14 @@ public class PresentModel : BaseModel
 			{
 				if (this.PresentType == PresentModel.Param.TypeIndex.Item)
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (int.TryParse(array[0], out result))
+					int parsed;
+					if (int.TryParse(fields[0], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 				}
 				return -1;
@@ -254,14 +254,14 @@ public class PresentModel : BaseModel
 			{
 				if (this.PresentType == PresentModel.Param.TypeIndex.Accessory)
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (int.TryParse(array[0], out result))
+					int parsed;
+					if (int.TryParse(fields[0], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 				}
 				return -1;
@@ -269,7 +269,7 @@ public class PresentModel : BaseModel
 		}
 
 		/// <summary>
-		/// Building keeps its model id at index 2. The result is empty when the type differs or the
+		/// Building keeps its model id at index 2. The parsed is empty when the type differs or the
 		/// field is absent.
 		/// </summary>
 		public string buildingModelId
@@ -280,13 +280,13 @@ public class PresentModel : BaseModel
 				{
 					return string.Empty;
 				}
-				string[] array = this.val.Split(new char[]
+				string[] fields = this.val.Split(new char[]
 				{
 					','
 				});
-				if (array.Length > 2)
+				if (fields.Length > 2)
 				{
-					return array[2];
+					return fields[2];
 				}
 				return string.Empty;
 			}
@@ -298,14 +298,14 @@ public class PresentModel : BaseModel
 			{
 				if (this.PresentType == PresentModel.Param.TypeIndex.Weapon)
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (array.Length > 1 && int.TryParse(array[1], out result))
+					int parsed;
+					if (fields.Length > 1 && int.TryParse(fields[1], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 				}
 				return -1;
@@ -318,14 +318,14 @@ public class PresentModel : BaseModel
 			{
 				if (this.PresentType == PresentModel.Param.TypeIndex.Package)
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					int result;
-					if (int.TryParse(array[0], out result))
+					int parsed;
+					if (int.TryParse(fields[0], out parsed))
 					{
-						return result;
+						return parsed;
 					}
 				}
 				return -1;
@@ -342,13 +342,13 @@ public class PresentModel : BaseModel
 			{
 				if (this.PresentType == PresentModel.Param.TypeIndex.Package)
 				{
-					string[] array = this.val.Split(new char[]
+					string[] fields = this.val.Split(new char[]
 					{
 						','
 					});
-					if (array.Length > 2)
+					if (fields.Length > 2)
 					{
-						return "TexturesDL/Activity/Package/" + array[2] + ".png";
+						return "TexturesDL/Activity/Package/" + fields[2] + ".png";
 					}
 				}
 				return string.Empty;
