@@ -1420,12 +1420,12 @@ public class SoundManager : Singleton<SoundManager>
 		// Only the first 23 voice types (Skill through Join) are loaded as a set. SelfIntro and
 		// the types after it are not included.
 		int length = 23;
-		string[] hoge = new string[length];
+		string[] paths = new string[length];
 		for (int i = 0; i < length; i++)
 		{
-			hoge[i] = GetAssetVoicePath(cardId, (VoiceType)i);
+			paths[i] = GetAssetVoicePath(cardId, (VoiceType)i);
 		}
-		return hoge;
+		return paths;
 	}
 
 	//=== アセットの非同期読み込み ===============================
