@@ -1015,8 +1015,7 @@ public class StageObject : MonoBehaviour {
 		spHealFont.transform.localScale = Vector3.one;
 		// Adds to the value already on the reused font, so quick SP heals show one running total.
 		// This relies on the font resetting value itself once it finishes.
-		int num = spHealFont.value + heal_value;
-		spHealFont.Setup(num, position);
+		spHealFont.Setup(spHealFont.value + heal_value, position);
 	}
 
 	/// <summary>
@@ -1461,7 +1460,7 @@ public class StageObject : MonoBehaviour {
 				// アイテムドロップ
 				itemObj = (GameObject)Instantiate(Singleton<ResourceManager>.I.Load(ItemModel.GetModelPath((int)(item.id))), GetCenterPosition(), Quaternion.identity);
 			}
-			dropItem = (DropItem)itemObj.AddComponent<DropItem>();
+			dropItem = itemObj.AddComponent<DropItem>();
 			dropItem.Init();
 			dropItem.model = itemObj;
 		}
