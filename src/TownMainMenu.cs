@@ -322,21 +322,21 @@ public class TownMainMenu : MonoBehaviour
 					if(param == null)
 						continue;
 
-					// 倉庫内の建物
-					int hasInStorage = Singleton<TownManager>.I.GetBuildingCountOutsideStorage( param.bId );
 					// 現在設置数
-					int hasCity = Singleton<TownManager>.I.GetBuildingCount( param.bId ) - hasInStorage;
-					if(hasCity < 0) hasCity = 0;
+					int outsideStorageCount = Singleton<TownManager>.I.GetBuildingCountOutsideStorage( param.bId );
+					// 倉庫内の建物
+					int storageCount = Singleton<TownManager>.I.GetBuildingCount( param.bId ) - outsideStorageCount;
+					if(storageCount < 0) storageCount = 0;
 
-					// Both counts have the storage figure taken off and are clamped at zero.
-					// Example: total 5, storage 2, saved 4 gives placed 3 and saved 2, so the
+					// Both counts have the placed figure taken off and are clamped at zero.
+					// Example: total 5, placed 2, saved 4 gives storage 3 and saved 2, so the
 					// badge adds 1.
-					int saveNum = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetTownBuildingHaveNum( param.bId ) - hasInStorage;	// 旧仕様があるので念の為0以上で
+					int saveNum = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetTownBuildingHaveNum( param.bId ) - outsideStorageCount;	// 旧仕様があるので念の為0以上で
 					if(saveNum < 0) saveNum = 0;
 
-					if(hasCity > saveNum)
+					if(storageCount > saveNum)
 					{
-						batchNum += (hasCity - saveNum);
+						batchNum += (storageCount - saveNum);
 					}
 				}
 			}
