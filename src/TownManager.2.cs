@@ -443,7 +443,7 @@ public partial class TownManager : Singleton<TownManager>
         // scale.
         virtualStickObj.transform.localPosition = Vector3.zero;
         virtualStickObj.transform.localRotation = Quaternion.identity;
-        ctrl.virtualStick = virtualStickObj.GetComponent<VirtualStick>() as VirtualStick;
+        ctrl.virtualStick = virtualStickObj.GetComponent<VirtualStick>();
         ctrl.virtualStick.SetVirtualStickDisp(false);
 
         ctrl.mainCamera = mainCamera.camera;
