@@ -198,7 +198,7 @@ public partial class TownManager : Singleton<TownManager> {
 		// The second-evolution flag picks both the cost list and the gift menu type, so the two
 		// always match.
 		List<TownModel.EvoluCosts> awakeCost = !walkInfo.evolveFlag2 ? walkInfo.costs : walkInfo.costs2;
-		UI_GiftMenu.GiftType type = (UI_GiftMenu.GiftType)((!walkInfo.evolveFlag2) ? 
+		UI_GiftMenu.GiftType type = ((!walkInfo.evolveFlag2) ? 
 					UI_GiftMenu.GiftType.Evolu : UI_GiftMenu.GiftType.SecondEvolu);
 		TownManager.I.GiftMenu.Open(
 			chara.Card.name,
