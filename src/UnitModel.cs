@@ -504,20 +504,20 @@ public class UnitModel : BaseModel
 			float accessoryPower = this.Accessory.asPower1 + this.Accessory.asPower2 + this.Accessory.asPower3 + this.Accessory.asPower4;
 				
 			float backupFfollowersPower = 0f;
-			foreach( var str in this.FollowersInfo.fUnits )
+			foreach( var follower in this.FollowersInfo.fUnits )
 			{
-				if( str == null ){ }
+				if( follower == null ){ }
 				// 該当するかを確認
 				else 
 				{
 					// 武器が該当するかを確認
-					if( !str.FollowersInfo.myMainSkill.IsValidWeaponType( this.Card.WeaponType )){ continue; }
-					float iniPower = str.FollowersInfo.myMainSkill.mSkillInfo.inipower;
-					float finPower = str.FollowersInfo.myMainSkill.mSkillInfo.finpower;
+					if( !follower.FollowersInfo.myMainSkill.IsValidWeaponType( this.Card.WeaponType )){ continue; }
+					float iniPower = follower.FollowersInfo.myMainSkill.mSkillInfo.inipower;
+					float finPower = follower.FollowersInfo.myMainSkill.mSkillInfo.finpower;
 					// Level is GetLv() + 1. Up to level 10 power rises linearly from iniPower, and
 					// above 10 it is exactly finPower. For example, ini 100 and fin 200 give 100
 					// at level 1, 190 at level 10 and 200 from level 11.
-					int nowLv = str.FollowersInfo.myMainSkill.GetLv()+1;
+					int nowLv = follower.FollowersInfo.myMainSkill.GetLv()+1;
 					if( nowLv > 10 )
 					{
 						backupFfollowersPower += finPower;
@@ -589,17 +589,17 @@ public class UnitModel : BaseModel
 		float accessoryPower = this.Accessory.asPower1 + this.Accessory.asPower2 + this.Accessory.asPower3 + this.Accessory.asPower4;
 		
 		float backupFfollowersPower = 0f;
-		foreach( var str in this.FollowersInfo.fUnits )
+		foreach( var follower in this.FollowersInfo.fUnits )
 		{
-			if( str == null ){ }
+			if( follower == null ){ }
 			// 該当するかを確認
 			else 
 			{
 				// 武器が該当するかを確認
-				if( !str.FollowersInfo.myMainSkill.IsValidWeaponType( this.Card.WeaponType )){ continue; }
-				float iniPower = str.FollowersInfo.myMainSkill.mSkillInfo.inipower;
-				float finPower = str.FollowersInfo.myMainSkill.mSkillInfo.finpower;
-				int nowLv = str.FollowersInfo.myMainSkill.GetLv()+1;
+				if( !follower.FollowersInfo.myMainSkill.IsValidWeaponType( this.Card.WeaponType )){ continue; }
+				float iniPower = follower.FollowersInfo.myMainSkill.mSkillInfo.inipower;
+				float finPower = follower.FollowersInfo.myMainSkill.mSkillInfo.finpower;
+				int nowLv = follower.FollowersInfo.myMainSkill.GetLv()+1;
 				if( nowLv > 10 )
 				{
 					backupFfollowersPower += finPower;
@@ -659,17 +659,17 @@ public class UnitModel : BaseModel
 		get
 		{
 			float retinuePower = 0f;
-			foreach( var str in this.FollowersInfo.fUnits )
+			foreach( var follower in this.FollowersInfo.fUnits )
 			{
-				if( str == null ) { }
+				if( follower == null ) { }
 				// 該当するかを確認
 				else
 				{
 					// 武器が該当するかを確認
-					if( !str.FollowersInfo.myMainSkill.IsValidWeaponType( this.Card.WeaponType ) ){ continue; }
-					float iniPower = str.FollowersInfo.myMainSkill.mSkillInfo.inipower;
-					float finPower = str.FollowersInfo.myMainSkill.mSkillInfo.finpower;
-					int nowLv = str.FollowersInfo.myMainSkill.GetLv() + 1;
+					if( !follower.FollowersInfo.myMainSkill.IsValidWeaponType( this.Card.WeaponType ) ){ continue; }
+					float iniPower = follower.FollowersInfo.myMainSkill.mSkillInfo.inipower;
+					float finPower = follower.FollowersInfo.myMainSkill.mSkillInfo.finpower;
+					int nowLv = follower.FollowersInfo.myMainSkill.GetLv() + 1;
 					if( nowLv > 10 )
 					{
 						retinuePower += finPower;
@@ -1052,14 +1052,14 @@ public class UnitModel : BaseModel
 	public int ExceedHP( int exceed )
 	{
 		
-		int hoge = Util.DtoI(((int)Card.hp + (int)Card.addHp + exceed) * (1.0 + TownAddHPRate));
-		return UnityEngine.Mathf.Max(1, hoge + Util.DtoI((double)hoge * (double) SkillAddHPRate + SkillAddHPValue) );
+		int hp = Util.DtoI(((int)Card.hp + (int)Card.addHp + exceed) * (1.0 + TownAddHPRate));
+		return UnityEngine.Mathf.Max(1, hp + Util.DtoI((double)hp * (double) SkillAddHPRate + SkillAddHPValue) );
 	} 
 
 	public int ExceedSP( int exceed )
 	{
-		int hoge = Util.DtoI(((int)Card.sp + (int)Card.addSp + exceed) * (1.0 + TownAddSPRate));
-		return UnityEngine.Mathf.Max(1, hoge + Util.DtoI((double)hoge * (double)SkillAddSPRate + SkillAddSPValue) );
+		int sp = Util.DtoI(((int)Card.sp + (int)Card.addSp + exceed) * (1.0 + TownAddSPRate));
+		return UnityEngine.Mathf.Max(1, sp + Util.DtoI((double)sp * (double)SkillAddSPRate + SkillAddSPValue) );
 	}
 	
 	public int ExceedAtk( int exceed )
