@@ -195,7 +195,7 @@ public partial class Character : StageObject
 		
 		// The caller's rate is added to this character's own heal rate, for example 0.2 own plus
 		// 0.1 passed gives 0.3.
-		float resolvedUpRate = (attacker as Character).GetHealUpRate() + upRate;
+		float resolvedUpRate = attacker.GetHealUpRate() + upRate;
 		int resolvedUpValue = attacker.GetHealUpValue();
 		
 		return new HealData(this.AttackValue, hit, 0, isDrawFont, resolvedUpRate, resolvedUpValue);
@@ -258,7 +258,7 @@ public partial class Character : StageObject
 					return;
 				}
 
-				Object prefab = Resources.Load("Character/Prefabs/JustDodgeCollider") as Object;
+				Object prefab = Resources.Load("Character/Prefabs/JustDodgeCollider");
 				GameObject obj = Instantiate(prefab) as GameObject;
 				m_JustDodgeCollider = obj.GetComponent<JustDodgeCollider>();
 				m_JustDodgeCollider.onTriggerEnter = OnEnterJustDodge;
@@ -526,16 +526,16 @@ public partial class Character : StageObject
 		var targetPosition = obj.GetWeakPointTransform(null).position;
 		var myPosition = this.transform.position + offset;
 
-		var temp = (targetPosition - myPosition);
-		temp.y = 0;
+		var toTarget = (targetPosition - myPosition);
+		toTarget.y = 0;
 
 		// The weak point radius is added, so the test is whether the two circles overlap on the XZ
 		// plane; height is ignored.
 		float radiusSum = radius + obj.GetWeakPointRadius();
 
-		if (temp.sqrMagnitude < radiusSum * radiusSum)
+		if (toTarget.sqrMagnitude < radiusSum * radiusSum)
 		{
-			float dot = Vector3.Dot(this.myTransform.forward, temp.normalized);
+			float dot = Vector3.Dot(this.myTransform.forward, toTarget.normalized);
 			// The cone is centred on forward: degree 90 allows 45 degrees each side. With 360 the
 			// cosine is -1, so every direction passes except exactly behind.
 			return dot > Mathf.Cos(Mathf.Deg2Rad * degree * 0.5f);
@@ -607,7 +607,7 @@ public partial class Character : StageObject
 				{
 					return;
 				}
-				Object prefab = Resources.Load("Character/Prefabs/JustTimingCollider") as Object;
+				Object prefab = Resources.Load("Character/Prefabs/JustTimingCollider");
 				GameObject obj = Instantiate(prefab) as GameObject;
 				m_TimingCollider = obj.GetComponent<JustTimingCollider>();
 				m_TimingCollider.owner = this;
