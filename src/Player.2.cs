@@ -215,9 +215,9 @@ public partial class Player : Character {
 
 			// Max HP is clamped to at least 1, so negative rates or zero card stats cannot give a
 			// character that starts at 0 HP.
-			int temp = Mathf.Max(1, totalMaxHpValue);
-			this.MaxHp = temp;
-			Hp = temp;
+			int maxHp = Mathf.Max(1, totalMaxHpValue);
+			this.MaxHp = maxHp;
+			Hp = maxHp;
 		}
 		else if (PvpManager.IsValid())
 		{
@@ -229,18 +229,18 @@ public partial class Player : Character {
 				int maxHpValue = Util.DtoI(((int)unit.Card.hp + (int)unit.Card.addHp) * (1.0 + unit.TownAddHPRate * (1.0 + Singleton<PvpManager>.I.m_cSelfLeaderSkill.BuildingEffectUpRate)));
 				int totalMaxHpValue = maxHpValue + Util.DtoI(maxHpValue * (double)this.hpUpRate + (double)this.hpUpValue);
 
-				int temp = Mathf.Max(1, totalMaxHpValue);
-				this.MaxHp = temp;
-				Hp = temp;
+				int maxHp = Mathf.Max(1, totalMaxHpValue);
+				this.MaxHp = maxHp;
+				Hp = maxHp;
 			}
 			else if (TeamID == 1)
 			{
 				int maxHpValue = Util.DtoI(((int)unit.Card.hp + (int)unit.Card.addHp) * (1.0 + unit.TownAddHPRate * (1.0 + Singleton<PvpManager>.I.m_cTargetLeaderSkill.BuildingEffectUpRate)));
 				int totalMaxHpValue = maxHpValue + Util.DtoI(maxHpValue * (double)this.hpUpRate + (double)this.hpUpValue);
 
-				int temp = Mathf.Max(1, totalMaxHpValue);
-				this.MaxHp = temp;
-				Hp = temp;
+				int maxHp = Mathf.Max(1, totalMaxHpValue);
+				this.MaxHp = maxHp;
+				Hp = maxHp;
 			}
 
 			float HPRate = 1.0f;
@@ -252,18 +252,18 @@ public partial class Player : Character {
 
 			// The PvP weapon-type HP rate is applied after the clamp, and the result is truncated
 			// by the int cast, so a small rate can bring HP down to 0.
-			int temp2 = (int)(this.MaxHp * HPRate);
-			this.MaxHp = temp2;
-			Hp = temp2;
+			int ratedMaxHp = (int)(this.MaxHp * HPRate);
+			this.MaxHp = ratedMaxHp;
+			Hp = ratedMaxHp;
 		}
 		else
 		{
 			int maxHpValue = Util.DtoI(((int)unit.Card.hp + (int)unit.Card.addHp) * (1.0 + unit.TownAddHPRate));
 			int totalMaxHpValue = maxHpValue + Util.DtoI(((double)maxHpValue * hpUpRate) + hpUpValue);
 
-			int temp = Mathf.Max(1, totalMaxHpValue);
-			this.MaxHp = temp;
-			Hp = temp;
+			int maxHp = Mathf.Max(1, totalMaxHpValue);
+			this.MaxHp = maxHp;
+			Hp = maxHp;
 		}
 
 		// HP thresholds are derived from the HP that was just set, so they must be computed after
