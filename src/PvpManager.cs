@@ -1001,9 +1001,9 @@ public class PvpManager : Singleton<PvpManager>
 			indexes[index] = index;
 		}
 		List<string> paths = new List<string>();
-		foreach (KeyValuePair<int, int> index2 in indexes)
+		foreach (KeyValuePair<int, int> entry in indexes)
 		{
-			string p = AssetModel.MapChip.GetCommonAssetName(index2.Value);
+			string p = AssetModel.MapChip.GetCommonAssetName(entry.Value);
 			if (!paths.Contains(p))
 			{
 				paths.Add(p);
