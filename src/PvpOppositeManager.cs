@@ -38,11 +38,11 @@ public class PvpOppositeManager
             int back = int.Parse(elements[2]);
             // Stored in ten-thousandths: 2500 gives 1.25 on the front side, and 1.0 minus 0.25
             // gives 0.75 on the reverse side.
-            float value1 = float.Parse(elements[3]) / 10000f + 1.0f;
-            float value2 = 1.0f - float.Parse(elements[4]) / 10000f;
-            VecAttack[front, back] = value1;
+            float frontRate = float.Parse(elements[3]) / 10000f + 1.0f;
+            float reverseRate = 1.0f - float.Parse(elements[4]) / 10000f;
+            VecAttack[front, back] = frontRate;
             // Writes both directions, so a later row for the swapped pair overwrites this one.
-            VecAttack[back, front] = value2;
+            VecAttack[back, front] = reverseRate;
         }
     }
 
