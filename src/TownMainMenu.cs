@@ -113,10 +113,10 @@ public class TownMainMenu : MonoBehaviour
 						{
 							// The category panel must be found under the parent; if it is missing
 							// the request is dropped, and the flags have already been cleared.
-							Transform test = this.transform.parent.Find("ShopMenu/UI_BuildingCategory");
-							if(test != null)
+							Transform categoryPanel = this.transform.parent.Find("ShopMenu/UI_BuildingCategory");
+							if(categoryPanel != null)
 							{
-								UI_ShopCategory sc = test.GetComponent<UI_ShopCategory>();
+								UI_ShopCategory sc = categoryPanel.GetComponent<UI_ShopCategory>();
 								if(sc != null)
 								{
 									bool setOk = false;
