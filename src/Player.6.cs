@@ -1098,13 +1098,13 @@ public partial class Player : Character
 		
 		int index = 0;
 		int bulletId = (int)args[index++];
-		string ids1 = (string)args[index++];
+		string burstIds = (string)args[index++];
 		bool isBurst = (bool)args[index++];
 		int chargeMode = (int)args[index++];
 		// At or above the given charge mode, the next argument replaces the burst id list.
 		if(chargeMode <= state.ActionChargeMode)
-			ids1 = (string)args[index++];
-		ChangeBulletBurstIds(new object[] { bulletId, ids1, isBurst });
+			burstIds = (string)args[index++];
+		ChangeBulletBurstIds(new object[] { bulletId, burstIds, isBurst });
 	}
 	
 	/// <summary>
