@@ -793,10 +793,10 @@ public class PvpManager : Singleton<PvpManager>
 		}
 		foreach (Door.SaveData door in data.Doors)
 		{
-			int id2 = int.Parse(door.name.Substring(4, 8));
-			if (loadObjs.IndexOf(id2) == -1)
+			int id = int.Parse(door.name.Substring(4, 8));
+			if (loadObjs.IndexOf(id) == -1)
 			{
-				loadObjs.Add(id2);
+				loadObjs.Add(id);
 			}
 		}
 		int count = 0;
