@@ -95,7 +95,7 @@ public partial class UI_Area : UIController
         // The PvP finger shows only when the location's first quest has id 31, is unread, and the
         // last difficulty saved is 0.
         if (questDataList.Count > 0 && questDataList[0].questId == 31
-            && questDataList[0].beforeRead == 0 && (int)Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty == 0)
+            && questDataList[0].beforeRead == 0 && Singleton<GlobalDataManager>.I.m_CommonSaveData.LastQuestDifficulty == AreaModel.Param.Difficulty.Normal)
         {
             // フィンガー処理
             CreatePvpTutoFinger(m_LocationInfo.m_QuestListItems[0].gameObject);
