@@ -26,7 +26,7 @@ public partial class UI_Area : UIController
 		// BGM処理.
 		var bgmIndex = request.bgmIndex;
 		// Index 0 stops the BGM instead of playing a track.
-		if (0 == (int)bgmIndex)
+		if (SoundManager.BGM.None == bgmIndex)
 		{
 			// BGM停止.
 			Singleton<SoundManager>.I.StopBGM();
