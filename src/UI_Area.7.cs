@@ -646,7 +646,7 @@ public partial class UI_Area : UIController
 				};
 				iTween.ValueTo(CommonBG.gameObject,
 					iTween.Hash("from", CommonBGHeight,
-						"to", (int)0,
+						"to", 0,
 						"time", m_EaseTimeBGOut,
 						"onupdate", commonBG,
 						"oncomplete", onFinishCommon,
