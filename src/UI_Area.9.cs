@@ -554,7 +554,7 @@ public partial class UI_Area : UIController
 			{
 				//    募集ボタンチェック
 				UIButton it = this.inviteButton;
-				((Component)this.inviteButton).collider.enabled = true;
+				this.inviteButton.collider.enabled = true;
 				it.isEnabled = true;
 
 				if(
@@ -562,16 +562,16 @@ public partial class UI_Area : UIController
 					&& Singleton<CoopManager>.I.RoomInfo.userLobby != null
 					)
 				{
-					((Component)this.inviteButton).gameObject.SetActive(Singleton<CoopManager>.I.RoomInfo.userLobby.isExistInviteLink());
+					this.inviteButton.gameObject.SetActive(Singleton<CoopManager>.I.RoomInfo.userLobby.isExistInviteLink());
 				}
 			}
 
 			if (Singleton<CoopManager>.I.IsRoomOwner())
 			{
-				((Component)this.leaveSprite).gameObject.SetActive(true);
-				((Component)this.quitSprite).gameObject.SetActive(false);
-				((Component)this.hostSprite).gameObject.SetActive(true);
-				((Component)this.guestSprite).gameObject.SetActive(false);
+				this.leaveSprite.gameObject.SetActive(true);
+				this.quitSprite.gameObject.SetActive(false);
+				this.hostSprite.gameObject.SetActive(true);
+				this.guestSprite.gameObject.SetActive(false);
 				var joinCount = 0;
 				foreach (var slot in Singleton<CoopManager>.I.SlotList)
 				{
@@ -606,15 +606,15 @@ public partial class UI_Area : UIController
 			}
 			else
 			{
-				((Component)this.hostSprite).gameObject.SetActive(false);
-				((Component)this.guestSprite).gameObject.SetActive(true);
+				this.hostSprite.gameObject.SetActive(false);
+				this.guestSprite.gameObject.SetActive(true);
 
 				CoopManager.ClientInfo clientInfo = Singleton<CoopManager>.I.GetLocalClientInfo();
 				//    状態変更ボタンチェック
 				if (clientInfo.status == CoopManager.ClientStatus.READY)
 				{
-					((Component)this.leaveSprite).gameObject.SetActive(false);
-					((Component)this.quitSprite).gameObject.SetActive(true);
+					this.leaveSprite.gameObject.SetActive(false);
+					this.quitSprite.gameObject.SetActive(true);
 					// A ready guest cannot press decide again or change party until the ready
 					// state is cancelled.
 					this.decideButton.isEnabled = false;
@@ -634,8 +634,8 @@ public partial class UI_Area : UIController
 				}
 				else
 				{
-					((Component)this.leaveSprite).gameObject.SetActive(true);
-					((Component)this.quitSprite).gameObject.SetActive(false);
+					this.leaveSprite.gameObject.SetActive(true);
+					this.quitSprite.gameObject.SetActive(false);
 					this.decideButton.isEnabled = true;
 					this.decideButton.collider.enabled = true;
 					this.buttonSweep.SetActive(true);
