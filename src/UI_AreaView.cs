@@ -386,7 +386,7 @@ public partial class UI_Area : UIController
 						{
 							item.Open(data.v, (ret) =>
 							{
-								LocationEventModel.Param param = (ret as LocationEventModel.Param);
+								LocationEventModel.Param param = ret;
 								// A VIP lock blocks entry only when openedVipLevel is above zero.
 								// The dialog shows the required level.
 								if(param.openedVipLevel > 0 && param.vipLocked){
