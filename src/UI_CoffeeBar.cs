@@ -1387,15 +1387,15 @@ public class UI_CoffeeBar : UIController
 				switch (s)
 				{
 				case ConfigModel.Param.SortTypeCharacter.Date: return new Func<UnitModel.Param, int>(u => (int)u.UcId);
-				case ConfigModel.Param.SortTypeCharacter.Level: return new Func<UnitModel.Param, int>(u => (int)u.Level);
-				case ConfigModel.Param.SortTypeCharacter.HP: return new Func<UnitModel.Param, int>(u => (int)u.SkilledHP);
-				case ConfigModel.Param.SortTypeCharacter.SP: return new Func<UnitModel.Param, int>(u => (int)u.SkilledSP);
-				case ConfigModel.Param.SortTypeCharacter.ATK: return new Func<UnitModel.Param, int>(u => (int)u.SkilledAtk);
-				case ConfigModel.Param.SortTypeCharacter.DEF: return new Func<UnitModel.Param, int>(u => (int)u.SkilledDef);
-				case ConfigModel.Param.SortTypeCharacter.HIT: return new Func<UnitModel.Param, int>(u => (int)u.SkilledHit);
-				case ConfigModel.Param.SortTypeCharacter.Cost: return new Func<UnitModel.Param, int>(u => (int)u.Card.cost);
-				case ConfigModel.Param.SortTypeCharacter.Total: return new Func<UnitModel.Param, int>(u => (int)u.SkilledTotalParam);
-				case ConfigModel.Param.SortTypeCharacter.Rare: return new Func<UnitModel.Param, int>(u => (int)u.Card.rar);
+				case ConfigModel.Param.SortTypeCharacter.Level: return new Func<UnitModel.Param, int>(u => u.Level);
+				case ConfigModel.Param.SortTypeCharacter.HP: return new Func<UnitModel.Param, int>(u => u.SkilledHP);
+				case ConfigModel.Param.SortTypeCharacter.SP: return new Func<UnitModel.Param, int>(u => u.SkilledSP);
+				case ConfigModel.Param.SortTypeCharacter.ATK: return new Func<UnitModel.Param, int>(u => u.SkilledAtk);
+				case ConfigModel.Param.SortTypeCharacter.DEF: return new Func<UnitModel.Param, int>(u => u.SkilledDef);
+				case ConfigModel.Param.SortTypeCharacter.HIT: return new Func<UnitModel.Param, int>(u => u.SkilledHit);
+				case ConfigModel.Param.SortTypeCharacter.Cost: return new Func<UnitModel.Param, int>(u => u.Card.cost);
+				case ConfigModel.Param.SortTypeCharacter.Total: return new Func<UnitModel.Param, int>(u => u.SkilledTotalParam);
+				case ConfigModel.Param.SortTypeCharacter.Rare: return new Func<UnitModel.Param, int>(u => u.Card.rar);
 				case ConfigModel.Param.SortTypeCharacter.Exceed: return new Func<UnitModel.Param, int>(u => (int)u.Card.exceedCnt);
 				case ConfigModel.Param.SortTypeCharacter.Love: return new Func<UnitModel.Param, int>(u => (int)u.Card.love);
 				default: return new Func<UnitModel.Param, int>(u => (int)u.UcId);
