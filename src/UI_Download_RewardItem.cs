@@ -61,9 +61,9 @@ public class UI_Download_RewardItem : MonoBehaviour {
 			// 加载图片
 					role.gameObject.SetActive(false);
 					Singleton<ResourceManager>.I.LoadAsyncRequest (strRole, this, (asset) => {
-						// The cast to UnityEngine.Object uses Unity's destroyed-object check,
+						// The null check is Unity's destroyed-object check,
 						// since the slot may be gone when the load completes.
-						if(( UnityEngine.Object ) role != null && asset != null && asset.asset != null ) 
+						if( role != null && asset != null && asset.asset != null ) 
 						{
 							role.gameObject.SetActive(true);
 							role.mainTexture = asset.asset as Texture2D;
@@ -78,7 +78,7 @@ public class UI_Download_RewardItem : MonoBehaviour {
 			// 加载图片
 			role.gameObject.SetActive(false);			
 			Singleton<ResourceManager>.I.LoadAsyncRequest (strItem, this, (asset) => {
-				if(( UnityEngine.Object ) role != null && asset != null && asset.asset != null ) 
+				if( role != null && asset != null && asset.asset != null ) 
 				{
 					role.gameObject.SetActive(true);
 					role.mainTexture = asset.asset as Texture2D;
@@ -93,7 +93,7 @@ public class UI_Download_RewardItem : MonoBehaviour {
 			// 加载图片
 			weapon.gameObject.SetActive(false);
 			Singleton<ResourceManager>.I.LoadAsyncRequest (strwerapon, this, (asset) => {
-				if(( UnityEngine.Object ) weapon != null && asset != null && asset.asset != null ) 
+				if( weapon != null && asset != null && asset.asset != null ) 
 				{
 					weapon.gameObject.SetActive(true);
 					weapon.mainTexture = asset.asset as Texture2D;
@@ -108,7 +108,7 @@ public class UI_Download_RewardItem : MonoBehaviour {
 			// 加载图片
 			role.gameObject.SetActive(false);
 			Singleton<ResourceManager>.I.LoadAsyncRequest (strBuilding, this, (asset) => {
-				if(( UnityEngine.Object ) role != null && asset != null && asset.asset != null ) 
+				if( role != null && asset != null && asset.asset != null ) 
 				{
 					role.gameObject.SetActive(true);
 					role.mainTexture = asset.asset as Texture2D;
