@@ -176,7 +176,7 @@ public class UI_GachaCharaCrystal : MonoBehaviour {
 
 			string name = Motion.GetActionNameByCommon(Refer.MotionParts.CrystalCharacterOpen,0,playerWeaponType, CardModel.Param.JobStyleScene.Gacha);
 
-			CharacterStateAction action = player.PlayActionPath(name, Character.ActingActionMode.Normal, false) as CharacterStateAction;
+			CharacterStateAction action = player.PlayActionPath(name, Character.ActingActionMode.Normal, false);
 			
 			// キャラクターのオープンボイスを再生
 			action.onCompleteAction = ()=>{if (player != null){if (IsPlayVoice){player.PlayVoice(cardAd.cId, SoundManager.VoiceType.Appear);} player.SetShadowRootVisible(false);}};
@@ -326,7 +326,7 @@ public class UI_GachaCharaCrystal : MonoBehaviour {
 				if (null != player) {
 					string name = Motion.GetActionNameByCommon(Refer.MotionParts.CrystalCharacterIdle,0,playerWeaponType, CardModel.Param.JobStyleScene.Gacha);
 
-					CharacterStateAction action = player.PlayActionPath(name, Character.ActingActionMode.Normal, false) as CharacterStateAction;
+					CharacterStateAction action = player.PlayActionPath(name, Character.ActingActionMode.Normal, false);
 
 					// The index wraps to 0 after the last card, so the featured cards loop for as
 					// long as the screen is open.
