@@ -30,11 +30,11 @@ public class UI_Guild_Manage : FeatureBase
 
 	private void Awake()
 	{
-		UITweener[] components = m_AnchorObject.gameObject.GetComponents<UITweener>();
+		UITweener[] tweens = m_AnchorObject.gameObject.GetComponents<UITweener>();
 		// Relies on component order: the first UITweener on the anchor is the open tween and the
 		// second is the close tween.
-		m_TweenOpen = components[0];
-		m_TweenClose = components[1];
+		m_TweenOpen = tweens[0];
+		m_TweenClose = tweens[1];
 		// Bound by method name, so renaming RefleshDrawCalls breaks this without a compile error.
 		m_OnCompleteOpen = new EventDelegate(this, "RefleshDrawCalls");
 		base.name = "Anchor (ManageDialog)";
@@ -51,8 +51,8 @@ public class UI_Guild_Manage : FeatureBase
 			m_ColliderBg.SetActive(showCollider);
 			m_HomePageParent = parent;
 			base.gameObject.SetActive(true);
-			m_ApplyButton.isEnabled = ((Component)m_ApplyButton).collider.enabled = true;
-			m_SettingButton.isEnabled = ((Component)m_SettingButton).collider.enabled = true;
+			m_ApplyButton.isEnabled = m_ApplyButton.collider.enabled = true;
+			m_SettingButton.isEnabled = m_SettingButton.collider.enabled = true;
 			m_TweenOpen.enabled = true;
 			m_TweenOpen.ResetToBeginning();
 			m_TweenOpen.PlayForward();
@@ -103,22 +103,22 @@ public class UI_Guild_Manage : FeatureBase
 
 	private void RefleshDrawCalls()
 	{
-		System.Collections.Generic.List<UIPanel> list = new System.Collections.Generic.List<UIPanel>();
-		UIWidget[] componentsInChildren = GetComponentsInChildren<UIWidget>();
-		foreach (UIWidget uIWidget in componentsInChildren)
+		System.Collections.Generic.List<UIPanel> panels = new System.Collections.Generic.List<UIPanel>();
+		UIWidget[] widgets = GetComponentsInChildren<UIWidget>();
+		foreach (UIWidget widget in widgets)
 		{
 			// Skips widgets not yet batched and collects each panel once so none is refreshed
 			// twice.
-			if (!(uIWidget.drawCall == null) && !list.Contains(uIWidget.drawCall.panel))
+			if (!(widget.drawCall == null) && !panels.Contains(widget.drawCall.panel))
 			{
-				list.Add(uIWidget.drawCall.panel);
+				panels.Add(widget.drawCall.panel);
 			}
 		}
-		foreach (UIPanel item in list)
+		foreach (UIPanel panel in panels)
 		{
-			item.Update();
-			item.SetDirty();
-			item.Refresh();
+			panel.Update();
+			panel.SetDirty();
+			panel.Refresh();
 		}
 	}
 
@@ -139,8 +139,8 @@ public class UI_Guild_Manage : FeatureBase
 
 	public void Close()
 	{
-		m_ApplyButton.isEnabled = ((Component)m_ApplyButton).collider.enabled = false;
-		m_SettingButton.isEnabled = ((Component)m_SettingButton).collider.enabled = false;
+		m_ApplyButton.isEnabled = m_ApplyButton.collider.enabled = false;
+		m_SettingButton.isEnabled = m_SettingButton.collider.enabled = false;
 		m_TweenClose.enabled = true;
 		m_TweenClose.ResetToBeginning();
 		m_TweenClose.PlayForward();
