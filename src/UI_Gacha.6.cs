@@ -848,7 +848,7 @@ public partial class UI_Gacha : UIController
 
 		// --------------------------------- //
 		m_ObjGachaWeaponEffect = ( Instantiate( assets.results[ pathGachaWeaponEffectMulti ].asset ) as GameObject );
-		var weaponGacha = m_ObjGachaWeaponEffect.GetComponent<WeaponGachaMultiple>() as WeaponGachaMultiple;
+		var weaponGacha = m_ObjGachaWeaponEffect.GetComponent<WeaponGachaMultiple>();
 		weaponGacha.m_MeshRendererLionList[ 0 ].enabled = true;
 		weaponGacha.m_MeshRendererLionList[ 1 ].enabled = false;
 		weaponGacha.m_MeshRendererLionList[ 0 ].sharedMaterial.mainTexture = assets.results[ pathBGTextureNormal ].asset as Texture;		
