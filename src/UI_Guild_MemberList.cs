@@ -63,8 +63,7 @@ public class UI_Guild_MemberList : MonoBehaviour
 			ret = r;
 		}, string.Empty, 0));
 		// A failed member fetch shows the error and then leaves for the fatal scene.
-		Error ret2 = (Error)ret.error;
-		if (ret2 != 0)
+		if ((Error)ret.error != Error.NONE)
 		{
 			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, (Error)ret.error, delegate
 			{
@@ -101,16 +100,16 @@ public class UI_Guild_MemberList : MonoBehaviour
 		{
 			return;
 		}
-		GuildModel.Info item = Singleton<GlobalDataManager>.I.m_Player.guildData.userGuildStatus;
-		bool flag = false;
+		GuildModel.Info selfStatus = Singleton<GlobalDataManager>.I.m_Player.guildData.userGuildStatus;
+		bool changed = false;
 		// The local guild status is replaced only when the server reports a different position for
 		// the player.
-		if (item.position != m_MemberMe.guildInfo.position)
+		if (selfStatus.position != m_MemberMe.guildInfo.position)
 		{
 			Singleton<GlobalDataManager>.I.m_Player.guildData.userGuildStatus = m_MemberMe.guildInfo;
-			flag = true;
+			changed = true;
 		}
-		if (flag)
+		if (changed)
 		{
 			m_HomePageParent.NotifyGuildInfoChanged();
 		}
@@ -126,30 +125,30 @@ public class UI_Guild_MemberList : MonoBehaviour
 		// before ordinary members (0).
 		m_MemberList.Sort((GuildMemberModel x, GuildMemberModel y) => (x.guildInfo.position > y.guildInfo.position) ? (-1) : ((x.guildInfo.position < y.guildInfo.position) ? 1 : 0));
 		// Only the seven pooled rows are filled; the rest are shown by recycling while scrolling.
-		for (int i = 0; i < Mathf.Min(m_MemberList.Count, 7); i++)
+		for (int i = 0; i < Mathf.Min(m_MemberList.Count, MAX_ITEM); i++)
 		{
-			UI_Guild_MemberItem uI_Guild_MemberItem = m_PreLoadItem[i];
+			UI_Guild_MemberItem memberItem = m_PreLoadItem[i];
 			GuildMemberModel memberInfo = m_MemberList[i];
-			uI_Guild_MemberItem.CreateItem(memberInfo, OnClickItem);
-			uI_Guild_MemberItem.gameObject.SetActive(true);
+			memberItem.CreateItem(memberInfo, OnClickItem);
+			memberItem.gameObject.SetActive(true);
 		}
 	}
 
 	private void LateUpdate()
 	{
 		float y = m_ListRoot.localPosition.y;
-		if (y >= m_LastRefreshPos + 160f || y <= m_LastRefreshPos - 160f)
+		if (y >= m_LastRefreshPos + ITEM_INTERVAL || y <= m_LastRefreshPos - ITEM_INTERVAL)
 		{
-			float num = y - m_LastRefreshPos;
+			float moved = y - m_LastRefreshPos;
 			// Counts whole 160-unit steps moved since the last refresh, keeping the sign; e.g. y =
 			// 350 from 0 gives offset + 2.
-			int num2 = (int)Math.Sign(num) * Mathf.FloorToInt(Mathf.Abs(num) / 160f) + m_Offset;
-			if (num2 != m_Offset)
+			int offset = Math.Sign(moved) * Mathf.FloorToInt(Mathf.Abs(moved) / ITEM_INTERVAL) + m_Offset;
+			if (offset != m_Offset)
 			{
-				RefreshMemberList(num2);
+				RefreshMemberList(offset);
 				// The refresh point snaps to the row grid, so a partial step is carried into the
 				// next frame.
-				m_LastRefreshPos = (float)num2 * 160f;
+				m_LastRefreshPos = (float)offset * ITEM_INTERVAL;
 			}
 		}
 	}
@@ -171,43 +170,42 @@ public class UI_Guild_MemberList : MonoBehaviour
 
 	private void PreLoadItem()
 	{
-		for (int i = m_PreLoadItem.Count; i < 7; i++)
+		for (int i = m_PreLoadItem.Count; i < MAX_ITEM; i++)
 		{
-			GameObject gameObject = CNFeatureManager.I.InstantiateWithParent("Resources_CN/UI/Prefabs/Guild/UI_Guild_MemberItem", m_ListGrid.transform);
-			gameObject.SetActive(false);
-			UI_Guild_MemberItem component = gameObject.GetComponent<UI_Guild_MemberItem>();
-			m_PreLoadItem.Add(component);
+			GameObject itemObject = CNFeatureManager.I.InstantiateWithParent("Resources_CN/UI/Prefabs/Guild/UI_Guild_MemberItem", m_ListGrid.transform);
+			itemObject.SetActive(false);
+			m_PreLoadItem.Add(itemObject.GetComponent<UI_Guild_MemberItem>());
 		}
 		InitPlaceItem();
 	}
 
 	private void InitPlaceItem()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < MAX_ITEM; i++)
 		{
-			UI_Guild_MemberItem uI_Guild_MemberItem = m_PreLoadItem[i];
-			Vector3 vector = Vector3.one;
-			vector.y -= (float)i * 160f;
-			uI_Guild_MemberItem.transform.localPosition = vector;
-			uI_Guild_MemberItem.transform.localScale = Vector3.one;
+			UI_Guild_MemberItem memberItem = m_PreLoadItem[i];
+			Vector3 position = Vector3.one;
+			position.y -= (float)i * ITEM_INTERVAL;
+			memberItem.transform.localPosition = position;
+			memberItem.transform.localScale = Vector3.one;
 		}
 	}
 
 	private void ChangeViewType()
 	{
-		for (int i = 0; i < 7; i++)
+		for (int i = 0; i < MAX_ITEM; i++)
 		{
-			UI_Guild_MemberItem uI_Guild_MemberItem = m_PreLoadItem[i];
-			if ((bool)uI_Guild_MemberItem)
+			UI_Guild_MemberItem memberItem = m_PreLoadItem[i];
+			if ((bool)memberItem)
 			{
-				uI_Guild_MemberItem.ChangeInfoType();
+				memberItem.ChangeInfoType();
 			}
 		}
 	}
 
 	private void RefreshMemberList(int itemOffset)
 	{
-		if (m_MemberList == null || m_MemberList.Count <= 7)
+		if (m_MemberList == null || m_MemberList.Count <= MAX_ITEM)
 		{
 			return;
 		}
@@ -222,65 +220,65 @@ public class UI_Guild_MemberList : MonoBehaviour
 		}
 		// Clamps the first shown member index to 0..Count-6; e.g. 20 members with a request of 30
 		// gives 14.
-		int num = Math.Max(0, Mathf.Min(itemOffset, m_MemberList.Count - 7 + 1));
-		int num2 = Math.Min(m_MemberList.Count + 1, num + 7);
-		if (num == m_Offset)
+		int newOffset = Math.Max(0, Mathf.Min(itemOffset, m_MemberList.Count - MAX_ITEM + 1));
+		int endIndex = Math.Min(m_MemberList.Count + 1, newOffset + MAX_ITEM);
+		if (newOffset == m_Offset)
 		{
 			return;
 		}
-		// The shift is taken from the clamped offset, so rows recycled here match num - m_Offset.
-		int num3 = num - m_Offset;
-		if (num3 >= 0)
+		// The shift is taken from the clamped offset, so rows recycled here match newOffset - m_Offset.
+		int shift = newOffset - m_Offset;
+		if (shift >= 0)
 		{
 			if (itemOffset > 1)
 			{
-				int num4 = Math.Max(0, num2 - 1);
-				while (num3 > 0)
+				int lastIndex = Math.Max(0, endIndex - 1);
+				while (shift > 0)
 				{
 					// Scrolling down moves the top row under the last row and fills it with the
 					// next member.
-					UI_Guild_MemberItem uI_Guild_MemberItem = m_PreLoadItem[0];
-					GuildMemberModel memberInfo = m_MemberList[num4 - num3];
+					UI_Guild_MemberItem row = m_PreLoadItem[0];
+					GuildMemberModel memberInfo = m_MemberList[lastIndex - shift];
 					m_PreLoadItem.RemoveAt(0);
 					Vector3 localPosition = m_PreLoadItem[m_PreLoadItem.Count - 1].transform.localPosition;
-					localPosition.y -= 160f;
-					uI_Guild_MemberItem.transform.localPosition = localPosition;
-					m_PreLoadItem.Add(uI_Guild_MemberItem);
-					uI_Guild_MemberItem.CreateItem(memberInfo, OnClickItem);
-					num3--;
+					localPosition.y -= ITEM_INTERVAL;
+					row.transform.localPosition = localPosition;
+					m_PreLoadItem.Add(row);
+					row.CreateItem(memberInfo, OnClickItem);
+					shift--;
 				}
 			}
 		}
-		else if (num3 < 0 && m_Offset > 1)
+		else if (shift < 0 && m_Offset > 1)
 		{
-			int num5 = Math.Max(0, num - 1);
-			while (num3 < 0)
+			int prevIndex = Math.Max(0, newOffset - 1);
+			while (shift < 0)
 			{
 				// Scrolling up moves the bottom row above the first row and fills it with the
 				// previous member.
-				UI_Guild_MemberItem uI_Guild_MemberItem2 = m_PreLoadItem[m_PreLoadItem.Count - 1];
-				GuildMemberModel memberInfo2 = m_MemberList[num5 - (num3 + 1)];
+				UI_Guild_MemberItem row = m_PreLoadItem[m_PreLoadItem.Count - 1];
+				GuildMemberModel memberInfo = m_MemberList[prevIndex - (shift + 1)];
 				m_PreLoadItem.RemoveAt(m_PreLoadItem.Count - 1);
-				Vector3 localPosition2 = m_PreLoadItem[0].transform.localPosition;
-				localPosition2.y += 160f;
-				uI_Guild_MemberItem2.transform.localPosition = localPosition2;
-				m_PreLoadItem.Insert(0, uI_Guild_MemberItem2);
-				uI_Guild_MemberItem2.CreateItem(memberInfo2, OnClickItem);
-				num3++;
+				Vector3 localPosition = m_PreLoadItem[0].transform.localPosition;
+				localPosition.y += ITEM_INTERVAL;
+				row.transform.localPosition = localPosition;
+				m_PreLoadItem.Insert(0, row);
+				row.CreateItem(memberInfo, OnClickItem);
+				shift++;
 			}
 		}
 		m_DragCollider.position = m_DragPos;
-		m_Offset = num;
+		m_Offset = newOffset;
 	}
 
 	public void OnClickItem(UI_Guild_MemberItem item)
 	{
-		m_HomePageParent.OpenMemberDetailDialog(item.m_FriendInfo, UI_Guild_MemberDetail.UseType.Detail, 45, null, delegate(Error error_1)
+		m_HomePageParent.OpenMemberDetailDialog(item.m_FriendInfo, UI_Guild_MemberDetail.UseType.Detail, 45, null, delegate(Error error)
 		{
-			OnTransferComplete(item, error_1);
-		}, delegate(bool force, Error error_2)
+			OnTransferComplete(item, error);
+		}, delegate(bool force, Error error)
 		{
-			OnQuitComplete(item, force, error_2);
+			OnQuitComplete(item, force, error);
 		}, null, "0");
 	}
 
@@ -323,45 +321,45 @@ public class UI_Guild_MemberList : MonoBehaviour
 		// reused at the end of the visible block.
 		Action oncomplete = delegate
 		{
-			int num = m_PreLoadItem.IndexOf(item);
-			int num2 = m_MemberList.IndexOf(item.m_MemberInfo);
-			if (num2 == m_MemberList.Count - 1)
+			int rowIndex = m_PreLoadItem.IndexOf(item);
+			int memberIndex = m_MemberList.IndexOf(item.m_MemberInfo);
+			if (memberIndex == m_MemberList.Count - 1)
 			{
-				m_MemberList.RemoveAt(num2);
+				m_MemberList.RemoveAt(memberIndex);
 				item.gameObject.SetActive(false);
 			}
 			else
 			{
-				UI_Guild_MemberItem uI_Guild_MemberItem = null;
+				UI_Guild_MemberItem row = null;
 				Vector3 localPosition = Vector3.zero;
 				// The last visible row is refilled in place with the following member.
-				if (num == GetAvailableItemCount() - 1)
+				if (rowIndex == GetAvailableItemCount() - 1)
 				{
 					localPosition = item.transform.localPosition;
 					localPosition.x = 0f;
 					item.transform.localPosition = localPosition;
-					item.CreateItem(m_MemberList[num2 + 1], OnClickItem);
-					m_MemberList.RemoveAt(num2);
+					item.CreateItem(m_MemberList[memberIndex + 1], OnClickItem);
+					m_MemberList.RemoveAt(memberIndex);
 				}
 				else
 				{
-					for (int i = num + 1; i < GetAvailableItemCount(); i++)
+					for (int i = rowIndex + 1; i < GetAvailableItemCount(); i++)
 					{
-						uI_Guild_MemberItem = m_PreLoadItem[i];
-						localPosition = uI_Guild_MemberItem.transform.localPosition;
-						localPosition.y += 160f;
-						uI_Guild_MemberItem.transform.localPosition = localPosition;
-						num2++;
+						row = m_PreLoadItem[i];
+						localPosition = row.transform.localPosition;
+						localPosition.y += ITEM_INTERVAL;
+						row.transform.localPosition = localPosition;
+						memberIndex++;
 					}
-					m_PreLoadItem.RemoveAt(num);
+					m_PreLoadItem.RemoveAt(rowIndex);
 					m_MemberList.Remove(item.m_MemberInfo);
-					num2--;
+					memberIndex--;
 					m_PreLoadItem.Insert(GetAvailableItemCount(), item);
-					localPosition.y -= 160f;
+					localPosition.y -= ITEM_INTERVAL;
 					item.transform.localPosition = localPosition;
-					if (num2 < m_MemberList.Count - 1)
+					if (memberIndex < m_MemberList.Count - 1)
 					{
-						item.CreateItem(m_MemberList[num2 + 1], OnClickItem);
+						item.CreateItem(m_MemberList[memberIndex + 1], OnClickItem);
 					}
 					else
 					{
