@@ -90,7 +90,7 @@ public class UI_IMEmotionList : MonoBehaviour
 			GameObject obj = Instantiate (Resources.Load("Resources_CN/UI/Prefabs/IM/UI_IMEmotionListItem")) as GameObject;
 			obj.transform.parent = m_Container.transform;
 			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = Vector3.up * 74 * (index % 2 == 0 ? 1 : -1) + (Vector3.left * (296.0f) + Vector3.right * 148 * ((int)(index % ITEM_COUNT_PER_PAGE / 2))) + Vector3.right * SPACE * ((int)(index / 10));
+			obj.transform.localPosition = Vector3.up * 74 * (index % 2 == 0 ? 1 : -1) + (Vector3.left * (296.0f) + Vector3.right * 148 * (index % ITEM_COUNT_PER_PAGE / 2)) + Vector3.right * SPACE * (index / ITEM_COUNT_PER_PAGE);
 			UI_IMEmotionListItem item = obj.GetComponent<UI_IMEmotionListItem>();
 			// Asset names are 1-based, so index 0 loads "IMEmotion/1.png".
 			item.Open("IMEmotion/" + (index + 1) + ".png", OnItemButton);
