@@ -445,7 +445,7 @@ public partial class UI_IMBoard : MonoBehaviour
         // public send. For example, with an interval of 30 and 12.4 s elapsed, this gives 30 - 12
         // = 18. A clock set backwards makes the elapsed time negative, so the result can go above
         // the interval.
-        int elap = (int)Singleton<GlobalDataManager>.I.m_ChatInterval -  Convert.ToInt32(ts.TotalSeconds);
+        int elap = Singleton<GlobalDataManager>.I.m_ChatInterval -  Convert.ToInt32(ts.TotalSeconds);
         if (elap < 0) elap = 0;
 
         if (m_CurRemainTime != elap)
