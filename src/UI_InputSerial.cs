@@ -363,7 +363,7 @@ public class UI_InputSerial : MonoBehaviour
                         // ギフトを受け取るボタンをつける。
                         Transform anchorParent = Singleton<UIManager>.I.CommonUI.CurrentDialog.transform.GetChild(0);
                         UISprite buttonYes = anchorParent.FindChild("Button OK").GetComponent<UISprite>();
-                        GameObject anchortarget = (GameObject)anchorParent.FindChild("Sprite BG").gameObject;
+                        GameObject anchortarget = anchorParent.FindChild("Sprite BG").gameObject;
                         // The entrance button is attached to the common dialog before OpenDialog
                         // runs, because that same dialog object is reused to show the message.
                         GameObject anchorObj = CNFeatureManager.I.InstantiateWithParent("Resources_CN/UI/Prefabs/UI_Present_Entrance", anchorParent);
