@@ -71,8 +71,8 @@ public class UI_DeckListItem : MonoBehaviour
 			{
 				while (enumerator.MoveNext())
 				{
-					UI_UnitListItem current = enumerator.Current;
-					current.m_EnableClick = !this._m_ClickToEditDeck;
+					UI_UnitListItem unitItem = enumerator.Current;
+					unitItem.m_EnableClick = !this._m_ClickToEditDeck;
 				}
 			}
 		}
@@ -104,63 +104,63 @@ public class UI_DeckListItem : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				UI_UnitListItem current = enumerator.Current;
-				GameObject gameObject = current.gameObject;
-				gameObject.SetActive(false);
+				UI_UnitListItem unitItem = enumerator.Current;
+				GameObject itemObject = unitItem.gameObject;
+				itemObject.SetActive(false);
 				// Detached before Destroy, because Destroy only takes effect at frame end and the
 				// old icon would otherwise still sit under its parent.
-				gameObject.transform.parent = null;
-				UnityEngine.Object.Destroy(gameObject);
+				itemObject.transform.parent = null;
+				UnityEngine.Object.Destroy(itemObject);
 			}
 		}
 		// After clearing, every index is at or past Count, so each unit gets a new icon; the reuse
 		// branch below is never reached in this method.
 		this.m_HandUnitListItems.Clear();
-		using (var enumerator2 = HandUnits.Select((v, i) => new { v, i }).GetEnumerator())
+		using (var enumerator = HandUnits.Select((v, i) => new { v, i }).GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				var current2 = enumerator2.Current;
-				UI_UnitListItem uI_UnitListItem = null;
-				if (current2.i >= this.m_HandUnitListItems.Count)
+				var entry = enumerator.Current;
+				UI_UnitListItem unitItem = null;
+				if (entry.i >= this.m_HandUnitListItems.Count)
 				{
 					// Units beyond the number of parent slots get no icon and are skipped for
 					// display.
-					if (current2.i < this.m_HandUnitListItemParents.Count)
+					if (entry.i < this.m_HandUnitListItemParents.Count)
 					{
-						GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
-						gameObject2.transform.parent = this.m_HandUnitListItemParents[current2.i].transform;
-						gameObject2.transform.localScale = Vector3.one;
-						gameObject2.transform.localPosition = Vector3.zero;
-						uI_UnitListItem = gameObject2.GetComponent<UI_UnitListItem>();
-						this.m_HandUnitListItems.Add(uI_UnitListItem);
+						GameObject itemObject = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
+						itemObject.transform.parent = this.m_HandUnitListItemParents[entry.i].transform;
+						itemObject.transform.localScale = Vector3.one;
+						itemObject.transform.localPosition = Vector3.zero;
+						unitItem = itemObject.GetComponent<UI_UnitListItem>();
+						this.m_HandUnitListItems.Add(unitItem);
 						// Uses the raw field, not the property, so icons stay clickable on items
 						// that are not the selected deck.
-						uI_UnitListItem.m_EnableClick = !this._m_ClickToEditDeck;
+						unitItem.m_EnableClick = !this._m_ClickToEditDeck;
 					}
 				}
 				else
 				{
-					uI_UnitListItem = this.m_HandUnitListItems[current2.i];
+					unitItem = this.m_HandUnitListItems[entry.i];
 				}
-				if (uI_UnitListItem != null)
+				if (unitItem != null)
 				{
-					uI_UnitListItem.Open(current2.v, UI_UnitListItem.ParamShowType.None, false, false);
-					uI_UnitListItem.m_OnClick = onClick;
+					unitItem.Open(entry.v, UI_UnitListItem.ParamShowType.None, false, false);
+					unitItem.m_OnClick = onClick;
 				}
 				QuestModel.Param currentQuest = Singleton<GlobalDataManager>.I.m_CurrentQuest;
-				bool flag = false;
+				bool restricted = false;
 				// A quest with no restriction or MainType None marks no unit as restricted.
-				if (currentQuest.restrict != null && currentQuest.restrict.MainType > QuestRestrict.RestrictMainType.NONE && currentQuest.restrict.IsUnitRestricted(current2.v, deck))
+				if (currentQuest.restrict != null && currentQuest.restrict.MainType > QuestRestrict.RestrictMainType.NONE && currentQuest.restrict.IsUnitRestricted(entry.v, deck))
 				{
-					flag = true;
+					restricted = true;
 				}
-				this.m_HandUnitSpriteRestrictIcons[current2.i].color = this.m_RestrictIconColor;
-				this.m_HandUnitSpriteRestrictIcons[current2.i].gameObject.SetActive(flag);
+				this.m_HandUnitSpriteRestrictIcons[entry.i].color = this.m_RestrictIconColor;
+				this.m_HandUnitSpriteRestrictIcons[entry.i].gameObject.SetActive(restricted);
 				// Greyed out when restricted so the icon and the mark agree.
-				if (uI_UnitListItem != null)
+				if (unitItem != null)
 				{
-					uI_UnitListItem.SetColorEnable(!flag);
+					unitItem.SetColorEnable(!restricted);
 				}
 			}
 		}
@@ -178,13 +178,13 @@ public class UI_DeckListItem : MonoBehaviour
 			Singleton<OutGameManager>.I.Menu.OpenUnitDetail(item.m_Unit, null);
 		};
 		this.RefreshDeck(deck);
-		int num = 0;
+		int totalPower = 0;
 		using (List<UnitModel.Param>.Enumerator enumerator = deck.HandUnits.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				UnitModel.Param current = enumerator.Current;
-				num += current.PowerNum;
+				UnitModel.Param unit = enumerator.Current;
+				totalPower += unit.PowerNum;
 			}
 		}
 		if (helperInfo != null)
@@ -196,11 +196,11 @@ public class UI_DeckListItem : MonoBehaviour
 			// The guest icon is created once and then only shown or hidden on later calls.
 			if (this.m_FriendUnitListItems == null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
-				gameObject.transform.parent = this.m_FriendUnitListItemParents.transform;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
-				this.m_FriendUnitListItems = gameObject.GetComponent<UI_UnitListItem>();
+				GameObject itemObject = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
+				itemObject.transform.parent = this.m_FriendUnitListItemParents.transform;
+				itemObject.transform.localScale = Vector3.one;
+				itemObject.transform.localPosition = Vector3.zero;
+				this.m_FriendUnitListItems = itemObject.GetComponent<UI_UnitListItem>();
 			}
 			else
 			{
@@ -208,7 +208,7 @@ public class UI_DeckListItem : MonoBehaviour
 			}
 			this.m_FriendUnitListItems.Open(helperInfo.Unit, UI_UnitListItem.ParamShowType.None, false, false);
 			this.m_FriendUnitListItems.m_OnClick = onClick;
-			num += helperInfo.Unit.PowerNum;
+			totalPower += helperInfo.Unit.PowerNum;
 		}
 		else
 		{
@@ -221,7 +221,7 @@ public class UI_DeckListItem : MonoBehaviour
 				this.m_FriendUnitListItems.gameObject.SetActive(false);
 			}
 		}
-		UnitModel.Param.SetPowerNum(this.m_PowerNum, true, num, 0);
+		UnitModel.Param.SetPowerNum(this.m_PowerNum, true, totalPower, 0);
 		UnitModel.Param handLeaderUnit = deck.HandLeaderUnit;
 		if (handLeaderUnit != null)
 		{
