@@ -143,14 +143,14 @@ public partial class UI_GachaFragmentResult : FeatureBase
 	/// </summary>
 	private void Update()
 	{
-		foreach (UI_GachaFragmentResult.GetItem current in this.m_Items)
+		foreach (UI_GachaFragmentResult.GetItem item in this.m_Items)
 		{
-			current.rotY += 45f * Singleton<TimeManager>.I.DeltaTime3D;
+			item.rotY += 45f * Singleton<TimeManager>.I.DeltaTime3D;
 			// Entries whose model has been destroyed still advance their angle but touch no
 			// transform.
-			if (!(current.obj == null))
+			if (!(item.obj == null))
 			{
-				current.obj.transform.localRotation = Quaternion.Euler(0f, current.rotY, 0f);
+				item.obj.transform.localRotation = Quaternion.Euler(0f, item.rotY, 0f);
 			}
 		}
 	}
@@ -170,29 +170,29 @@ public partial class UI_GachaFragmentResult : FeatureBase
 		this.itemRoot.SetActive(true);
 		if (this.m_GodGachaResult.IsFragment())
 		{
-			string text = string.Empty;
+			string message = string.Empty;
 			using (List<GodGachaExeModel.Param.GachaExeItem>.Enumerator enumerator = this.m_GodGachaResult.items.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					GodGachaExeModel.Param.GachaExeItem current = enumerator.Current;
-					text += string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GOD_GACHA_FRAGMENT_DIALOG), current.num, current.name, current.needCount);
+					GodGachaExeModel.Param.GachaExeItem item = enumerator.Current;
+					message += string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GOD_GACHA_FRAGMENT_DIALOG), item.num, item.name, item.needCount);
 				}
 			}
-			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Color.white, text, onComplete);
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Color.white, message, onComplete);
 		}
 		else if (this.m_Items.Count > 0 && this.m_Items.Count <= 3)
 		{
-			string text2 = string.Empty;
+			string message = string.Empty;
 			using (List<GodGachaExeModel.Param.GachaExeItem>.Enumerator enumerator = this.m_GodGachaResult.items.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					GodGachaExeModel.Param.GachaExeItem current = enumerator.Current;
-					text2 += string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GACHA_GET_ITEM), current.name, current.text);
+					GodGachaExeModel.Param.GachaExeItem item = enumerator.Current;
+					message += string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.GACHA_GET_ITEM), item.name, item.text);
 				}
 			}
-			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, text2, onComplete, false);
+			Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message, onComplete, false);
 		}
 		else if (onComplete != null)
 		{
@@ -220,12 +220,11 @@ public partial class UI_GachaFragmentResult : FeatureBase
 
 	private void RequestDeckCardDetail(UnitModel.Param unit, Action onComplete)
 	{
-		DeckUserCardDetailSendParam deckUserCardDetailSendParam = new DeckUserCardDetailSendParam();
-		deckUserCardDetailSendParam.ucId = unit.Card.ucId;
-		Singleton<NetworkManager>.I.Request<DeckUserCardDetailSendParam, DeckUserCardDetailModel>(DeckUserCardDetailModel.URL, deckUserCardDetailSendParam, delegate (DeckUserCardDetailModel ret)
+		DeckUserCardDetailSendParam sendParam = new DeckUserCardDetailSendParam();
+		sendParam.ucId = unit.Card.ucId;
+		Singleton<NetworkManager>.I.Request<DeckUserCardDetailSendParam, DeckUserCardDetailModel>(DeckUserCardDetailModel.URL, sendParam, delegate (DeckUserCardDetailModel ret)
 		{
-			App.Network.Error error = ret.Error;
-			if (error != App.Network.Error.NONE)
+			if (ret.Error != App.Network.Error.NONE)
 			{
 				// Yes resends with the same unit and callback. Any other choice goes to the Fatal
 				// scene.
@@ -264,12 +263,12 @@ public partial class UI_GachaFragmentResult : FeatureBase
 	/// </summary>
 	private void DestroyItems()
 	{
-		foreach (UI_GachaFragmentResult.GetItem current in this.m_Items)
+		foreach (UI_GachaFragmentResult.GetItem item in this.m_Items)
 		{
-			if (current.obj != null)
+			if (item.obj != null)
 			{
-				UnityEngine.Object.Destroy(current.obj);
-				current.obj = null;
+				UnityEngine.Object.Destroy(item.obj);
+				item.obj = null;
 			}
 		}
 		this.m_Items.Clear();
