@@ -309,15 +309,15 @@ public class UI_InGameSkillIcon : MonoBehaviour
 			skillobj.SetActive(true);
 		}
 		
-		List<int> numStr = new List<int>();
+		List<int> digits = new List<int>();
 		int x = num;
 		// A num of 0 yields no digits, so the num3 sprite keeps whatever it showed before.
 		while(x > 0)
 		{
-			numStr.Add(x%10);
+			digits.Add(x%10);
 			x /= 10;
 		}
-		numStr.Reverse();
+		digits.Reverse();
 		
 		List<GameObject> objs = new List<GameObject>();
 		if (num >= 100)
@@ -374,10 +374,10 @@ public class UI_InGameSkillIcon : MonoBehaviour
 		// Sprites with no matching digit are left unchanged, and at most three digits are drawn.
 		for (int i=0; i<3; i++)
 		{
-			if(i < numStr.Count)
+			if(i < digits.Count)
 			{
 				objs[i].GetComponent<UISprite>().enabled = true;
-				objs[i].GetComponent<UISprite>().spriteName = "battle_font_"+numStr[i];
+				objs[i].GetComponent<UISprite>().spriteName = "battle_font_"+digits[i];
 			}
 		}
 	}
