@@ -12,9 +12,9 @@ public partial class UI_Inn : UIController
 		{
 			// Removes a blur left on the background camera by another screen so the inn top is
 			// drawn sharp.
-			BlurEffect component =this.owner.m_InnBGCamera.gameObject.GetComponent<BlurEffect>();
-			if(component!=null){
-				UnityEngine.Object.Destroy(component);
+			BlurEffect blur =this.owner.m_InnBGCamera.gameObject.GetComponent<BlurEffect>();
+			if(blur!=null){
+				UnityEngine.Object.Destroy(blur);
 			}
 			// Reset on every open; Close sets it again once a scene change has been requested.
 			this.owner.DidCalledChangeScene = false;
@@ -50,14 +50,14 @@ public partial class UI_Inn : UIController
 			{
 				this.owner.MenuInnTop.Setup();
 			}
-			foreach (UI_Inn.CharacterInfo current in this.owner.m_InnCharacterInfos)
+			foreach (UI_Inn.CharacterInfo info in this.owner.m_InnCharacterInfos)
 			{
-				if (current.m_Character != null)
+				if (info.m_Character != null)
 				{
-					Util.SetLayerInChildren(current.m_Character.transform, "Player");
+					Util.SetLayerInChildren(info.m_Character.transform, "Player");
 				}
 			}
-			float num = 0.7f;
+			float slideTime = 0.7f;
 			// The slide-in only plays when arriving from these states; returning from any other
 			// state leaves the buttons where they are.
 			if (this.owner.m_StateContext.m_OldState == UI_Inn.State.None || this.owner.m_StateContext.m_OldState == UI_Inn.State.InnEnter || this.owner.m_StateContext.m_OldState == UI_Inn.State.InnWeaponEdit || this.owner.m_StateContext.m_OldState == UI_Inn.State.CardTrade || this.owner.m_StateContext.m_OldState == UI_Inn.State.CardTradeExec || this.owner.m_StateContext.m_OldState == UI_Inn.State.InnCardEdit || this.owner.m_StateContext.m_OldState == UI_Inn.State.InnFollowerEdit)
@@ -74,13 +74,13 @@ public partial class UI_Inn : UIController
 				int level = Singleton<GlobalDataManager>.I.m_Player.status.level;
 				// The follower button unlocks at player level 20; below that a disabled button
 				// with a label showing the level is shown.
-				bool flag = level >= 20;
-				this.owner.m_PlaceInnTopFollowerButton.SetActive(flag);
-				this.owner.m_PlaceInnTopFollowerDisableButton.SetActive(!flag);
+				bool followerUnlocked = level >= 20;
+				this.owner.m_PlaceInnTopFollowerButton.SetActive(followerUnlocked);
+				this.owner.m_PlaceInnTopFollowerDisableButton.SetActive(!followerUnlocked);
 				// The label text is its own format string, so this substitution only works on the
 				// first pass; after that the placeholder is gone.
 				this.owner.m_PlaceInnTopFollowerDisableLabel.text = string.Format(this.owner.m_PlaceInnTopFollowerDisableLabel.text, 20);
-				if (flag)
+				if (followerUnlocked)
 				{
 					this.NewAnimation();
 				}
@@ -227,7 +227,7 @@ public partial class UI_Inn : UIController
 						"islocal",
 						true,
 						"time",
-						num,
+						slideTime,
 						"easetype",
 						iTween.EaseType.easeOutQuad,
 						"oncomplete",
@@ -245,18 +245,18 @@ public partial class UI_Inn : UIController
 						"islocal",
 						true,
 						"time",
-						num,
+						slideTime,
 						"easetype",
 						iTween.EaseType.easeOutQuad
 					}));
 				}
-				foreach (UI_Inn.CharacterInfo current2 in this.owner.m_InnCharacterInfos)
+				foreach (UI_Inn.CharacterInfo info in this.owner.m_InnCharacterInfos)
 				{
-					if (current2.m_Character != null)
+					if (info.m_Character != null)
 					{
 						// Characters walk to the stand position of their slot in the same 0.7
 						// seconds as the menu pivots.
-						this.owner.WalkCharacter(current2, UI_Inn.CharacterInfo.CharaStandPosTable[current2.m_PlacementIndex], num);
+						this.owner.WalkCharacter(info, UI_Inn.CharacterInfo.CharaStandPosTable[info.m_PlacementIndex], slideTime);
 					}
 				}
 			}
@@ -290,7 +290,7 @@ public partial class UI_Inn : UIController
 			Action onComplete = delegate()
 			{
 				spriteAnimation.Reset();
-				Action onComplete2 = delegate()
+				Action restart = delegate()
 				{
 					this.NewAnimation(obj, spriteAnimation);
 				};
@@ -307,7 +307,7 @@ public partial class UI_Inn : UIController
 					"delay",
 					1.75f,
 					"oncomplete",
-					onComplete2
+					restart
 				}));
 			};
 			obj.transform.localScale = startScale;
@@ -545,41 +545,41 @@ public partial class UI_Inn : UIController
 			}
 			// The slot number is the suffix of the button name, e.g. "Button Character Select 2"
 			// gives 2; a name without a numeric suffix is ignored.
-			string s = buttonObj.name.Replace("Button Character Select ", string.Empty);
-			int num = 0;
-			if (!int.TryParse(s, out num))
+			string sourceSuffix = buttonObj.name.Replace("Button Character Select ", string.Empty);
+			int sourceIndex = 0;
+			if (!int.TryParse(sourceSuffix, out sourceIndex))
 			{
 				return;
 			}
-			UI_Inn.CharacterInfo characterInfoByPlacementIndex = this.owner.GetCharacterInfoByPlacementIndex(num);
-			string s2 = lastHit.collider.gameObject.name.Replace("Button Character Select ", string.Empty);
-			int num2 = 0;
-			if (!int.TryParse(s2, out num2))
+			UI_Inn.CharacterInfo sourceInfo = this.owner.GetCharacterInfoByPlacementIndex(sourceIndex);
+			string targetSuffix = lastHit.collider.gameObject.name.Replace("Button Character Select ", string.Empty);
+			int targetIndex = 0;
+			if (!int.TryParse(targetSuffix, out targetIndex))
 			{
 				return;
 			}
-			UI_Inn.CharacterInfo characterInfoByPlacementIndex2 = this.owner.GetCharacterInfoByPlacementIndex(num2);
+			UI_Inn.CharacterInfo targetInfo = this.owner.GetCharacterInfoByPlacementIndex(targetIndex);
 			// A drag is ignored while the source character is not idle or its parent is still
 			// walking, so a swap cannot start during another move.
-			if (characterInfoByPlacementIndex.m_Character != null && !(characterInfoByPlacementIndex.m_Character.StateContext.CurrentState is CharacterStateIdle))
+			if (sourceInfo.m_Character != null && !(sourceInfo.m_Character.StateContext.CurrentState is CharacterStateIdle))
 			{
 				return;
 			}
-			if (characterInfoByPlacementIndex.m_CharacterParent != null && iTween.IsRunningByName(characterInfoByPlacementIndex.m_CharacterParent, "walk"))
+			if (sourceInfo.m_CharacterParent != null && iTween.IsRunningByName(sourceInfo.m_CharacterParent, "walk"))
 			{
 				return;
 			}
 			// Releasing on the same slot: the front slot (0) plays an emotion, any other valid
 			// slot swaps with the front character.
-			if (characterInfoByPlacementIndex.m_PlacementIndex == characterInfoByPlacementIndex2.m_PlacementIndex)
+			if (sourceInfo.m_PlacementIndex == targetInfo.m_PlacementIndex)
 			{
-				if (characterInfoByPlacementIndex.m_PlacementIndex == 0)
+				if (sourceInfo.m_PlacementIndex == 0)
 				{
 					this.owner.CharacterEmotion(0);
 				}
-				else if (characterInfoByPlacementIndex.IsValid())
+				else if (sourceInfo.IsValid())
 				{
-					this.ReplaceCharacterPlacement(characterInfoByPlacementIndex, this.owner.GetCharacterInfoByPlacementIndex(0));
+					this.ReplaceCharacterPlacement(sourceInfo, this.owner.GetCharacterInfoByPlacementIndex(0));
 				}
 			}
 			else
@@ -587,10 +587,10 @@ public partial class UI_Inn : UIController
 				// Releasing on a different slot never swaps directly; it rotates the whole line
 				// toward the side the target lies on, judged only by the sign of the x offset
 				// between the two stand positions.
-				Vector3 b = UI_Inn.CharacterInfo.CharaStandPosTable[characterInfoByPlacementIndex2.m_PlacementIndex];
-				Vector3 a = UI_Inn.CharacterInfo.CharaStandPosTable[characterInfoByPlacementIndex.m_PlacementIndex];
-				Vector3 vector = b - a;
-				this.RotationCharacterPlacement(vector.x > 0f);
+				Vector3 b = UI_Inn.CharacterInfo.CharaStandPosTable[targetInfo.m_PlacementIndex];
+				Vector3 a = UI_Inn.CharacterInfo.CharaStandPosTable[sourceInfo.m_PlacementIndex];
+				Vector3 offset = b - a;
+				this.RotationCharacterPlacement(offset.x > 0f);
 			}
 		}
 
@@ -602,10 +602,10 @@ public partial class UI_Inn : UIController
 		{
 			// Only one talk window exists at a time; a new one replaces the old one.
 			this.DestroySimpleTalk();
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_SimpleTalk")) as GameObject;
-			gameObject.transform.parent = parent.transform;
-			gameObject.transform.localScale = Vector3.one;
-			this.m_SimpleTalk = gameObject.GetComponent<UI_SimpleTalk>();
+			GameObject talkObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_SimpleTalk")) as GameObject;
+			talkObject.transform.parent = parent.transform;
+			talkObject.transform.localScale = Vector3.one;
+			this.m_SimpleTalk = talkObject.GetComponent<UI_SimpleTalk>();
 			return this.m_SimpleTalk;
 		}
 
@@ -624,13 +624,13 @@ public partial class UI_Inn : UIController
 			// hints can meet in one open, but each new window destroys the one before.
 			if (Singleton<GlobalDataManager>.I.m_Tutorial.IsDeckEditTutorial() && !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("goto_deck_edit"))
 			{
-				UI_SimpleTalk uI_SimpleTalk = this.CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
+				UI_SimpleTalk talk = this.CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
 				UI_SimpleTalk.OpenInfo openInfo = new UI_SimpleTalk.OpenInfo();
 				UI_SimpleTalk.PageInfo pageInfo = new UI_SimpleTalk.PageInfo();
 				pageInfo.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_DECK_GOTO_DECK_2);
 				pageInfo.SetCharacter(CardModel.Param.NPCIndex.Shefia);
 				openInfo.m_PageInfos.Add(pageInfo);
-				uI_SimpleTalk.Open(openInfo, delegate
+				talk.Open(openInfo, delegate
 				{
 					Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("goto_deck_edit");
 					this.DestroySimpleTalk();
@@ -641,13 +641,13 @@ public partial class UI_Inn : UIController
 				// The bottom menu is forced open so the portal the hint points at can be seen,
 				// even in ranked deck mode.
 				Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
-				UI_SimpleTalk uI_SimpleTalk2 = this.CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
-				UI_SimpleTalk.OpenInfo openInfo2 = new UI_SimpleTalk.OpenInfo();
-				UI_SimpleTalk.PageInfo pageInfo2 = new UI_SimpleTalk.PageInfo();
-				pageInfo2.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_PORTAL_GOTO_PORTAL);
-				pageInfo2.SetCharacter(CardModel.Param.NPCIndex.Shefia);
-				openInfo2.m_PageInfos.Add(pageInfo2);
-				uI_SimpleTalk2.Open(openInfo2, delegate
+				UI_SimpleTalk talk = this.CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
+				UI_SimpleTalk.OpenInfo openInfo = new UI_SimpleTalk.OpenInfo();
+				UI_SimpleTalk.PageInfo pageInfo = new UI_SimpleTalk.PageInfo();
+				pageInfo.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_PORTAL_GOTO_PORTAL);
+				pageInfo.SetCharacter(CardModel.Param.NPCIndex.Shefia);
+				openInfo.m_PageInfos.Add(pageInfo);
+				talk.Open(openInfo, delegate
 				{
 					Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("goto_portal");
 					this.DestroySimpleTalk();
@@ -656,13 +656,13 @@ public partial class UI_Inn : UIController
 			if (Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEnhanceTutorial() && !Singleton<GlobalDataManager>.I.m_CommonSaveData.read.IsTutorial("weapon_enhance"))
 			{
 				Singleton<OutGameManager>.I.Menu.OpenBottomMenu();
-				UI_SimpleTalk uI_SimpleTalk3 = this.CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
-				UI_SimpleTalk.OpenInfo openInfo3 = new UI_SimpleTalk.OpenInfo();
-				UI_SimpleTalk.PageInfo pageInfo3 = new UI_SimpleTalk.PageInfo();
-				pageInfo3.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_WEAPON_ENHANCE);
-				pageInfo3.SetCharacter(CardModel.Param.NPCIndex.Baron);
-				openInfo3.m_PageInfos.Add(pageInfo3);
-				uI_SimpleTalk3.Open(openInfo3, delegate
+				UI_SimpleTalk talk = this.CreateSimpleTalk(Singleton<UIManager>.I.SystemGUIParent);
+				UI_SimpleTalk.OpenInfo openInfo = new UI_SimpleTalk.OpenInfo();
+				UI_SimpleTalk.PageInfo pageInfo = new UI_SimpleTalk.PageInfo();
+				pageInfo.m_Body = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.TUTO_TALK_WEAPON_ENHANCE);
+				pageInfo.SetCharacter(CardModel.Param.NPCIndex.Baron);
+				openInfo.m_PageInfos.Add(pageInfo);
+				talk.Open(openInfo, delegate
 				{
 					Singleton<GlobalDataManager>.I.m_CommonSaveData.read.SetTutorial("weapon_enhance");
 					this.DestroySimpleTalk();
@@ -672,19 +672,19 @@ public partial class UI_Inn : UIController
 
 		private void TutorialFinger()
 		{
-			Func<GameObject, GameObject> func = delegate(GameObject parent)
+			Func<GameObject, GameObject> createFinger = delegate(GameObject parent)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Finger")) as GameObject;
-				gameObject.transform.parent = parent.transform;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
-				return gameObject;
+				GameObject finger = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_Finger")) as GameObject;
+				finger.transform.parent = parent.transform;
+				finger.transform.localScale = Vector3.one;
+				finger.transform.localPosition = Vector3.zero;
+				return finger;
 			};
 			// Deck-edit pointers are added to a list, while the other tutorials share one pointer
 			// slot, so a later check replaces an earlier one.
 			if (Singleton<GlobalDataManager>.I.m_Tutorial.IsDeckEditTutorial())
 			{
-				this.m_TutorialFingers.Add(func(this.owner.MenuInnTop.ButtonDeckEdit.gameObject));
+				this.m_TutorialFingers.Add(createFinger(this.owner.MenuInnTop.ButtonDeckEdit.gameObject));
 			}
 			if (Singleton<GlobalDataManager>.I.m_Tutorial.IsUnitEnahnaceTutorial())
 			{
@@ -693,7 +693,7 @@ public partial class UI_Inn : UIController
 					UnityEngine.Object.Destroy(this.m_TutorialFinger.gameObject);
 					this.m_TutorialFinger = null;
 				}
-				this.m_TutorialFinger = func(this.owner.m_InnUnitBar.m_ButtonSoulBoard.gameObject);
+				this.m_TutorialFinger = createFinger(this.owner.m_InnUnitBar.m_ButtonSoulBoard.gameObject);
 			}
 			if (Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEquipTutorial())
 			{
@@ -702,7 +702,7 @@ public partial class UI_Inn : UIController
 					UnityEngine.Object.Destroy(this.m_TutorialFinger.gameObject);
 					this.m_TutorialFinger = null;
 				}
-				this.m_TutorialFinger = func(this.owner.m_InnUnitBar.m_ButtonChangeWeapon.gameObject);
+				this.m_TutorialFinger = createFinger(this.owner.m_InnUnitBar.m_ButtonChangeWeapon.gameObject);
 			}
 			if (Singleton<GlobalDataManager>.I.m_Tutorial.IsWeaponEnhanceTutorial())
 			{
@@ -711,62 +711,62 @@ public partial class UI_Inn : UIController
 					UnityEngine.Object.Destroy(this.m_TutorialFinger.gameObject);
 					this.m_TutorialFinger = null;
 				}
-				this.m_TutorialFinger = func(this.owner.MenuInnTop.ButtonWeapon.gameObject);
+				this.m_TutorialFinger = createFinger(this.owner.MenuInnTop.ButtonWeapon.gameObject);
 			}
 		}
 
 		private void UpdateInnTopView()
 		{
-			List<UnitModel.Param> list = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
+			List<UnitModel.Param> handUnits = Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits;
 			if (Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Pvpdeck)
 			{
-				list = Singleton<GlobalDataManager>.I.m_Player.pvp_deck.HandUnits;
+				handUnits = Singleton<GlobalDataManager>.I.m_Player.pvp_deck.HandUnits;
 				// In ranked deck mode an empty deck is padded with the first unit of the normal
 				// deck so the inn always shows someone; this adds to the ranked deck's list
 				// itself.
-				if (list.Count <= 0)
+				if (handUnits.Count <= 0)
 				{
-					list.Add(Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[0]);
+					handUnits.Add(Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandUnits[0]);
 				}
 			}
-			int num = 0;
-			using (List<UnitModel.Param>.Enumerator enumerator = list.GetEnumerator())
+			int totalPower = 0;
+			using (List<UnitModel.Param>.Enumerator enumerator = handUnits.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					UnitModel.Param current = enumerator.Current;
+					UnitModel.Param handUnit = enumerator.Current;
 					// Total power is the plain sum of PowerNum over the hand, e.g. units of 1200,
 					// 900 and 400 show 2500.
-					num += current.PowerNum;
+					totalPower += handUnit.PowerNum;
 				}
 			}
-			UnitModel.Param.SetPowerNum(this.owner.m_PowerNum, true, num, 0);
+			UnitModel.Param.SetPowerNum(this.owner.m_PowerNum, true, totalPower, 0);
 			// Characters are reloaded only when the hand's unit IDs differ in count or in order
 			// from the last loaded set; an unchanged hand skips the async load.
-			bool flag = this.owner.m_LastHandUnitUeIds.Count != list.Count;
-			if (!flag)
+			bool changed = this.owner.m_LastHandUnitUeIds.Count != handUnits.Count;
+			if (!changed)
 			{
 				// Pairs each stored ID with its index so it can be compared against the unit at
 				// the same position in the current hand.
-				var source = this.owner.m_LastHandUnitUeIds.Select((v, i) => new
+				var indexedIds = this.owner.m_LastHandUnitUeIds.Select((v, i) => new
 				{
 					v = v,
 					i = i
 				});
-				foreach (var current2 in source)
+				foreach (var entry in indexedIds)
 				{
-					flag |= (list[current2.i].ueId != current2.v);
+					changed |= (handUnits[entry.i].ueId != entry.v);
 				}
 			}
-			if (flag)
+			if (changed)
 			{
-				this.owner.LoadAsyncCharacter(list, delegate
+				this.owner.LoadAsyncCharacter(handUnits, delegate
 				{
-					foreach (UI_Inn.CharacterInfo current3 in this.owner.m_InnCharacterInfos)
+					foreach (UI_Inn.CharacterInfo info in this.owner.m_InnCharacterInfos)
 					{
-						if (current3.m_Character != null)
+						if (info.m_Character != null)
 						{
-							this.owner.WalkCharacter(current3, UI_Inn.CharacterInfo.CharaStandPosTable[current3.m_PlacementIndex], 1f);
+							this.owner.WalkCharacter(info, UI_Inn.CharacterInfo.CharaStandPosTable[info.m_PlacementIndex], 1f);
 						}
 					}
 				});
