@@ -337,14 +337,14 @@ public partial class UI_Inn : UIController
             
         }
 
-        var prefab1 = Resources.Load("UI/Prefabs/UI_InnWeaponTopMenu") as GameObject;
-        var obj1 = UnityEngine.Object.Instantiate(prefab1) as GameObject;
-        if (obj1 != null)
+        var weaponTopPrefab = Resources.Load("UI/Prefabs/UI_InnWeaponTopMenu") as GameObject;
+        var weaponTopObj = UnityEngine.Object.Instantiate(weaponTopPrefab) as GameObject;
+        if (weaponTopObj != null)
         {
-            obj1.transform.parent = m_PlaceWeaponTop.transform;
-            obj1.transform.localScale = Vector3.one;
-            obj1.transform.localPosition = Vector3.zero;
-            MenuWeaponTop = obj1.GetComponent<UI_InnWeaponTop>();
+            weaponTopObj.transform.parent = m_PlaceWeaponTop.transform;
+            weaponTopObj.transform.localScale = Vector3.one;
+            weaponTopObj.transform.localPosition = Vector3.zero;
+            MenuWeaponTop = weaponTopObj.GetComponent<UI_InnWeaponTop>();
             MenuWeaponTop.m_OnButton = (UnityEngine.GameObject button) => { OnButton(button); };
         }
     }
@@ -469,10 +469,10 @@ public partial class UI_Inn : UIController
         // The weapon list prefab depends on player features: the plain list by default, _v2 when
         // weapon skills are enabled, and _v3 whenever accessories are enabled, which overrides
         // both.
-        bool help = Singleton<GlobalDataManager>.I.m_Player.IsEnableWeaponSkill;
+        bool weaponSkillEnabled = Singleton<GlobalDataManager>.I.m_Player.IsEnableWeaponSkill;
 
-        string prefabname        = help ? "UI/Prefabs/UI_WeaponEditListEq_v2"   : "UI/Prefabs/UI_WeaponEditListEq";
-        string prefabname_others = help ? "UI/Prefabs/UI_WeaponEditList_v2" : "UI/Prefabs/UI_WeaponEditList";
+        string prefabname        = weaponSkillEnabled ? "UI/Prefabs/UI_WeaponEditListEq_v2"   : "UI/Prefabs/UI_WeaponEditListEq";
+        string prefabname_others = weaponSkillEnabled ? "UI/Prefabs/UI_WeaponEditList_v2" : "UI/Prefabs/UI_WeaponEditList";
 
         if (Singleton<GlobalDataManager>.I.m_Player.IsEnableAccessory)
         {
