@@ -61,16 +61,16 @@ public class UI_Dialog : MonoBehaviour
 
 	private void Awake()
 	{
-		UITweener[] components = this.m_AnchorObject.gameObject.GetComponents<UITweener>();
+		UITweener[] tweens = this.m_AnchorObject.gameObject.GetComponents<UITweener>();
 		// Relies on the anchor holding at least two tweeners, the open one first and the close one
 		// second.
-		this.m_TweenOpen = components[0];
-		this.m_TweenClose = components[1];
+		this.m_TweenOpen = tweens[0];
+		this.m_TweenClose = tweens[1];
 		// Label settings are captured once so resetFontParam can restore them after setFontColor,
 		// setFontSize or setFontSpaces.
 		this.defaultColor = this.m_LabelBody.color;
 		this.defaultSize = this.m_LabelBody.fontSize;
-		this.defaultSpacing = new Vector2((float)this.m_LabelBody.spacingX, (float)this.m_LabelBody.spacingY);
+		this.defaultSpacing = new Vector2(this.m_LabelBody.spacingX, this.m_LabelBody.spacingY);
 		this.onCompleteOpen = new EventDelegate(this, "RefleshDrawCalls");
 	}
 
@@ -103,11 +103,11 @@ public class UI_Dialog : MonoBehaviour
 				this.m_LabelBodyEnc.text = body;
 				// The plain label is padded with one blank line per encoded line so both labels
 				// take the same height; two encoded lines give " \n \n".
-				int num = this.m_LabelBodyEnc.text.Split(new char[]
+				int lineCount = this.m_LabelBodyEnc.text.Split(new char[]
 				{
 					'\n'
 				}).Length;
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < lineCount; i++)
 				{
 					this.m_LabelBody.text += " \n";
 				}
@@ -188,28 +188,27 @@ public class UI_Dialog : MonoBehaviour
 	/// </summary>
 	private void RefleshDrawCalls()
 	{
-		List<UIPanel> list = new List<UIPanel>();
-		UIWidget[] componentsInChildren = base.GetComponentsInChildren<UIWidget>();
-		UIWidget[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		List<UIPanel> panels = new List<UIPanel>();
+		UIWidget[] widgets = base.GetComponentsInChildren<UIWidget>();
+		for (int i = 0; i < widgets.Length; i++)
 		{
-			UIWidget uIWidget = array[i];
-			if (!(uIWidget.drawCall == null))
+			UIWidget widget = widgets[i];
+			if (!(widget.drawCall == null))
 			{
-				if (!list.Contains(uIWidget.drawCall.panel))
+				if (!panels.Contains(widget.drawCall.panel))
 				{
-					list.Add(uIWidget.drawCall.panel);
+					panels.Add(widget.drawCall.panel);
 				}
 			}
 		}
-		using (List<UIPanel>.Enumerator enumerator = list.GetEnumerator())
+		using (List<UIPanel>.Enumerator enumerator = panels.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				UIPanel current = enumerator.Current;
-				current.Update();
-				current.SetDirty();
-				current.Refresh();
+				UIPanel panel = enumerator.Current;
+				panel.Update();
+				panel.SetDirty();
+				panel.Refresh();
 			}
 		}
 	}
