@@ -280,7 +280,7 @@ public class UI_CoffeeBarUnitLoveItem : UI_UnitListItem
 		// Segment time is a share of 0.5 s, proportional to this segment's part of the total gain.
 		// Example: before 100, after 300, segment 100→200 gives 0.5 × 100 / 200 = 0.25 s. The 0.01
 		// s floor below keeps a zero-length segment running, so its oncomplete still fires.
-		var moveTime = loveDelta > 0 ? 0.5f * addLove / (float)loveDelta : 0;
+		var moveTime = loveDelta > 0 ? 0.5f * addLove / loveDelta : 0;
 		var onUpdate = new Action<float>(OnUpdateLoveEffect);
 		var onComplete = new Action(OnCompleteLoveEffect);
 		iTween.ValueTo(gameObject, iTween.Hash(

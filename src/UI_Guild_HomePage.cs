@@ -398,9 +398,9 @@ public class UI_Guild_HomePage : FeatureBase
 			// The buttons start one after another: button i starts at factor 0.1*i and takes
 			// 'time' of the shared 0..1 range. With 7 buttons, time = 1.5 - 0.6 = 0.9, so button 0
 			// covers 0..0.9 and button 6 starts at 0.6.
-			float time		= 1.5F - 0.1F * (float)(count - 1);
+			float time		= 1.5F - 0.1F * (count - 1);
 			for(int i = 0; i < count; i++) {
-				float delay	= 0.1F * (float)i;
+				float delay	= 0.1F * i;
 				// Outside its window a button is not touched. Later windows run past factor 1, so
 				// those buttons may never get a final update here, and onComplete places them.
 				if( factor <= time + delay && factor >= delay ) {

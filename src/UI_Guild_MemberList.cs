@@ -148,7 +148,7 @@ public class UI_Guild_MemberList : MonoBehaviour
 				RefreshMemberList(offset);
 				// The refresh point snaps to the row grid, so a partial step is carried into the
 				// next frame.
-				m_LastRefreshPos = (float)offset * ITEM_INTERVAL;
+				m_LastRefreshPos = offset * ITEM_INTERVAL;
 			}
 		}
 	}
@@ -185,7 +185,7 @@ public class UI_Guild_MemberList : MonoBehaviour
 		{
 			UI_Guild_MemberItem memberItem = m_PreLoadItem[i];
 			Vector3 position = Vector3.one;
-			position.y -= (float)i * ITEM_INTERVAL;
+			position.y -= i * ITEM_INTERVAL;
 			memberItem.transform.localPosition = position;
 			memberItem.transform.localScale = Vector3.one;
 		}
