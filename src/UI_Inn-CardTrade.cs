@@ -301,13 +301,13 @@ public partial class UI_Inn : UIController
             m_SelectedPrize = null;
 
             // The list view takes units, so each prize card is wrapped in a unit with no weapon.
-            List<UnitModel.Param> _List = new List<UnitModel.Param>();
-            foreach (CardModel.Param _Card in m_CardTradeMaster.tradeList)
+            List<UnitModel.Param> prizeUnits = new List<UnitModel.Param>();
+            foreach (CardModel.Param prizeCard in m_CardTradeMaster.tradeList)
             {
-                UnitModel.Param _Unit = new UnitModel.Param();
-                _Unit.Card = _Card;
-                _Unit.Weapon = null;
-                _List.Add(_Unit);
+                UnitModel.Param prizeUnit = new UnitModel.Param();
+                prizeUnit.Card = prizeCard;
+                prizeUnit.Weapon = null;
+                prizeUnits.Add(prizeUnit);
             }
 
             owner.SetOverAll(false);
@@ -353,7 +353,7 @@ public partial class UI_Inn : UIController
                 ListView.TradeDescription = m_CardTradeMaster.description.Replace("\\n", "\n");
             }
 
-            ListView.Open(_List, OnClick);
+            ListView.Open(prizeUnits, OnClick);
 
             // Checked on every opening. It returns at once once the read flag is set.
             OpenTutorial();
