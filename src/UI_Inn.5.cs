@@ -28,7 +28,7 @@ public partial class UI_Inn : UIController {
 		/// </summary>
 		private void RotationCharacterPlacement(bool isLeft) {
 
-			var query = new List<int>();
+			var targetSlots = new List<int>();
 			var actives = owner.m_InnCharacterInfos.FindAll( u => u.IsValid());
 
 			foreach( var v in actives.Select((v, i) => new { v, i })) {
@@ -99,22 +99,22 @@ public partial class UI_Inn : UIController {
 					if(!info.IsValid()) {
 						continue;
 					}
-					query.Add(_index);
+					targetSlots.Add(_index);
 					break;
 				}
 			}
 
 			//操作換え
-			if(query.Count == actives.Count) {
+			if(targetSlots.Count == actives.Count) {
 				foreach(var v in actives.Select((v, i) => new { v, i })) {
 					
 					// Characters already on their target slot are skipped so they are not told to
 					// walk in place.
-					if( v.v.m_PlacementIndex == query[v.i] ) {
+					if( v.v.m_PlacementIndex == targetSlots[v.i] ) {
 						continue;
 					}
 					
-					v.v.m_PlacementIndex = query[v.i];
+					v.v.m_PlacementIndex = targetSlots[v.i];
 					
 					owner.WalkCharacter(v.v, CharacterInfo.CharaStandPosTable[v.v.m_PlacementIndex], 0);
 				}
