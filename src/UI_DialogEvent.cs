@@ -54,10 +54,10 @@ public class UI_DialogEvent : MonoBehaviour
 
 	private void Awake()
 	{
-		UITweener[] components = this.m_AnchorObject.gameObject.GetComponents<UITweener>();
+		UITweener[] tweens = this.m_AnchorObject.gameObject.GetComponents<UITweener>();
 		// Needs at least two tweeners on the anchor, the open one first and the close one second.
-		this.m_TweenOpen = components[0];
-		this.m_TweenClose = components[1];
+		this.m_TweenOpen = tweens[0];
+		this.m_TweenClose = tweens[1];
 		this.onCompleteOpen = new EventDelegate(this, "RefleshDrawCalls");
 	}
 
@@ -83,8 +83,7 @@ public class UI_DialogEvent : MonoBehaviour
 			this.m_LabelBody.color = UI_DialogEvent.DEFAULT_FONT_COLOR;
 			this.m_SpriteTitleBG.gameObject.SetActive(false);
 			base.gameObject.SetActive(true);
-			int num = windowType;
-			switch (num)
+			switch (windowType)
 			{
 			case 0:
 				this.m_SpriteBG.gameObject.SetActive(true);
@@ -156,28 +155,27 @@ public class UI_DialogEvent : MonoBehaviour
 	/// </summary>
 	private void RefleshDrawCalls()
 	{
-		List<UIPanel> list = new List<UIPanel>();
-		UIWidget[] componentsInChildren = base.GetComponentsInChildren<UIWidget>();
-		UIWidget[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		List<UIPanel> panels = new List<UIPanel>();
+		UIWidget[] widgets = base.GetComponentsInChildren<UIWidget>();
+		for (int i = 0; i < widgets.Length; i++)
 		{
-			UIWidget uIWidget = array[i];
-			if (!(uIWidget.drawCall == null))
+			UIWidget widget = widgets[i];
+			if (!(widget.drawCall == null))
 			{
-				if (!list.Contains(uIWidget.drawCall.panel))
+				if (!panels.Contains(widget.drawCall.panel))
 				{
-					list.Add(uIWidget.drawCall.panel);
+					panels.Add(widget.drawCall.panel);
 				}
 			}
 		}
-		using (List<UIPanel>.Enumerator enumerator = list.GetEnumerator())
+		using (List<UIPanel>.Enumerator enumerator = panels.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				UIPanel current = enumerator.Current;
-				current.Update();
-				current.SetDirty();
-				current.Refresh();
+				UIPanel panel = enumerator.Current;
+				panel.Update();
+				panel.SetDirty();
+				panel.Refresh();
 			}
 		}
 	}
