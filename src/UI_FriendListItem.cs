@@ -186,14 +186,14 @@ public class UI_FriendListItem : MonoBehaviour
 	{
 		for (int i = 0; i < m_SpriteFooter.transform.childCount; i++)
 		{
-			GameObject gameObject = m_SpriteFooter.transform.GetChild(i).gameObject;
-			if (gameObject.name == "Label BP")
+			GameObject child = m_SpriteFooter.transform.GetChild(i).gameObject;
+			if (child.name == "Label BP")
 			{
-				gameObject.GetComponent<UILabel>().text = Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_FriendListItem_BP);
+				child.GetComponent<UILabel>().text = Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_FriendListItem_BP);
 			}
-			else if (gameObject.name == "Label Date")
+			else if (child.name == "Label Date")
 			{
-				gameObject.GetComponent<UILabel>().text = Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_FriendListItem_Date);
+				child.GetComponent<UILabel>().text = Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_FriendListItem_Date);
 			}
 		}
 	}
@@ -290,17 +290,17 @@ public class UI_FriendListItem : MonoBehaviour
 			// destroys it.
 			if (m_UnitListItem == null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
+				GameObject itemObject = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
 				// Application-member rows are drawn on the "SystemGUI" layer, so the child icon
 				// must match or it will not render with its row.
 				if (m_DispType == DispType.GUILD_APPLICATION_MEMBER)
 				{
-					gameObject.layer = LayerMask.NameToLayer("SystemGUI");
+					itemObject.layer = LayerMask.NameToLayer("SystemGUI");
 				}
-				gameObject.transform.parent = m_UnitIconParent.transform;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = Vector3.zero;
-				m_UnitListItem = gameObject.GetComponent<UI_UnitListItem>();
+				itemObject.transform.parent = m_UnitIconParent.transform;
+				itemObject.transform.localScale = Vector3.one;
+				itemObject.transform.localPosition = Vector3.zero;
+				m_UnitListItem = itemObject.GetComponent<UI_UnitListItem>();
 			}
 			m_UnitListItem.Open(m_FriendInfo.Unit, UI_UnitListItem.ParamShowType.None, false, false);
 			m_UnitListItem.m_OnClick = OnShowDetail;
@@ -404,7 +404,7 @@ public class UI_FriendListItem : MonoBehaviour
 			m_LabelComment.text = m_FriendInfo.userInfo.comment;
 			m_LabelDateTitle.text = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.CMN_LAST_LOGIN);
 			m_LabelDate.text = m_FriendInfo.userInfo.lastLogin;
-			UI_TextScroll uI_TextScroll = null;
+			UI_TextScroll textScroll = null;
 			m_LabelLevel.text = string.Format("Lv{0}", m_FriendInfo.Unit.Level);
 			if (m_LabelRankTitle != null)
 			{
@@ -413,7 +413,7 @@ public class UI_FriendListItem : MonoBehaviour
 			Color white = new Color(1f, 1f, 1f);
 			// Cyan marks a stat raised by a skill bonus (SkillAdd* above 0); otherwise the label
 			// is white.
-			Color col = new Color(0.5019608f, 1f, 1f);
+			Color boostedColor = new Color(0.5019608f, 1f, 1f);
 			// Passive skills must be set up before the Skilled* and SkillAdd* values below are
 			// read.
 			m_FriendInfo.Unit.SetupPassiveSkill();
@@ -426,7 +426,7 @@ public class UI_FriendListItem : MonoBehaviour
 				m_LabelAtk.text = m_FriendInfo.Unit.SkilledAtk.ToString();
 				if (m_FriendInfo.Unit.SkillAddAtk > 0)
 				{
-					m_LabelAtk.color = col;
+					m_LabelAtk.color = boostedColor;
 				}
 				else
 				{
@@ -438,7 +438,7 @@ public class UI_FriendListItem : MonoBehaviour
 				m_LabelDef.text = m_FriendInfo.Unit.SkilledDef.ToString();
 				if (m_FriendInfo.Unit.SkillAddDef > 0)
 				{
-					m_LabelDef.color = col;
+					m_LabelDef.color = boostedColor;
 				}
 				else
 				{
@@ -450,7 +450,7 @@ public class UI_FriendListItem : MonoBehaviour
 				m_LabelHit.text = m_FriendInfo.Unit.SkilledHit.ToString();
 				if (m_FriendInfo.Unit.SkillAddHit > 0)
 				{
-					m_LabelHit.color = col;
+					m_LabelHit.color = boostedColor;
 				}
 				else
 				{
@@ -462,7 +462,7 @@ public class UI_FriendListItem : MonoBehaviour
 				m_LabelHP.text = m_FriendInfo.Unit.SkilledHP.ToString();
 				if (m_FriendInfo.Unit.SkillAddHP > 0)
 				{
-					m_LabelHP.color = col;
+					m_LabelHP.color = boostedColor;
 				}
 				else
 				{
@@ -474,7 +474,7 @@ public class UI_FriendListItem : MonoBehaviour
 				m_LabelSP.text = m_FriendInfo.Unit.SkilledSP.ToString();
 				if (m_FriendInfo.Unit.SkillAddSP > 0)
 				{
-					m_LabelSP.color = col;
+					m_LabelSP.color = boostedColor;
 				}
 				else
 				{
@@ -482,45 +482,45 @@ public class UI_FriendListItem : MonoBehaviour
 				}
 			}
 			// Any empty skill name falls back to the "no skill" text.
-			string message = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HUD_NOSKILL);
+			string noSkillText = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.HUD_NOSKILL);
 			if (m_LabelLS1 != null)
 			{
-				m_LabelLS1.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.lsName)) ? m_FriendInfo.Unit.Card.lsName : message);
+				m_LabelLS1.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.lsName)) ? m_FriendInfo.Unit.Card.lsName : noSkillText);
 			}
 			if (m_LabelAS1 != null)
 			{
-				m_LabelAS1.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.asName1)) ? m_FriendInfo.Unit.Card.asName1 : message);
+				m_LabelAS1.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.asName1)) ? m_FriendInfo.Unit.Card.asName1 : noSkillText);
 			}
 			if (m_LabelAS2 != null)
 			{
-				m_LabelAS2.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.asName2)) ? m_FriendInfo.Unit.Card.asName2 : message);
+				m_LabelAS2.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.asName2)) ? m_FriendInfo.Unit.Card.asName2 : noSkillText);
 			}
 			if (m_LabelAuto1 != null)
 			{
-				m_LabelAuto1.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.ps1Name)) ? m_FriendInfo.Unit.Card.ps1Name : message);
+				m_LabelAuto1.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.ps1Name)) ? m_FriendInfo.Unit.Card.ps1Name : noSkillText);
 				// Scrolling is set up after the text is assigned, so it measures the new text.
-				uI_TextScroll = m_LabelAuto1.GetComponent<UI_TextScroll>();
-				if (uI_TextScroll != null)
+				textScroll = m_LabelAuto1.GetComponent<UI_TextScroll>();
+				if (textScroll != null)
 				{
-					uI_TextScroll.SetupTextScroll();
+					textScroll.SetupTextScroll();
 				}
 			}
 			if (m_LabelAuto2 != null)
 			{
-				m_LabelAuto2.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.ps2Name)) ? m_FriendInfo.Unit.Card.ps2Name : message);
-				uI_TextScroll = m_LabelAuto2.GetComponent<UI_TextScroll>();
-				if (uI_TextScroll != null)
+				m_LabelAuto2.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.ps2Name)) ? m_FriendInfo.Unit.Card.ps2Name : noSkillText);
+				textScroll = m_LabelAuto2.GetComponent<UI_TextScroll>();
+				if (textScroll != null)
 				{
-					uI_TextScroll.SetupTextScroll();
+					textScroll.SetupTextScroll();
 				}
 			}
 			if (m_LabelAuto3 != null)
 			{
-				m_LabelAuto3.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.ps3Name)) ? m_FriendInfo.Unit.Card.ps3Name : message);
-				uI_TextScroll = m_LabelAuto3.GetComponent<UI_TextScroll>();
-				if (uI_TextScroll != null)
+				m_LabelAuto3.text = ((!string.IsNullOrEmpty(m_FriendInfo.Unit.Card.ps3Name)) ? m_FriendInfo.Unit.Card.ps3Name : noSkillText);
+				textScroll = m_LabelAuto3.GetComponent<UI_TextScroll>();
+				if (textScroll != null)
 				{
-					uI_TextScroll.SetupTextScroll();
+					textScroll.SetupTextScroll();
 				}
 			}
 			if (m_DispType == DispType.MESSAGE)
@@ -535,10 +535,10 @@ public class UI_FriendListItem : MonoBehaviour
 	/// </summary>
 	public void SetColorEnable(bool isEnable)
 	{
-		Color color = new Color(0.75f, 0.75f, 0.75f);
+		Color disabledColor = new Color(0.75f, 0.75f, 0.75f);
 		if (m_SpriteBG != null)
 		{
-			m_SpriteBG.color = ((!isEnable) ? color : Color.white);
+			m_SpriteBG.color = ((!isEnable) ? disabledColor : Color.white);
 		}
 		if (m_UnitListItem != null)
 		{
@@ -570,8 +570,7 @@ public class UI_FriendListItem : MonoBehaviour
 			m_InfoType = InfoType.DEFAULT;
 			break;
 		}
-		string helperInfoTypelabel = m_InfoType.ToString();
-		Singleton<GlobalDataManager>.I.m_CommonSaveData.helperInfoTypelabel = helperInfoTypelabel;
+		Singleton<GlobalDataManager>.I.m_CommonSaveData.helperInfoTypelabel = m_InfoType.ToString();
 		UpdateViewInfoType();
 	}
 
@@ -645,7 +644,7 @@ public class UI_FriendListItem : MonoBehaviour
 		}
 		// Button names map to actions: "Button" is the main action, "Root" and "Sprite Name Frame"
 		// both count as a tap on the background.
-		Dictionary<string, int> obj = new Dictionary<string, int>(3)
+		Dictionary<string, int> actionByName = new Dictionary<string, int>(3)
 		{
 			{
 				"Button",
@@ -661,10 +660,10 @@ public class UI_FriendListItem : MonoBehaviour
 			}
 		};
 
-		int value;
-		if (obj.TryGetValue(name, out value))
+		int action;
+		if (actionByName.TryGetValue(name, out action))
 		{
-			switch (value)
+			switch (action)
 			{
 			case 0:
 				if (m_OnButton != null)
@@ -767,8 +766,7 @@ public class UI_FriendListItem : MonoBehaviour
 			UpdateViewInfoType();
 			// The "Root" collider is disabled, so portal rows ignore taps; this expects a child
 			// named "Root".
-			BoxCollider component = base.gameObject.transform.FindChild("Root").GetComponent<BoxCollider>();
-			component.enabled = false;
+			base.gameObject.transform.FindChild("Root").GetComponent<BoxCollider>().enabled = false;
 			break;
 		case DispType.NOBODY:
 			m_Button.gameObject.SetActive(false);
