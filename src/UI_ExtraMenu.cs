@@ -953,7 +953,7 @@ public class UI_ExtraMenu : UIController
     public bool IsPvpIconAlert()
     {
         bool flag = true;
-        bool hiddenFlag = false;
+        bool alertReady = false;
 
         if (!CheckPvpIconEnabled())
         {
@@ -968,13 +968,12 @@ public class UI_ExtraMenu : UIController
             }
         }
 
-        // An interval of 0 means the cooldown is already over. From here on, hiddenFlag means
-        // "alert ready".
-        hiddenFlag = (Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.pvpChallengeInterval == 0);
+        // An interval of 0 means the cooldown is already over, so the alert is ready.
+        alertReady = (Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.pvpChallengeInterval == 0);
 
         //has left pvp times
         bool hasLeftPvPFlag = (Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.hasLeftPvpTimes == flag);
-        if (hasLeftPvPFlag && !hiddenFlag)
+        if (hasLeftPvPFlag && !alertReady)
         {                      
             if (!string.IsNullOrEmpty(Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.getPvpAlertStartTime))
             {
@@ -993,7 +992,7 @@ public class UI_ExtraMenu : UIController
                     Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.pvpChallengeInterval = 0;
                     Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.isPvpAlertDisplayed = false;
 
-                    hiddenFlag = true;
+                    alertReady = true;
                 }
             }
         }
@@ -1006,7 +1005,7 @@ public class UI_ExtraMenu : UIController
         if (!InLocalDateFlag)
         {
             Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.isPvpAlertDisplayed = false;
-            return hiddenFlag;
+            return alertReady;
         }
 
         bool isPvpAlertDisplayedFlag = Singleton<GlobalDataManager>.I.m_CommonSaveData.m_NoticeParams.isPvpAlertDisplayed;
@@ -1018,7 +1017,7 @@ public class UI_ExtraMenu : UIController
         }
         else
         {
-            return hiddenFlag;
+            return alertReady;
         }
     }
 
