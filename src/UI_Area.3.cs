@@ -39,21 +39,21 @@ public partial class UI_Area :  UIController
 		// More than 4 or zero slots makes isvalid false, which also skips the request and just
 		// closes the editor.
 		var isvalid = units != null && units.Length <= 4 && units.Length > 0;
-		var num = 0;
+		var filledCount = 0;
 		foreach (var item in units)
 		{
 			if (item != null)
 			{
 				// Null slots are empty positions; only filled ones count toward the size compared
 				// with the current hand.
-				num++;
+				filledCount++;
 			}
 		}
 
 		// An update is sent only when 1 to 4 slots are given and either the non-null count differs
 		// from the current hand or some slot differs by position; comparison runs over current's
 		// indices, so units must be at least as long as current.
-		var isUpdate = isvalid ? current.Count != num ? true : current.Select((v, i) => new { v, i }).Where(u => u.v != units[u.i]).Count() > 0 : false;
+		var isUpdate = isvalid ? current.Count != filledCount ? true : current.Select((v, i) => new { v, i }).Where(u => u.v != units[u.i]).Count() > 0 : false;
 		if (!isUpdate)
 		{
 			onComplete(true);
