@@ -629,8 +629,8 @@ public class UI_CoffeeBar : UIController
 		}
 		SetupCharaInfo();
 
-		var num = System.Array.FindAll(m_SelectUnits, o => o != null).Length;
-		if (num > 0)
+		var selectedCount = System.Array.FindAll(m_SelectUnits, o => o != null).Length;
+		if (selectedCount > 0)
 		{
 			foreach (var item in m_CharacterInfos.Select((v, i) => new { v, i }))
 			{
