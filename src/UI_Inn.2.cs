@@ -396,15 +396,15 @@ public partial class UI_Inn : UIController
                     // with no match keep their old value.
                     if (Singleton<OutGameManager>.I.GetCurrentScene () == OutGameManager.Scene.Pvpdeck) {
                         foreach (UnitModel.Param unit in Singleton<GlobalDataManager>.I.m_Player.pvp_deck.HandUnits) {
-                            var flag = false;
+                            var found = false;
                             foreach (DeckModel.Param deck in Singleton<GlobalDataManager>.I.m_Player.decks) {
-                                if (flag) {
+                                if (found) {
                                     break;
                                 }
-                                foreach (UnitModel.Param unit2 in deck.units) {
-                                    if (unit.ucId == unit2.ucId) {
-                                        flag = true;
-                                        unit.uwId = unit2.uwId;
+                                foreach (UnitModel.Param deckUnit in deck.units) {
+                                    if (unit.ucId == deckUnit.ucId) {
+                                        found = true;
+                                        unit.uwId = deckUnit.uwId;
                                         break;
                                     }
                                 }
@@ -471,15 +471,15 @@ public partial class UI_Inn : UIController
                     Singleton<GlobalDataManager>.I.m_Player.decks = ret.result.decks;
                     if (Singleton<OutGameManager>.I.GetCurrentScene () == OutGameManager.Scene.Pvpdeck) {
                         foreach (UnitModel.Param unit in Singleton<GlobalDataManager>.I.m_Player.pvp_deck.HandUnits) {
-                            var flag = false;
+                            var found = false;
                             foreach (DeckModel.Param deck in Singleton<GlobalDataManager>.I.m_Player.decks) {
-                                if (flag) {
+                                if (found) {
                                     break;
                                 }
-                                foreach (UnitModel.Param unit2 in deck.units) {
-                                    if (unit.ucId == unit2.ucId) {
-                                        flag = true;
-                                        unit.uaId = unit2.uaId;
+                                foreach (UnitModel.Param deckUnit in deck.units) {
+                                    if (unit.ucId == deckUnit.ucId) {
+                                        found = true;
+                                        unit.uaId = deckUnit.uaId;
                                         break;
                                     }
                                 }
