@@ -229,12 +229,12 @@ public class UI_InGameTalk : MonoBehaviour
     /// </summary>
     public void FlashTalkBarList()
     {
-        int num = 0;
+        int index = 0;
         foreach (UISprite micIcon in m_MicBarList)
         {
-            float alpha = basicAlpha+deltaAlpha*num;
+            float alpha = basicAlpha+deltaAlpha*index;
             micIcon.alpha = (alpha>1.0f)? alpha-1.0f : alpha;
-            num++;
+            index++;
         }
       
         basicAlpha += deltaAlpha;
