@@ -59,35 +59,35 @@ public void SetEndValue( int value )
 		if( oldNum != nowNum )
 		{
 			{
-				int num = nowNum;
+				int remaining = nowNum;
 				for( int i = 0; i < m_Numbers.Count; i++ )
 				{
 					exSprite ex = m_Numbers[i];
-					int numNow = num%10;
+					int digit = remaining%10;
 					// The units digit is always shown; higher digits show only while value
 					// remains, so 42 shows as "42" without leading zeros.
-					if( i == 0 || num > 0 )
+					if( i == 0 || remaining > 0 )
 					{
 						ex.gameObject.SetActive( true );
-						ex.SetSprite(ex.atlas, ex.atlas.GetIndexByName("battle_font_"+numNow), false);
+						ex.SetSprite(ex.atlas, ex.atlas.GetIndexByName("battle_font_"+digit), false);
 						ex.Commit();
 					}
 					else
 					{
 						ex.gameObject.SetActive( false );
 					}
-					num /= 10;
+					remaining /= 10;
 				}
 			}
 			{
-				int num = nowNum;
+				int remaining = nowNum;
 				for( int i = 0; i < m_Commas.Count; i++ )
 				{
 					exSprite ex = m_Commas[i];
 					// Each comma shows only when the value has another group of three digits: 1234
 					// shows the first comma, 1234567 the first two.
-					ex.gameObject.SetActive( num >= 1000 );
-					num /= 1000;
+					ex.gameObject.SetActive( remaining >= 1000 );
+					remaining /= 1000;
 				}
 			}
 			// Sprites are rebuilt only when the shown number changes.
