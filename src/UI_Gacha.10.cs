@@ -179,9 +179,9 @@ public partial class UI_Gacha : UIController
 		m_ObjGachaWeaponEffect = GameObject.Instantiate( loadobjects.results[pathPrefabEffect].asset ) as GameObject;
 		
 		// 扉にテクスチャ登録
-		var component = m_ObjGachaWeaponEffect.GetComponent<WeaponGachaMultiple>();
+		var weaponGacha = m_ObjGachaWeaponEffect.GetComponent<WeaponGachaMultiple>();
 		var tex = loadobjects.results[pathTexDoor].asset as Texture;
-		component.SetLionTexture(tex);
+		weaponGacha.SetLionTexture(tex);
 
 		// ------------------------------
 		// 排出される武器パーツの事前評価
@@ -292,16 +292,16 @@ public partial class UI_Gacha : UIController
 
 			// The material comes from the first entry of m_MeshRendererLionList, so that list must
 			// not be empty.
-			lionEffect.RarityMaterial			= component.m_MeshRendererLionList[0].sharedMaterial;
+			lionEffect.RarityMaterial			= weaponGacha.m_MeshRendererLionList[0].sharedMaterial;
 
 			lionEffect.ObjBackLight				= null;
 			lionEffect.ObjLogo					= null;
 
-			lionEffect.OnChangeModelAction		= (item) => UpdateWeaponModel(component);
-			lionEffect.OnChangeTexturePreAction = (item) => UpdateRarity(component, item);
+			lionEffect.OnChangeModelAction		= (item) => UpdateWeaponModel(weaponGacha);
+			lionEffect.OnChangeTexturePreAction = (item) => UpdateRarity(weaponGacha, item);
 			// This action opens the results page as well, just like the end of this coroutine.
-			lionEffect.OnFadeOutAction			= (item) => {component.Stop();OpenGachaWeaponResultMultiPage();};
-			lionEffect.OnRareryLogoPreAction	= (item) => UpdateRarityLogo(component, item);
+			lionEffect.OnFadeOutAction			= (item) => {weaponGacha.Stop();OpenGachaWeaponResultMultiPage();};
+			lionEffect.OnRareryLogoPreAction	= (item) => UpdateRarityLogo(weaponGacha, item);
 		}
 
 		// The indices are reset so the per-item callbacks start again from the first weapon,
@@ -326,7 +326,7 @@ public partial class UI_Gacha : UIController
 		}
 
 		m_ObjGachaWeaponEffect.SetActive(true);
-		component.Play();
+		weaponGacha.Play();
 	
 		m_bInPlayGachaWeaponMultiEffect = true;
 
@@ -343,7 +343,7 @@ public partial class UI_Gacha : UIController
 			// Polling happens once per frame until the animation stops.
 			yield return new WaitForEndOfFrame();
 		}
-		component.Stop();
+		weaponGacha.Stop();
 
 		OpenGachaWeaponResultMultiPage();
 	}
