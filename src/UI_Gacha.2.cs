@@ -116,11 +116,11 @@ public partial class UI_Gacha : UIController {
 		// Only one talk window exists at a time; any earlier one is destroyed first.
 		this.DestroySimpleTalk();
 
-		GameObject gameObject = Instantiate(Resources.Load("UI/Prefabs/UI_SimpleTalk")) as GameObject;
-		gameObject.transform.parent = parent.transform;
-		gameObject.transform.localScale = Vector3.one;
+		GameObject talkObject = Instantiate(Resources.Load("UI/Prefabs/UI_SimpleTalk")) as GameObject;
+		talkObject.transform.parent = parent.transform;
+		talkObject.transform.localScale = Vector3.one;
 
-		this.m_SimpleTalk = gameObject.GetComponent<UI_SimpleTalk>();
+		this.m_SimpleTalk = talkObject.GetComponent<UI_SimpleTalk>();
 
 		return this.m_SimpleTalk;
 	}
