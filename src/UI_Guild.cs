@@ -108,8 +108,7 @@ public class UI_Guild : UIController
 					request,
 					delegate(GuildInfoModel ret)
 					{
-						App.Network.Error error = ret.Error;
-						if (error == App.Network.Error.NONE)
+						if (ret.Error == App.Network.Error.NONE)
 						{
 							Singleton<GameCommunication>.I.GuildRoom.ID = ret.result.userGuild.imeroomid;
 							Singleton<GameCommunication>.I.LeaveRoom(Singleton<GameCommunication>.I.GuildRoom);
@@ -157,7 +156,7 @@ public class UI_Guild : UIController
 			yield break;
 		}
 
-		if (ret.error == 0)
+		if (ret.Error == App.Network.Error.NONE)
 		{
 			Singleton<GlobalDataManager>.I.m_Player.guildData.userGuildStatus = ret.result;
 			yield break;
@@ -231,7 +230,7 @@ public class UI_Guild : UIController
 		{
 			return string.Empty;
 		}
-		string[] array = new string[]
+		string[] lineBreaks = new string[]
 		{
 			"\n",
 			"\\n",
@@ -239,7 +238,7 @@ public class UI_Guild : UIController
 			"\\r"
 		};
 		string newValue = string.Empty;
-		foreach (string oldValue in array)
+		foreach (string oldValue in lineBreaks)
 		{
 			guildName = guildName.Replace(oldValue, newValue);
 		}
