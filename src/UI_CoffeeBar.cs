@@ -715,7 +715,7 @@ public class UI_CoffeeBar : UIController
 			info.m_CharacterParent = obj;
 			info.m_Index = i;
 			info.m_PlacementIndex = info.CharaAnimTable[i][0];
-			int unitIndex = i - 4;
+			int unitIndex = i - Major_Index_1;
 			if (unitList[unitIndex] != null)
 			{
 				info.m_UeId = unitList[unitIndex].ueId;
