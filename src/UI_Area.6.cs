@@ -769,7 +769,7 @@ public partial class UI_Area : UIController
 		}
 
 		// チュートリアル終わってない人は1章扱い無効.
-		if( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId < 2 )
+		if( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId < m_ChapterTitleAreaMin )
 		{
 			return false;
 		}
@@ -804,7 +804,7 @@ public partial class UI_Area : UIController
 
 	private string GetTitleName( )
 	{
-		if( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId < 2 )
+		if( Singleton<GlobalDataManager>.I.m_CurrentArea.areaId < m_ChapterTitleAreaMin )
 		{
 			return string.Empty;
 		}
@@ -815,7 +815,7 @@ public partial class UI_Area : UIController
 
 	private string GetChapterTitlePath()
 	{
-		if (Singleton<GlobalDataManager>.I.m_CurrentArea.areaId < 2)
+		if (Singleton<GlobalDataManager>.I.m_CurrentArea.areaId < m_ChapterTitleAreaMin)
 		{
 			return string.Empty;
 		}
