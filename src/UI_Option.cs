@@ -164,7 +164,7 @@ public class UI_Option : MonoBehaviour {
 			if( isOpenBtn[i] )
 			{
 				GameObject contentObj = m_ShortCutContent[i];
-				contentObj.transform.localPosition = new Vector3( contentObj.transform.localPosition.x , (float)posSpaceY , contentObj.transform.localPosition.z );
+				contentObj.transform.localPosition = new Vector3( contentObj.transform.localPosition.x , posSpaceY , contentObj.transform.localPosition.z );
 				// Only visible entries take a slot. Each one sits 64 below the previous, starting
 				// at -135, so hidden entries leave no gap.
 				posSpaceY -= spaceX;
@@ -361,7 +361,7 @@ public class UI_Option : MonoBehaviour {
 	{
 		// This is set only by the graphics mode cases, so the engine is re-applied only on a real
 		// change.
-		bool flag = false;
+		bool graphicsModeChanged = false;
 		switch(buttonObj.name)
 		{
 			// close
@@ -426,21 +426,21 @@ public class UI_Option : MonoBehaviour {
 			case "Button Handedness R":			Singleton<GlobalDataManager>.I.m_Config.handednessType = ConfigModel.Param.HandednessType.R; Singleton<GlobalDataManager>.I.m_Config.miniMap = ConfigModel.Param.MiniMapPos.R; Singleton<GlobalDataManager>.I.m_Config.friendIcon = ConfigModel.Param.FriendIconPos.R; Singleton<GlobalDataManager>.I.m_Config.skillIcon = ConfigModel.Param.SkillIconPos.R; break;
 			case "Button Handedness L":			Singleton<GlobalDataManager>.I.m_Config.handednessType = ConfigModel.Param.HandednessType.L; Singleton<GlobalDataManager>.I.m_Config.miniMap = ConfigModel.Param.MiniMapPos.L; Singleton<GlobalDataManager>.I.m_Config.friendIcon = ConfigModel.Param.FriendIconPos.L; Singleton<GlobalDataManager>.I.m_Config.skillIcon = ConfigModel.Param.SkillIconPos.L;		break;
 			case "Button Graphics Mode Performance":
-				// The flag is computed before the assignment, so OnChangeGraphicsMode runs only
+				// graphicsModeChanged is computed before the assignment, so OnChangeGraphicsMode runs only
 				// when the mode really changes.
-				flag = Singleton<GlobalDataManager>.I.m_Config.graphicsMode != ConfigModel.Param.GraphicsModeType.Performance;
+				graphicsModeChanged = Singleton<GlobalDataManager>.I.m_Config.graphicsMode != ConfigModel.Param.GraphicsModeType.Performance;
 				Singleton<GlobalDataManager>.I.m_Config.graphicsMode = ConfigModel.Param.GraphicsModeType.Performance;
 				SwitchButton (Singleton<GlobalDataManager>.I.m_Config.graphicsMode == ConfigModel.Param.GraphicsModeType.Performance, m_SpriteGraphicsModePerformance, m_SpriteGraphicsModeQuality, m_SpriteGraphicsModeCursor);
-				if(flag) { GraphicsManager.I.OnChangeGraphicsMode(); }
+				if(graphicsModeChanged) { GraphicsManager.I.OnChangeGraphicsMode(); }
 				break;
 
 			case "Button Graphics Mode Quality":
-				flag = Singleton<GlobalDataManager>.I.m_Config.graphicsMode != ConfigModel.Param.GraphicsModeType.Quality;
+				graphicsModeChanged = Singleton<GlobalDataManager>.I.m_Config.graphicsMode != ConfigModel.Param.GraphicsModeType.Quality;
 				Singleton<GlobalDataManager>.I.m_Config.graphicsMode = ConfigModel.Param.GraphicsModeType.Quality;
 				// The test is still against Performance: false here moves the cursor onto the
 				// Quality sprite.
 				SwitchButton (Singleton<GlobalDataManager>.I.m_Config.graphicsMode == ConfigModel.Param.GraphicsModeType.Performance, m_SpriteGraphicsModePerformance, m_SpriteGraphicsModeQuality, m_SpriteGraphicsModeCursor);
-				if(flag) { GraphicsManager.I.OnChangeGraphicsMode(); }
+				if(graphicsModeChanged) { GraphicsManager.I.OnChangeGraphicsMode(); }
 				break;
 			
 			case "Button Stopper ON":
