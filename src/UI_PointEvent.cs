@@ -38,7 +38,7 @@ public class UI_PointEvent : UI_Area
         public void Update()
         {
             TimeSpan timeSpan = DateTime.Now - sendTime;
-            if (timeSpan.TotalSeconds < (double)INTERVAL)
+            if (timeSpan.TotalSeconds < INTERVAL)
             {
                 // This shows whole seconds left. For example, after 12.4 s it shows 30 - 12 = 18
                 // followed by the localized seconds suffix.
@@ -309,7 +309,7 @@ public class UI_PointEvent : UI_Area
             ret = r;
         }, string.Empty, 0, false));
         App.Network.Error err = ret.Error;
-        if (err != 0)
+        if (err != App.Network.Error.None)
         {
             bool retry = false;
             Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, delegate(Dialog.Result sel)
@@ -346,13 +346,13 @@ public class UI_PointEvent : UI_Area
     {
         if (weaponEditObject != null)
         {
-            UI_WeaponEditList component = weaponEditObject.GetComponent<UI_WeaponEditList>();
-            component.Close(false);
+            UI_WeaponEditList weaponEditList = weaponEditObject.GetComponent<UI_WeaponEditList>();
+            weaponEditList.Close(false);
         }
         if (charaSelectObject != null)
         {
-            UI_UnitCoopList component2 = charaSelectObject.GetComponent<UI_UnitCoopList>();
-            component2.Close(false);
+            UI_UnitCoopList unitCoopList = charaSelectObject.GetComponent<UI_UnitCoopList>();
+            unitCoopList.Close(false);
         }
     }
 
@@ -378,10 +378,10 @@ public class UI_PointEvent : UI_Area
                 dictionary.Add("Button (Point Rank) Location", 6);
                 buttonIndexTable = dictionary;
             }
-            int value;
-            if (buttonIndexTable.TryGetValue(name, out value))
+            int buttonIndex;
+            if (buttonIndexTable.TryGetValue(name, out buttonIndex))
             {
-                switch (value)
+                switch (buttonIndex)
                 {
                     default:
                         {
@@ -482,12 +482,12 @@ public class UI_PointEvent : UI_Area
         {
             UnityEngine.Object.Destroy(weaponEditObject);
             weaponEditObject = null;
-            bool flag = false;
+            bool weaponChanged = false;
             if (weapon != null)
             {
-                flag = (localClientInfo.UnitParam.Weapon.UwId != weapon.UwId);
+                weaponChanged = (localClientInfo.UnitParam.Weapon.UwId != weapon.UwId);
             }
-            if (flag)
+            if (weaponChanged)
             {
                 Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
                 DeckUpdateEquipmentSendParam sendParam = new DeckUpdateEquipmentSendParam();
@@ -536,7 +536,7 @@ public class UI_PointEvent : UI_Area
         Singleton<NetworkManager>.I.Request(DeckUpdateEquipmentModel.URL, sendParam, delegate(DeckUpdateEquipmentModel ret)
         {
             App.Network.Error error = ret.Error;
-            if (error != 0)
+            if (error != App.Network.Error.None)
             {
                 Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, ret.Error, delegate(Dialog.Result s)
                 {
@@ -583,19 +583,19 @@ public class UI_PointEvent : UI_Area
         m_AreaBGCamera = (UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/AreaBGCamera")) as GameObject);
         m_AreaBGCamera.transform.localScale = Vector3.one;
         m_AreaBGCamera.transform.localPosition = Vector3.zero;
-        UI_UnitCoopList component = charaSelectObject.GetComponent<UI_UnitCoopList>();
-        component.Open(localClientInfo.UnitParam, delegate(UnitModel.Param unit)
+        UI_UnitCoopList unitCoopList = charaSelectObject.GetComponent<UI_UnitCoopList>();
+        unitCoopList.Open(localClientInfo.UnitParam, delegate(UnitModel.Param unit)
         {
             UnityEngine.Object.Destroy(charaSelectObject);
             charaSelectObject = null;
-            bool flag = false;
+            bool unitChanged = false;
             if (unit != null)
             {
                 // eid is parsed as an unsigned integer to compare with UeId. ulong.Parse throws if
                 // eid is not a plain number.
-                flag = (ulong.Parse(localClientInfo.equipment.eid) != unit.UeId);
+                unitChanged = (ulong.Parse(localClientInfo.equipment.eid) != unit.UeId);
             }
-            if (flag)
+            if (unitChanged)
             {
                 Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
                 // The deck is updated before the room info is refreshed. Failure at either step
@@ -746,9 +746,9 @@ public class UI_PointEvent : UI_Area
                                 // the common background is reset.
                                 StartCoroutine(WaitOneFrame(delegate
                                 {
-                                    UI_CommonBG component = m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-                                    component.Init();
-                                    component.SetCommonBGMode(false);
+                                    UI_CommonBG commonBG = m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+                                    commonBG.Init();
+                                    commonBG.SetCommonBGMode(false);
                                     onStartToLocation();
                                     StartCoroutine(WaitLocationTextureLoad(delegate
                                     {
@@ -810,9 +810,9 @@ public class UI_PointEvent : UI_Area
                                         localPosition3.x = 0f;
                                         m_QuestListItem.transform.localPosition = localPosition3;
                                     }
-                                    UI_CommonBG component = m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-                                    component.Height = m_LocationInfo.CommonBGHeight;
-                                    component.HeightLocationImg = m_LocationInfo.CommonBGHeight;
+                                    UI_CommonBG commonBG = m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+                                    commonBG.Height = m_LocationInfo.CommonBGHeight;
+                                    commonBG.HeightLocationImg = m_LocationInfo.CommonBGHeight;
                                     onCompleteToLocation();
                                     AnimateBtnForWard();
                                 });
@@ -834,9 +834,9 @@ public class UI_PointEvent : UI_Area
                                 {
                                     StartCoroutine(WaitOneFrame(delegate
                                     {
-                                        UI_CommonBG component = m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
-                                        component.Init();
-                                        component.SetCommonBGMode(false);
+                                        UI_CommonBG commonBG = m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
+                                        commonBG.Init();
+                                        commonBG.SetCommonBGMode(false);
                                         onStartToLocation();
                                         StartCoroutine(WaitLocationTextureLoad(delegate
                                         {
