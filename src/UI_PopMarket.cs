@@ -474,8 +474,8 @@ public class UI_PopMarket : UIController
                     // The items are laid out row by row, m_ItemColNum per row. For example, with 2
                     // columns, idx 3 gives row 1 and col 1, which is position (-176+354, 190-128)
                     // = (178, 62).
-                    int row = (int)(idx / m_ItemColNum);
-                    int col = (int)(idx % m_ItemColNum);
+                    int row = idx / m_ItemColNum;
+                    int col = idx % m_ItemColNum;
 
                     // Load : アイテム
                     GameObject listItemObj = (GameObject)Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_ProductItemButton"));
