@@ -26,7 +26,7 @@ public class UI_Present_Entrance : UnityEngine.MonoBehaviour
 
 			// A fresh panel is built on each press under the menu, reset to zero offset and unit
 			// scale.
-			GameObject obj	=	(GameObject)GameObject.Instantiate( Resources.Load("UI/Prefabs/UI_Present")) as GameObject;
+			GameObject obj	=	(GameObject)GameObject.Instantiate( Resources.Load("UI/Prefabs/UI_Present"));
 			obj.transform.parent	=	Singleton<OutGameManager>.I.Menu.transform;
 			obj.transform.localPosition	=	Vector3.zero;
 			obj.transform.localScale	=	Vector3.one;
