@@ -383,7 +383,7 @@ public class UI_PvpResult : MonoBehaviour
 
 					instance.transform.parent = m_cDropItemParent.transform;
 					instance.transform.localScale = Vector3.one;
-					instance.transform.localPosition = Vector3.down * 80.0f * (float)r + Vector3.right * 80.0f * (float)c;
+					instance.transform.localPosition = Vector3.down * 80.0f * r + Vector3.right * 80.0f * c;
 				}
 			}
 			
