@@ -228,7 +228,7 @@ public class UI_ResultLoveListItem : MonoBehaviour
 		int tMin = GetLoveMin(level);
 		// Example: with prev 100, next 200 and love 150, the value is 0.5. This is NaN or infinite
 		// if next equals prev.
-		return ((love - tMin) / ((float)(tMax - tMin)));
+		return ((love - tMin) / (tMax - tMin));
 	}
 
 	private void WriteLove(int currentLove, int minLove, int maxLove)
