@@ -242,7 +242,7 @@ public partial class UI_Result_Point : FeatureBase
                 }
                 // Shows the gain scaled by tween progress. For example, a gain of 1500 at val 0.5
                 // shows "750", and at val 1.0 shows "1,500".
-                float g = (float)addGold * val;
+                float g = addGold * val;
                 m_LabelGold.text = "" + g.ToString("#,0");
             };
 
@@ -297,7 +297,7 @@ public partial class UI_Result_Point : FeatureBase
                 {
                     Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 5.0f);
                 }
-                float g = (float)soul * val;
+                float g = soul * val;
                 m_LabelSoul.text = "" + g.ToString("#,0");
             };
 
@@ -348,7 +348,7 @@ public partial class UI_Result_Point : FeatureBase
                 {
                     Singleton<SoundManager>.I.Play(SoundManager.SE.count, false, 5.0f);
                 }
-                float g = (float)addCp * val;
+                float g = addCp * val;
                 m_LabelCp.text = "" + g.ToString("#,0");
             };
 
