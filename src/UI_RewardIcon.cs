@@ -49,29 +49,29 @@ public class UI_RewardIcon : FeatureBase
 			// The lowest depth found in each fragment subtree is used as an offset, so the whole
 			// subtree shifts until its lowest widget lands at depth + 1 while keeping its inner
 			// order.
-			int minDepth = 2147483647;
+			int minDepth = int.MaxValue;
 			Action<GameObject> onTravel = delegate(GameObject o)
 			{
-				UISprite[] components = o.GetComponents<UISprite>();
-				for (int i = 0; i < components.Length; i++)
+				UISprite[] sprites = o.GetComponents<UISprite>();
+				for (int i = 0; i < sprites.Length; i++)
 				{
-					UISprite uISprite = components[i];
-					int depth = uISprite.depth;
-					minDepth = ((minDepth >= depth) ? depth : minDepth);
+					UISprite sprite = sprites[i];
+					int spriteDepth = sprite.depth;
+					minDepth = ((minDepth >= spriteDepth) ? spriteDepth : minDepth);
 				}
-				UILabel[] components2 = o.GetComponents<UILabel>();
-				for (int j = 0; j < components2.Length; j++)
+				UILabel[] labels = o.GetComponents<UILabel>();
+				for (int j = 0; j < labels.Length; j++)
 				{
-					UILabel uILabel = components2[j];
-					int depth2 = uILabel.depth;
-					minDepth = ((minDepth >= depth2) ? depth2 : minDepth);
+					UILabel label = labels[j];
+					int labelDepth = label.depth;
+					minDepth = ((minDepth >= labelDepth) ? labelDepth : minDepth);
 				}
-				UITexture[] components3 = o.GetComponents<UITexture>();
-				for (int k = 0; k < components3.Length; k++)
+				UITexture[] textures = o.GetComponents<UITexture>();
+				for (int k = 0; k < textures.Length; k++)
 				{
-					UITexture uITexture = components3[k];
-					int depth3 = uITexture.depth;
-					minDepth = ((minDepth >= depth3) ? depth3 : minDepth);
+					UITexture texture = textures[k];
+					int textureDepth = texture.depth;
+					minDepth = ((minDepth >= textureDepth) ? textureDepth : minDepth);
 				}
 			};
 			if (this.m_CardFragment != null)
@@ -81,7 +81,7 @@ public class UI_RewardIcon : FeatureBase
 			}
 			// This is reset between the two fragments so the weapon fragment's offset does not use
 			// the character fragment's minimum.
-			minDepth = 2147483647;
+			minDepth = int.MaxValue;
 			if (this.m_WeaponFragment != null)
 			{
 				UI_Common.TravelGameObject(this.m_WeaponFragment.gameObject, onTravel);
@@ -94,34 +94,34 @@ public class UI_RewardIcon : FeatureBase
 	{
 		// Both renderers start off so that only the one picked later by Set is drawn; Dimensions
 		// relies on this enabled state.
-		UITexture component = this.m_Icon.GetComponent<UITexture>();
-		component.enabled = false;
-		UISprite component2 = this.m_Icon.GetComponent<UISprite>();
-		component2.enabled = false;
+		UITexture iconTexture = this.m_Icon.GetComponent<UITexture>();
+		iconTexture.enabled = false;
+		UISprite iconSprite = this.m_Icon.GetComponent<UISprite>();
+		iconSprite.enabled = false;
 		// Only the card is hidden here; the fragments stay active until Set hides them.
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
-		if (gameObject != null)
+		GameObject cardObj = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/UI_UnitListItem_Valet")) as GameObject;
+		if (cardObj != null)
 		{
-			gameObject.SetActive(false);
-			gameObject.transform.parent = this.m_PlaceHolder.transform;
-			gameObject.transform.localPosition = Vector3.zero;
+			cardObj.SetActive(false);
+			cardObj.transform.parent = this.m_PlaceHolder.transform;
+			cardObj.transform.localPosition = Vector3.zero;
 			this.m_Card = gameObject.GetComponent<UI_UnitListItem_Valet>();
 		}
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/Debris/UI_DebrisWeaponItem")) as GameObject;
-		if (gameObject2 != null)
+		GameObject weaponFragmentObj = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/Debris/UI_DebrisWeaponItem")) as GameObject;
+		if (weaponFragmentObj != null)
 		{
-			gameObject2.transform.parent = this.m_PlaceHolder.transform;
-			gameObject2.transform.localPosition = Vector3.zero;
-			this.m_WeaponFragment = gameObject2.GetComponent<UI_DebrisWeaponItem>();
+			weaponFragmentObj.transform.parent = this.m_PlaceHolder.transform;
+			weaponFragmentObj.transform.localPosition = Vector3.zero;
+			this.m_WeaponFragment = weaponFragmentObj.GetComponent<UI_DebrisWeaponItem>();
 		}
-		GameObject gameObject3 = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/Debris/UI_DebrisCharaItem")) as GameObject;
-		if (gameObject3 != null)
+		GameObject cardFragmentObj = UnityEngine.Object.Instantiate(Resources.Load("Resources_CN/UI/Prefabs/Debris/UI_DebrisCharaItem")) as GameObject;
+		if (cardFragmentObj != null)
 		{
-			gameObject3.transform.parent = this.m_PlaceHolder.transform;
+			cardFragmentObj.transform.parent = this.m_PlaceHolder.transform;
 			// The character fragment sits 10 units lower than the weapon fragment in the same
 			// placeholder.
-			gameObject3.transform.localPosition = new Vector3(0f, -10f, 0f);
-			this.m_CardFragment = gameObject3.GetComponent<UI_DebrisCharaItem>();
+			cardFragmentObj.transform.localPosition = new Vector3(0f, -10f, 0f);
+			this.m_CardFragment = cardFragmentObj.GetComponent<UI_DebrisCharaItem>();
 		}
 	}
 
@@ -137,8 +137,8 @@ public class UI_RewardIcon : FeatureBase
 		{
 			if (this.entry.Group == ItemModel.Param.CategoryGroup.Debris_Weapon)
 			{
-				Transform transform = this.m_WeaponFragment.transform.FindChild("Sprite (Frame)");
-				return transform.gameObject.GetComponent<UISprite>().drawingDimensions;
+				Transform frame = this.m_WeaponFragment.transform.FindChild("Sprite (Frame)");
+				return frame.gameObject.GetComponent<UISprite>().drawingDimensions;
 			}
 			if (this.entry.Group == ItemModel.Param.CategoryGroup.Debris_Character)
 			{
@@ -147,15 +147,15 @@ public class UI_RewardIcon : FeatureBase
 		}
 		if (this.m_Icon != null && this.m_Icon.activeSelf)
 		{
-			UITexture component = this.m_Icon.GetComponent<UITexture>();
-			if (component != null && component.enabled)
+			UITexture iconTexture = this.m_Icon.GetComponent<UITexture>();
+			if (iconTexture != null && iconTexture.enabled)
 			{
-				return component.drawingDimensions;
+				return iconTexture.drawingDimensions;
 			}
-			UISprite component2 = this.m_Icon.GetComponent<UISprite>();
-			if (component2 != null && component2.enabled)
+			UISprite iconSprite = this.m_Icon.GetComponent<UISprite>();
+			if (iconSprite != null && iconSprite.enabled)
 			{
-				return component2.drawingDimensions;
+				return iconSprite.drawingDimensions;
 			}
 		}
 		else if (this.m_Text != null && this.m_Text.enabled)
@@ -184,15 +184,15 @@ public class UI_RewardIcon : FeatureBase
 			if (asset != null && asset.asset != null)
 			{
 				this.m_Icon.SetActive(true);
-				UITexture component = this.m_Icon.GetComponent<UITexture>();
-				component.enabled = true;
-				UISprite component2 = this.m_Icon.GetComponent<UISprite>();
-				component2.enabled = false;
+				UITexture iconTexture = this.m_Icon.GetComponent<UITexture>();
+				iconTexture.enabled = true;
+				UISprite iconSprite = this.m_Icon.GetComponent<UISprite>();
+				iconSprite.enabled = false;
 				Texture2D texture2D = asset.asset as Texture2D;
 				// The widget is sized to the texture's own pixel size before it is assigned.
-				component.width = texture2D.width;
-				component.height = texture2D.height;
-				component.mainTexture = texture2D;
+				iconTexture.width = texture2D.width;
+				iconTexture.height = texture2D.height;
+				iconTexture.mainTexture = texture2D;
 				this.callCallBack();
 			}
 		}, true, false, false);
@@ -200,15 +200,15 @@ public class UI_RewardIcon : FeatureBase
 
 	private void SetIconName(string name)
 	{
-		UISprite component = this.m_Icon.GetComponent<UISprite>();
+		UISprite iconSprite = this.m_Icon.GetComponent<UISprite>();
 		// The atlas size is applied first; the names below then override it with fixed sizes.
-		UISpriteData sprite = component.atlas.GetSprite(name);
+		UISpriteData sprite = iconSprite.atlas.GetSprite(name);
 		this.m_Icon.GetComponent<UISprite>().spriteName = name;
 		this.m_Icon.SetActive(true);
-		component.enabled = true;
+		iconSprite.enabled = true;
 		this.m_Icon.GetComponent<UITexture>().enabled = false;
-		component.width = sprite.width;
-		component.height = sprite.height;
+		iconSprite.width = sprite.width;
+		iconSprite.height = sprite.height;
 		if (name == "item_gold_mid")
 		{
 			this.m_Icon.GetComponent<UISprite>().width = 91;
@@ -267,16 +267,16 @@ public class UI_RewardIcon : FeatureBase
 			this.callCallBack();
 			return;
 		}
-		string str = null;
-		UITexture component = this.m_Icon.GetComponent<UITexture>();
-		UISprite component2 = this.m_Icon.GetComponent<UISprite>();
+		string path = null;
+		UITexture iconTexture = this.m_Icon.GetComponent<UITexture>();
+		UISprite iconSprite = this.m_Icon.GetComponent<UISprite>();
 		switch (this.entry.Type)
 		{
 		case VipRewardTemplate.TypeIndex.Card:
 		{
-			CardModel.Param param = new CardModel.Param();
-			param.cId = this.entry.cId;
-			this.m_Card.Open(param, UI_UnitListItem.ParamShowType.None, false);
+			CardModel.Param card = new CardModel.Param();
+			card.cId = this.entry.cId;
+			this.m_Card.Open(card, UI_UnitListItem.ParamShowType.None, false);
 			this.m_Card.gameObject.SetActive(true);
 			this.callCallBack();
 			return;
@@ -288,7 +288,7 @@ public class UI_RewardIcon : FeatureBase
 			this.SetIconName("item_soul_mid");
 			return;
 		case VipRewardTemplate.TypeIndex.Weapon:
-			str = WeaponModel.GetImagePath(this.entry.wId);
+			path = WeaponModel.GetImagePath(this.entry.wId);
 			// The callback is wrapped so the 1.5x width stretch is applied after SetIcon has set
 			// the width from the texture; an earlier stretch would be overwritten.
 			if (this.callBack != null)
@@ -296,17 +296,17 @@ public class UI_RewardIcon : FeatureBase
 				Action oldCallBack = this.callBack;
 				this.callBack = delegate
 				{
-					UITexture component3 = this.m_Icon.GetComponent<UITexture>();
-					component3.width = (int)((float)component3.width * 1.5f);
+					UITexture texture = this.m_Icon.GetComponent<UITexture>();
+					texture.width = (int)(texture.width * 1.5f);
 					oldCallBack();
 				};
 			}
-			this.SetIcon(str);
+			this.SetIcon(path);
 			// With no callback, this stretch runs before the async load finishes, so the width set
 			// on load replaces it.
 			if (this.callBack == null)
 			{
-				component.width = (int)((float)component.width * 1.5f);
+				iconTexture.width = (int)(iconTexture.width * 1.5f);
 				return;
 			}
 			return;
@@ -323,13 +323,13 @@ public class UI_RewardIcon : FeatureBase
 		{
 			if (this.entry.Group == ItemModel.Param.CategoryGroup.Debris_Weapon)
 			{
-				ItemModel.Param param2 = new ItemModel.Param();
-				param2.iId = this.entry.iId;
+				ItemModel.Param weaponDebrisItem = new ItemModel.Param();
+				weaponDebrisItem.iId = this.entry.iId;
 				// num -1 and obtainAt 0 describe only the item kind to look up; this is not an
 				// owned stack.
-				param2.num = -1;
-				param2.obtainAt = 0;
-				DebrisWeaponModel weaponDebris = GAME_GLOBAL.I.CachedDebrisData.GetWeaponDebris(param2);
+				weaponDebrisItem.num = -1;
+				weaponDebrisItem.obtainAt = 0;
+				DebrisWeaponModel weaponDebris = GAME_GLOBAL.I.CachedDebrisData.GetWeaponDebris(weaponDebrisItem);
 				this.m_WeaponFragment.Open(weaponDebris, delegate(UI_DebrisWeaponItem ret)
 				{
 				});
@@ -343,11 +343,11 @@ public class UI_RewardIcon : FeatureBase
 			}
 			if (this.entry.Group == ItemModel.Param.CategoryGroup.Debris_Character)
 			{
-				ItemModel.Param param3 = new ItemModel.Param();
-				param3.iId = this.entry.iId;
-				param3.num = -1;
-				param3.obtainAt = 0;
-				DebrisCardModel charaDebris = GAME_GLOBAL.I.CachedDebrisData.GetCharaDebris(param3);
+				ItemModel.Param charaDebrisItem = new ItemModel.Param();
+				charaDebrisItem.iId = this.entry.iId;
+				charaDebrisItem.num = -1;
+				charaDebrisItem.obtainAt = 0;
+				DebrisCardModel charaDebris = GAME_GLOBAL.I.CachedDebrisData.GetCharaDebris(charaDebrisItem);
 				this.m_CardFragment.Open(charaDebris, delegate(UI_DebrisCharaItem ret)
 				{
 				});
@@ -358,13 +358,13 @@ public class UI_RewardIcon : FeatureBase
 				this.callCallBack();
 				return;
 			}
-			str = ItemModel.GetImagePath(this.entry.iId);
-			this.SetIcon(str);
+			path = ItemModel.GetImagePath(this.entry.iId);
+			this.SetIcon(path);
 			return;
 		}
 		case VipRewardTemplate.TypeIndex.Building:
-			str = BuildingModel.BuildingInfo.GetImagePath(this.entry.buildingModelId);
-			this.SetIcon(str);
+			path = BuildingModel.BuildingInfo.GetImagePath(this.entry.buildingModelId);
+			this.SetIcon(path);
 			return;
 		default:
 			return;
