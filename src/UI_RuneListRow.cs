@@ -43,8 +43,8 @@ public class UI_RuneListRow : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				UI_ItemListItemButton current = enumerator.Current;
-				UnityEngine.Object.Destroy(current.gameObject);
+				UI_ItemListItemButton listItem = enumerator.Current;
+				UnityEngine.Object.Destroy(listItem.gameObject);
 			}
 		}
 		this.m_UIListItems.Clear();
@@ -53,32 +53,32 @@ public class UI_RuneListRow : MonoBehaviour
 		select w;
 		this.m_LabelRuneType.text = (from w in source
 		select w.cName).FirstOrDefault<string>();
-		int num = 0;
-		foreach (ItemModel.Param current2 in source)
+		int shownCount = 0;
+		foreach (ItemModel.Param item in source)
 		{
 			// Items with no loaded texture are skipped and take no grid slot, so the grid leaves
 			// no gaps.
-			if (textures.ContainsKey(current2.GetImagePath()))
+			if (textures.ContainsKey(item.GetImagePath()))
 			{
 				// Row and column come from the index of shown items, e.g. index 4 gives row 1,
 				// column 1, at (-150 + 150, -180).
-				int num2 = num / this.m_ItemColNum;
-				int num3 = num % this.m_ItemColNum;
-				GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_ItemListItemButton")) as GameObject;
-				gameObject.transform.parent = this.m_RowsTrans;
-				gameObject.transform.localScale = Vector3.one;
-				gameObject.transform.localPosition = this.m_ItemPosOffset + this.m_ItemPosMarginX * (float)num3 + this.m_ItemPosMarginY * (float)num2;
-				UI_ItemListItemButton component = gameObject.GetComponent<UI_ItemListItemButton>();
-				component.SetItem(current2, textures);
-				component.OnPushItem = delegate(ItemModel.Param _item)
+				int row = shownCount / this.m_ItemColNum;
+				int col = shownCount % this.m_ItemColNum;
+				GameObject itemObj = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_ItemListItemButton")) as GameObject;
+				itemObj.transform.parent = this.m_RowsTrans;
+				itemObj.transform.localScale = Vector3.one;
+				itemObj.transform.localPosition = this.m_ItemPosOffset + this.m_ItemPosMarginX * col + this.m_ItemPosMarginY * row;
+				UI_ItemListItemButton itemButton = itemObj.GetComponent<UI_ItemListItemButton>();
+				itemButton.SetItem(item, textures);
+				itemButton.OnPushItem = delegate(ItemModel.Param _item)
 				{
 					if (this.OnPushItem != null)
 					{
 						this.OnPushItem(_item);
 					}
 				};
-				this.m_UIListItems.Add(component);
-				num++;
+				this.m_UIListItems.Add(itemButton);
+				shownCount++;
 			}
 		}
 	}
@@ -94,7 +94,7 @@ public class UI_RuneListRow : MonoBehaviour
 	/// </summary>
 	public float getHeight()
 	{
-		int num = (this.m_UIListItems.Count <= 0) ? 0 : (this.m_UIListItems.Count - 1);
-		return (float)(num / this.m_ItemColNum + 1) * Mathf.Abs(this.m_ItemPosMarginY.y);
+		int lastIndex = (this.m_UIListItems.Count <= 0) ? 0 : (this.m_UIListItems.Count - 1);
+		return (lastIndex / this.m_ItemColNum + 1) * Mathf.Abs(this.m_ItemPosMarginY.y);
 	}
 }
