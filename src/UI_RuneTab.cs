@@ -48,14 +48,14 @@ public class UI_RuneTab : MonoBehaviour
 			{
 				this.m_CurrentPage = value;
 				this.SetPageLabel();
-				bool flag = this.m_CurrentPage < this.PageMax - 1;
-				bool flag2 = this.m_CurrentPage > 0;
-				this.m_ButtonPageP.collider.enabled = flag;
-				this.m_ButtonPageP.isEnabled = flag;
-				this.m_ButtonPageM.collider.enabled = flag2;
-				this.m_ButtonPageM.isEnabled = flag2;
-				this.m_ButtonPageP.GetComponent<TweenPosition>().enabled = flag;
-				this.m_ButtonPageM.GetComponent<TweenPosition>().enabled = flag2;
+				bool canPageNext = this.m_CurrentPage < this.PageMax - 1;
+				bool canPagePrev = this.m_CurrentPage > 0;
+				this.m_ButtonPageP.collider.enabled = canPageNext;
+				this.m_ButtonPageP.isEnabled = canPageNext;
+				this.m_ButtonPageM.collider.enabled = canPagePrev;
+				this.m_ButtonPageM.isEnabled = canPagePrev;
+				this.m_ButtonPageP.GetComponent<TweenPosition>().enabled = canPageNext;
+				this.m_ButtonPageM.GetComponent<TweenPosition>().enabled = canPagePrev;
 			}
 		}
 
@@ -199,8 +199,8 @@ public class UI_RuneTab : MonoBehaviour
 		// Both bounds are clamped, so a page past the end gives an empty range instead of a
 		// GetRange error.
 		int startIndex = Mathf.Min(pager.CurrentPage * pager.CountPerPage, count);
-		int count2 = Mathf.Min(pager.CountPerPage, count - startIndex);
-		cIdRange = cIdRange.GetRange(startIndex, count2);
+		int pageRowCount = Mathf.Min(pager.CountPerPage, count - startIndex);
+		cIdRange = cIdRange.GetRange(startIndex, pageRowCount);
 		// Every item in the chosen categories is kept, so a page shows whole categories.
 		return (from w in items
 		where cIdRange.Contains(w.cId)
@@ -213,8 +213,8 @@ public class UI_RuneTab : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				KeyValuePair<int, UI_RuneListRow> current = enumerator.Current;
-				UnityEngine.Object.Destroy(current.Value.gameObject);
+				KeyValuePair<int, UI_RuneListRow> entry = enumerator.Current;
+				UnityEngine.Object.Destroy(entry.Value.gameObject);
 			}
 		}
 		this.m_RuneListRows.Clear();
@@ -232,20 +232,20 @@ public class UI_RuneTab : MonoBehaviour
 			{
 				return;
 			}
-			foreach (ItemModel.Param current2 in items)
+			foreach (ItemModel.Param item in items)
 			{
-				int cId = current2.cId;
+				int cId = item.cId;
 				// One row is made for each category; later items of the same cId are drawn by
 				// SetItems inside that row.
 				if (!this.m_RuneListRows.ContainsKey(cId))
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_RuneListRow")) as GameObject;
-					gameObject.transform.parent = this.m_PanelItemList.transform;
-					gameObject.transform.localScale = Vector3.one;
-					UI_RuneListRow component = gameObject.GetComponent<UI_RuneListRow>();
-					component.SetItems(cId, items, textures);
-					component.OnPushItem = new Action<ItemModel.Param>(this.OnPushItemInRow);
-					this.m_RuneListRows.Add(cId, component);
+					GameObject rowObj = UnityEngine.Object.Instantiate(Resources.Load("UI/Prefabs/UI_RuneListRow")) as GameObject;
+					rowObj.transform.parent = this.m_PanelItemList.transform;
+					rowObj.transform.localScale = Vector3.one;
+					UI_RuneListRow row = rowObj.GetComponent<UI_RuneListRow>();
+					row.SetItems(cId, items, textures);
+					row.OnPushItem = new Action<ItemModel.Param>(this.OnPushItemInRow);
+					this.m_RuneListRows.Add(cId, row);
 				}
 			}
 			this.ResetLayout();
@@ -265,14 +265,14 @@ public class UI_RuneTab : MonoBehaviour
 	/// </summary>
 	public void ResetLayout()
 	{
-		Vector3 vector = Vector3.zero;
+		Vector3 offset = Vector3.zero;
 		using (Dictionary<int, UI_RuneListRow>.Enumerator enumerator = this.m_RuneListRows.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				KeyValuePair<int, UI_RuneListRow> current = enumerator.Current;
-				current.Value.transform.localPosition = this.m_RowPositionOffset + vector;
-				vector += Vector3.down * current.Value.getHeight();
+				KeyValuePair<int, UI_RuneListRow> entry = enumerator.Current;
+				entry.Value.transform.localPosition = this.m_RowPositionOffset + offset;
+				offset += Vector3.down * entry.Value.getHeight();
 			}
 		}
 	}
@@ -286,8 +286,8 @@ public class UI_RuneTab : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				KeyValuePair<int, UI_RuneListRow> current = enumerator.Current;
-				current.Value.RefreshItems(this.m_Items);
+				KeyValuePair<int, UI_RuneListRow> entry = enumerator.Current;
+				entry.Value.RefreshItems(this.m_Items);
 			}
 		}
 		this.ResetLayout();
@@ -328,21 +328,21 @@ public class UI_RuneTab : MonoBehaviour
 				});
 				return;
 			}
-			Dictionary<string, Texture2D> dictionary = new Dictionary<string, Texture2D>();
-			foreach (string current in paths)
+			Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
+			foreach (string path in paths)
 			{
 				// Each path is added once; if two items share an image path, Add throws on the
 				// second.
-				dictionary.Add(current, assets.results[current].asset as Texture2D);
+				textures.Add(path, assets.results[path].asset as Texture2D);
 			}
-			onComplete(dictionary);
+			onComplete(textures);
 		}, true, false, true);
 	}
 
 	private void OnButton(GameObject buttonObj)
 	{
-		string a = buttonObj.name;
-		if (a == "Button Page -")
+		string buttonName = buttonObj.name;
+		if (buttonName == "Button Page -")
 		{
 			if (this.m_OnPushPagePrev != null)
 			{
