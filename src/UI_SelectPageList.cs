@@ -346,7 +346,7 @@ public class UI_SelectPageList : MonoBehaviour
 		// Returns true when neither the weapon type nor the rarity is in the filter list. Rarity r
 		// is checked as filter value r+10, so rarity 3 is checked as 13.
 		return !(FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)(int)weaponType) ||
-			       FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)(int)(int)(rarity + 11 - 1)));
+			       FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)(rarity + 11 - 1)));
 	}
 
 	////////////////////////////////////////////////////////////
