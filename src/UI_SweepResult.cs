@@ -288,10 +288,10 @@ public class UI_SweepResult : FeatureBase
 			QuestCompleteModel.ResultReward retRewards = m_QuestResultBefore.retRewards;
 			QuestCompleteModel.Drop stepDrops = retRewards.drops;
 			
-			stepDrops.getItems = LerpDropList(cacheDrop.getItems, step) as List<int>;
-			stepDrops.getCards = LerpDropList(cacheDrop.getCards, step) as List<string>;
-			stepDrops.getWeapons = LerpDropList(cacheDrop.getWeapons, step) as List<string>;
-			stepDrops.getOrnaments = LerpDropList(cacheDrop.getOrnaments, step) as List<int>;
+			stepDrops.getItems = LerpDropList(cacheDrop.getItems, step);
+			stepDrops.getCards = LerpDropList(cacheDrop.getCards, step);
+			stepDrops.getWeapons = LerpDropList(cacheDrop.getWeapons, step);
+			stepDrops.getOrnaments = LerpDropList(cacheDrop.getOrnaments, step);
 		}
 	}
 	
