@@ -463,7 +463,7 @@ public class UI_Task : UIController
 				UISprite[] sprites = m_Line.GetComponentsInChildren<UISprite>();
 				foreach (UISprite item in sprites)
 				{
-					item.color = new Color32((byte)(0x5F),(byte)(0x3C),(byte)(0x2A), 0xFF);
+					item.color = new Color32(0x5F,0x3C,0x2A, 0xFF);
 				}
 			}
 			else 
@@ -580,7 +580,7 @@ public class UI_Task : UIController
 	void GotoIsland(int i, int questId, int difficulty)
 	{
 		
-		bool flag = false;
+		bool handledInPlace = false;
 		// An area id not found in the current world leaves t null. In that case nothing happens:
 		// no scene change and no flag set.
 		var t = Singleton<GlobalDataManager>.I.m_CurrentWorld.areas.Find(area => area.areaId == i);
@@ -593,13 +593,13 @@ public class UI_Task : UIController
 				if(isTheDeficulty)
 				{
 					DestroyCurrentTaskUI();
-					flag = true;
+					handledInPlace = true;
 					//ここで、特定の町をクリックさせる
 					UI_Area.current_ui_area.OpenQuestListOfArea(questId);
 				}
 			}
 		}
-		if (!flag &&  t != null) {
+		if (!handledInPlace &&  t != null) {
 			// The difficulty is saved before the scene change so the world scene starts on it.
 			Singleton<GlobalDataManager>.I.m_CommonSaveData.lastQuestDifficultyValue = difficulty;
 			Singleton<GlobalDataManager> .I.m_Environment.autoOpenIsland = true;
@@ -629,7 +629,7 @@ public class UI_Task : UIController
 			var t = Singleton<UIManager>.I.transform.Find("UI Root (2D)/Camera UI/UI_Gacha(Clone)");
 			if(t != null)
 			{
-				var instance = t.gameObject as GameObject;
+				var instance = t.gameObject;
 				
 	    		if(instance != null)
 	    		{
@@ -653,15 +653,15 @@ public class UI_Task : UIController
 	}
 	void GotoGachaCard()
 	{
-		// flag records whether the request was handled in place. When it stays false, the code
+		// handledInPlace records whether the request was handled in place. When it stays false, the code
 		// does a full scene change.
-		bool flag = false;
+		bool handledInPlace = false;
 		if(Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Gacha) { 
 			UI_Gacha.CurrentPageType gpType = GetCurrentGachaPageType();
 			
 			if(gpType == UI_Gacha.CurrentPageType.Character) {
 				DestroyCurrentTaskUI();
-				flag = true;
+				handledInPlace = true;
 			}
 			else if (gpType == UI_Gacha.CurrentPageType.Weapon) {//そのままで武器ガチャが開いているときは、見えるところからみえるとこまで……
 				DestroyCurrentTaskUI();
@@ -669,11 +669,11 @@ public class UI_Task : UIController
 				var ui = GetCurrentGacha();
 				if(ui != null) {
 					ui.GotoCharacterGacha();
-					flag = true;
+					handledInPlace = true;
 				}
 			}
 		}
-		if(!flag) {
+		if(!handledInPlace) {
 			// False makes the Gacha scene open on the card page. GotoGachaWeapon sets it true for
 			// the weapon page.
 			Singleton<GlobalDataManager>.I.m_Environment.autoOpenWeaponGacha = false;
@@ -682,24 +682,24 @@ public class UI_Task : UIController
 	}
 	void GotoGachaWeapon()
 	{
-		bool flag = false;
+		bool handledInPlace = false;
 		if(Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Gacha) { 
 			UI_Gacha.CurrentPageType gpType = GetCurrentGachaPageType();
 		
 			if(gpType == UI_Gacha.CurrentPageType.Weapon) {
 				DestroyCurrentTaskUI();
-				flag = true;
+				handledInPlace = true;
 			}
 			else if (gpType == UI_Gacha.CurrentPageType.Character) {//そのままでカードガチャが開いているときは、見えるところからみえるとこまで……
 				DestroyCurrentTaskUI();
 				var ui = GetCurrentGacha();
 				if(ui != null) {
 					ui.GotoWeaponGacha();
-					flag = true;
+					handledInPlace = true;
 				}
 			}
 		}
-		if(!flag) {
+		if(!handledInPlace) {
 			Singleton<GlobalDataManager>.I.m_Environment.autoOpenWeaponGacha = true;
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Gacha);
 		}
@@ -753,7 +753,7 @@ public class UI_Task : UIController
 			var t = Singleton<UIManager>.I.transform.Find("UI Root (2D)/Camera UI/UI_Inn(Clone)");
 			if(t != null)
 			{
-				var instance = t.gameObject as GameObject;
+				var instance = t.gameObject;
 				
 	    		if(instance != null)
 	    		{
@@ -822,14 +822,14 @@ public class UI_Task : UIController
 	}
 	void GotoDeckEditCard()
 	{
-		bool flag = false;
+		bool handledInPlace = false;
 		var c = GetCurrentInnStageContext();
 		if(c != null) {
 			// Already on card edit means only the dialog closes. From the top page the Inn is
 			// switched to card edit in place.
 			if(c.m_CurrentState ==  UI_Inn.State.InnCardEdit) {
 				DestroyCurrentTaskUI();
-				flag = true;
+				handledInPlace = true;
 			}
 			else  if(c.m_CurrentState ==  UI_Inn.State.InnTop) {
 				DestroyCurrentTaskUI();
@@ -837,10 +837,10 @@ public class UI_Task : UIController
 				if(ic != null) {
 					ic.GotoCardEdit();
 				}
-				flag = true;
+				handledInPlace = true;
 			}
 		}
-		if(!flag) {
+		if(!handledInPlace) {
 			Singleton<GlobalDataManager>.I.m_Environment.autoOpenCardEditInn = true;
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Inn);
 		}
@@ -863,36 +863,36 @@ public class UI_Task : UIController
 	}
 	void GotoEvent()
 	{
-		bool flag = false;
+		bool handledInPlace = false;
 		if(Singleton<OutGameManager> .I.GetCurrentScene() == OutGameManager.Scene.Area && UI_Area.current_ui_area.CurrentPlace == UI_Area.Place.EventSelect) { 
 			DestroyCurrentTaskUI();
-			flag = true;
+			handledInPlace = true;
 		}
-		if(!flag) {
+		if(!handledInPlace) {
 			Singleton<GlobalDataManager>.I.m_Environment.autoOpenEventQuest = true;
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Area);
 		}
 	}
 	void GotoWeapon()
 	{
-		bool flag = false;
+		bool handledInPlace = false;
 		if(Singleton<OutGameManager>.I.GetCurrentScene() == OutGameManager.Scene.Inn) { 
 			var c = GetCurrentInnStageContext();
 			if(c != null) {
 				if(c.m_CurrentState == UI_Inn.State.WeaponTop) {
 					DestroyCurrentTaskUI();
-					flag = true;
+					handledInPlace = true;
 				}
 				else if(c.m_CurrentState ==  UI_Inn.State.InnTop) {
 					DestroyCurrentTaskUI();
 					// From the Inn top page, the weapon section is entered by a state change
 					// instead of a scene reload.
 					c.ChangeState(UI_Inn.State.WeaponEnter);
-					flag = true;
+					handledInPlace = true;
 				}
 			}
 		}
-		if (!flag) {
+		if (!handledInPlace) {
 			Singleton<GlobalDataManager>.I.m_Environment.autoOpenWeapon = true;
 			SceneManager.ChangeOutGame(OutGameManager.Scene.Inn);
 		}
@@ -1023,16 +1023,16 @@ public class UI_Task : UIController
 					}
 					if(ret.result != null && ret.result.userItems != null) {
 						foreach(ItemModel.Param item in ret.result.userItems) {
-							bool flag = false;
+							bool found = false;
 							// Items are matched by iId and their count is replaced with the
 							// server's num rather than added to. Unmatched items are appended.
 							foreach(ItemModel.Param i1 in Singleton<GlobalDataManager>.I.m_Player.stockItems) {
 								if(i1.iId == item.iId) {
 									i1.num = item.num;
-									flag = true;
+									found = true;
 								}
 							}
-							if(!flag) {
+							if(!found) {
 								Singleton<GlobalDataManager>.I.m_Player.stockItems.Add(item);
 							}
 						}
