@@ -233,7 +233,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 	void CleanAsset()
 	{
 		if(string.IsNullOrEmpty(m_pathAsset) == false){
-			ResourceManager.I.Unload(m_pathAsset, this as UnityEngine.Object);
+			ResourceManager.I.Unload(m_pathAsset, this);
 		}
 		m_pathAsset = string.Empty;
 	}
@@ -295,7 +295,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 				string path = CardModel.Param.GetImagePath(CardModel.Param.ImageKind.Icon, info.id);
 				m_TextureIcon.gameObject.SetActive(false);
 				m_pathAsset = path;
-				ResourceManager.I.LoadAsyncRequest(path, this as UnityEngine.Object,  (asset)=>{
+				ResourceManager.I.LoadAsyncRequest(path, this,  (asset)=>{
 					// The callback may run after the icon is destroyed, so the texture is checked
 					// along with the loaded asset before use.
 					if(m_TextureIcon != null && asset != null && asset.asset != null){
@@ -310,7 +310,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 				string path = ItemModel.GetImagePath(info.id);
 				m_TextureItemIcon.gameObject.SetActive(false);
 				m_pathAsset = path;
-				ResourceManager.I.LoadAsyncRequest(path, this as UnityEngine.Object,  (asset)=>{
+				ResourceManager.I.LoadAsyncRequest(path, this,  (asset)=>{
 					if(m_TextureItemIcon != null && asset != null && asset.asset != null){
 						m_TextureItemIcon.gameObject.SetActive(true);
 						m_TextureItemIcon.mainTexture = asset.asset as Texture2D;
@@ -331,7 +331,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 				string path = WeaponModel.GetImagePath(info.id);
 				m_TextureWeaponIcon.gameObject.SetActive(false);
 				m_pathAsset = path;
-				ResourceManager.I.LoadAsyncRequest(path, this as UnityEngine.Object, (asset)=>{
+				ResourceManager.I.LoadAsyncRequest(path, this, (asset)=>{
 					if(m_TextureWeaponIcon != null && asset != null && asset.asset != null){
 						m_TextureWeaponIcon.gameObject.SetActive(true);
 						m_TextureWeaponIcon.mainTexture = asset.asset as Texture2D;
@@ -367,7 +367,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 				string path = BuildingModel.BuildingInfo.GetImagePath(info.idString);
 				m_TextureIcon.gameObject.SetActive(false);
 				m_pathAsset = path;
-				ResourceManager.I.LoadAsyncRequest(path, this as UnityEngine.Object, (asset)=>{
+				ResourceManager.I.LoadAsyncRequest(path, this, (asset)=>{
 					if(m_TextureIcon != null && asset != null && asset.asset != null){
 						m_TextureIcon.gameObject.SetActive(true);
 						m_TextureIcon.mainTexture = asset.asset as Texture2D;
@@ -395,7 +395,7 @@ public class UI_TownMissionIcon : MonoBehaviour {
 				string path = AccessoryModel.GetThumbnailImagePath(info.id);
 				m_TextureAccessoryIcon.gameObject.SetActive(false);
 				m_pathAsset = path;
-				ResourceManager.I.LoadAsyncRequest(path, this as UnityEngine.Object, (asset)=>{
+				ResourceManager.I.LoadAsyncRequest(path, this, (asset)=>{
 					if(m_TextureAccessoryIcon != null && asset != null && asset.asset != null){
 						m_TextureAccessoryIcon.gameObject.SetActive(true);
 						m_TextureAccessoryIcon.mainTexture = asset.asset as Texture2D;
