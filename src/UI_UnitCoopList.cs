@@ -83,7 +83,7 @@ public class UI_UnitCoopList : UI_UnitSelectList
 		
 		// MainType 0 means no restriction. Unique-weapon-only quests exclude every unit here;
 		// other types ask the restriction, using an empty deck.
-		if (quest.restrict != null && quest.restrict.MainType > 0)
+		if (quest.restrict != null && quest.restrict.MainType > QuestRestrict.RestrictMainType.NONE)
 		{
 			DeckModel.Param pDeck;
 			switch(quest.restrict.MainType)
@@ -101,7 +101,7 @@ public class UI_UnitCoopList : UI_UnitSelectList
 
 		// フィルター.
 		return !( FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)u.Card.WeaponType)
-			||	FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)((int)u.Card.rarity + 11 - 1))
+			||	FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)(u.Card.rarity + 11 - 1))
 			||	bQuestRestrict );
 	}
 
