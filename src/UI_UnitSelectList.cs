@@ -867,7 +867,7 @@ public class UI_UnitSelectList : MonoBehaviour
 	{
 		// 弓兵、レアで引っ掛かったユニットは表示しない
 		return !(FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)u.Card.WeaponType) ||
-			FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)((int)u.Card.rarity + 11 - 1)));
+			FilterTypes.Contains((ConfigModel.Param.FilterTypeCharacter)(u.Card.rarity + 11 - 1)));
 	}
 
 	protected int CountDisplayUnits()
