@@ -64,7 +64,7 @@ public class UI_UnitDetail_China : UI_UnitDetail {
                 followType = (int)UI_UnitListItem_Valet.FOLLOWER_TYPE.DEAD;
             }
 
-            unitItem.Open(unit.FollowersInfo.fUnits[i], UI_UnitListItem.ParamShowType.None, false, (List<UnitModel.Param>)null, followType);
+            unitItem.Open(unit.FollowersInfo.fUnits[i], UI_UnitListItem.ParamShowType.None, false, null, followType);
             fUnitListItems.Add(unitItem);
         }
         // Laid out once, after every icon has been parented.
