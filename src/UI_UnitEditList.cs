@@ -171,7 +171,7 @@ public class UI_UnitEditList : UI_UnitSelectList
 			if (select != null)
 			{
 				totalSp += (int)select.Card.sp;
-				totalCost += (int)select.Card.cost;
+				totalCost += select.Card.cost;
 			}
 		}
 
@@ -209,7 +209,7 @@ public class UI_UnitEditList : UI_UnitSelectList
 		{
 			if (select != null)
 			{
-				totalCost += (int)select.Card.cost;
+				totalCost += select.Card.cost;
 			}
 		}
 
