@@ -180,10 +180,10 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 		m_Character.TargetRotate = Quaternion.Euler(0f, 180f, 0f);
 		m_Character.transform.localScale = Vector3.one * 260f;
 		m_Character.tag = "Player";
-		Transform[] componentsInChildren = m_Character.gameObject.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren)
+		Transform[] childTransforms = m_Character.gameObject.GetComponentsInChildren<Transform>();
+		foreach (Transform child in childTransforms)
 		{
-			transform.gameObject.layer = LayerMask.NameToLayer("Player");
+			child.gameObject.layer = LayerMask.NameToLayer("Player");
 		}
 		Singleton<CharacterManager>.I.AttachPlayerAnimationForSoulBoard(m_Character);
 		m_Character.animation.cullingType = AnimationCullingType.AlwaysAnimate;
@@ -289,19 +289,19 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 		// StatusBlock, StatusBlock to Skill, Skill to Parameter. If this table equals the target,
 		// the swipe counts as forward. The outgoing page then leaves to the left and the incoming
 		// page enters from the right.
-		MenuType[] array = new MenuType[3]
+		MenuType[] nextOnForward = new MenuType[3]
 		{
 			MenuType.StatusBlock,
 			MenuType.Skill,
 			MenuType.Parameter
 		};
-		bool flag = false;
-		if (array[(int)menuType] == nextMenuType)
+		bool isForward = false;
+		if (nextOnForward[(int)menuType] == nextMenuType)
 		{
-			flag = true;
+			isForward = true;
 		}
 		// A StatusBlock target is always redirected, to Skill when coming from Parameter and to
-		// Parameter otherwise. The direction flag was computed before this redirect, so the slide
+		// Parameter otherwise. isForward was computed before this redirect, so the slide
 		// direction still reflects the requested page. As a result the StatusBlock page is never
 		// shown by this method.
 		if (nextMenuType == MenuType.StatusBlock)
@@ -316,17 +316,17 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 			}
 		}
 		Singleton<SoundManager>.I.Play(SoundManager.SE.off, false, 0f);
-		float x = ((!flag) ? panelWidth : (0f - panelWidth));
+		float outX = ((!isForward) ? panelWidth : (0f - panelWidth));
 		menus[(int)menuType].gameObject.transform.localPosition = Vector3.zero;
 		// When the move completes, OnCompleteRemoveMenu receives the outgoing window and
 		// deactivates it. That window was captured before menuType is reassigned below.
-		iTween.MoveTo(menus[(int)menuType].gameObject, iTween.Hash("x", x, "islocal", true, "time", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "oncomplete", "OnCompleteRemoveMenu", "oncompleteparams", menus[(int)menuType], "oncompletetarget", base.gameObject));
+		iTween.MoveTo(menus[(int)menuType].gameObject, iTween.Hash("x", outX, "islocal", true, "time", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "oncomplete", "OnCompleteRemoveMenu", "oncompleteparams", menus[(int)menuType], "oncompletetarget", base.gameObject));
 		iTween.ScaleTo(m_Caption.gameObject, iTween.Hash("y", 0f, "time", 0.25f, "oncomplete", "OnCompleteCaptionRemove", "oncompletetarget", base.gameObject));
 		// The outgoing slide uses the cached panelWidth, while the incoming page starts from the
 		// live panel.width. These two match only after Open has copied the panel width.
-		float x2 = ((!flag) ? ((float)(-panel.width)) : ((float)panel.width));
+		float inX = ((!isForward) ? ((float)(-panel.width)) : ((float)panel.width));
 		menus[(int)nextMenuType].gameObject.SetActive(true);
-		menus[(int)nextMenuType].gameObject.transform.localPosition = new Vector3(x2, 0f, 0f);
+		menus[(int)nextMenuType].gameObject.transform.localPosition = new Vector3(inX, 0f, 0f);
 		iTween.MoveTo(menus[(int)nextMenuType].gameObject, iTween.Hash("x", 0f, "islocal", true, "time", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "oncomplete", "OnCompleteAppearMenu", "oncompletetarget", base.gameObject));
 		// menuType and menuMove are set only after both tweens start. The swipe and button
 		// handlers ignore input until OnCompleteAppearMenu returns menuMove to Idle, which blocks
@@ -392,31 +392,31 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 		// node is previewed on its own menu page. The walk stops at the first node whose
 		// learnStatus is 2, after previewing it if it is the selected node, and otherwise before
 		// it. It also stops when the chain runs out.
-		UI_UnitEnhanceTreeItem uI_UnitEnhanceTreeItem = item;
-		while (uI_UnitEnhanceTreeItem != null)
+		UI_UnitEnhanceTreeItem node = item;
+		while (node != null)
 		{
-			MenuType menuType2 = uI_UnitEnhanceTreeItem.GetMenuType();
-			int num = 0;
+			MenuType nodeMenuType = node.GetMenuType();
+			int menuIndex = 0;
 			// Menus are matched to MenuType by list position. The list order must therefore be
 			// Parameter, StatusBlock, Skill. An Unknown (-1) node matches no menu.
-			foreach (UI_UnitEnhanceTreeMenuWindowBase menu2 in menus)
+			foreach (UI_UnitEnhanceTreeMenuWindowBase menu in menus)
 			{
-				if (num == (int)menuType2)
+				if (menuIndex == (int)nodeMenuType)
 				{
-					menu2.PreviewOn(uI_UnitEnhanceTreeItem);
+					menu.PreviewOn(node);
 				}
-				num++;
+				menuIndex++;
 			}
-			if (uI_UnitEnhanceTreeItem.m_Skill.learnStatus == 2)
+			if (node.m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learned)
 			{
 				break;
 			}
-			uI_UnitEnhanceTreeItem = uI_UnitEnhanceTreeItem.m_PrevItem;
-			if (uI_UnitEnhanceTreeItem == null)
+			node = node.m_PrevItem;
+			if (node == null)
 			{
 				break;
 			}
-			if (uI_UnitEnhanceTreeItem.m_Skill.learnStatus == 2)
+			if (node.m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learned)
 			{
 				break;
 			}
@@ -426,11 +426,11 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 	public void DispLimitBreakDetail()
 	{
 		CloseDetail();
-		GameObject gameObject = Object.Instantiate(Resources.Load("UI/Prefabs/SoulBoard/UI_UnitEnhanceLimitBreakDetail")) as GameObject;
-		gameObject.transform.parent = m_BottomAnchor.transform;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		m_UI_UnitEnhanceLimitBreakDetail = gameObject.GetComponent<UI_UnitEnhanceLimitBreakDetail>();
+		GameObject detailObj = Object.Instantiate(Resources.Load("UI/Prefabs/SoulBoard/UI_UnitEnhanceLimitBreakDetail")) as GameObject;
+		detailObj.transform.parent = m_BottomAnchor.transform;
+		detailObj.transform.localScale = Vector3.one;
+		detailObj.transform.localPosition = Vector3.zero;
+		m_UI_UnitEnhanceLimitBreakDetail = detailObj.GetComponent<UI_UnitEnhanceLimitBreakDetail>();
 		m_UI_UnitEnhanceLimitBreakDetail.Setup(m_ParentMenu.m_Unit, m_ParentMenu.m_ExceedCosts);
 		PreviewLimitBreak(true);
 		m_UI_UnitEnhanceLimitBreakDetail.m_OnClickCancel = delegate
@@ -457,8 +457,8 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 			}
 			else
 			{
-				string message2 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.LIMITBREAK_QUESTION), btn.cost.name, btn.cost.num, stockItemNum);
-				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, message2, delegate(Dialog.Result sel)
+				string question = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.LIMITBREAK_QUESTION), btn.cost.name, btn.cost.num, stockItemNum);
+				Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, question, delegate(Dialog.Result sel)
 				{
 					if (sel != Dialog.Result.No)
 					{
@@ -485,17 +485,17 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 									// cached copy, matched by UcId: in the stock list, in every
 									// deck, and in the unit shown here. This keeps later screens
 									// from showing the card as it was before the limit break.
-									int num = Singleton<GlobalDataManager>.I.m_Player.stockCards.FindIndex((CardModel.Param o) => o.UcId == card.UcId);
-									if (num != -1)
+									int index = Singleton<GlobalDataManager>.I.m_Player.stockCards.FindIndex((CardModel.Param o) => o.UcId == card.UcId);
+									if (index != -1)
 									{
-										Singleton<GlobalDataManager>.I.m_Player.stockCards[num] = card;
+										Singleton<GlobalDataManager>.I.m_Player.stockCards[index] = card;
 									}
 									foreach (DeckModel.Param deck in Singleton<GlobalDataManager>.I.m_Player.decks)
 									{
-										num = deck.units.FindIndex((UnitModel.Param o) => o.Card.UcId == card.UcId);
-										if (num != -1)
+										index = deck.units.FindIndex((UnitModel.Param o) => o.Card.UcId == card.UcId);
+										if (index != -1)
 										{
-											deck.units[num].Card = card;
+											deck.units[index].Card = card;
 										}
 									}
 									m_ParentMenu.m_Unit.Card = card;
@@ -518,8 +518,8 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 									// reaches exceedMaxCnt, that is, on the final limit break.
 									if (m_ParentMenu.m_Unit.Card.exceedCnt >= m_ParentMenu.m_Unit.Card.exceedMaxCnt)
 									{
-										string message3 = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.FOLLOWER_SKILL_LEVELUP), m_ParentMenu.m_Unit.Name, m_ParentMenu.m_Unit.FollowersInfo.myMainSkill.mSkillInfo.description);
-										Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Color.white, message3, null);
+										string skillLevelUpMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.FOLLOWER_SKILL_LEVELUP), m_ParentMenu.m_Unit.Name, m_ParentMenu.m_Unit.FollowersInfo.myMainSkill.mSkillInfo.description);
+										Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, Color.white, skillLevelUpMessage, null);
 									}
 								});
 								// The frontal collider is cleared on success and on the time-over
@@ -530,8 +530,8 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 							case App.Network.Error.ERR_SKILL_LIMIT_BREAK_TIME_OVER:
 							{
 								Singleton<UIManager>.I.CommonUI.FrontalCollider = false;
-								string message3 = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SOULBOARD_LIMIT_BREAK_TIME_OVER);
-								Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, message3, delegate
+								string timeOverMessage = Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SOULBOARD_LIMIT_BREAK_TIME_OVER);
+								Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.OK, timeOverMessage, delegate
 								{
 								}, false);
 								break;
@@ -583,11 +583,11 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 		}
 		if (m_UI_UnitEnhanceDetail == null)
 		{
-			GameObject gameObject = Object.Instantiate(Resources.Load("UI/Prefabs/SoulBoard/UI_UnitEnhanceDetail")) as GameObject;
-			gameObject.transform.parent = m_BottomAnchor.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
-			m_UI_UnitEnhanceDetail = gameObject.GetComponent<UI_UnitEnhanceDetail>();
+			GameObject detailObj = Object.Instantiate(Resources.Load("UI/Prefabs/SoulBoard/UI_UnitEnhanceDetail")) as GameObject;
+			detailObj.transform.parent = m_BottomAnchor.transform;
+			detailObj.transform.localScale = Vector3.one;
+			detailObj.transform.localPosition = Vector3.zero;
+			m_UI_UnitEnhanceDetail = detailObj.GetComponent<UI_UnitEnhanceDetail>();
 			m_UI_UnitEnhanceDetail.panel = panel;
 		}
 		else if (m_UI_UnitEnhanceDetail.treeItem == item)
@@ -639,16 +639,16 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 									// Mirrors the server's unlock of the chain: the node and its
 									// predecessors are marked Learned, up to but not including the
 									// first node already at learnStatus 2.
-									UI_UnitEnhanceTreeItem uI_UnitEnhanceTreeItem = item;
-									while (uI_UnitEnhanceTreeItem != null)
+									UI_UnitEnhanceTreeItem node = item;
+									while (node != null)
 									{
-										uI_UnitEnhanceTreeItem.m_Skill.LearnStatus = SkillTreeListModel.Skill.LearnStatusIndex.Learned;
-										uI_UnitEnhanceTreeItem = uI_UnitEnhanceTreeItem.m_PrevItem;
-										if (uI_UnitEnhanceTreeItem == null)
+										node.m_Skill.LearnStatus = SkillTreeListModel.Skill.LearnStatusIndex.Learned;
+										node = node.m_PrevItem;
+										if (node == null)
 										{
 											break;
 										}
-										if (uI_UnitEnhanceTreeItem.m_Skill.learnStatus == 2)
+										if (node.m_Skill.learnStatus == (int)SkillTreeListModel.Skill.LearnStatusIndex.Learned)
 										{
 											break;
 										}
@@ -658,10 +658,10 @@ public class UI_UnitEnhanceTreeMenu : MonoBehaviour
 									// presumably so the camera that draws that layer renders them.
 									if (effectController != null)
 									{
-										Transform[] componentsInChildren2 = effectController.GetComponentsInChildren<Transform>();
-										foreach (Transform transform2 in componentsInChildren2)
+										Transform[] effectTransforms = effectController.GetComponentsInChildren<Transform>();
+										foreach (Transform child in effectTransforms)
 										{
-											transform2.gameObject.layer = LayerMask.NameToLayer("3DEffect");
+											child.gameObject.layer = LayerMask.NameToLayer("3DEffect");
 										}
 										effectController.Parent = item.transform;
 										effectController.LocalPosition = Vector3.zero;
