@@ -934,10 +934,10 @@ public class UI_UnitFollowerEditList : UI_UnitSelectList
 			// Stacks the slots 150 apart from the top: i = 0, 1, 2 gives y = 150, 0, -150. With 3
 			// slots the delays are 0.2, 0.1 and 0 s, so the lowest slot moves first.
 			iTween.MoveTo( m_FollowerSlotItems[i], iTween.Hash(
-			"y"         , 150.0f - 150.0f * (float)i,
+			"y"         , 150.0f - 150.0f * i,
 			"islocal"   , true      ,
 			"time"      , 0.5f      ,
-			"delay"     , ((int)m_FollowerSlotItems.Count - (int)i - 1) * 0.1f,
+			"delay"     , (m_FollowerSlotItems.Count - i - 1) * 0.1f,
 			"easetype"  , iTween.EaseType.easeInOutQuart
 			) );
 		}
