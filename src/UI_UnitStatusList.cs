@@ -30,9 +30,9 @@ public class UI_UnitStatusList : UnityEngine.MonoBehaviour {
         this.OnCenterOfChild(this.m_UICenterOfChild.centeredObject);
     }
     private void OnCenterOfChild(UnityEngine.GameObject centeredObject) {
-        UI_UnitStatusListItem component = centeredObject.GetComponent<UI_UnitStatusListItem>();
-        if (component != null && this.m_OnCenter != null) {
-            this.m_OnCenter(component.m_Unit);
+        UI_UnitStatusListItem statusItem = centeredObject.GetComponent<UI_UnitStatusListItem>();
+        if (statusItem != null && this.m_OnCenter != null) {
+            this.m_OnCenter(statusItem.m_Unit);
         }
     }
     public void Open(System.Collections.Generic.List<UnitModel.Param> units, int currentNo) {
@@ -54,16 +54,16 @@ public class UI_UnitStatusList : UnityEngine.MonoBehaviour {
             obj.transform.localScale = UnityEngine.Vector3.one;
             // Items are spaced 320 units apart with the current one at x 0, e.g. currentNo 2 puts
             // item 0 at -640 and item 3 at 320.
-            obj.transform.localPosition = UnityEngine.Vector3.right * 320f * (float)(entry.i - currentNo);
-            UI_UnitStatusListItem component = obj.GetComponent<UI_UnitStatusListItem>();
-            component.Open(entry.v, delegate(UI_UnitStatusListItem item) {
+            obj.transform.localPosition = UnityEngine.Vector3.right * 320f * (entry.i - currentNo);
+            UI_UnitStatusListItem statusItem = obj.GetComponent<UI_UnitStatusListItem>();
+            statusItem.Open(entry.v, delegate(UI_UnitStatusListItem item) {
                 if (this.m_OnButton != null) {
                     this.m_OnButton(item.m_Unit);
                 }
             }, delegate(UI_UnitListItem item) {
                 Singleton<OutGameManager>.I.Menu.OpenUnitDetail(item.m_Unit, null);
             });
-            this.m_Items.Add(component);
+            this.m_Items.Add(statusItem);
         }
         // Reports the initial unit right away, since no centering callback has fired yet.
         if (currentNo < this.m_Items.Count) {
