@@ -55,11 +55,11 @@ public class UI_VipDetailPage : FeatureBase
 	{
 		this.m_DetailParent = owner;
 		this.m_Page = lv;
-		int num = 0;
-		int num2 = 0;
+		int column = 0;
+		int row = 0;
 		this.m_RewardSaledIcon.gameObject.SetActive(false);
 		this.m_PackageSaledIcon.gameObject.SetActive(false);
-		Action<GameObject> action = delegate(GameObject obj)
+		Action<GameObject> destroyObject = delegate(GameObject obj)
 		{
 			if (obj != null)
 			{
@@ -73,55 +73,55 @@ public class UI_VipDetailPage : FeatureBase
 		{
 			while (enumerator.MoveNext())
 			{
-				UI_VipIcon current = enumerator.Current;
-				action(current.gameObject);
+				UI_VipIcon icon = enumerator.Current;
+				destroyObject(icon.gameObject);
 			}
 		}
-		using (List<UI_VipIcon>.Enumerator enumerator2 = this.m_PackageIconList.GetEnumerator())
+		using (List<UI_VipIcon>.Enumerator enumerator = this.m_PackageIconList.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				UI_VipIcon current2 = enumerator2.Current;
-				action(current2.gameObject);
+				UI_VipIcon icon = enumerator.Current;
+				destroyObject(icon.gameObject);
 			}
 		}
 		this.m_RewardIconList.Clear();
 		this.m_PackageIconList.Clear();
 		this.m_PowerDescLabel.text = info.description;
-		using (List<VipRewardTemplate>.Enumerator enumerator3 = info.rewards.GetEnumerator())
+		using (List<VipRewardTemplate>.Enumerator enumerator = info.rewards.GetEnumerator())
 		{
-			while (enumerator3.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				VipRewardTemplate current3 = enumerator3.Current;
-				UI_VipIcon uI_VipIcon = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_RewardContent.transform, null);
-				uI_VipIcon.transform.localPosition = new Vector3((float)(-210 + num * 140), (float)(-65 - num2 * 140), 0f);
-				Util.SetLayerInChildren(uI_VipIcon.gameObject.transform, "SystemGUI");
-				uI_VipIcon.SetBg("vip_privilege_itembg");
-				uI_VipIcon.m_UseIconNum = true;
-				uI_VipIcon.Open(current3, true, onDetail, 1.3f);
-				this.m_RewardIconList.Add(uI_VipIcon);
-				num++;
+				VipRewardTemplate reward = enumerator.Current;
+				UI_VipIcon rewardIcon = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_RewardContent.transform, null);
+				rewardIcon.transform.localPosition = new Vector3(-210 + column * 140, -65 - row * 140, 0f);
+				Util.SetLayerInChildren(rewardIcon.gameObject.transform, "SystemGUI");
+				rewardIcon.SetBg("vip_privilege_itembg");
+				rewardIcon.m_UseIconNum = true;
+				rewardIcon.Open(reward, true, onDetail, 1.3f);
+				this.m_RewardIconList.Add(rewardIcon);
+				column++;
 				// Wraps to a new row after every fourth icon. Column x runs -210, -70, 70, 210 and
 				// each row drops by 140.
-				if ((float)num / 4f == 1f)
+				if ((float)column / COLUMN_NUM == 1f)
 				{
-					num2++;
-					num = 0;
+					row++;
+					column = 0;
 				}
 			}
 		}
 		// Pads the last reward row with empty slots so it always holds four icons. Seven rewards
 		// give ceil(7/4)*4-7 = 1 blank; eight give none; zero rewards give none.
-		for (int i = Mathf.CeilToInt((float)this.m_RewardIconList.Count / 4f) * 4 - this.m_RewardIconList.Count; i > 0; i--)
+		for (int i = Mathf.CeilToInt((float)this.m_RewardIconList.Count / COLUMN_NUM) * COLUMN_NUM - this.m_RewardIconList.Count; i > 0; i--)
 		{
-			UI_VipIcon uI_VipIcon2 = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_RewardContent.transform, null);
+			UI_VipIcon blankRewardIcon = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_RewardContent.transform, null);
 			// Blank slots fill the right end of the current row: with i blanks left, the first
 			// goes to column 4-i, so one blank sits in column 3.
-			uI_VipIcon2.transform.localPosition = new Vector3((float)(-210 + (4 - i) * 140), (float)(-65 - num2 * 140), 0f);
-			Util.SetLayerInChildren(uI_VipIcon2.gameObject.transform, "SystemGUI");
-			uI_VipIcon2.SetBg("vip_privilege_itembg");
-			uI_VipIcon2.Open(null, false, null, 1.3f);
-			this.m_RewardIconList.Add(uI_VipIcon2);
+			blankRewardIcon.transform.localPosition = new Vector3(-210 + (COLUMN_NUM - i) * 140, -65 - row * 140, 0f);
+			Util.SetLayerInChildren(blankRewardIcon.gameObject.transform, "SystemGUI");
+			blankRewardIcon.SetBg("vip_privilege_itembg");
+			blankRewardIcon.Open(null, false, null, 1.3f);
+			this.m_RewardIconList.Add(blankRewardIcon);
 		}
 		// Tier rewards are shown greyed with the reached marker once the player's level is at or
 		// above this tier; the greying walks every child of the reward content, blanks included.
@@ -130,48 +130,48 @@ public class UI_VipDetailPage : FeatureBase
 			this.SetRewardAllGrey();
 			this.m_RewardSaledIcon.gameObject.SetActive(true);
 		}
-		num = 0;
-		num2 = 0;
-		using (List<VipRewardTemplate>.Enumerator enumerator4 = info.giftPack.rewards.GetEnumerator())
+		column = 0;
+		row = 0;
+		using (List<VipRewardTemplate>.Enumerator enumerator = info.giftPack.rewards.GetEnumerator())
 		{
-			while (enumerator4.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				VipRewardTemplate current4 = enumerator4.Current;
-				UI_VipIcon uI_VipIcon3 = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_PackageContent.transform, null);
-				uI_VipIcon3.transform.localPosition = new Vector3((float)(-197 + num * 130), (float)(-130 - num2 * 150), 0f);
+				VipRewardTemplate reward = enumerator.Current;
+				UI_VipIcon packageIcon = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_PackageContent.transform, null);
+				packageIcon.transform.localPosition = new Vector3(-197 + column * 130, -130 - row * 150, 0f);
 				// Pack icons are scaled to 0.9 and laid out at a 130 column and 150 row pitch,
 				// starting at x -197.
-				uI_VipIcon3.transform.localScale = new Vector3(0.9f, 0.9f, 0f);
-				uI_VipIcon3.SetCharaFrameScale(0.8f);
-				Util.SetLayerInChildren(uI_VipIcon3.gameObject.transform, "SystemGUI");
-				uI_VipIcon3.m_UseLabelNum = true;
-				uI_VipIcon3.Open(current4, true, onDetail, 1f);
-				this.m_PackageIconList.Add(uI_VipIcon3);
-				num++;
-				if ((float)num / 4f == 1f)
+				packageIcon.transform.localScale = new Vector3(0.9f, 0.9f, 0f);
+				packageIcon.SetCharaFrameScale(0.8f);
+				Util.SetLayerInChildren(packageIcon.gameObject.transform, "SystemGUI");
+				packageIcon.m_UseLabelNum = true;
+				packageIcon.Open(reward, true, onDetail, 1f);
+				this.m_PackageIconList.Add(packageIcon);
+				column++;
+				if ((float)column / COLUMN_NUM == 1f)
 				{
-					num2++;
-					num = 0;
+					row++;
+					column = 0;
 				}
 			}
 		}
-		for (int j = Mathf.CeilToInt((float)this.m_PackageIconList.Count / 4f) * 4 - this.m_PackageIconList.Count; j > 0; j--)
+		for (int j = Mathf.CeilToInt((float)this.m_PackageIconList.Count / COLUMN_NUM) * COLUMN_NUM - this.m_PackageIconList.Count; j > 0; j--)
 		{
-			UI_VipIcon uI_VipIcon4 = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_PackageContent.transform, null);
-			uI_VipIcon4.transform.localPosition = new Vector3((float)(-197 + (4 - j) * 130), (float)(-130 - num2 * 150), 0f);
-			uI_VipIcon4.transform.localScale = new Vector3(0.9f, 0.9f, 0f);
-			Util.SetLayerInChildren(uI_VipIcon4.gameObject.transform, "SystemGUI");
-			uI_VipIcon4.Open(null, false, null, 1f);
-			this.m_PackageIconList.Add(uI_VipIcon4);
+			UI_VipIcon blankPackageIcon = CNFeatureManager.I.AppendUI<UI_VipIcon>("UI_VipIcon", this.m_PackageContent.transform, null);
+			blankPackageIcon.transform.localPosition = new Vector3(-197 + (COLUMN_NUM - j) * 130, -130 - row * 150, 0f);
+			blankPackageIcon.transform.localScale = new Vector3(0.9f, 0.9f, 0f);
+			Util.SetLayerInChildren(blankPackageIcon.gameObject.transform, "SystemGUI");
+			blankPackageIcon.Open(null, false, null, 1f);
+			this.m_PackageIconList.Add(blankPackageIcon);
 		}
 		// With an exact multiple of four the fill loop has already advanced the row counter past
 		// the last filled row, so it is stepped back; with zero rewards it would go to -1, hence
 		// the clamp below.
-		num2 = ((info.giftPack.rewards.Count % 4 == 0) ? (num2 - 1) : num2);
-		num2 = Mathf.Max(0, num2);
+		row = ((info.giftPack.rewards.Count % COLUMN_NUM == 0) ? (row - 1) : row);
+		row = Mathf.Max(0, row);
 		// Background grows 150 per extra row, matching the row pitch of the pack icons. One row
 		// gives 285, two rows (five to eight rewards) give 435.
-		this.m_PackageBg.height = 285 + 150 * num2;
+		this.m_PackageBg.height = 285 + 150 * row;
 		this.m_PackageId = info.giftPack.giftPackId;
 		this.m_PackagePrice = info.giftPack.totlaPrice;
 		this.m_BuyButtonCrystalNum.PicName = "vip_num_1_";
@@ -250,27 +250,27 @@ public class UI_VipDetailPage : FeatureBase
 
 	private void SetRewardAllGrey()
 	{
-		foreach (Transform transform in this.m_RewardContent.transform)
+		foreach (Transform child in this.m_RewardContent.transform)
 		{
-			UI_VipIcon component = transform.gameObject.GetComponent<UI_VipIcon>();
-			component.gameObject.GetComponent<UIButton>().enabled = false;
-			component.gameObject.GetComponent<UIButtonMessage>().enabled = false;
-			component.gameObject.GetComponent<UIButtonScale>().enabled = false;
-			component.gameObject.GetComponent<UIPlaySound>().enabled = false;
-			component.gameObject.GetComponent<UISprite>().alpha = 0.4f;
+			UI_VipIcon icon = child.gameObject.GetComponent<UI_VipIcon>();
+			icon.gameObject.GetComponent<UIButton>().enabled = false;
+			icon.gameObject.GetComponent<UIButtonMessage>().enabled = false;
+			icon.gameObject.GetComponent<UIButtonScale>().enabled = false;
+			icon.gameObject.GetComponent<UIPlaySound>().enabled = false;
+			icon.gameObject.GetComponent<UISprite>().alpha = 0.4f;
 		}
 	}
 
 	private void SetPackageAllGrey()
 	{
-		foreach (Transform transform in this.m_PackageContent.transform)
+		foreach (Transform child in this.m_PackageContent.transform)
 		{
-			UI_VipIcon component = transform.gameObject.GetComponent<UI_VipIcon>();
-			component.gameObject.GetComponent<UIButton>().enabled = false;
-			component.gameObject.GetComponent<UIButtonMessage>().enabled = false;
-			component.gameObject.GetComponent<UIButtonScale>().enabled = false;
-			component.gameObject.GetComponent<UIPlaySound>().enabled = false;
-			component.gameObject.GetComponent<UISprite>().alpha = 0.4f;
+			UI_VipIcon icon = child.gameObject.GetComponent<UI_VipIcon>();
+			icon.gameObject.GetComponent<UIButton>().enabled = false;
+			icon.gameObject.GetComponent<UIButtonMessage>().enabled = false;
+			icon.gameObject.GetComponent<UIButtonScale>().enabled = false;
+			icon.gameObject.GetComponent<UIPlaySound>().enabled = false;
+			icon.gameObject.GetComponent<UISprite>().alpha = 0.4f;
 		}
 		this.m_PackageBg.alpha = 0.4f;
 	}
@@ -544,57 +544,57 @@ public class UI_VipDetailPage : FeatureBase
 					// Digits are filled least significant first. Element 0 always shows, so a
 					// price of 0 still shows one "0"; later elements are hidden once the remaining
 					// value is 0. With four digit sprites, 250 shows 0, 5, 2 and hides one,
-					// leaving num2 = 1.
-					int num = this.num;
-					int num2 = 0;
+					// leaving hiddenCount = 1.
+					int remaining = this.num;
+					int hiddenCount = 0;
 					for (int i = 0; i < this.digitList.Count; i++)
 					{
-						if (i != 0 && num == 0)
+						if (i != 0 && remaining == 0)
 						{
 							this.digitList[i].Enable = false;
-							num2++;
+							hiddenCount++;
 						}
 						else
 						{
-							int num3 = num % 10;
+							int digit = remaining % 10;
 							this.digitList[i].Enable = true;
 							this.digitList[i].picName = this.PicName;
-							this.digitList[i].Num = num3;
-							num /= 10;
+							this.digitList[i].Num = digit;
+							remaining /= 10;
 						}
 					}
 					// Assumes at least one digit sprite with a parent; the index 0 access is made
 					// before the null check.
-					Transform transform = this.digitList[0].m_Sprite.gameObject.transform.parent.transform;
-					if (null == transform)
+					Transform digitsParent = this.digitList[0].m_Sprite.gameObject.transform.parent.transform;
+					if (null == digitsParent)
 					{
 						return;
 					}
-					Vector3 localPosition = transform.localPosition;
+					Vector3 localPosition = digitsParent.localPosition;
 					// The parent is shifted further left for each hidden digit (-107, -115, -124,
 					// -133) so the visible digits stay placed; any other hidden count falls back
 					// to -107.
-					switch (num2)
+					switch (hiddenCount)
 					{
 					case 0:
 						localPosition.x = -107f;
-						transform.localPosition = localPosition;
+						digitsParent.localPosition = localPosition;
 						return;
 					case 1:
 						localPosition.x = -115f;
-						transform.localPosition = localPosition;
+						digitsParent.localPosition = localPosition;
 						return;
 					case 2:
 						localPosition.x = -124f;
-						transform.localPosition = localPosition;
+						digitsParent.localPosition = localPosition;
 						return;
 					case 3:
 						localPosition.x = -133f;
-						transform.localPosition = localPosition;
+						digitsParent.localPosition = localPosition;
 						return;
 					default:
 						localPosition.x = -107f;
-						transform.localPosition = localPosition;
+						digitsParent.localPosition = localPosition;
 						return;
 					}
 				}
