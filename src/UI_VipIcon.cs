@@ -223,8 +223,8 @@ private Vector3 RARITY_START_POS = new Vector3(-15.0f, -55.0f, 0);
 
 
 			var loadPaths = new List<string>();
-			string chara = CardModel.Param.GetImagePath(CardModel.Param.ImageKind.Icon, (int)info.cId);
-			string frame = CardModel.Param.GetIconMaskPath((int)info.cId);
+			string chara = CardModel.Param.GetImagePath(CardModel.Param.ImageKind.Icon, info.cId);
+			string frame = CardModel.Param.GetIconMaskPath(info.cId);
 			loadPaths.Add(chara);
 			loadPaths.Add(frame);
 			m_TextureCharaIcon.gameObject.SetActive(false);
@@ -296,7 +296,7 @@ private Vector3 RARITY_START_POS = new Vector3(-15.0f, -55.0f, 0);
 				SetPresent(info, scale); // DEBRIS
 				return;
 			default:
-				string item = ItemModel.GetImagePath((int)info.iId);
+				string item = ItemModel.GetImagePath(info.iId);
 				m_TextureCharaIcon.gameObject.SetActive(false);
 				m_AssetsPaths.Add(item);
 				Singleton<ResourceManager>.I.LoadAsyncRequest(item, this, (asset) => {
