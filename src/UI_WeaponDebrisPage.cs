@@ -102,7 +102,7 @@ public class UI_WeaponDebrisPage : UI_SelectPageList
     /// </summary>
     protected override Param.SortTypeCharacter SortType
     {
-        get { return (Param.SortTypeCharacter)GlobalDataManager.I.m_CommonSaveData.sort_v2.weaponEditType_debris; }
+        get { return GlobalDataManager.I.m_CommonSaveData.sort_v2.weaponEditType_debris; }
         set { GlobalDataManager.I.m_CommonSaveData.sort_v2.weaponEditType_debris = value; }
     }
 
