@@ -91,22 +91,22 @@ public class UI_ProductItemButton : MonoBehaviour
 		if (item.status > 0)
 		{
 			m_SoldOutCover.gameObject.SetActive(true);
-			UIButton[] componentsInChildren = GetComponentsInChildren<UIButton>();
-			foreach (UIButton uIButton in componentsInChildren)
+			UIButton[] buttons = GetComponentsInChildren<UIButton>();
+			foreach (UIButton button in buttons)
 			{
-				if (uIButton != null && uIButton.collider != null)
+				if (button != null && button.collider != null)
 				{
-					uIButton.collider.enabled = false;
+					button.collider.enabled = false;
 				}
 			}
 		}
 		else
 		{
-			foreach (UIButton uIButton in GetComponentsInChildren<UIButton>())
+			foreach (UIButton button in GetComponentsInChildren<UIButton>())
 			{
-				if (uIButton != null && uIButton.collider != null)
+				if (button != null && button.collider != null)
 				{
-					uIButton.collider.enabled = true;
+					button.collider.enabled = true;
 				}
 			}
 		}
@@ -117,18 +117,18 @@ public class UI_ProductItemButton : MonoBehaviour
 		{
 			// Star i is shown only while i is below the rarity, e.g. rarity 3 with five stars
 			// shows the first three.
-			foreach (var item2 in m_Stars.Select((UISprite v, int i) => new { v, i }))
+			foreach (var star in m_Stars.Select((UISprite v, int i) => new { v, i }))
 			{
-				item2.v.spriteName = item.getRaritySprite();
-				item2.v.gameObject.SetActive(item2.i < productRarity);
+				star.v.spriteName = item.getRaritySprite();
+				star.v.gameObject.SetActive(star.i < productRarity);
 			}
 		}
 		m_FragmentObj.SetActive(false);
 		// The type picture appears for character or weapon fragments and for weapon products; the
 		// fragment marker only for the two fragment groups.
-		bool flag = item.GetItemCategoryGroup() == ItemModel.Param.CategoryGroup.Debris_Character || item.GetItemCategoryGroup() == ItemModel.Param.CategoryGroup.Debris_Weapon || item.ProductType_ == CNMarketModel.Param.MarketInfo.ProductInfo.ProductType.Weapon;
-		m_ProductTypePicture.gameObject.SetActive(flag);
-		if (flag && !string.IsNullOrEmpty(item.getProductTypeSprite()))
+		bool showTypePicture = item.GetItemCategoryGroup() == ItemModel.Param.CategoryGroup.Debris_Character || item.GetItemCategoryGroup() == ItemModel.Param.CategoryGroup.Debris_Weapon || item.ProductType_ == CNMarketModel.Param.MarketInfo.ProductInfo.ProductType.Weapon;
+		m_ProductTypePicture.gameObject.SetActive(showTypePicture);
+		if (showTypePicture && !string.IsNullOrEmpty(item.getProductTypeSprite()))
 		{
 			m_ProductTypePicture.spriteName = item.getProductTypeSprite();
 		}
