@@ -28,12 +28,12 @@ public class UI_PvpInGame : MonoBehaviour
 
 	private void Start()
 	{
-		UIPanel component = planelParent.GetComponent<UIPanel>();
-		float width = component.width;
-		float height = component.height;
+		UIPanel panel = planelParent.GetComponent<UIPanel>();
+		float width = panel.width;
+		float height = panel.height;
 		// Limits the ratio to 0.75; e.g. a 1000 by 600 panel gives ratio 0.6 and width 360.
-		float num = Mathf.Min(0.75f, height / width);
-		panelWidth = Mathf.Min(width, height * num);
+		float ratio = Mathf.Min(0.75f, height / width);
+		panelWidth = Mathf.Min(width, height * ratio);
 	}
 
 	private void OnButton(GameObject obj)
