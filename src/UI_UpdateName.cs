@@ -109,9 +109,9 @@ public class UI_UpdateName : UnityEngine.MonoBehaviour {
     public static string GetRandomUserName() {
         // Random.Range with int arguments excludes the maximum, so this picks from 2360 to 2559
         // and the next line from 712 to 1711; the name is two message texts joined together.
-        Message.Common_msg message = (Message.Common_msg)UnityEngine.Random.Range(2360, 2560);
-        Message.Common_msg message2 = (Message.Common_msg)UnityEngine.Random.Range(712, 1712);
-        return Singleton<MessageManager>.I.GetMessage(message) + Singleton<MessageManager>.I.GetMessage(message2);
+        Message.Common_msg firstPart = (Message.Common_msg)UnityEngine.Random.Range(2360, 2560);
+        Message.Common_msg secondPart = (Message.Common_msg)UnityEngine.Random.Range(712, 1712);
+        return Singleton<MessageManager>.I.GetMessage(firstPart) + Singleton<MessageManager>.I.GetMessage(secondPart);
     }
     public void RandomUserName() {
         this.m_InputName.value = UI_UpdateName.GetRandomUserName();
