@@ -30,8 +30,8 @@ public class UI_UpdateName : UnityEngine.MonoBehaviour {
             return;
         }
         // The message is a format string with the name as argument {0}.
-        string text = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_NAME_CONFIRM), input);
-        Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, text, delegate(Dialog.Result sel) {
+        string confirmMessage = string.Format(Singleton<MessageManager>.I.GetMessage(Message.Common_msg.SYS_NAME_CONFIRM), input);
+        Singleton<UIManager>.I.CommonUI.OpenDialog(Dialog.Type.YesNo, confirmMessage, delegate(Dialog.Result sel) {
             if (sel == Dialog.Result.Yes) {
                 onSuccess();
             }
