@@ -13,13 +13,13 @@ public class UI_UpdateComment : UnityEngine.MonoBehaviour {
     }
     private void RequestUpdateComment() {
         UserUpadateCommentSendParam userUpadateCommentSendParam = new UserUpadateCommentSendParam();
-        string text = this.m_InputComment.value;
+        string comment = this.m_InputComment.value;
         // Newlines become spaces, so the comment is sent as a single line before it is
         // JSON-escaped.
-        text = text.Replace("\n", " ");
-        text = JsonEscape.removeSpecialChars(text);
-        text = JsonEscape.escape(text);
-        userUpadateCommentSendParam.comment = text;
+        comment = comment.Replace("\n", " ");
+        comment = JsonEscape.removeSpecialChars(comment);
+        comment = JsonEscape.escape(comment);
+        userUpadateCommentSendParam.comment = comment;
         // Blocks input while the request runs; every branch that ends the flow must clear it.
         Singleton<UIManager>.I.CommonUI.FrontalCollider = true;
         Singleton<NetworkManager>.I.Request<UserUpadateCommentSendParam, UserUpadateCommentModel>(UserUpadateCommentModel.URL, userUpadateCommentSendParam, delegate(UserUpadateCommentModel ret) {
