@@ -795,20 +795,20 @@ public class UI_PointEvent : UI_Area
                                 {
                                     m_LocationInfo.m_BtnBack.transform.localPosition = m_LocationInfo.m_BtnBackPos;
                                     m_LocationInfo.m_BtnDetail.transform.localPosition = m_LocationInfo.m_BtnDetailPos;
-                                    Vector3 localPosition = m_LocationInfo.m_LocationName.transform.localPosition;
-                                    localPosition.x = 0f;
-                                    m_LocationInfo.m_LocationName.transform.localPosition = localPosition;
+                                    Vector3 namePos = m_LocationInfo.m_LocationName.transform.localPosition;
+                                    namePos.x = 0f;
+                                    m_LocationInfo.m_LocationName.transform.localPosition = namePos;
                                     // This uses pointQuestTimes without a null check, so
                                     // ShowQuestTimes (called from onStartToLocation above) must
                                     // have created it first.
-                                    Vector3 localPosition2 = pointQuestTimes.transform.localPosition;
-                                    localPosition2.x = 0f;
-                                    pointQuestTimes.transform.localPosition = localPosition2;
+                                    Vector3 questTimesPos = pointQuestTimes.transform.localPosition;
+                                    questTimesPos.x = 0f;
+                                    pointQuestTimes.transform.localPosition = questTimesPos;
                                     foreach (UI_QuestListItem m_QuestListItem in m_LocationInfo.m_QuestListItems)
                                     {
-                                        Vector3 localPosition3 = m_QuestListItem.transform.localPosition;
-                                        localPosition3.x = 0f;
-                                        m_QuestListItem.transform.localPosition = localPosition3;
+                                        Vector3 itemPos = m_QuestListItem.transform.localPosition;
+                                        itemPos.x = 0f;
+                                        m_QuestListItem.transform.localPosition = itemPos;
                                     }
                                     UI_CommonBG commonBG = m_LocationInfo.CommonBG.GetComponent<UI_CommonBG>();
                                     commonBG.Height = m_LocationInfo.CommonBGHeight;
