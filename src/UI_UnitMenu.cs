@@ -179,14 +179,14 @@ public class UI_UnitMenu : MonoBehaviour
 
 		// Every child sprite is tinted as well, so the button also looks disabled and not just
 		// unresponsive.
-		UISprite[] sprites = m_ButtonChangeWeapon.GetComponentsInChildren<UISprite>();
-		foreach(UISprite sprite in sprites)
+		UISprite[] changeWeaponSprites = m_ButtonChangeWeapon.GetComponentsInChildren<UISprite>();
+		foreach(UISprite sprite in changeWeaponSprites)
 		{
 			sprite.color = m_ButtonChangeWeapon.disabledColor;
 		}
 
-		UISprite[] sprites2 = m_ButtonSoulBoard.GetComponentsInChildren<UISprite>();
-		foreach( UISprite sprite in sprites2 )
+		UISprite[] soulBoardSprites = m_ButtonSoulBoard.GetComponentsInChildren<UISprite>();
+		foreach( UISprite sprite in soulBoardSprites )
 		{
 			sprite.color = m_ButtonSoulBoard.disabledColor;
 		}
@@ -201,14 +201,14 @@ public class UI_UnitMenu : MonoBehaviour
         m_ButtonSoulBoard.isEnabled = true;
 
 		// Child sprites are reset to defaultColor, which undoes the tint applied by DisableButton.
-		UISprite[] sprites = m_ButtonChangeWeapon.GetComponentsInChildren<UISprite>();
-		foreach( UISprite sprite in sprites )
+		UISprite[] changeWeaponSprites = m_ButtonChangeWeapon.GetComponentsInChildren<UISprite>();
+		foreach( UISprite sprite in changeWeaponSprites )
 		{
 			sprite.color = m_ButtonChangeWeapon.defaultColor;
 		}
 
-		UISprite[] sprites2 = m_ButtonSoulBoard.GetComponentsInChildren<UISprite>();
-		foreach( UISprite sprite in sprites2 )
+		UISprite[] soulBoardSprites = m_ButtonSoulBoard.GetComponentsInChildren<UISprite>();
+		foreach( UISprite sprite in soulBoardSprites )
 		{
 			sprite.color = m_ButtonSoulBoard.defaultColor;
 		}
