@@ -169,7 +169,7 @@ public class UI_Title : UIController
 					GameObject bans = Instantiate(Resources.Load("UI/Prefabs/UI_BAN")) as GameObject;
 					// The ban screen is parented under object layer 6 of the common UI with unit
 					// scale and zero position, so it shows at its authored size and place.
-					bans.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[6].transform;
+					bans.transform.parent = Singleton<UIManager>.I.CommonUI.m_ObjectLayer[(int)UI_Common.Layer.PriorityHigh].transform;
 					bans.transform.localScale = Vector3.one;
 					bans.transform.localPosition = Vector3.zero;
 					m_BAN = bans.GetComponent<UI_BAN>();
