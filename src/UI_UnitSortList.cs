@@ -146,11 +146,11 @@ public class UI_UnitSortList : UnityEngine.MonoBehaviour {
         }
     }
     /// <summary>
-    /// flag true draws the button as active (white) and hides its "Label OFF" child; false grays it
+    /// isOn true draws the button as active (white) and hides its "Label OFF" child; false grays it
     /// and shows that label.
     /// </summary>
-    private void SetFilterButton(UnityEngine.GameObject buttonObj, bool flag) {
-        UnityEngine.Color color = flag ? UnityEngine.Color.white : UnityEngine.Color.gray;
+    private void SetFilterButton(UnityEngine.GameObject buttonObj, bool isOn) {
+        UnityEngine.Color color = isOn ? UnityEngine.Color.white : UnityEngine.Color.gray;
         UISprite sprite = buttonObj.GetComponent<UISprite>();
         sprite.color = color;
         // Only direct children are recolored; deeper sprites keep their colour.
@@ -160,7 +160,7 @@ public class UI_UnitSortList : UnityEngine.MonoBehaviour {
                 childSprite.color = color;
             }
             if (child.name == "Label OFF") {
-                child.gameObject.SetActive(!flag);
+                child.gameObject.SetActive(!isOn);
             }
         }
     }
