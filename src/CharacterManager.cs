@@ -38,7 +38,6 @@ public class CharacterManager : Singleton<CharacterManager>
 	public Shader stageObjectCutShader;
 	#endregion
 
-	// issue 25304 の対応
 	// キャッシュ用
 	private List<Character> validCharas;
 	private List<Character> enemies;
@@ -463,7 +462,6 @@ public class CharacterManager : Singleton<CharacterManager>
 	/// </summary>
 	void Update ()
 	{
-		// issue 25304 の対応
 		validCharas.Clear();
 		// This empties the list object given to last frame's callers. GetEnemies then replaces the
 		// field with a new list, so a caller still holding the old list sees it empty.
@@ -1096,7 +1094,7 @@ public class CharacterManager : Singleton<CharacterManager>
 			player.AddAnimationClip(LoadCharacterAnimation(Motion.GetAnimationNameByCommon(Motion.Common.CarryBar, 0, wt, player.jobStyleScene)));           //CarryBar
 		}
 
-		// issue 25098: AddPlayerAdvencureSkill	
+		// AddPlayerAdvencureSkill	
 		AttachPlayerAdventureSkillAnime(player);
 
 		int attackActionId = HumanMonsterCommonAiThreshold;// 攻撃アニメの開始Id
@@ -1275,7 +1273,6 @@ public class CharacterManager : Singleton<CharacterManager>
 		player.AddAnimationClip(LoadCharacterAnimation( Motion.GetAnimationNameByType((int)Motion.HeroAction.Run, player.motionType, wt, player.jobStyleScene) ));             // Run
 		player.AddAnimationClip(LoadCharacterAnimation( Motion.GetAnimationNameByType((int)Motion.HeroAction.SpecialAttack, 0, wt, player.jobStyleScene)));       // 一部のキャラだけが別モーションをもっているので
 
-		// issue 25069
 		player.AddAnimationClip(LoadCharacterAnimation( Motion.GetAnimationNameByCommon(Motion.Common.Stand, player.motionType, wt, player.jobStyleScene) ));            // Stand
 		player.AddAnimationClip(LoadCharacterAnimation( Motion.GetAnimationNameByCommon(Motion.Common.Walk, player.motionType, wt, player.jobStyleScene) ));             // Walk
 		player.AddAnimationClip(LoadCharacterAnimation( Motion.GetAnimationNameByCommon(Motion.Common.Run, player.motionType, wt, player.jobStyleScene) ));              // Run
@@ -1465,7 +1462,6 @@ public class CharacterManager : Singleton<CharacterManager>
 		// Town characters take the weapon type from the card, not from EquipWeapon.
 		int wt = (int) player.unit.Card.WeaponType;
 
-		// issue 25573 issue 25586
 		// クエスト出撃画面と探検隊
 		player.AddAnimationClip(LoadCharacterAnimation( Motion.GetAnimationNameByCommon(Motion.Common.Area_Idle, player.motionType, wt, player.jobStyleScene) ));	// Idle
 		player.AddAnimationClip(LoadCharacterAnimation( Motion.GetAnimationNameByCommon(Motion.Common.Area_Walk, player.motionType, wt, player.jobStyleScene) ));	// Walk
@@ -1752,8 +1748,7 @@ public class CharacterManager : Singleton<CharacterManager>
 	
 	/// <summary>
 	/// 冒険の書に行く際の小隊長ロード
-	/// issue 25304 player捜索を重くしない対策で、序盤にロードをいれておくほうがスムーズになる
-	/// issue 25208 
+	/// player捜索を重くしない対策で、序盤にロードをいれておくほうがスムーズになる
 	/// </summary>
 	/// <returns></returns>
 	public IEnumerator LoadLeaderUnitArea()
@@ -1854,7 +1849,7 @@ public class CharacterManager : Singleton<CharacterManager>
 				paths,
 				this,
 				null,
-				true,// issue 25534:ロード時間圧縮処理
+				true,// ロード時間圧縮処理
 				false,
 				true
 			));
@@ -2804,7 +2799,7 @@ public class CharacterManager : Singleton<CharacterManager>
 				paths,
 				this,
 				null,
-				true,// issue 25534:ロード時間圧縮処理
+				true,// ロード時間圧縮処理
 				false,
 				true
 			));
@@ -2973,7 +2968,6 @@ public class CharacterManager : Singleton<CharacterManager>
 
 		AttachPlayerAnimationInGame(player, player.ComboNum);
 
-		// issue 24335
 		if(Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
 		{
 			AttachPlayerEmotionAnime(player);
@@ -3013,7 +3007,6 @@ public class CharacterManager : Singleton<CharacterManager>
 		
 		AttachPlayerAnimationInGame(player, player.ComboNum);
 		
-		// issue 24335
 		if(Singleton<CoopManager>.IsValid() && Singleton<CoopManager>.I.IsCoop)
 		{
 			AttachPlayerEmotionAnime(player);
@@ -3663,7 +3656,6 @@ public class CharacterManager : Singleton<CharacterManager>
 			comboNum = 0;//0コンボだけどPlayerは1配列番号参照
 		}
 		//戦闘用の人型モンスター
-		//issue 26088
 		AttachPlayerAnimationInGame(player, comboNum);
 
 		// The delegate lets a character remove itself from characters on depop.
@@ -3671,7 +3663,6 @@ public class CharacterManager : Singleton<CharacterManager>
 		player.myTransform.parent = EnemyRoot.transform;
 
 		//AI設定
-		//issue 26088
 		if ((int)enemy.param.ai >= 0){
 			string aiPath = string.Empty;
 			var aiController = player.gameObject.AddComponent<EnemyAIController>();
