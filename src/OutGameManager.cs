@@ -20,7 +20,6 @@ public class OutGameManager : Singleton<OutGameManager>
 		private set;
 	}
 
-//Issue:2C312,2C472
 	public UI_IMBoard IMBoard
 	{
 		get;
@@ -129,7 +128,6 @@ public class OutGameManager : Singleton<OutGameManager>
 				owner.ExtraMenu = extraMenuObject.GetComponent<UI_ExtraMenu>();
 				owner.ExtraMenu.Open();
 			}
-//Issue:2C312,2C472
 			if( owner.IMBoard == null )
 			{
 					GameObject go = (GameObject)GameObject.Instantiate( Resources.Load("Resources_CN/UI/Prefabs/IM/UI_IMBoard" ) );
@@ -201,7 +199,6 @@ public class OutGameManager : Singleton<OutGameManager>
 					ExtraMenu.gameObject.SetActive(false);
 				}
 			}
-//Issue:2C312,2C472
 			else if( IMBoard != null && IMBoard.gameObject.activeSelf )
 			{
 				if( ExtraMenu.gameObject.activeSelf )
@@ -209,7 +206,7 @@ public class OutGameManager : Singleton<OutGameManager>
 					ExtraMenu.gameObject.SetActive(false);
 				}
 
-			}//Issue:5C559
+			}
 			else if (Singleton<GlobalDataManager>.I.m_Tutorial != null && Singleton<GlobalDataManager>.I.m_Tutorial.IsTutorial()
 				&& Singleton<GlobalDataManager>.I.m_Tutorial.CurrentStep < Tutorual.Step.EXTRA_MENU)
 			{
@@ -288,7 +285,6 @@ public class OutGameManager : Singleton<OutGameManager>
 		((UI_Inn)m_GroupInn).InitWeaponUI();
 	}
 
-	// Issue : 008-1-1 Start
 	// 宿屋のアクセサリーソート
 	public void RefreshInnAccessoryUI()
 	{
@@ -296,7 +292,6 @@ public class OutGameManager : Singleton<OutGameManager>
 		((UI_Inn)m_GroupInn).InitAccessoryUI();
 	}
 	
-	// Issue : 008-1-1 End
 
 	public void ChangeScene( Scene scene, bool forceChange = true )
 	{
@@ -633,7 +628,7 @@ public class OutGameManager : Singleton<OutGameManager>
 					TransitionManager.TransitionInfo info = new TransitionManager.TransitionInfo();
 					info.time = m_FadeTimeSec;
 
-					// Issue : 015-10-1 ショップリンクバナー表示のための調整用
+					// ショップリンクバナー表示のための調整用
 					info.onComplete = () => {
 						if ( !Singleton<UIManager>.IsValid() || !Singleton<UIManager>.I.popAdcancedCondition()) {
 							return;
