@@ -31,7 +31,7 @@ public class UI_Guild_Announcement : FeatureBase
 
     
     private int             guildID;    // アナウンスメントを変更するギルド（自分）のID
-    private String          oldAnnouncement;    // #1159 サーバとの通信が失敗したとき用の古いアナウンスメント保存用
+    private String          oldAnnouncement;    // サーバとの通信が失敗したとき用の古いアナウンスメント保存用
     private Action<string>  announcementUpdatedCallback;
     private UI_Guild        ui_guild;   // エラー時に UI を開くための親参照
 

@@ -84,7 +84,7 @@ public class UI_Guild_ApplicationList : MonoBehaviour
             var item = CNFeatureManager.I.InstantiateWithParent("Resources_CN/UI/Prefabs/Guild/UI_Guild_ApplicationItem", m_ListRoot);
             m_PreLoadItem.Add(item.GetComponent<UI_Guild_ApplicationItem>());
             item.SetActive(false);
-            item.transform.localScale = new Vector3(0.8f,0.8f,0.8f);//#1025
+            item.transform.localScale = new Vector3(0.8f,0.8f,0.8f);
             m_DragOverOffset.Add(0f);
         }
 
@@ -114,7 +114,7 @@ public class UI_Guild_ApplicationList : MonoBehaviour
         {
             var item = m_PreLoadItem[i];
             item.gameObject.SetActive(false);
-            item.transform.localScale = new Vector3(0.8f,0.8f,0.8f);//#1025
+            item.transform.localScale = new Vector3(0.8f,0.8f,0.8f);
             // Each open adds more entries to m_DragOverOffset; only the first ITEM_PRELOAD_NUM are
             // ever read.
             m_DragOverOffset.Add(0f);

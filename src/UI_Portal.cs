@@ -641,7 +641,7 @@ public class UI_Portal : UIController
 			questMenu.Owner = this;
 		}
 
-		// CI-1420 【CI】UI修正:リミックス表記の削除（リニューアル向け）
+		// UI修正:リミックス表記の削除（リニューアル向け）
 		Transform locationNameTransform = transform.Find("Panel (Portal)/Room/Info Header/Window Location Name");
 		// Every Find is null-checked, so prefabs without these paths are left unchanged.
 		if(locationNameTransform != null)
@@ -708,7 +708,7 @@ public class UI_Portal : UIController
 		}
 
 		//ポータルSPリニューアルの対応 フォント変更によりプレイヤーリストの名前の表示位置を調整	
-		//CR-2777 【CR】「プレイ人数 Lv」表記からレベル数字枠の横線を削除
+		//「プレイ人数 Lv」表記からレベル数字枠の横線を削除
 		string path;
 		// Player slots are numbered 1 through 4 in the hierarchy path, and each slot gets the same
 		// label positions.
@@ -1056,7 +1056,7 @@ public class UI_Portal : UIController
 		break;
 		case Place.Difficulty:
 		{
-			// CI-1476 【CI】特殊バナー設置のデータ表現に、次の画像ファイルを利用する
+			// 特殊バナー設置のデータ表現に、次の画像ファイルを利用する
 			if(SelectEventMission != null && SelectEventMission.hasBgImg())
 			{
 				difficultMenuEvent.gameObject.SetActive(true);

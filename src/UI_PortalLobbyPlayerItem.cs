@@ -80,7 +80,7 @@ public class UI_PortalLobbyPlayerItem : MonoBehaviour
         // パーティション確認.
         CheckDisplayPartition(info);
 
-		//SSM-5414: 主人公星マーク対応.
+		//主人公星マーク対応.
 		if (null != m_MajorCharacterStar) {
 			Destroy (m_MajorCharacterStar);
 			m_MajorCharacterStar = null;

@@ -20,7 +20,7 @@ public class WeaponTradeListModel : BaseModel
         /// Weapons offered for trade; each tradeType marks whether it is a target or already
         /// selected.
         /// </summary>
-        public List<WeaponModel.Param> tradeList = new List<WeaponModel.Param>();	//読込める武器を配列に(PTR#968)代入しておく
+        public List<WeaponModel.Param> tradeList = new List<WeaponModel.Param>();	//読込める武器を配列に代入しておく
         public int    materialCnt;	//現在の素材数
 	}
 
