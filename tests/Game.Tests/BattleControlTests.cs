@@ -33,7 +33,7 @@ public class BattleControlTests : IDisposable
 		return (Player)Singleton<CharacterManager>.I.myChara;
 	}
 
-	// Job 2: the screen shows the skill icons with the first skill's SP (30); a drag moves the leader,
+	// The screen shows the skill icons with the first skill's SP (30); a drag moves the leader,
 	// a tap attacks, a quick flick rolls it, and a tap on the skill icon plays the skill and spends its SP.
 	[Fact]
 	public void TouchesMoveAttackRollAndUseTheSkill()
@@ -73,7 +73,7 @@ public class BattleControlTests : IDisposable
 		Assert.Equal(120, (int)leader.Sp);
 	}
 
-	// Job 5, the continue: the whole party falls before monsters too strong; the continue offered is
+	// The continue: the whole party falls before monsters too strong; the continue offered is
 	// accepted and confirmed, the server sells it, and the party stands again at full strength, the
 	// leader under the user's control, time running and the stage playing on.
 	[Fact]

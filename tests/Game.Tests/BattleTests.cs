@@ -21,7 +21,7 @@ public class BattleTests : IDisposable
 		if (Directory.Exists(data)) Directory.Delete(data, true);
 	}
 
-	// Job 5, the clear: a quest started from the area plays; the party (its AI members) beats the
+	// The clear: a quest started from the area plays; the party (its AI members) beats the
 	// stage's monsters, the mission script (all enemies) clears the stage, the clear's logo and fade
 	// lead to the quest's result screen; retried from there, the quest plays again from its start
 	// (its monsters and party anew) to another result, and past it the player is back on the area.
@@ -54,7 +54,7 @@ public class BattleTests : IDisposable
 		Assert.Single(Singleton<UIManager>.I.SystemGUIParent.GetComponentsInChildren<UI_Menu>());
 	}
 
-	// Job 5, the failure: against monsters too strong, the whole party falls; the stage offers a
+	// The failure: against monsters too strong, the whole party falls; the stage offers a
 	// continue (time stopped under the dialog); refused, the stage fails, the quest is retired and the
 	// player is back on the area.
 	[Fact]
@@ -99,7 +99,7 @@ public class BattleTests : IDisposable
 		Assert.False(Singleton<UIManager>.I.CommonUI.IsOpenDialog());
 	}
 
-	// Job 3, the hits: in the quest, a party member's attack row (the quest's first attack) struck at
+	// The hits: in the quest, a party member's attack row (the quest's first attack) struck at
 	// a monster takes off its HP the damage the game computes from the member's status and the row,
 	// shows that figure, and the monster whose HP reaches 0 dies.
 	[Fact]

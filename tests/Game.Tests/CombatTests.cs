@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Internal;
 using Xunit;
 
-// Combat in a quest (battle job 3): the hits of the quest's attack table lay ailments and buffs that
+// Combat in a quest: the hits of the quest's attack table lay ailments and buffs that
 // tick and end, heal, and the AI of the stage's characters acts; a stage's boss dies and clears it.
 public class CombatTests : IDisposable
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The main menu and the screens it opens, from the Host's start after the login: each job, then the
+// The main menu and the screens it opens, from the Host's start after the login: what each does, then the
 // rules and error paths they rest on.
 public class HomeTests : IDisposable
 {
@@ -17,7 +17,7 @@ public class HomeTests : IDisposable
 		Directory.Delete(data, true);
 	}
 
-	// Job 1: the top menu shows the player's status and the badge of his presents and unread
+	// The top menu shows the player's status and the badge of his presents and unread
 	// messages, the bottom menu its tabs, the common menu the badges of its friend and present
 	// buttons; each icon of the extra menu opens its screen.
 	[Fact]
@@ -54,7 +54,7 @@ public class HomeTests : IDisposable
 		}
 	}
 
-	// Job 2: the present box lists the presents; one is received, then all that are left.
+	// The present box lists the presents; one is received, then all that are left.
 	[Fact]
 	public void PresentsAreListedReceivedOneByOneAndAllAtOnce()
 	{
@@ -96,7 +96,7 @@ public class HomeTests : IDisposable
 		Assert.Equal(Text(Message.Common_msg.SYS_PRESENT_WARN_NORECEIVE), DialogText());
 	}
 
-	// Job 3: the task of the login is done, its reward claimed, the next task shown; the login stamp
+	// The task of the login is done, its reward claimed, the next task shown; the login stamp
 	// of the day is checked in; the serial codes are listed with the gift code row, one code sent.
 	[Fact]
 	public void TaskRewardLoginStampAndSerialCodes()
@@ -143,7 +143,7 @@ public class HomeTests : IDisposable
 		Assert.Equal(Singleton<MessageManager>.I.GetLocallizeMessage(Message.Localize_msg.UI_InputSerial_NotFound), GameHost.FindObject("m_SerialInput/m_LabelNotFound").GetComponent<UILabel>().text);
 	}
 
-	// Job 4: the options are changed (a volume, the voice, the camera shake, the hand, the graphics
+	// The options are changed (a volume, the voice, the camera shake, the hand, the graphics
 	// mode, the skill cut-in), then the game quits; the next start shows them as they were left.
 	[Fact]
 	public void OptionsAreChangedAndKept()
@@ -172,7 +172,7 @@ public class HomeTests : IDisposable
 		Assert.False(config.isValidSkillProduction);
 	}
 
-	// Job 5: the VIP levels from the purchase screen's VIP head: the player's level page with its
+	// The VIP levels from the purchase screen's VIP head: the player's level page with its
 	// rewards, the next level's page, a reward's detail, the level's gift pack bought; then the growth
 	// fund: its rewards listed, the fund bought, a reward received.
 	[Fact]
@@ -215,7 +215,7 @@ public class HomeTests : IDisposable
 		Assert.Equal("6", Label("m_TopMenu/m_LabelNum"));
 	}
 
-	// Job 6: the black market lists its goods, sells one (sold out after) and refreshes them for
+	// The black market lists its goods, sells one (sold out after) and refreshes them for
 	// crystals; the pop market (the arena's) lists, sells and refreshes for arena points; the
 	// purchase screen lists the crystal packs and a purchase goes to the billing stand-in, which
 	// answers unpaid: the screen closes with nothing bought and nothing granted.
@@ -271,7 +271,7 @@ public class HomeTests : IDisposable
 		Assert.Equal("80", Label("m_TopMenu/m_LabelCrystal"));
 	}
 
-	// Job 7: the friend screen lists the players followed; a player's detail unfollows and follows
+	// The friend screen lists the players followed; a player's detail unfollows and follows
 	// him again; the followers' list deletes one from his row. Then the account switch of the
 	// options goes through the reset screen back to the title, signed out.
 	[Fact]

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The inn from the Host's start (login, the area, the inn's bottom button), on the stand-in server's
-// player of five characters, six weapons, two accessories, runes and items: its jobs, then the rules
+// player of five characters, six weapons, two accessories, runes and items: what it does, then the rules
 // they rest on.
 public class InnTests : IDisposable
 {
@@ -67,7 +67,7 @@ public class InnTests : IDisposable
 		return Player.stockWeapons.FirstOrDefault(w => w.uwId == uwId);
 	}
 
-	// Job 4: a weapon is enhanced from its detail, after the question; the shop shows the result.
+	// A weapon is enhanced from its detail, after the question; the shop shows the result.
 	[Fact]
 	public void WeaponIsEnhanced()
 	{
@@ -91,7 +91,7 @@ public class InnTests : IDisposable
 		Assert.Contains("m_LabelLevel  UILabel.text=\"6 > 7\"", Do("screen"));
 	}
 
-	// Job 4: a weapon at its level limit evolves into its next form, for gold and a seal stone.
+	// A weapon at its level limit evolves into its next form, for gold and a seal stone.
 	[Fact]
 	public void WeaponEvolves()
 	{
@@ -110,7 +110,7 @@ public class InnTests : IDisposable
 		Assert.Contains("UILabel.text=\"Royal Sword\"", Do("screen"));
 	}
 
-	// Job 4: a weapon that is not equipped is sold for its price; the equipped one is refused.
+	// A weapon that is not equipped is sold for its price; the equipped one is refused.
 	[Fact]
 	public void WeaponIsSold()
 	{
@@ -129,7 +129,7 @@ public class InnTests : IDisposable
 		Assert.NotNull(Weapon("2001"));
 	}
 
-	// Job 4: the weapon trade: the smith's talk, a prize, the material, the trade; the prize joins the stock.
+	// The weapon trade: the smith's talk, a prize, the material, the trade; the prize joins the stock.
 	[Fact]
 	public void WeaponIsTraded()
 	{
@@ -151,7 +151,7 @@ public class InnTests : IDisposable
 		Assert.Null(Weapon("2006"));
 	}
 
-	// Job 4: the card trade: the trader's talk, a prize, a material character, the trade's result.
+	// The card trade: the trader's talk, a prize, a material character, the trade's result.
 	[Fact]
 	public void CardIsTraded()
 	{
@@ -181,7 +181,7 @@ public class InnTests : IDisposable
 		Do("call " + item + " OnButton " + item);
 	}
 
-	// Job 3: the enhance tree of the leader: a skill that follows a learned one is learned for soul.
+	// The enhance tree of the leader: a skill that follows a learned one is learned for soul.
 	[Fact]
 	public void TreeSkillIsLearned()
 	{
@@ -200,7 +200,7 @@ public class InnTests : IDisposable
 		Assert.Contains("m_LabelSoul  UILabel.text=\"4,800\"", Do("screen"));
 	}
 
-	// Job 3: the limit break of the leader, from the tree's menu: a rune is offered, asked for and spent.
+	// The limit break of the leader, from the tree's menu: a rune is offered, asked for and spent.
 	[Fact]
 	public void LimitIsBroken()
 	{
@@ -241,7 +241,7 @@ public class InnTests : IDisposable
 		Assert.False(Singleton<UIManager>.I.CommonUI.FrontalCollider);
 	}
 
-	// Job 4: the blacksmith's back button leaves the shop for the inn's top.
+	// The blacksmith's back button leaves the shop for the inn's top.
 	[Fact]
 	public void BlacksmithIsLeft()
 	{
@@ -280,7 +280,7 @@ public class InnTests : IDisposable
 		return Stock().Select(i => i.m_Unit.Name).ToArray();
 	}
 
-	// Job 1: the unit list: sorted by level and the fifth rarity filtered out (its button shows it
+	// The unit list: sorted by level and the fifth rarity filtered out (its button shows it
 	// off), a unit chosen (its menu), then its detail: parameters, skills and description.
 	[Fact]
 	public void UnitListSortsAndShowsAUnitsDetail()
@@ -355,7 +355,7 @@ public class InnTests : IDisposable
 		Assert.Equal(ConfigModel.Param.SortTypeCharacter.Favorite, Singleton<GlobalDataManager>.I.m_CommonSaveData.sort_v2.unitEditType);
 	}
 
-	// Job 2: the leader's weapon changed from the unit bar: the list of swords, another chosen and kept.
+	// The leader's weapon changed from the unit bar: the list of swords, another chosen and kept.
 	[Fact]
 	public void LeaderIsEquippedWithAnotherWeapon()
 	{
@@ -373,7 +373,7 @@ public class InnTests : IDisposable
 		Assert.Contains("m_PlaceInnTop", Do("screen"));
 	}
 
-	// Job 2: the leader's accessory changed from the weapon list's accessory button.
+	// The leader's accessory changed from the weapon list's accessory button.
 	[Fact]
 	public void LeaderIsGivenAnotherAccessory()
 	{
@@ -392,7 +392,7 @@ public class InnTests : IDisposable
 		Assert.Contains("m_PlaceInnTop", Do("screen"));
 	}
 
-	// Job 2: a unit of the stock dragged onto the hand's empty fourth slot, then the hand decided.
+	// A unit of the stock dragged onto the hand's empty fourth slot, then the hand decided.
 	[Fact]
 	public void HandTakesAStockUnitIntoItsEmptySlot()
 	{
@@ -430,7 +430,7 @@ public class InnTests : IDisposable
 		Do("wait 1");
 	}
 
-	// Job 2: a follower: the weakest unit (Morris) dragged under Reichardt, its weapon warning
+	// A follower: the weakest unit (Morris) dragged under Reichardt, its weapon warning
 	// accepted, then decided.
 	[Fact]
 	public void FollowerIsSetUnderTheBaseUnit()
@@ -451,7 +451,7 @@ public class InnTests : IDisposable
 		Assert.Contains("m_PlaceInnTop", Do("screen"));
 	}
 
-	// Job 2: a follower slot upgraded for crystals from its button under the base unit.
+	// A follower slot upgraded for crystals from its button under the base unit.
 	[Fact]
 	public void FollowerSlotIsUpgradedForCrystals()
 	{
@@ -509,7 +509,7 @@ public class InnTests : IDisposable
 		Do("wait 3");
 	}
 
-	// Job 5: a character made of its fragments: the synthesis panel, its costs, the new character.
+	// A character made of its fragments: the synthesis panel, its costs, the new character.
 	[Fact]
 	public void CharacterIsMadeOfFragments()
 	{
@@ -529,7 +529,7 @@ public class InnTests : IDisposable
 		Assert.Equal(9000, Player.status.gold);
 	}
 
-	// Job 5: a weapon made of its fragments, shown on the shop, then the page again.
+	// A weapon made of its fragments, shown on the shop, then the page again.
 	[Fact]
 	public void WeaponIsMadeOfFragments()
 	{
@@ -552,7 +552,7 @@ public class InnTests : IDisposable
 		Assert.Equal("8000", Label(page + "m_GoldOwned"));
 	}
 
-	// Job 5: a rune made of character fragments of one rarity, three put in by taps.
+	// A rune made of character fragments of one rarity, three put in by taps.
 	[Fact]
 	public void RuneIsMadeOfFragments()
 	{
@@ -603,7 +603,7 @@ public class InnTests : IDisposable
 		Do("wait 3");
 	}
 
-	// Job 6: the item list opens on the runes; a rune is sold after the question.
+	// The item list opens on the runes; a rune is sold after the question.
 	[Fact]
 	public void RuneIsSoldFromTheItemList()
 	{
@@ -638,7 +638,7 @@ public class InnTests : IDisposable
 		Assert.Equal("1", Label("UI_ItemList(Clone)/m_ItemSale/m_LabelSellNum"));
 	}
 
-	// Job 6: a boost used from the consumption tab.
+	// A boost used from the consumption tab.
 	[Fact]
 	public void BoostIsUsedFromTheItemList()
 	{
@@ -659,7 +659,7 @@ public class InnTests : IDisposable
 		Assert.Equal("x2", Label("UI_ConsumptionItemTab(Clone)/m_Grid/Item 0/m_LabelNum"));
 	}
 
-	// Job 6: the main character's rank up. Nothing in the game's code opens this screen (no caller of
+	// The main character's rank up. Nothing in the game's code opens this screen (no caller of
 	// UI_MainCharaRankUp.Open), so the test opens it on the leader as its prefab would be: the logo and
 	// the message, a tap for the parameters, a tap to close.
 	[Fact]
@@ -683,7 +683,7 @@ public class InnTests : IDisposable
 		Assert.True(closed);
 	}
 
-	// Job 6: the rebirth result. Nothing in the game's code calls UI_Common.OpenRebirthDialog, so the
+	// The rebirth result. Nothing in the game's code calls UI_Common.OpenRebirthDialog, so the
 	// test calls it: the result lays out its grid of drop items, three rows of eight.
 	[Fact]
 	public void RebirthResultLaysOutItsDropItems()

@@ -90,7 +90,7 @@ public class PvpTests : IDisposable
 		return server;
 	}
 
-	// Job 1: the challenge list's deck button opens the PvP party in the inn; a third character is
+	// The challenge list's deck button opens the PvP party in the inn; a third character is
 	// dragged into it and the party is sent (updatedeck); the inn's top shows again.
 	[Fact]
 	public void PvpPartyIsEditedAndSent()
@@ -118,7 +118,7 @@ public class PvpTests : IDisposable
 		Assert.Null(GameHost.FindObject("PVP_Select(Clone)"));
 	}
 
-	// Job 4: the ranking lists its players by rank (medals for the first three); a row opens its rank
+	// The ranking lists its players by rank (medals for the first three); a row opens its rank
 	// detail with the party's levels, the empty places shown as fake faces.
 	[Fact]
 	public void ChartsListTheRankingAndARowsDetail()
@@ -143,7 +143,7 @@ public class PvpTests : IDisposable
 		Assert.Null(GameHost.FindObject(detail + "deck/fake1"));
 	}
 
-	// Job 4: the history: its fights by date (a rank won, a rank lost to a challenger, a lost
+	// The history: its fights by date (a rank won, a rank lost to a challenger, a lost
 	// challenge); the challenger's revenge button shows that player's party.
 	[Fact]
 	public void HistoryListsTheFightsAndAChallengersCharacter()
@@ -164,7 +164,7 @@ public class PvpTests : IDisposable
 		Assert.Equal("15", Label("UI_PVP_History(Clone)/UnitInfo/m_cRank"));
 	}
 
-	// Job 3: during the cool-down the list counts it down; a challenge asks to buy it off (buyfight)
+	// During the cool-down the list counts it down; a challenge asks to buy it off (buyfight)
 	// and then shows the opponents.
 	[Fact]
 	public void CoolDownIsBoughtOffBeforeAChallenge()
@@ -184,7 +184,7 @@ public class PvpTests : IDisposable
 		Assert.Equal("Rolf", Label("PVP_ShowStart(Clone)/opp_Id_Name"));
 	}
 
-	// Job 3: with no battles left, a challenge offers a recovery for crystals (recoverpoint).
+	// With no battles left, a challenge offers a recovery for crystals (recoverpoint).
 	[Fact]
 	public void NoBattlesLeftOffersARecovery()
 	{
@@ -212,7 +212,7 @@ public class PvpTests : IDisposable
 			Do("wait 1");
 	}
 
-	// Job 2: the match (beginfight) loads the arena: both parties stand on their places, each
+	// The match (beginfight) loads the arena: both parties stand on their places, each
 	// character played by the AI; they fight until the opponent's party is wiped (its hits, chains and
 	// deaths counted) and the end is sent (endfight), whose answer brings the rewards.
 	[Fact]
@@ -247,7 +247,7 @@ public class PvpTests : IDisposable
 		Assert.Equal(9, Player.info.pvp_rank);
 	}
 
-	// Job 3: the result counts the rank up (12 to 9) and the rewards; the next button leads back to
+	// The result counts the rank up (12 to 9) and the rewards; the next button leads back to
 	// the challenges (the fight counted: four left), and the ranking's reward window shows the new
 	// rank's bracket.
 	[Fact]

@@ -17,7 +17,7 @@ public class QuestTests : IDisposable
 		Directory.Delete(data, true);
 	}
 
-	// Job 2: the chosen location's quest list, its first quest's helpers, the deck's start: the quest is
+	// The chosen location's quest list, its first quest's helpers, the deck's start: the quest is
 	// generated for that quest, deck and helper, and the in-game scene loads.
 	[Fact]
 	public void StartingAQuestLoadsTheInGameScene()
@@ -64,7 +64,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(GameHost.FindObject("UI_AreaLocation(Clone)1").transform.localPosition + area.m_MapInfo.m_TestCharaPosAdjust, area.m_MapInfo.m_CharacterAdjust.transform.localPosition);
 	}
 
-	// Job 2, the helpers: the helper list holds each helper the quest list brought (name, rank and
+	// The helpers: the helper list holds each helper the quest list brought (name, rank and
 	// comment) and the choice of none; with none chosen the quest starts with no helper.
 	[Fact]
 	public void HelperListOffersEachHelperAndNone()
@@ -91,7 +91,7 @@ public class QuestTests : IDisposable
 		Assert.Null(Singleton<GlobalDataManager>.I.m_HelperInfo);
 	}
 
-	// Job 1: the world map from the area's world button: each open area drawn with its marks (cleared,
+	// The world map from the area's world button: each open area drawn with its marks (cleared,
 	// new, locked), the closed and update-only ones as unknown marks that only tell so; the chosen
 	// area opens with its own quest list.
 	[Fact]
@@ -121,7 +121,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(6, Singleton<GlobalDataManager>.I.m_CurrentArea.questList.quests.Count);
 	}
 
-	// Job 2, the difficulty: a cleared area offers it; a tap on Normal saves Hard and opens the area
+	// The difficulty: a cleared area offers it; a tap on Normal saves Hard and opens the area
 	// again with its quests at Hard.
 	[Fact]
 	public void DifficultyButtonOpensTheAreaAgainAtHard()
@@ -138,7 +138,7 @@ public class QuestTests : IDisposable
 		Assert.Contains(new QuestListSendParam { wid = 1, aid = 1, hard = 1 }, Singleton<GlobalDataManager>.I.questListModelCache.Keys);
 	}
 
-	// Job 2, the talks: a quest whose talk before it is unread is locked and says so; the talk played
+	// The talks: a quest whose talk before it is unread is locked and says so; the talk played
 	// to its end is sent as read, its reward shown, and the quest opens to its helpers.
 	[Fact]
 	public void ReadTalkGivesItsRewardAndOpensItsQuest()
@@ -166,7 +166,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(UI_Area.Place.Friend, UI_Area.current_ui_area.CurrentPlace);
 	}
 
-	// Job 3: a quest with two sub-missions cleared or more offers its sweep (one with fewer does not);
+	// A quest with two sub-missions cleared or more offers its sweep (one with fewer does not);
 	// the sweep, paid with crystals for want of a ticket, shows its result with all it won, and its
 	// retry asks again and sweeps the quest once more.
 	[Fact]
@@ -200,7 +200,7 @@ public class QuestTests : IDisposable
 		Assert.Contains("m_LeftTimes  UILabel.text=\"9\"", host.Execute("screen"));
 	}
 
-	// Job 3, a sweep whose answer leaves a drop list out (null): its result steps in the drops it has
+	// A sweep whose answer leaves a drop list out (null): its result steps in the drops it has
 	// and closes on Next.
 	[Fact]
 	public void SweepWithANullDropListShowsItsResult()
@@ -220,7 +220,7 @@ public class QuestTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
 	}
 
-	// Job 3, the rule of the sweep button: a quest offers it from its second sub-mission cleared on,
+	// The rule of the sweep button: a quest offers it from its second sub-mission cleared on,
 	// a sub-mission cleared completely counting as cleared (the second quest: one cleared halfway,
 	// one completely).
 	[Fact]
@@ -238,7 +238,7 @@ public class QuestTests : IDisposable
 		Assert.NotNull(GameHost.FindObject("UI_Area(Clone)/Anchor (Location)/Window List/Quest List/UI_QuestListItem(Clone)1/UI_SweepQuest(Clone)"));
 	}
 
-	// Job 5, the rewards: past the result, the rewards of the sub-mission and the first clear, then
+	// The rewards: past the result, the rewards of the sub-mission and the first clear, then
 	// the buildings the town opened, each screen closing on its OK; then the result closes.
 	[Fact]
 	public void ResultShowsItsRewardsThenTheBuildingsOpened()
@@ -266,7 +266,7 @@ public class QuestTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_Result(Clone)"));
 	}
 
-	// Job 5, the area clear: once the area's last quest is done, the map plays the area's clear talk
+	// The area clear: once the area's last quest is done, the map plays the area's clear talk
 	// (kept as seen), shows the character it gives, and goes on to the world.
 	[Fact]
 	public void AreaClearTalkGivesItsCharacterAndGoesToTheWorld()
@@ -292,7 +292,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
-	// Job 5, an area clear that gives no character: its clear talk played, the map opens as after any
+	// An area clear that gives no character: its clear talk played, the map opens as after any
 	// talk, and its world button goes to the world.
 	[Fact]
 	public void AreaClearTalkWithNoCharacterOpensTheMap()
@@ -314,7 +314,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.World, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
-	// Job 4: the point event's ranking from the guild's rank button: the total points ranking (each
+	// The point event's ranking from the guild's rank button: the total points ranking (each
 	// player's points and rank, the player's own row), the single rankings the server makes
 	// available, the guild ranking, the bonus groups of the total ranking; its activity button opens
 	// the event page, the first event's quests with the battles left, and the list of the events.
@@ -360,7 +360,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(2, Count(host.Execute("screen"), "UI_EventLocationListItem(Clone)"));
 	}
 
-	// Job 4 and 5, a point event quest's result: the event page's quest started (as a guild event),
+	// A point event quest's result: the event page's quest started (as a guild event),
 	// cleared (the stage's clear, which the battle brings, is stood in for by its result state), its
 	// result counts up the points, a bonus card is chosen, then the rewards and the buildings, and
 	// the player is back on the area.
@@ -400,7 +400,7 @@ public class QuestTests : IDisposable
 		Assert.Equal(OutGameManager.Scene.Area, Singleton<OutGameManager>.I.GetCurrentScene());
 	}
 
-	// Job 4, the challenges: a player who has played the arena (a PvP deck) opens its challenge list
+	// The challenges: a player who has played the arena (a PvP deck) opens its challenge list
 	// from the arena's top: the own rank and challenges left, and each opponent with its rank, marked
 	// green when above the player and red when below, its leader's title and the levels of its deck.
 	[Fact]
@@ -421,7 +421,7 @@ public class QuestTests : IDisposable
 		Assert.Contains("m_RankingIcon  UISprite.spriteName=\"red_tra\"", screen);
 	}
 
-	// Job 4, the arena's rank rewards: the charts decode the rank reward tables shipped with the game
+	// The arena's rank rewards: the charts decode the rank reward tables shipped with the game
 	// (Shop/PvpRankReward.csv, Shop/PvpReward.csv), and the reward window shows the gold and souls of
 	// the bracket the player's rank falls in.
 	[Fact]
@@ -453,7 +453,7 @@ public class QuestTests : IDisposable
 		host.Execute("wait 2");
 	}
 
-	// Job 5, the retire: a quest the stage's AI fails (its FailedQuest action) is retired on the
+	// The retire: a quest the stage's AI fails (its FailedQuest action) is retired on the
 	// server, the player's status taken from its answer, and the player is back on the area.
 	[Fact]
 	public void FailedQuestIsRetiredAndTheAreaOpens()
@@ -470,7 +470,7 @@ public class QuestTests : IDisposable
 		Assert.Null(GameHost.FindObject("UI_InGame(Clone)"));
 	}
 
-	// Job 6, the explore: once explores are open the map offers its shortcut with the count of the
+	// The explore: once explores are open the map offers its shortcut with the count of the
 	// explores completed (the quest list's explores with no time left); it opens the explore screen,
 	// the player's explores (they come with the quest list) with their status, rest time and deck's
 	// leader. One explore's deck takes the hand of the player's deck (a refused change shows its error);

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Internal;
 using Xunit;
 
-// The stage's objects (battle job 4) in a quest started from the area: its stages are map 2, which
+// The stage's objects in a quest started from the area: its stages are map 2, which
 // places a switch and its door, a flag switch, a carryable object, a recover capsule, the two
 // flowers, a treasure box spawn point, a warp box (to the other stage) and a hint box.
 public static class StageObjectQuest
@@ -71,7 +71,7 @@ public static class StageObjectQuest
 
 public class StageObjectTests
 {
-	// Job 4 from the Host's start: the switch opens its door, the box opened counts for the quest's
+	// From the Host's start: the switch opens its door, the box opened counts for the quest's
 	// mission (all boxes opened), the warp leads to the other stage, whose box is the last: the quest clears.
 	[Fact]
 	public void SwitchOpensDoorAndOpenedBoxesClearTheQuest()
