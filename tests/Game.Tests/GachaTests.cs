@@ -246,7 +246,7 @@ public class GachaTests : IDisposable
 	[Fact]
 	public void ServerFindingTooFewCrystalsGivesTheShortageDialog()
 	{
-		Open(Server("ajax/gacha/exe", "{\"error\":23,\"result\":{}}"));
+		Open(Server("ajax/gacha/exe", "{\"error\":" + (int)App.Network.Error.ERR_CRYSTAL_NOT_ENOUGH + ",\"result\":{}}"));
 		host.Execute("tap UI_GachaCharaCrystal(Clone)/" + CharaButton);
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
 		Assert.Equal(Message(global::Message.Common_msg.CMN_CRYSTAL_SHORTAGE_AND_BUY), DialogText());
@@ -262,7 +262,7 @@ public class GachaTests : IDisposable
 	[Fact]
 	public void DrawThatHasEndedReopensTheGacha()
 	{
-		Open(Server("ajax/gacha/exe", "{\"error\":43,\"result\":{}}"));
+		Open(Server("ajax/gacha/exe", "{\"error\":" + (int)App.Network.Error.ERR_GACHA_EXE_OUT_OF_DATE + ",\"result\":{}}"));
 		UI_Gacha first = Singleton<UIManager>.I.UIParent.GetComponentInChildren<UI_Gacha>();
 		host.Execute("tap UI_GachaCharaCrystal(Clone)/" + CharaButton);
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");

@@ -398,7 +398,7 @@ public class HomeTests : IDisposable
 	public void InvalidSerialCodeKeepsTheListOpen()
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
-		TestServer.Answer(server, "ajax/serial/input", "{\"error\":88,\"result\":{}}");
+		TestServer.Answer(server, "ajax/serial/input", "{\"error\":" + (int)App.Network.Error.ERR_SERIAL_CODE_IS_INVALID + ",\"result\":{}}");
 		LogIn(server);
 		TapCommonMenu("Button (Serial) CommonMenu");
 

@@ -226,7 +226,7 @@ public class InnTests : IDisposable
 	public void LimitBreakTimeOverLeavesTheScreenUsable()
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
-		TestServer.Answer(server, "ajax/deck/exceed", "{\"error\":93,\"result\":{}}");
+		TestServer.Answer(server, "ajax/deck/exceed", "{\"error\":" + (int)App.Network.Error.ERR_SKILL_LIMIT_BREAK_TIME_OVER + ",\"result\":{}}");
 		OpenInn(server);
 		Do("call UI_UnitBar(Clone) OnButton \"Button Show Enhance Tree\"");
 		Do("wait 3");

@@ -261,7 +261,7 @@ public class PortalTests : IDisposable
 	public void RoomNumberJoinsOnlyWhenWholeAndAFullRoomSaysSo()
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
-		TestServer.Answer(server, "ajax/coop/apply", "{\"error\": 18, \"result\": {}}");
+		TestServer.Answer(server, "ajax/coop/apply", "{\"error\": " + (int)App.Network.Error.ERR_COOP_APPLY_ERR_ALREADY_NO_SLOT + ", \"result\": {}}");
 		OpenPortal(server);
 		SelectQuest();
 		host.Execute("call " + Portal + "/selectMenu OnButton \"Button Join\"");
@@ -284,7 +284,7 @@ public class PortalTests : IDisposable
 		OpenPortal(server);
 		SelectQuest();
 		host.Execute("call " + Portal + "/selectMenu OnButton \"Button RandomJoin\"");
-		TestServer.Answer(server, "ajax/coop/server", "{\"error\": 19, \"result\": {}}");
+		TestServer.Answer(server, "ajax/coop/server", "{\"error\": " + (int)App.Network.Error.ERR_COOP_CANCEL_ALREADY + ", \"result\": {}}");
 		host.Execute("wait 4");
 
 		Assert.Equal(Message(global::Message.Common_msg.PORTAL_WARNING_DISSOLUTION), DialogText());

@@ -350,7 +350,7 @@ public class PvpTests : IDisposable
 	public void ExpiredRevengeShowsItsNoticeAndNoParty()
 	{
 		string server = ArenaServer();
-		TestServer.Answer(server, "ajax/pvp/getrevengeinfo", "{\"error\":6,\"result\":{}}");
+		TestServer.Answer(server, "ajax/pvp/getrevengeinfo", "{\"error\":" + (int)App.Network.Error.ERROR_REVENGE_EXPIRED + ",\"result\":{}}");
 		OpenArena(server);
 		Do("call PVP_Select(Clone) OnButton history");
 		Do("wait 2");

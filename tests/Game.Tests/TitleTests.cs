@@ -107,9 +107,9 @@ public class TitleTests : IDisposable
 	public void NewPlayerRegistersAndNamesThemselves()
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
-		TestServer.Answer(server, "ajax/regist/login", "{\"error\":15,\"result\":{}}");
+		TestServer.Answer(server, "ajax/regist/login", "{\"error\":" + (int)App.Network.Error.ERR_AUTH_FAILED + ",\"result\":{}}");
 		string named = File.ReadAllText(Path.Combine(server, "ajax/user/updatename.json"));
-		TestServer.Answer(server, "ajax/user/updatename", "{\"error\":67,\"result\":{}}");
+		TestServer.Answer(server, "ajax/user/updatename", "{\"error\":" + (int)App.Network.Error.ERR_NAME_NGWORD + ",\"result\":{}}");
 		host.Start(data, server);
 		Play.LogIn(host);
 		Assert.Equal("Reichardt", Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.HandLeaderUnit.Card.name);
@@ -339,7 +339,7 @@ public class TitleTests : IDisposable
 	public void BannedPlayerSeesTheBanNotice()
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
-		TestServer.Answer(server, "ajax/regist/checkregister", "{\"error\":16,\"result\":{\"userId\":7,\"userInfo\":{\"id\":7,\"name\":\"Aldo\"},\"userStatus\":{\"level\":3}}}");
+		TestServer.Answer(server, "ajax/regist/checkregister", "{\"error\":" + (int)App.Network.Error.ERR_BAN_USER + ",\"result\":{\"userId\":7,\"userInfo\":{\"id\":7,\"name\":\"Aldo\"},\"userStatus\":{\"level\":3}}}");
 		host.Start(data, server);
 		string url = null;
 		Application.LogCallback opened = (text, trace, type) => { if (text.StartsWith("OpenURL ")) url = text.Substring(8); };
