@@ -121,7 +121,7 @@ namespace UnityEngine.Internal
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				Transform t = Find(root, (string)value);
-				return type == typeof(GameObject) ? (object)t.m_GameObject : t.m_GameObject.GetComponent(type);
+				return type == typeof(GameObject) ? t.m_GameObject : t.m_GameObject.GetComponent(type);
 			}
 			Type element = type.IsArray ? type.GetElementType()
 				: type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
@@ -129,7 +129,7 @@ namespace UnityEngine.Internal
 			{
 				List<object> items = new List<object>();
 				foreach (JToken v in value) items.Add(Value(element, v, root));
-				IList list = type.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(type);
+				IList list = type.IsArray ? Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(type);
 				for (int i = 0; i < items.Count; i++)
 				{
 					if (type.IsArray) list[i] = items[i];
