@@ -1,5 +1,5 @@
-// Namespaces that gacha files import (UI_Gacha.2: MasterData, UI_Gacha.7: UIGuideManagerData); no
-// member of them is used.
+// Namespaces that gacha files import (UI_Gacha.Tutorial: MasterData, UI_Gacha.WeaponResult:
+// UIGuideManagerData); no member of them is used.
 namespace MasterData
 {
 }
