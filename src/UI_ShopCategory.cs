@@ -200,28 +200,28 @@ public class UI_ShopCategory : MonoBehaviour {
 				//	保有数の他に拡張数も考慮して、一括スカウトできる数を計算
 				//------------------------------------------------------------------------
 
-				var storageCount = Singleton<TownManager>.I.GetBuildingCountOutsideStorage(p.bId);
+				var outsideStorageCount = Singleton<TownManager>.I.GetBuildingCountOutsideStorage(p.bId);
 				//-----コードレス対応-----
-				var buildCount = Singleton<TownManager>.I.GetBuildingCount(p.bId) - storageCount;
+				var storageCount = Singleton<TownManager>.I.GetBuildingCount(p.bId) - outsideStorageCount;
 				//-----コードレス対応終わり-----
 
-				if (0 > buildCount) {
+				if (0 > storageCount) {
 					// Clamped to zero so that a count outside storage larger than the total never
 					// adds a negative amount.
-					buildCount = 0;
+					storageCount = 0;
 				}
 
 
 				//-----コードレス対応-----
-				var haveCount = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetTownBuildingHaveNum(p.bId) - storageCount;
+				var haveCount = Singleton<GlobalDataManager>.I.m_CommonSaveData.GetTownBuildingHaveNum(p.bId) - outsideStorageCount;
 				//-----コードレス対応終わり-----
 
 				if (0 > haveCount) {
 					haveCount = 0;
 				}
 
-				if (buildCount > haveCount) {
-					scoutCount += buildCount - haveCount;
+				if (storageCount > haveCount) {
+					scoutCount += storageCount - haveCount;
 				}
 			}
 
