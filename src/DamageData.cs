@@ -248,16 +248,16 @@ public class DamageData {
         }
 
         //基礎ダメージ＝（攻撃側基礎攻撃力－防御側基礎防御力）／２
-        float a = (attackerBaseAttack - FinalDefnece) / 2;
+        float baseDamage = (attackerBaseAttack - FinalDefnece) / 2;
         // The PvP weapon matchup rate scales base damage before the floor of 1, so a disadvantaged
         // hit can still never go below 1.
         if (Singleton<PvpManager>.IsValid()) {
-            a *= OppositeRate;
+            baseDamage *= OppositeRate;
         }
 
         // The result is always at least 1.0, even when effective defence exceeds attack or the PvP
         // rate is zero.
-        float FinalAttack = Mathf.Max(1.0f, a);
+        float FinalAttack = Mathf.Max(1.0f, baseDamage);
 
         return FinalAttack;
     }
@@ -548,8 +548,7 @@ public class DamageData {
 
         // ElementAttack and Element are only set when hit data came from a character; otherwise
         // they keep their constructor defaults of 0 and None, which give 0 here.
-        int value = Util.Ftoi(ElementAttack * GetDefenseElementAttributeCorrection(Element));
-        return value;
+        return Util.Ftoi(ElementAttack * GetDefenseElementAttributeCorrection(Element));
     }
 
     /// <summary>
@@ -693,8 +692,8 @@ public class DamageData {
                         AttackerWeaponAttribute = GetActionWeaponAttribute(hitData.attribute, character.EquipWeapon.WeaponAttribute);
                         // When hitData.elem is 0, the element and element attack come from the
                         // weapon rather than from the hit data.
-                        Element = attackerPlayer.GetElement(hitData, hitData.elem == 0 ? false : true);
-                        int tmpTargetElementAttack = attackerPlayer.GetElementAttack(hitData, hitData.elem == 0 ? false : true);
+                        Element = attackerPlayer.GetElement(hitData, hitData.elem == (int)Refer.ElementType.None ? false : true);
+                        int tmpTargetElementAttack = attackerPlayer.GetElementAttack(hitData, hitData.elem == (int)Refer.ElementType.None ? false : true);
                         ElementAttack = CalcElementAttackForNormal(elementAttack: tmpTargetElementAttack, element: (int)Element, attackerPlayer : attackerPlayer);
                         damageValue = hitData.value;
                         actionSkillDamageUpRate += attackerPlayer.AttackDamageUpRate;
@@ -725,18 +724,18 @@ public class DamageData {
                     damageValue = hitData.value;
                 }
                     
-                Player player1 = attacker as Player;
-                if (player1 != null) {
+                Player player = attacker as Player;
+                if (player != null) {
                     //即死持ち
-                    if (player1.HasInstantDeath) {
+                    if (player.HasInstantDeath) {
                         float ratio = UnityEngine.Random.Range(0.0f, 1.0f);
                         // Rolled once per hit, independent of the critical roll.
-                        if (ratio < player1.InstantDeathRate) {
+                        if (ratio < player.InstantDeathRate) {
                             IsInstantDeath = true;
                         }
                     }
                     //種族キラー
-                    var raceKillerAdd = player1.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
+                    var raceKillerAdd = player.GetStatus(Refer.Status.RaceKillerAdd) as CharacterStatusRaceKillerAdd;
                     if (raceKillerAdd != null) {
                         RaceKillerGroupId = raceKillerAdd.GroupId;
                     }
@@ -802,7 +801,7 @@ public class DamageData {
     private Refer.WeaponAttribute GetActionWeaponAttribute(int attribute, Refer.WeaponAttribute attackerEquipWeaponAttribute) {
         Refer.WeaponAttribute tmpAttribute = Refer.WeaponAttribute.None;
         //0ならば武器の属性を使用
-        if (attribute != 0) {
+        if (attribute != (int)Refer.WeaponAttribute.None) {
             tmpAttribute = (Refer.WeaponAttribute)attribute;
         } else {
             tmpAttribute = attackerEquipWeaponAttribute;

@@ -793,10 +793,10 @@ public class PvpManager : Singleton<PvpManager>
 		}
 		foreach (Door.SaveData door in data.Doors)
 		{
-			int id2 = int.Parse(door.name.Substring(4, 8));
-			if (loadObjs.IndexOf(id2) == -1)
+			int id = int.Parse(door.name.Substring(4, 8));
+			if (loadObjs.IndexOf(id) == -1)
 			{
-				loadObjs.Add(id2);
+				loadObjs.Add(id);
 			}
 		}
 		int count = 0;
@@ -1001,9 +1001,9 @@ public class PvpManager : Singleton<PvpManager>
 			indexes[index] = index;
 		}
 		List<string> paths = new List<string>();
-		foreach (KeyValuePair<int, int> index2 in indexes)
+		foreach (KeyValuePair<int, int> entry in indexes)
 		{
-			string p = AssetModel.MapChip.GetCommonAssetName(index2.Value);
+			string p = AssetModel.MapChip.GetCommonAssetName(entry.Value);
 			if (!paths.Contains(p))
 			{
 				paths.Add(p);

@@ -404,7 +404,7 @@ public partial class Character : StageObject
 			return 0;
 		}
 		// Support hits, and hits with target 1 and effect 33, get no AtkUpTimes bonus.
-		if (hit.target == 1 && hit.effect == 33)
+		if (hit.target == (int)Refer.AttackTarget.Myself && hit.effect == 33)
 		{
 			return 0;
 		}
@@ -433,7 +433,7 @@ public partial class Character : StageObject
 		{
 			return 0;
 		}
-		if (hit.target == 1 && hit.effect == 33)
+		if (hit.target == (int)Refer.AttackTarget.Myself && hit.effect == 33)
 		{
 			return 0;
 		}
@@ -533,7 +533,7 @@ public partial class Character : StageObject
 			}
 			// Targets 3 and 4 collect with the area's FilterOwner filter. Other targets collect
 			// without a filter.
-			bool includeAlly = ac.hit.target == 4 || ac.hit.target == 3;
+			bool includeAlly = ac.hit.target == (int)Refer.AttackTarget.FriendAndReservesWithoutMyself || ac.hit.target == (int)Refer.AttackTarget.FriendWithoutMyself;
 			cacheCharaList.Clear();
 			if (!includeAlly)
 			{
@@ -783,7 +783,7 @@ public partial class Character : StageObject
 		}
 		// When the current state reports ID 3 and path finding is asked for, that state is
 		// returned as is. The new forcedRun and stop distance are then not applied.
-		if (this.StateContext.CurrentState.GetID() == 3)
+		if (this.StateContext.CurrentState.GetID() == (int)Character.StateID.MoveToTarget)
 		{
 			if (use_path_find)
 			{
@@ -803,7 +803,7 @@ public partial class Character : StageObject
 		{
 			return null;
 		}
-		if (this.StateContext.CurrentState.GetID() == 3)
+		if (this.StateContext.CurrentState.GetID() == (int)Character.StateID.MoveToTarget)
 		{
 			if (use_path_find)
 			{
@@ -930,18 +930,18 @@ public partial class Character : StageObject
 		// 0.02 step each half is 5 iterations. The colours are reset afterwards.
 		for (int cnt = 0; cnt < 4; cnt++)
 		{
-			float time2 = 0f;
-			while (0.1f > time2)
+			float time = 0f;
+			while (0.1f > time)
 			{
-				time2 += Time.fixedDeltaTime;
-				SetMulColor(Color.Lerp(Color.white, alwaysHitAttackFlashMulColor, 0.1f / time2));
+				time += Time.fixedDeltaTime;
+				SetMulColor(Color.Lerp(Color.white, alwaysHitAttackFlashMulColor, 0.1f / time));
 				yield return new WaitForSeconds(1f / 50f);
 			}
-			time2 = 0f;
-			while (0.1f > time2)
+			time = 0f;
+			while (0.1f > time)
 			{
-				time2 += Time.fixedDeltaTime;
-				SetMulColor(Color.Lerp(alwaysHitAttackFlashMulColor, Color.white, 0.1f / time2));
+				time += Time.fixedDeltaTime;
+				SetMulColor(Color.Lerp(alwaysHitAttackFlashMulColor, Color.white, 0.1f / time));
 				yield return new WaitForSeconds(1f / 50f);
 			}
 		}
