@@ -28,6 +28,7 @@ public class UI_PortalChatBase : MonoBehaviour {
 
 	[SerializeField] private UIButton m_ButtonExtra;
 	[SerializeField] private UISprite m_ButtonExtraSprite;
+	[SerializeField] private GameObject m_ExtraMenu;
 	[SerializeField] private GameObject m_ButtonShadeLeft;
 	[SerializeField] private GameObject m_ButtonShadeRight;
 
@@ -366,7 +367,7 @@ public class UI_PortalChatBase : MonoBehaviour {
 	void InitPagesVisibleState() {
 		m_SimplePage.SetActive(m_SimplePageActivated);
 		m_DetailPage.SetActive(!m_SimplePageActivated);
-		m_SimplePage.SetActive(m_DispExtraMenu);
+		m_ExtraMenu.SetActive(m_DispExtraMenu);
 
 		m_TalkPage.SetActive(m_DispTalkPage);
 		m_ButtonSound.SetActive(!m_DispTalkPage);
@@ -718,12 +719,12 @@ public class UI_PortalChatBase : MonoBehaviour {
 		// The extra menu can only be toggled in simple mode.
 		if (!m_SimplePageActivated) { return; }
 		m_DispExtraMenu = !m_DispExtraMenu;
-		m_SimplePage.SetActive(m_DispExtraMenu);
+		m_ExtraMenu.SetActive(m_DispExtraMenu);
 	}
 
 	public void HideExtraMenu() {
 		m_DispExtraMenu = false;
-		m_SimplePage.SetActive(m_DispExtraMenu);
+		m_ExtraMenu.SetActive(m_DispExtraMenu);
 	}
 
 	public void SwitchDisplayTalkPage() {
