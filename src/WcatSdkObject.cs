@@ -239,11 +239,7 @@ public class WcatSdkObject : Singleton<WcatSdkObject>
 		
 		if(loginCallback != null)	
 		{	
-			// On failure the listener is called a second time with the same object.
 			loginCallback(wcatLoginParam);
-			
-			if(wcatLoginParam.errorCode != (int)SdkLoginError.success )
-				loginCallback(wcatLoginParam);
 		}
 	}
 	
