@@ -412,8 +412,8 @@ public partial class UI_Area : UIController
 	}
 	void PVPShow(bool active)
 	{
-		// The PvP views are created only when the map's 3D root is active; if it is inactive on
-		// the first call, ui_pvp stays null and the SetActive call below throws.
+		// The PvP views are created only when the map's 3D root is active; while they are not yet
+		// created, the call does nothing (an asked-for automatic opening waits for a later call).
 		if (!pvpIsShow)
 		{
 			if (m_MapInfo.m_3DRoot.gameObject.activeSelf == true)
@@ -438,6 +438,7 @@ public partial class UI_Area : UIController
 				pvpIsShow = true;
 			}
 		}
+		if (ui_pvp == null) return;
 		ui_pvp.gameObject.SetActive(active);
 		// autoOpenPvp is a one-shot request: the PvP UI opens straight away and the flag is
 		// cleared so a later call does not reopen it.
