@@ -157,10 +157,8 @@ public class UI_Point_SingleRankItem : MonoBehaviour
 			{
 				//reset rank info with previews player
 				pointModel.pointInfo.pointRank = previews.pointInfo.pointRank;
-				// Moves the reference forward only on a tie; on a new score it keeps pointing at
-				// the older entry.
-				previews = pointModel;
 			}
+			previews = pointModel;
 		}
 	}
 	

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -358,6 +359,32 @@ public class QuestTests : IDisposable
 		Assert.Contains("m_LabelName  UILabel.text=\"The Serpent Awakens\"", page);
 		host.Execute("tap UI_PointEvent(Clone)/Anchor (Location)/Window List/Window List BG/Panel Front/Button (btn_back) Location");
 		Assert.Equal(2, Count(host.Execute("screen"), "UI_EventLocationListItem(Clone)"));
+	}
+
+	// A single-point ranking expanded: players tied on points (100, 90, 90) share the rank of the
+	// first of them, so the last two both show the second place.
+	[Fact]
+	public void SingleRankingGivesTiedPlayersOneRank()
+	{
+		string server = TestServer.Copy(Path.Combine(data, "server"));
+		TestServer.Answer(server, "ajax/guild/updateuserinfo", "{\"error\":0,\"result\":{\"id\":10,\"userId\":1,\"guildId\":1,\"position\":1}}");
+		JObject list = JObject.Parse(File.ReadAllText(Path.Combine(server, "ajax/ranking/listuser.json")));
+		list["result"]["scoreList"] = new JArray(100, 90, 90);
+		TestServer.Answer(server, "ajax/ranking/listuser", list.ToString());
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
+		host.Execute("wait 1");
+		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
+		host.Execute("wait 1");
+		host.Execute("tap UI_Point(Clone)/Tabs/Rank Single Points/Off");
+		host.Execute("call UI_Point(Clone)/Single Rank/List/m_ItemGrid/UI_Point_SingleRankItem(Clone) OnButton \"Button (Expand)\"");
+		host.Execute("wait 1");
+
+		string single = host.Execute("screen");
+		single = single.Substring(single.IndexOf("Single Rank"));
+		Assert.Equal(2, Count(single, "m_RankIcon  UISprite.spriteName=\"rank_2\""));
 	}
 
 	// A point event quest's result: the event page's quest started (as a guild event),
