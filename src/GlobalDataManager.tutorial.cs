@@ -541,12 +541,12 @@ public class Tutorual
 		return IsTutorial() && EXTRA_MENU_DONE;
 	}
 	/// <summary>
-	/// This does not check IsTutorial, so Complete (999) also passes, but NotTutorial (-1), which
-	/// CurrentStep returns outside areas 1 and 2, does not.
+	/// Outside the tutorial (Complete (999), or NotTutorial (-1), which CurrentStep returns outside
+	/// areas 1 and 2) the extra menu is enabled; inside it, from the EXTRA_MENU step on.
 	/// </summary>
 	public bool IsExtraMenuEnabled()
 	{
-		return CurrentStep >= Step.EXTRA_MENU;
+		return !IsTutorial() || CurrentStep >= Step.EXTRA_MENU;
 	}
 
 
