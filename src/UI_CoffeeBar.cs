@@ -502,9 +502,13 @@ public class UI_CoffeeBar : UIController
 		// handed on (SetupCafe). Setup then runs with the café deck's units at
 		// m_OpenLoveCoffeeBarIndex, and only if that succeeds, again with the current deck minus
 		// the familiar and tarot cards. The caller's onComplete receives the second Setup's
-		// result, or false from the first.
+		// result, or false from the first, or false when the café data could not be had.
 		LoadAssets((loaded) => {
 		RequestCoffeeBarData((param, ret)=>{
+			if(!ret){
+				onComplete(false);
+				return;
+			}
 			SetupCafe(param);
 			Setup(param.cafeInfo.decks[GAME_GLOBAL.I.m_OpenLoveCoffeeBarIndex].units, (success)=>
             {

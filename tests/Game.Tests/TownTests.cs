@@ -292,6 +292,23 @@ public class TownTests : IDisposable
 		Assert.Matches("^[0-9]+ days$", Label("UI_CoffeeBar(Clone)/m_LeftTimeLabel"));
 	}
 
+	// The café's data is refused and the player declines to retry: the game leaves for its error
+	// screen.
+	[Fact]
+	public void DeclinedCoffeeBarRetryLeavesForTheErrorScreen()
+	{
+		string server = Server();
+		TestServer.Answer(server, "ajax/city/cafeinfo", "{\"error\":75,\"result\":{}}");
+		TownManager town = EnterTown(server);
+		Touch(host, Find(town, 106));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
+		host.Execute("wait 3");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
+		host.Execute("wait 3");
+
+		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
 	// Drags the unit's card of the stock onto the seat ("Slot0/Empty0").
 	void Seat(UI_CoffeeBar bar, string ucId, string seat)
 	{
