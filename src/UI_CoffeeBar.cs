@@ -500,9 +500,10 @@ public class UI_CoffeeBar : UIController
 		m_HasEffect = false;
 		// The room and the deck's card images are loaded first; then the café data is fetched and
 		// handed on (SetupCafe). Setup then runs with the café deck's units at
-		// m_OpenLoveCoffeeBarIndex, and only if that succeeds, again with the current deck minus
-		// the familiar and tarot cards. The caller's onComplete receives the second Setup's
-		// result, or false from the first, or false when the café data could not be had.
+		// m_OpenLoveCoffeeBarIndex, and only if that succeeds, cleared of what the first set up,
+		// again with the current deck minus the familiar and tarot cards. The caller's onComplete
+		// receives the second Setup's result, or false from the first, or false when the café data
+		// could not be had.
 		LoadAssets((loaded) => {
 		RequestCoffeeBarData((param, ret)=>{
 			if(!ret){
@@ -516,6 +517,7 @@ public class UI_CoffeeBar : UIController
 					onComplete(false);
 					return;
 				}
+				CleanUINotCleanAssets();
                 Setup(Singleton<GlobalDataManager>.I.m_Player.CurrentDeck.units.FindAll(o => o.Card.cId != CardModel.Param.CHARACTER_ID_FAMILIAR 
                 && o.Card.cId != CardModel.Param.CHARACTER_ID_TAROT  ),  onComplete);
 			});
@@ -1245,7 +1247,7 @@ public class UI_CoffeeBar : UIController
 	/// <returns>エフェクト経過.</returns>
 	protected IEnumerator AddBlurEffect()
 	{
-		if (!m_HasEffect)
+		if (!m_HasEffect && null == m_BgCamera.gameObject.GetComponent("BlurEffect"))
 		{
 			BlurEffect blur = m_BgCamera.gameObject.AddComponent("BlurEffect") as BlurEffect;
 			blur.blurShader = Shader.Find("Hidden/BlurEffectConeTap");

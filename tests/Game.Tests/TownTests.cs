@@ -292,6 +292,21 @@ public class TownTests : IDisposable
 		Assert.Matches("^[0-9]+ days$", Label("UI_CoffeeBar(Clone)/m_LeftTimeLabel"));
 	}
 
+	// The café opens with one character spot on each seat of its room and one blur behind its edit
+	// screen.
+	[Fact]
+	public void CoffeeBarOpensWithOneSpotPerSeatAndOneBlur()
+	{
+		TownManager town = EnterTown();
+		Touch(host, Find(town, 106));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
+		host.Execute("wait 3");
+
+		GameObject room = GameHost.FindObject("coffeebar(Clone)");
+		Assert.Single(room.GetComponentsInChildren<BlurEffect>());
+		Assert.Equal(1, GameHost.FindObject("coffeebar(Clone)/coffeebar/body_position/sit0").transform.childCount);
+	}
+
 	// The café's data is refused and the player declines to retry: the game leaves for its error
 	// screen.
 	[Fact]
