@@ -48,14 +48,12 @@ public class UI_FaceIcon : MonoBehaviour
 	    // マスク画像
 		if(this.frame != null)
 		{
-		    // This frame line has no null check, so a missing frame fails here.
 		    this.frame.material.SetTexture("_MaskTex", mask);
 		}
 		if(this.frame2 != null)
 		{
 		    this.frame2.material.SetTexture("_MaskTex", mask);
 		}
-	    this.frame.material.SetTexture("_MaskTex", mask);
 }
 
 	/// <summary>
