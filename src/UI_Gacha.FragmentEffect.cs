@@ -130,8 +130,8 @@ public partial class UI_Gacha : UIController
         UnitModel.Param unit = null;
 
         // A drawn card supplies its unit directly. For an item, the unit is looked up in the
-        // player's decks. Only when no deck unit matches and the result is a fragment is a
-        // placeholder unit built from the debris data. If there are no cards and no items, the
+        // player's decks. When no deck unit matches, a placeholder unit is built: from the debris
+        // data for a fragment, else from the item's card. If there are no cards and no items, the
         // result cannot be shown, so the method throws.
         if (0 < m_GodGachaResult.cards.Count) {
             unit = m_GodGachaResult.cards[0].unit;
@@ -144,11 +144,17 @@ public partial class UI_Gacha : UIController
                 }
             }
             
-            // If the item is not a fragment and no deck holds its card, unit stays null. The later
-            // unit.Weapon access will then throw.
             if (unit == null && m_GodGachaResult.IsFragment()) {
                 DebrisCardModel debrisInfo = GAME_GLOBAL.I.CachedDebrisData.GetCharaDebrisSimple(m_GodGachaResult.items[0].iId, m_GodGachaResult.items[0].num);
                 unit = debrisInfo.Unit;
+                unit.Card.cId = m_GodGachaResult.items[0].cardId;
+                unit.Card.motionType = m_GodGachaResult.items[0].cMotionType;
+                unit.Card.modelId = m_GodGachaResult.items[0].cModelId;
+                unit.Weapon = WeaponModel.GetDefaultWeapon(unit.Card.WeaponType);
+            }
+            else if (unit == null) {
+                unit = new UnitModel.Param();
+                unit.Card = new CardModel.Param();
                 unit.Card.cId = m_GodGachaResult.items[0].cardId;
                 unit.Card.motionType = m_GodGachaResult.items[0].cMotionType;
                 unit.Card.modelId = m_GodGachaResult.items[0].cModelId;

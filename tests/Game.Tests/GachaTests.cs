@@ -347,6 +347,21 @@ public class GachaTests : IDisposable
 		Assert.Contains("UI_GachaFragmentPage(Clone)", host.Execute("screen"));
 	}
 
+	// An exchange that gives a rune (not a shard) of a character in none of the decks still
+	// reveals it, held by that character, to the result.
+	[Fact]
+	public void FragmentExchangeRuneOfACharacterInNoDeckShowsItsResult()
+	{
+		string exe = File.ReadAllText(Path.Combine(GameHost.FindRoot(), "stubs", "GameServer", "data", "ajax", "gachaany", "exe.json"));
+		Open(Server("ajax/gachaany/exe", exe.Replace("\"itemType\": 97", "\"itemType\": 1").Replace("\"cardId\": 10100000", "\"cardId\": 10200100")));
+		host.Execute("tap UI_GachaTop(Clone)/Button Switch Fragment Gacha");
+		host.Execute("tap UI_GachaFragmentButton(Clone)/m_GodBtn");
+		host.Execute("tap UI_Dialog(Clone)/Anchor/Button Yes");
+		host.Execute("tap UI_Gacha(Clone)/Page Acting");
+
+		Assert.Contains("UI_GachaFragmentResult(Clone)", host.Execute("screen"));
+	}
+
 	// A draw with no featured characters takes the simple layout with its description.
 	[Fact]
 	public void DrawWithNoFeaturedCharactersShowsItsDescription()
