@@ -21,10 +21,9 @@ namespace AISystem.Actions
 
 		public override void OnEnter()
 		{
-			// Returns without Finish when there is no stage or no matching event object, and also
-			// after setting targets.
 			if (!StageManager.IsValid())
 			{
+				Finish();
 				return;
 			}
 
@@ -33,11 +32,13 @@ namespace AISystem.Actions
 
 			if (touchEventObject.Count <= 0)
 			{
+				Finish();
 				return;
 			}
 
 			// 女神像をターゲットする敵キャラがいるか
 			TouchedCharacter();
+			Finish();
 		}
 
 		void SearchTargetStageObjects()
