@@ -1153,18 +1153,18 @@ public partial class Player : Character
 		
 		// スキル使用前SPの割合（%）
 		int beforeSkillSp = state.SpBeforeSkill * 100 / (int)MaxSp;
-		// isUnder fires the attack when the stored percentage is at or above checkSp; otherwise it
-		// fires when it is at or below. Both bounds include checkSp itself.
+		// isUnder fires the attack when the stored percentage is at or below checkSp; otherwise it
+		// fires when it is at or above. Both bounds include checkSp itself.
 		if(isUnder)
 		{
-			if(beforeSkillSp >= checkSp)
+			if(beforeSkillSp <= checkSp)
 			{
 				AttackInsideArea_Impl(index, false);
 			}
 		}
 		else
 		{
-			if(beforeSkillSp <= checkSp)
+			if(beforeSkillSp >= checkSp)
 			{
 				AttackInsideArea_Impl(index, false);
 			}
