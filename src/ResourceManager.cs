@@ -618,7 +618,7 @@ public class ResourceManager : Singleton<ResourceManager>
         // マップに配置される物
         var loadPaths = StageManager.GetStageDataAssetsList(stageDatas);
         AssetsModel assets = null;
-        yield return StartCoroutine(LoadRequestAsync(loadPaths, this, (retAssets) => { assets = retAssets; }, false, true, true));
+        yield return StartCoroutine(LoadRequestAsync(loadPaths, this, (retAssets) => { assets = retAssets; }, false, false, true));
         // Only the stage-object request is checked for failure; the player and effect loads below
         // run without a check.
         if (assets == null || !m_isInGameExecContinuation)
