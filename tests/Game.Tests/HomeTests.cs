@@ -241,7 +241,7 @@ public class HomeTests : IDisposable
 		Assert.Equal("90", Label("m_TopMenu/m_LabelCrystal"));
 		host.Execute("call UI_BlackMarket(Clone) OnButton BackButton");
 
-		string arena = "{\"marketType\":10,\"nextAutoRefreshTime\":\"2026-12-15 04:00:00\",\"requiredVipLevel\":0,\"nextRefreshGold\":10,\"goods\":[";
+		string arena = "{\"marketType\":10,\"nextAutoRefreshTime\":\"2036-12-15 04:00:00\",\"requiredVipLevel\":0,\"nextRefreshGold\":10,\"goods\":[";
 		string gold = "{\"id\":7,\"entityType\":2,\"entityValue\":\"\",\"entityNum\":10000,\"name\":\"Gold\",\"desc\":\"\",\"value\":\"10000\",\"currency\":88,\"cost\":100,\"status\":0}";
 		string soul = "{\"id\":8,\"entityType\":9,\"entityValue\":\"\",\"entityNum\":2000,\"name\":\"Soul\",\"desc\":\"\",\"value\":\"2000\",\"currency\":88,\"cost\":200,\"status\":0}";
 		TestServer.Answer(server, "ajax/market/all", "{\"error\":0,\"result\":{\"crystal\":90,\"market\":[" + arena + gold + "," + soul + "]}]}}");
