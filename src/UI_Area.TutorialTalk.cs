@@ -28,8 +28,8 @@ public partial class UI_Area : UIController
         
         m_AreaLocations.ForEach((location) =>
         {
-            // Icons flagged as event locations are not destroyed, yet the list is still cleared,
-            // so such icons remain in the scene without being tracked.
+            // Icons flagged as event locations are not destroyed: m_ChapterTitleInfo.m_EventIcon
+            // keeps them, and the chapter title hides and shows them.
             if (!location.IsEventLocation)
                 Destroy(location.gameObject);
         });
