@@ -324,13 +324,7 @@ public class QuestTests : IDisposable
 	{
 		string server = TestServer.Copy(Path.Combine(data, "server"));
 		TestServer.Answer(server, "ajax/guild/updateuserinfo", "{\"error\":0,\"result\":{\"id\":10,\"userId\":1,\"guildId\":1,\"position\":1}}");
-		host.Start(data, server);
-		Play.LogIn(host);
-		Play.ShowMap(host);
-		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
-		host.Execute("wait 1");
-		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
-		host.Execute("wait 1");
+		OpenPointRanking(server);
 
 		string ranking = host.Execute("screen");
 		ranking = ranking.Substring(ranking.IndexOf("Total Rank"));
@@ -361,6 +355,18 @@ public class QuestTests : IDisposable
 		Assert.Equal(2, Count(host.Execute("screen"), "UI_EventLocationListItem(Clone)"));
 	}
 
+	// Logs in and opens the point rankings from the guild's home page.
+	void OpenPointRanking(string server)
+	{
+		host.Start(data, server);
+		Play.LogIn(host);
+		Play.ShowMap(host);
+		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
+		host.Execute("wait 1");
+		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
+		host.Execute("wait 1");
+	}
+
 	// A single-point ranking expanded: players tied on points (100, 90, 90) share the rank of the
 	// first of them, so the last two both show the second place.
 	[Fact]
@@ -371,13 +377,7 @@ public class QuestTests : IDisposable
 		JObject list = JObject.Parse(File.ReadAllText(Path.Combine(server, "ajax/ranking/listuser.json")));
 		list["result"]["scoreList"] = new JArray(100, 90, 90);
 		TestServer.Answer(server, "ajax/ranking/listuser", list.ToString());
-		host.Start(data, server);
-		Play.LogIn(host);
-		Play.ShowMap(host);
-		host.Execute("call UI_ExtraMenu(Clone) OnClickGuildIcon");
-		host.Execute("wait 1");
-		host.Execute("call UI_Guild_HomePage(Clone) OnButton \"Button (rank)\"");
-		host.Execute("wait 1");
+		OpenPointRanking(server);
 		host.Execute("tap UI_Point(Clone)/Tabs/Rank Single Points/Off");
 		host.Execute("call UI_Point(Clone)/Single Rank/List/m_ItemGrid/UI_Point_SingleRankItem(Clone) OnButton \"Button (Expand)\"");
 		host.Execute("wait 1");

@@ -267,10 +267,7 @@ public class TownTests : IDisposable
 	[Fact]
 	public void CoffeeBarSeatsTheChosenUnits()
 	{
-		TownManager town = EnterTown();
-		Touch(host, Find(town, 106));
-		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
-		host.Execute("wait 3");
+		OpenCoffeeBar();
 		Assert.Equal(OutGameManager.Scene.CoffeeBar, Singleton<OutGameManager>.I.GetCurrentScene());
 		UI_CoffeeBar bar = GameHost.FindObject("UI_CoffeeBar(Clone)").GetComponent<UI_CoffeeBar>();
 		Assert.False(bar.m_ButtonOK.isEnabled);
@@ -297,10 +294,7 @@ public class TownTests : IDisposable
 	[Fact]
 	public void CoffeeBarOpensWithOneSpotPerSeatAndOneBlur()
 	{
-		TownManager town = EnterTown();
-		Touch(host, Find(town, 106));
-		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
-		host.Execute("wait 3");
+		OpenCoffeeBar();
 
 		GameObject room = GameHost.FindObject("coffeebar(Clone)");
 		Assert.Single(room.GetComponentsInChildren<BlurEffect>());
@@ -314,14 +308,19 @@ public class TownTests : IDisposable
 	{
 		string server = Server();
 		TestServer.Answer(server, "ajax/city/cafeinfo", "{\"error\":75,\"result\":{}}");
-		TownManager town = EnterTown(server);
-		Touch(host, Find(town, 106));
-		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
-		host.Execute("wait 3");
+		OpenCoffeeBar(server);
 		host.Execute("tap UI_Dialog(Clone)/Anchor/Button No");
 		host.Execute("wait 3");
 
 		Assert.Equal(OutGameManager.Scene.Fatal, Singleton<OutGameManager>.I.GetCurrentScene());
+	}
+
+	// Enters the town and opens the coffee bar from its building's menu.
+	void OpenCoffeeBar(string server = null)
+	{
+		Touch(host, Find(EnterTown(server), 106));
+		host.Execute("call UI_TownPanel(Clone)/BuildingMenu OnClickVip");
+		host.Execute("wait 3");
 	}
 
 	// Drags the unit's card of the stock onto the seat ("Slot0/Empty0").
